@@ -1,0 +1,20 @@
+public class DisplayTools
+{
+    /// <summary>
+    /// Example: 12345 becomes "12 345".
+    /// </summary>
+    public static string ConvertNumberFormat(int value)
+    {
+        string result = value.ToString();
+        int count = 0;
+        for (int i = result.Length - 1; i >= 0; i--)
+        {
+            count++;
+            if (count % 4 == 0)
+            {
+                result = result.Insert(i + 1, " ");
+            }
+        }
+        return result;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no members.
+/// </summary>
+public class I_BuildableObjec : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace MoreMountains.CorgiEngine
+{
+    /// <summary>
+    /// Empty marker component with no behavior.
+    /// </summary>
+    public class Door : MonoBehaviour
+    {
+    }
+}

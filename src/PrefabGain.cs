@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PrefabGain : MonoBehaviour 
+{
+	public Text NbGainText;
+	public Image asset;
+	public Text objectName;
+	public GameObject particles;
+
+	void Start ()
+	{
+		particles.SetActive(false);
+	}
+
+	/// <summary>
+	/// The count and the name both take the rarity colour; pObjectName is a localization term.
+	/// </summary>
+	public void setElement (Sprite pAssetName, int pGain, string pObjectName, Color rarityColor)
+	{
+		NbGainText.text = pGain.ToString();
+		asset.sprite = pAssetName;
+		objectName.text = I2.Loc.LocalizationManager.GetTermTranslation(pObjectName);
+		NbGainText.color = rarityColor;
+		objectName.color = rarityColor;
+	}
+
+	void Update ()
+	{
+	}
+}
