@@ -12,7 +12,8 @@ public class Block : MonoBehaviour {
         rtBool = 3,
         rtIdObj = 4,
         rtSound = 5,
-        rtMusic = 6
+        rtMusic = 6,
+        rtNone = rtNothing
     }
 
     public enum BlockType
@@ -34,6 +35,9 @@ public class Block : MonoBehaviour {
         tText = 14,
         tObject = 15,
         tObjects = 16,
+        tEvent = 17,
+        tControl = tControle,
+        tPrefabs = tFonction,
     }
 
     [Header("All")]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Renvevo.Webservice;
 using Renvevo.Level;
 
 /// <summary>

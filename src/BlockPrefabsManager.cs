@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Renvevo.Api;
 using Newtonsoft.Json;
 using Renvevo.Level;
-using Renvevo.Dialog;
-using Renvevo.Core;
   
 /// <summary>
 /// Stocker toute les informations liées à la transformation des prefabs

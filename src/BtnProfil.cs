@@ -1,4 +1,5 @@
 using Renvevo;
+using MoreMountains.CorgiEngine;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Common;
 
 public class ButtonActivateDes : MonoBehaviour {
 

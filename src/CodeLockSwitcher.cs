@@ -1,4 +1,3 @@
-using Renvevo.Level.LevelEditor;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Renvevo.Level;
-using Renvevo.Webservice;
 using Renvevo.Utilities;
 using UnityEngine.EventSystems;
 

@@ -1288,8 +1288,8 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
         learnLoadObject.Add(LearnMenuManager.Instance.islandTuto.gameObject);
         learnLoadObject.Add(LearnMenuManager.Instance.islandBuild.gameObject);
         learnLoadObject.Add(LearnMenuManager.Instance.islandCode.gameObject);
-        learnLoadObject.Add(LearnMenuManager.Instance.islandQwant.gameObject);
-        if (state == LearnMenuManager.IslandState.tutorial)
+        learnLoadObject.Add(LearnMenuManager.Instance.islandZalvatix.gameObject);
+        if (state == LearnMenuManager.IslandState.tuto)
         {
             adventureTuto.Add(target);
         }
@@ -1301,7 +1301,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
         {
             adventureCode.Add(target);
         }
-        else if (state == LearnMenuManager.IslandState.qwant)
+        else if (state == LearnMenuManager.IslandState.zalvatix)
         {
             adventureQwant.Add(target);
         }
@@ -1330,7 +1330,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
         {
             learnState = state;
             numSelectAdventure = 0;
-            if (state == LearnMenuManager.IslandState.tutorial && adventureTuto[0] != null)
+            if (state == LearnMenuManager.IslandState.tuto && adventureTuto[0] != null)
             {
                 velevel = adventureTuto[numSelectAdventure].GetComponent<MissionElement>();
             }
@@ -1342,7 +1342,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             {
                 velevel = adventureCode[numSelectAdventure].GetComponent<MissionElement>();
             }
-            else if (state == LearnMenuManager.IslandState.qwant && adventureQwant[0] != null)
+            else if (state == LearnMenuManager.IslandState.zalvatix && adventureQwant[0] != null)
             {
                 velevel = adventureQwant[numSelectAdventure].GetComponent<MissionElement>();
             }
@@ -1379,10 +1379,10 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                     }
                     else if (Input.GetAxis("HorizontalX") > 0.7)
                     {
-                        if ((learnState == LearnMenuManager.IslandState.tutorial && numSelectAdventure < adventureTuto.Count - 1) ||
+                        if ((learnState == LearnMenuManager.IslandState.tuto && numSelectAdventure < adventureTuto.Count - 1) ||
                             (learnState == LearnMenuManager.IslandState.build && numSelectAdventure < adventureBuild.Count - 1) ||
                             (learnState == LearnMenuManager.IslandState.code && numSelectAdventure < adventureCode.Count - 1) ||
-                            (learnState == LearnMenuManager.IslandState.qwant && numSelectAdventure < adventureQwant.Count - 1))
+                            (learnState == LearnMenuManager.IslandState.zalvatix && numSelectAdventure < adventureQwant.Count - 1))
                         {
                             velevel.OnMouseExit();
                             numSelectAdventure++;
@@ -1415,7 +1415,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     /// </summary>
     void LearnLevel(LearnMenuManager.IslandState state)
     {
-        if (learnState == LearnMenuManager.IslandState.tutorial)
+        if (learnState == LearnMenuManager.IslandState.tuto)
         {
             velevel = adventureTuto[numSelectAdventure].GetComponent<MissionElement>();
         }
@@ -1427,7 +1427,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
         {
             velevel = adventureCode[numSelectAdventure].GetComponent<MissionElement>();
         }
-        else if (learnState == LearnMenuManager.IslandState.qwant)
+        else if (learnState == LearnMenuManager.IslandState.zalvatix)
         {
             velevel = adventureQwant[numSelectAdventure].GetComponent<MissionElement>();
         }

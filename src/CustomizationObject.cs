@@ -4,6 +4,7 @@ using I2.Loc;
 
 public class CustomizationObject
 {
+	public static class Type { public const int Fur = 1, Hat = 2, Clothes = 3, Stick = 4, None = -1; }
 	public int id = -1;
 	public string name;
 	public int type;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MoreMountains.CorgiEngine;
-using Renvevo.Level.Interfaces;
 using Renvevo.Level;
 
 /// <summary>

@@ -85,7 +85,7 @@ public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 		// Blending item
 		isOnBlock = false;
 		itemBeingDragged = gameObject;
-		ContentFonction.DisableInteractions(this.transform, fonctionOnly: false);
+		ContentFonction.DisableInteractions(this.transform);
 
 		if (ContentFonction.instance.prefabDropZone.activeInHierarchy) {
 			SlotBlocsPrefabs slotBlocPrefabInstance = ContentFonction.instance.prefabDropZone.GetComponent<SlotBlocsPrefabs>();
@@ -228,7 +228,7 @@ public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 		if (itemBeingDragged == null || Input.touchCount > 1)
 			return;
 
-		ContentFonction.DisableInteractions(this.transform, fonctionOnly: false);
+		ContentFonction.DisableInteractions(this.transform);
 
 		// Moving to the screen coordinates
 		Vector3 mousePosition = Camera.main.ScreenToWorldPoint(eventData.position);

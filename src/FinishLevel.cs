@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MoreMountains.CorgiEngine;
 using Renvevo.Level;
-using Panik;
 using Interfaces;
 
 public class FinishLevel : MonoBehaviour, IReinitializable

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 using Renvevo.Api;
 using Renvevo.Level;
-using Renvevo.Main;
+using static Renvevo.Main;
 
 /// <summary>
 /// Edits star thresholds, required stars, prerequisite missions and map placement for the current

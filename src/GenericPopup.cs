@@ -183,7 +183,7 @@ public class GenericPopup : MonoBehaviour
 
     }
 
-    public virtual void Close(bool closeByButton)
+    public virtual void Close(bool closeByButton = false)
     {
         Singleton<SoundManager>.Instance.PlaySound(Singleton<MusicManager>.Instance.sfxClose, transform.position);
         CloseWithoutSFX();

@@ -24,7 +24,7 @@ public class GridTile
 
         // This array is sized by the number of object-instance layers in the level data, while the
         // other constructor sizes it by layerCount.
-        levelEntities = new LevelObjectInstance[Renvevo.Level.Settings.levelData.objectInstance.Length];
+        levelEntities = new LevelObjectInstance[Settings.levelData.objectInstance.Length];
         for (int i = 0; i < levelEntities.Length; ++i)
         {
             levelEntities[i] = null;
@@ -40,7 +40,7 @@ public class GridTile
         y = p_y;
 
         // There is one slot per layer, and RegisterBrick writes into it by layer index.
-        levelEntities = new LevelObjectInstance[Renvevo.Level.Settings.layerCount];
+        levelEntities = new LevelObjectInstance[Settings.layerCount];
         for (int i = 0; i < levelEntities.Length; ++i)
         {
             levelEntities[i] = null;
@@ -85,8 +85,8 @@ public class GridManager : MonoBehaviour
 
     #region Properties
     public static GridManager   Instance        { get; private set; }
-    public static uint          GridWidth       { get { return (uint)Renvevo.Level.Settings.levelData.levelWidth; } }
-    public static uint          GridHeight      { get { return (uint)Renvevo.Level.Settings.levelData.levelHeight; } }
+    public static uint          GridWidth       { get { return (uint)Settings.levelData.levelWidth; } }
+    public static uint          GridHeight      { get { return (uint)Settings.levelData.levelHeight; } }
     public uint                 TileSize        { get { return tileSize; } private set { tileSize = value; } }
     public float                MinLineWidth    { get { return minLineWidth; } private set { minLineWidth = value; } }
     public float                MaxLineWidth    { get { return maxLineWidth; } private set { maxLineWidth = value; } }
@@ -245,11 +245,11 @@ public class GridManager : MonoBehaviour
         }
 
         // The layer index from the outer loop becomes the slot used in each tile's levelEntities.
-        for (int layerIndex = 0; layerIndex < Renvevo.Level.Settings.levelData.objectInstance.Length; layerIndex++)
+        for (int layerIndex = 0; layerIndex < Settings.levelData.objectInstance.Length; layerIndex++)
         {
             // ToArray iterates over a snapshot, so RegisterBrick can run without modifying the
             // collection being walked.
-            foreach (LevelObjectInstance daBrick in Renvevo.Level.Settings.levelData.objectInstance[layerIndex].ToArray())
+            foreach (LevelObjectInstance daBrick in Settings.levelData.objectInstance[layerIndex].ToArray())
             {
                 RegisterBrick(daBrick, layerIndex);
             }
@@ -656,7 +656,7 @@ public class GridDisplay
         valid               = false;
     }
 
-    public void StartColorCubeDisplayMode(uint width, uint height, Vector3 val_offset, bool isErasing)
+    public void StartColorCubeDisplayMode(uint width, uint height, Vector3 val_offset, bool isErasing = false)
     {
         // ClearColorObject uses Destroy, which takes effect at the end of the frame, so old
         // squares still exist in this frame.
@@ -787,7 +787,7 @@ public class GridDisplay
         }
     }
 
-    public void SetColoredSquarePos(Vector3 worldPos, bool hasObject)
+    public void SetColoredSquarePos(Vector3 worldPos, bool hasObject = false)
     {
         // When the object has just come back inside the grid, the squares are rebuilt before they
         // are moved.

@@ -9,9 +9,7 @@ using System;
 using MaterialUI;
 using Renvevo;
 using Renvevo.Level;
-using Renvevo.Main;
 using Renvevo.Utilities;
-using Stores;
 using I2.Loc;
 
 public class GuiEditManager : MonoBehaviour
@@ -792,7 +790,7 @@ public class GuiEditManager : MonoBehaviour
     /// The 0.5s delay lets a slide tween partly finish before the panel is toggled. Instance is
     /// checked again because the scene may have unloaded by then.
     /// </summary>
-    public IEnumerator changeActivationInTime(bool needToActivate)
+    public IEnumerator changeActivationInTime(bool needToActivate = false)
     {
         yield return new WaitForSeconds(.5f);
         if (Instance != null && Instance.inspectorPanel != null)
@@ -869,9 +867,9 @@ public class GuiEditManager : MonoBehaviour
 
     private bool CheckIfPrefabIsFromIA(LevelObjectInstance val_levelObjectInstance)
     {
-        for (int i = 0; i < UserData.elementPrefab.Count; i++)
+        for (int i = 0; i < Main.UserData.elementPrefab.Count; i++)
         {
-            if (UserData.elementPrefab[i].referenceID == val_levelObjectInstance.BrickParent_idBrickParent)
+            if (Main.UserData.elementPrefab[i].referenceID == val_levelObjectInstance.BrickParent_idBrickParent)
             {
                 // Find returns null when no entry matches, and .type would then throw.
                 LevelObject TriggerEventObject = LevelManager.LevelObjectCur.Find(x => x.idBrickParent == val_levelObjectInstance.BrickParent_idBrickParent && x.custom == null);
@@ -1605,7 +1603,7 @@ public class GuiEditManager : MonoBehaviour
             {
                 // UserData.inventory[parentId] throws when parentId has no entry. Every thumbnail
                 // with that id is updated.
-                customThumbnail[i].nbText.text = "x" + UserData.inventory[parentId];
+                customThumbnail[i].nbText.text = "x" + Main.UserData.inventory[parentId];
             }
         }
     }

@@ -118,7 +118,7 @@ public class MainManager : MonoBehaviour
         Singleton<AdsManager>.Instance.OnPlayerDeath();
 
         // The level and global gravity shift are reset while the loader is shown.
-        Level.LevelManager.ResetLevel();
+        LevelManager.ResetLevel();
         Singleton<PhysicEvents>.Instance.StopGlobalGravityShift();
         yield return StartCoroutine(MenuManager.Instance.LoaderDisable());
         // Each death in Play state counts as another play.

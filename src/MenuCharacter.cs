@@ -1,6 +1,5 @@
 using Renvevo;
 using Renvevo.Api;
-using Renvevo.Main;
 using I2.Loc;
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 using Renvevo.Api;
-using Renvevo.Main;
+using static Renvevo.Main;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using MoreMountains.CorgiEngine;
+using Renvevo;
 using Renvevo.Level;
 
 /// <summary>

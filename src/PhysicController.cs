@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using cLibrary;
 using MoreMountains.CorgiEngine;
 using Assets.Materials.physics;
 using CharacterControl.Renvevo;

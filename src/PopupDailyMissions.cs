@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Renvevo;
-using Renvevo.Clan;
-using Renvevo.UserData;
+using static Renvevo.UserData;
 using Renvevo.Level;
 using Renvevo.Api;
 using UnityEngine.EventSystems;
 using System;
-using Renvevo.Navigation;
 using UnityEngine.SceneManagement;
 using I2.Loc;
 

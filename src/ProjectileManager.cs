@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using MoreMountains.CorgiEngine;
 
 public class ProjectileManager : MonoBehaviour
 {

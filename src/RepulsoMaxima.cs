@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using MoreMountains.CorgiEngine;
 
 /// <summary>
 /// Temporary shield: pushes bodies away from its centre while alive, reverses projectiles, then

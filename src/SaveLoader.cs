@@ -72,7 +72,7 @@ public class SaveLoader : MonoBehaviour
         StartCoroutine(HideSaveLoaderDelayed(hideDelay));
     }
 
-    public void ToggleInProgressFeedback(bool show, float hideDelay)
+    public void ToggleInProgressFeedback(bool show, float hideDelay = 0f)
     {
         if (show)
         {

@@ -5,7 +5,10 @@ using UnityEngine;
 /// </summary>
 public class Settings
 {
-	public enum State { None, Edit, Play, God, Adventure, Tutorial}
+	public enum State { None, Edit, Play, God, Adventure, Tutorial, HOME = None, Normal = None, level = None }
+	public static class StateAccueil { public const State INTRO = State.None; }
+	// The tutorial type an abort reports (3 = adventure, as FinishLessonManager steps it).
+	public enum CompleteReason { AWAY = 3 }
 	public static State state;
 	public static bool isLoading = false;
 

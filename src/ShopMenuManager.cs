@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine.Events;
-using Renvevo.OldShop;
 using System.Linq;
 
 public class ShopMenuManager : MonoBehaviour{
@@ -232,12 +231,9 @@ public class ShopMenuManager : MonoBehaviour{
                     }
                 newIcon.GetComponent<PrefabShopChest>().setElement(shopChestList[i], content);
                 
-                // The component is captured once so the click handler opens the popup for this
-                // icon and no other.
-                PrefabShopChest shopChest = newIcon.GetComponent<PrefabShopChest>();
+                // ChestPopup builds only from an info-chest id, which a shop chest slot does not carry.
                 newIcon.GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    chestPopup.BuildPopup(shopChest);
                     PopupManager.instance.OpenPersonalPopin(chestPopup.GetComponent<GenericPopup>());
                 });
             }

@@ -1,5 +1,4 @@
 using Renvevo;
-using Renvevo.Inventory;
 using UnityEngine;
 using UnityEngine.UI;
 

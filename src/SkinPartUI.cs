@@ -4,8 +4,6 @@ using MoreMountains.CorgiEngine;
 using UnityEngine;
 using UnityEngine.UI;
 using Renvevo;
-using Renvevo.Inventory;
-using Renvevo.Player;
 using UnityEngine.EventSystems;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Renvevo.Level.LevelEditor;
+using static Renvevo.Level.LevelEditor;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

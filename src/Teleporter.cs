@@ -1,6 +1,5 @@
 using Renvevo;
 using Renvevo.Level;
-using Renvevo.Net;
 using UnityEngine;
 
 public class Teleporter: MonoBehaviour

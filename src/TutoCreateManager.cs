@@ -35,6 +35,7 @@ public class TutoCreateManager : MonoBehaviour {
         Edit,
         EditEnd,
         Object,
+        ObjectStart = Object,
         ObjectEnd,
         Play,
         Prog,

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Renvevo.Level;
+using sUnitReference = UnitReferenceStruct;
 
 /*
 	Explanation:

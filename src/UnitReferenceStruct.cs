@@ -10,4 +10,7 @@ public class UnitReferenceStruct {
 	/// </summary>
 	public int myBrickInstanceID = -1;
 	public  List<GameObject> UIBlockGameObject;
+	// The names UnitCodeManager uses (as sUnitReference).
+	public LevelObjectInstance instance { get { return myBrickInstance; } set { myBrickInstance = value; } }
+	public List<GameObject> blocs { get { return UIBlockGameObject; } set { UIBlockGameObject = value; } }
 }

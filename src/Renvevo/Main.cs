@@ -21,6 +21,8 @@ namespace Renvevo
     public class Main : MonoBehaviour
     {
         public delegate void Callback(object data);
+        // UserData.workshopState: 1 lifts the inventory limits, 2 offers the workshop pack.
+        public enum WorkshopState { Disabled, Enabled, Offer }
 
         public static UserData UserData { get; private set; }
         public static List<LevelObject>[] LevelObject { get; private set; }
@@ -1202,7 +1204,7 @@ namespace Renvevo
 
         void CallbackCreateLevelScore(object data, int errorCode = -1)
         {
-            LevelMissionFinish(idLevelDoneOnWebGL, nbStarsFromWebGL, timeFromWebGL);
+            LevelMissionFinish(idLevelDoneOnWebGL, nbStarsFromWebGL, timeFromWebGL, 0);
         }
 
         /// <summary>
@@ -1356,9 +1358,9 @@ namespace Renvevo
             BlockPrefabsManager.Instance.BlockPrefabsList = data.codePrefab;
             ProfilManagement.instance.SetHudFromFamily(true, false);
 
-            if (MenuProfil.instance != null)
+            if (Old.MenuProfil.instance != null)
             {
-                MenuProfil.instance.Init();
+                Old.MenuProfil.instance.Init();
             }
 
             if (callback != null)

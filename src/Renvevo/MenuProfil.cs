@@ -2,9 +2,7 @@ namespace Renvevo{
     using System.Collections.Generic;
     using Renvevo.Achievement;
     using Renvevo.Api;
-    using Renvevo.Inventory;
     using Renvevo.Level;
-    using Renvevo.Player;
     using MoreMountains.CorgiEngine;
     using UnityEngine ;
     using UnityEngine.UI;

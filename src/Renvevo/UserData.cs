@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Renvevo.Level;
-using Renvevo.Item;
-using Renvevo.Customizations;
 
 namespace Renvevo
 {

@@ -15,6 +15,7 @@ namespace MoreMountains.CorgiEngine
     /// </summary>
     public class CharacterBehavior : MonoBehaviour, CanTakeDamage
     {
+        public static class CHAR_STATE { public const int JUMP = CharacterStates.Jumping; }
         public float HurtDuration = .3f;
         public float InvicibleDuration = .5f;
         [HideInInspector]

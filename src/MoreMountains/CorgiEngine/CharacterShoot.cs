@@ -1,5 +1,4 @@
 using UnityEngine;
-using Renvevo.PlayerStats;
 
 namespace MoreMountains.CorgiEngine
 {

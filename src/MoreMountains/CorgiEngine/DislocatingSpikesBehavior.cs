@@ -27,7 +27,7 @@ namespace MoreMountains.CorgiEngine
 		public override void OnClose()
 		{
 			Animator.SetTrigger("close");
-			Renvevo.SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxDisabled, transform.localPosition);
+			SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxDisabled, transform.localPosition);
 		}
 		public override void ResetBehavior()
 		{

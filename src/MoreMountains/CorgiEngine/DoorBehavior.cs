@@ -57,7 +57,7 @@ namespace MoreMountains.CorgiEngine
 			Animator.SetTrigger("open");
 			doorColliderBox.offset = doorColliderBoxOffset_open;
 			doorColliderBox.size = doorColliderBoxSize_open;
-			Renvevo.SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxActivated, transform.localPosition);
+			SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxActivated, transform.localPosition);
 		}
 
 		public virtual void OnClose()
@@ -65,7 +65,7 @@ namespace MoreMountains.CorgiEngine
 			Animator.SetTrigger("close");
 			doorColliderBox.offset = doorColliderBoxOffset_close;
 			doorColliderBox.size = doorColliderBoxSize_close;
-			Renvevo.SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxDisabled, transform.localPosition);
+			SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxDisabled, transform.localPosition);
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace MoreMountains.CorgiEngine
 					if (gameObject.name == "GreedyBear(Clone)")
 					{
 						Debug.Log("Greedy Bear die");
-						Renvevo.SoundManager.Instance.PlaySound(sfxObject.sfxDisabled, transform.localPosition);
+						SoundManager.Instance.PlaySound(sfxObject.sfxDisabled, transform.localPosition);
 						FxCreator.AddFX(this.gameObject, transform.position, null, "ExplosionDeath", true, 1.0f);
 						cookieExplosion();
 					}
@@ -74,7 +74,7 @@ namespace MoreMountains.CorgiEngine
 			{
 				Debug.Log("Create particle system before die");
 				FxCreator.AddFX(this.gameObject, bodyTransform.position, null, "ExplosionDeath", true, 1.0f);
-				Renvevo.SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxDisabled, transform.localPosition);
+				SoundManager.Instance.PlaySound(GetComponent<SFXObject>().sfxDisabled, transform.localPosition);
 			}
 			else
 			{

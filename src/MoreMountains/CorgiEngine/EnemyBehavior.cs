@@ -16,6 +16,7 @@ namespace MoreMountains.CorgiEngine
 		public enum AttackType
 		{
 			Basic,
+			Simple = Basic,
 			Frostball,
 			Fireball,
 			Cookie

@@ -27,7 +27,7 @@ namespace MoreMountains.CorgiEngine
 
         public void climbUpStep()
         {
-            MoreMountains.CorgiEngine.FxCreator.AddFX(
+            global::FxCreator.AddFX(
                 gameObject,
                 this.transform.position,
                 null,

@@ -78,7 +78,7 @@ namespace MoreMountains.CorgiEngine
 				// Ends the fuse sound when the blast plays.
 				Destroy(sfxAttackSource.gameObject);
 			}
-			Renvevo.SoundManager.Instance.PlaySpatializedSound(sfxObject.sfxDisabled, transform.position, sfxObject.minDist, sfxObject.maxDist);
+			SoundManager.Instance.PlaySpatializedSound(sfxObject.sfxDisabled, transform.position, sfxObject.minDist, sfxObject.maxDist);
 		}
 
 		private void StartExplode()

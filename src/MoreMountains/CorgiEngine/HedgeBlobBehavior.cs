@@ -67,7 +67,7 @@ namespace MoreMountains.CorgiEngine
                     // sounds the attack stays silent.
                     if (sfx.sfxAttack.Count > 0)
                     {
-                        Renvevo.Singleton<SoundManager>.Instance.PlaySpatializedSound(sfx.sfxAttack[Random.Range(0, sfx.sfxAttack.Count)], transform.localPosition);
+                        Renvevo.Singleton<SoundManager>.Instance.PlaySpatializedSound(sfx.sfxAttack[Random.Range(0, sfx.sfxAttack.Count)], transform.localPosition, sfx.minDist, sfx.maxDist);
                     }
                     return true;
 

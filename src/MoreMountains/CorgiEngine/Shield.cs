@@ -1,5 +1,4 @@
 using UnityEngine;
-using Renvevo.Items;
 using Renvevo;
 
 namespace MoreMountains.CorgiEngine

@@ -13,8 +13,6 @@ namespace Renvevo.Api
     {
         private static partial class Level
         {
-            public static HTTPRequest thumbnailTextureRequest;
-
             /// <summary>
             /// Asks the server for an empty level in slot mapIndex of the given universe. The reply
             /// goes through CallbackDefault, so the caller receives the converted level.

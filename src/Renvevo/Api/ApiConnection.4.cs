@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using Renvevo.Utilities;
-using Renvevo.Facebook.Api;
 using I2.Loc;
 using Facebook.Unity;
 

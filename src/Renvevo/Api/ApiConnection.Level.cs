@@ -10,7 +10,6 @@ using Amazon.S3.Model;
 using BestHTTP;
 using Renvevo.Api.Utilities;
 using Renvevo.Level;
-using Renvevo.Objects.LevelEditor;
 using Renvevo.Utilities;
 using LitJson;
 using UnityEngine;
@@ -748,12 +747,7 @@ namespace Renvevo.Api
 			{
 				var form = new Dictionary<string, string>() {{"IdLevelData", iD.ToString()}};
 
-				CreateHTTPRequest(form, token,
-					callname: "ApiLevelScores",
-					method: "hasAlreadyPlayThisLevel",
-					httpMethod: HTTPMethods.Get,
-					op: CallbackBoolServer,
-					callback: callback);
+				CreateHTTPRequest(form, token, "ApiLevelScores", "hasAlreadyPlayThisLevel", HTTPMethods.Get, CallbackBoolServer, callback);
 			}
 
 			public static void ImageDownloadComplete(HTTPRequest req, HTTPResponse resp)

@@ -1,6 +1,5 @@
 using BestHTTP;
 using Renvevo.Api.Utilities;
-using Renvevo.Girl;
 using LitJson;
 using UnityEngine;
 

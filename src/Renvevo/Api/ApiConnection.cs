@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using Renvevo.Api.Error;
 using BestHTTP;
 using Renvevo.Achievement;
 using Facebook.Unity;
@@ -449,11 +448,11 @@ namespace Renvevo.Api
             
             // The id of the level being edited is read from the global level settings, so a level
             // must be loaded before polygon ground is saved or deleted.
-            ApiConnection.Element.CreateUpdatePolygonGround(Main.UserData.token, Renvevo.Level.Settings.levelData.iD, ground, callback);
+            ApiConnection.Element.CreateUpdatePolygonGround(Main.UserData.token, Settings.levelData.iD, ground, callback);
         }
         public static void ElementDeleteFerr2DGround(Ferr2DGround ground, Callback callback = null)
         {
-            ApiConnection.Element.ElementDeleteFerr2DGround(Main.UserData.token, Renvevo.Level.Settings.levelData.iD, ground, callback);
+            ApiConnection.Element.ElementDeleteFerr2DGround(Main.UserData.token, Settings.levelData.iD, ground, callback);
         }
         /// EDITOR Custom
         public static void ElementUpdateCode(Renvevo.Level.LevelObjectInstance brickInstance, Callback callback = null)

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ClipperLib;
 
-using Point2f = Ferr2D.Point2f;
-using Point2i = Ferr2D.Point2i;
-using Data = Ferr2D.ClosedPath2D.Data;
 using Callback = Renvevo.Api.ApiConnection.Callback;
 using Newtonsoft.Json;
 
@@ -21,31 +18,16 @@ using UnityEngine.Analytics;
 using MaterialUI;
 using Anima2D;
 using I2.Loc;
-using BlockList = System.Collections.Generic.List<ContentFonction.BlockInstance>;
-using BlockContainer = GeneratedScript.Wrapper.StringListWrapper;
 
 using MoreMountains.CorgiEngine;
-using AT_Framework.Scripts.Utils;
-using GeneratedScript;
-using Renvevo.Crypt;
 using Renvevo.Api;
-using Renvevo.Globals;
 using Renvevo.Utilities;
-using Renvevo.Account;
-using Renvevo.Game;
-using Renvevo.Scene;
 using System.Security.Cryptography;
-using Renvevo.Storage;
 using Interfaces;
 using Newtonsoft.Json.Linq;
 using Assets.AssetManagment;
-using Stores;
 using Steamworks;
 using Renvevo.Achievement;
-using Renvevo.Data;
-using Renvevo.Api.Data;
-using Renvevo.Environment;
-using Renvevo.Util;
 
 
 namespace Renvevo.Level
@@ -63,7 +45,9 @@ namespace Renvevo.Level
 		{
 			Default,
 			Created,
-			Destroyed
+			Destroyed,
+			// Default once the delete is answered; a pending delete re-creates in CallbackDelete.
+			Undeleted = Default
 		}
 
 		[HideInInspector]public static bool buttonClickedOnMobile;
@@ -200,7 +184,7 @@ namespace Renvevo.Level
 		
 		public static void HandleFeedbackCantPlace ()
 		{
-			if (LevelObjectInstance.levelObject.type != LevelObject.BrickType.DECO)
+			if (LevelObjectInstance.levelObject.type != BrickType.DECO)
 			{
 				if (GridManager.Instance.GridDisplay.ColorCubeColliding (_ColliderType.tile, LevelObjectInstance.l) || GridManager.Instance.GridDisplay.ColorCubeColliding (_ColliderType.other, LevelObjectInstance.l))
 				{
@@ -507,7 +491,7 @@ namespace Renvevo.Level
 			LevelObjectInstance.selectionCollider.layer = LayerMask.NameToLayer("Default");
 
 			LevelObjectInstance.SetLayerAboveUI ();
-			if (LevelObjectInstance.levelObject.type != LevelObject.BrickType.DECO)
+			if (LevelObjectInstance.levelObject.type != BrickType.DECO)
 			{
 				if (skinnedMeshRenderers.Length > 0)
 				{
@@ -526,7 +510,7 @@ namespace Renvevo.Level
 			
 			if (Settings.state == Settings.State.Edit)
 			{
-				if (LevelObjectInstance.levelObject.type == LevelObject.BrickType.IA || LevelObjectInstance.levelObject.type == LevelObject.BrickType.OBJECT)
+				if (LevelObjectInstance.levelObject.type == BrickType.IA || LevelObjectInstance.levelObject.type == BrickType.OBJECT)
 				{
 					GuiEditManager.Instance.ShowPreviewPrefab ();
 				}
@@ -560,7 +544,7 @@ namespace Renvevo.Level
                 List <SpriteRenderer> spriteRenderer = new List <SpriteRenderer> (LevelObjectInstance.obj.GetComponentsInChildren <SpriteRenderer> ());
                 SkinnedMeshRenderer[] skinnedMeshRenderers = LevelObjectInstance.obj.GetComponentsInChildren <SkinnedMeshRenderer> ();
                 
-                if (LevelObjectInstance.levelObject.type != LevelObject.BrickType.DECO) {
+                if (LevelObjectInstance.levelObject.type != BrickType.DECO) {
                     if (skinnedMeshRenderers.Length > 0) {
                         ChangeLayerSkinnedMeshObject (skinnedMeshRenderers, "Default", -750);
                     }
@@ -575,7 +559,7 @@ namespace Renvevo.Level
 			GuiEditManager.Instance.PointerExit_PrefabThumbnail ();
 			GuiEditManager.Instance.PointerExit_Trash ();
 
-			if (LevelObjectInstance.levelObject.type == LevelObject.BrickType.IA || LevelObjectInstance.levelObject.type == LevelObject.BrickType.OBJECT)
+			if (LevelObjectInstance.levelObject.type == BrickType.IA || LevelObjectInstance.levelObject.type == BrickType.OBJECT)
 			{
 				GuiEditManager.Instance.HidePreviewPrefab ();
 			}
@@ -1106,7 +1090,7 @@ namespace Renvevo.Level
 			{
 				showDelete = LevelObjectInstance.idBrickInstance != 2;
 				showFlip = true;
-				showRotate = LevelObjectInstance.levelObject.type != LevelObject.BrickType.IA;
+				showRotate = LevelObjectInstance.levelObject.type != BrickType.IA;
 				showClone = LevelObjectInstance.idBrickInstance != 2;
 			}
 
@@ -2006,7 +1990,7 @@ namespace Renvevo.Level
 				yield break;
 			}
 			
-			LevelManager.Create (LevelObjectInstance.levelObject, Common.CursorWorldPos, LevelObjectInstance.obj.transform.localScale.x, LevelObjectInstance.obj.transform.eulerAngles.z, true);
+			LevelManager.Create (LevelObjectInstance.levelObject, Common.CursorWorldPos, LevelObjectInstance.obj.transform.localScale.x, LevelObjectInstance.obj.transform.eulerAngles.z, true, true, true, true);
 			if (LevelObjectInstance.BrickParent_idBrickParent == 1003)
 			{
 				PlayerManager.Instance.InitCheckpoints();
@@ -2156,7 +2140,7 @@ namespace Renvevo.Level
 					Type t = test[j].GetType();
 					if (t == typeof(LevelEntity))
 					{
-						if (((LevelEntity) test[j]).LevelObjectInstance.levelObject.type == LevelObject.BrickType.IA || ((LevelEntity) test[j]).LevelObjectInstance.levelObject.type == LevelObject.BrickType.OBJECT)
+						if (((LevelEntity) test[j]).LevelObjectInstance.levelObject.type == BrickType.IA || ((LevelEntity) test[j]).LevelObjectInstance.levelObject.type == BrickType.OBJECT)
 						{
 							return true;
 						}
@@ -2308,7 +2292,7 @@ namespace Renvevo.Level
 			{
 				return (false);
 			}
-			if (newLevelObjectInstance == null || (newLevelObjectInstance.levelObject.type == LevelObject.BrickType.TILE && Settings.state != Settings.State.God) || newLevelObjectInstance.locked == true)
+			if (newLevelObjectInstance == null || (newLevelObjectInstance.levelObject.type == BrickType.TILE && Settings.state != Settings.State.God) || newLevelObjectInstance.locked == true)
 			{
 				return (false);
 			}
@@ -2611,7 +2595,7 @@ namespace Renvevo.Level
         bool CheckIfLocationIsOccupied()
         {
             GridManager.Instance.GridDisplay.SetColoredSquarePos((Vector3)GridManager.Instance.GridTools.SnapPointFromScreenPos(Common.CursorPos, GridTools.SnapRule.FLOOR));
-            return LevelObjectInstance.levelObject.type != LevelObject.BrickType.DECO && (GridManager.Instance.GridDisplay.ColorCubeColliding(_ColliderType.tile, LevelObjectInstance.l) || GridManager.Instance.GridDisplay.ColorCubeColliding(_ColliderType.other, LevelObjectInstance.l));
+            return LevelObjectInstance.levelObject.type != BrickType.DECO && (GridManager.Instance.GridDisplay.ColorCubeColliding(_ColliderType.tile, LevelObjectInstance.l) || GridManager.Instance.GridDisplay.ColorCubeColliding(_ColliderType.other, LevelObjectInstance.l));
         }
 		#endregion EVENT TOOLS BARRE
 
@@ -3129,7 +3113,7 @@ namespace Renvevo.Level
 				{
 					return;
 				}
-                if (Settings.state != Settings.State.Adventure && val_levelObject.type != LevelObject.BrickType.TILE && val_levelObject.type != LevelObject.BrickType.PIPE)
+                if (Settings.state != Settings.State.Adventure && val_levelObject.type != BrickType.TILE && val_levelObject.type != BrickType.PIPE)
 				{
 					if (Main.UserData.inventory.ContainsKey(val_levelObject.idBrickParent) == false || Main.UserData.inventory[val_levelObject.idBrickParent] <= 0)
 					{
@@ -3178,11 +3162,11 @@ namespace Renvevo.Level
 			}
 			switch (val_levelObject.type)
 			{
-				case LevelObject.BrickType.TILE:	
+				case BrickType.TILE:	
 					LevelObjectInstance.obj.GetComponent<SpriteRenderer> ().enabled = false;
 					stateMachine.Switch (stateMachine.buildGround, true);
 					break;
-				case LevelObject.BrickType.PIPE:
+				case BrickType.PIPE:
 					stateMachine.Switch (stateMachine.buildPipe, true);
 					break;				
 				default:
@@ -3275,7 +3259,7 @@ namespace Renvevo.Level
 			Loader.Disable ();
 		}
 
-		private static void ThumbnailFill (LevelObject.BrickType val_type, GameObject val_content, bool val_deleteOld=true)
+		private static void ThumbnailFill (BrickType val_type, GameObject val_content, bool val_deleteOld=true)
 		{
 			bool hasCreatedTileThumbnail = false;
 			if (val_deleteOld)
@@ -3298,7 +3282,7 @@ namespace Renvevo.Level
 					continue ;
 				}
 				// Outside God mode, the checkpoint palette shows only object 1003.
-				if (Settings.state != Settings.State.God && val_type == LevelObject.BrickType.CHECKPOINT && LevelManager.LevelObjectCur[i].idBrickParent != 1003)
+				if (Settings.state != Settings.State.God && val_type == BrickType.CHECKPOINT && LevelManager.LevelObjectCur[i].idBrickParent != 1003)
 				{
 					continue;
 				}
@@ -3314,7 +3298,7 @@ namespace Renvevo.Level
 						}
 						// All tiles share one thumbnail, so only the first matching tile creates
 						// one.
-						if (val_type != LevelObject.BrickType.TILE || hasCreatedTileThumbnail == false)
+						if (val_type != BrickType.TILE || hasCreatedTileThumbnail == false)
 						{
 							hasCreatedTileThumbnail = true;
 							ThumbnailCreate (val_content, LevelManager.LevelObjectCur[i]);
@@ -3328,7 +3312,7 @@ namespace Renvevo.Level
 		{
 			g.name = "p_" + val_levelObject.custom.name;
 			Transform creationName = g.transform.Find ("CreationName");
-			creationName.gameObject.SetActive (val_levelObject.type == LevelObject.BrickType.CUSTOM);
+			creationName.gameObject.SetActive (val_levelObject.type == BrickType.CUSTOM);
 			creationName.GetComponent <Text> ().text = val_levelObject.custom.name;
 			g.transform.Find ("DeleteBtn").gameObject.SetActive (creationName.gameObject.activeSelf);
 			g.transform.Find ("DeleteBtn").GetComponent <Button> ().onClick.AddListener (delegate
@@ -3404,7 +3388,7 @@ namespace Renvevo.Level
 						}
 						
 					}
-					if (val_levelObject.type == LevelObject.BrickType.CUSTOM)
+					if (val_levelObject.type == BrickType.CUSTOM)
 					{
 						script.nbText.text = "x" + nb;
 						GuiEditManager.Instance.customThumbnail.Add(script);
@@ -3421,16 +3405,16 @@ namespace Renvevo.Level
 		
 		private static void ThumbnailFillAll ()
 		{
-			ThumbnailFill (LevelObject.BrickType.TILE, GuiEditManager.Instance.contentTile);
-			ThumbnailFill (LevelObject.BrickType.PIPE, GuiEditManager.Instance.contentTile, false);
-			ThumbnailFill (LevelObject.BrickType.LOGIC, GuiEditManager.Instance.contentLogic);
-			ThumbnailFill (LevelObject.BrickType.IA, GuiEditManager.Instance.contentIA);
-			ThumbnailFill (LevelObject.BrickType.LESSON, GuiEditManager.Instance.contentLesson);
-			ThumbnailFill (LevelObject.BrickType.OBJECT, GuiEditManager.Instance.contentBonus);
-			ThumbnailFill (LevelObject.BrickType.BONUS, GuiEditManager.Instance.contentBonus, false);
-			ThumbnailFill (LevelObject.BrickType.DECO, GuiEditManager.Instance.contentObject);
-			ThumbnailFill (LevelObject.BrickType.CUSTOM, GuiEditManager.Instance.contentCreation);
-			ThumbnailFill (LevelObject.BrickType.CHECKPOINT, GuiEditManager.Instance.contentBonus, false);
+			ThumbnailFill (BrickType.TILE, GuiEditManager.Instance.contentTile);
+			ThumbnailFill (BrickType.PIPE, GuiEditManager.Instance.contentTile, false);
+			ThumbnailFill (BrickType.LOGIC, GuiEditManager.Instance.contentLogic);
+			ThumbnailFill (BrickType.IA, GuiEditManager.Instance.contentIA);
+			ThumbnailFill (BrickType.LESSON, GuiEditManager.Instance.contentLesson);
+			ThumbnailFill (BrickType.OBJECT, GuiEditManager.Instance.contentBonus);
+			ThumbnailFill (BrickType.BONUS, GuiEditManager.Instance.contentBonus, false);
+			ThumbnailFill (BrickType.DECO, GuiEditManager.Instance.contentObject);
+			ThumbnailFill (BrickType.CUSTOM, GuiEditManager.Instance.contentCreation);
+			ThumbnailFill (BrickType.CHECKPOINT, GuiEditManager.Instance.contentBonus, false);
 		}
 
 		

@@ -1,6 +1,6 @@
 using UnityEngine;
 using MoreMountains.CorgiEngine;
-using Renvevo.Level.Interfaces;
+using Interfaces;
 
 namespace Renvevo.Level
 {    

@@ -12,7 +12,6 @@ using I2.Loc;
 using Renvevo.Utilities;
 
 using Common = Renvevo.Utilities.Common;
-using static GameManager;
 using static ContentFonction;
 
 

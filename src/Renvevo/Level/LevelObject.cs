@@ -1,5 +1,5 @@
 using Assets.AssetManagment;
-using ContentFonction;
+using static ContentFonction;
 using I2.Loc.SimpleJSON;
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,8 @@ namespace Renvevo.Level
 
             public List<BlockInstance> blockList;
         }
+        // Indexes of ids 1001, 1002 and 2001, which head each catalogue list.
+        public enum LevelObjectRef { Player, Flag, Ground }
         public static int instanceCount = 0;
         public int idBrickParent;
         public List<LevelObjectInstance> Instances = new List<LevelObjectInstance>();

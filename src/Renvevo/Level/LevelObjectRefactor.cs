@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Renvevo.Level.Interfaces;
+using Interfaces;
 
 namespace Renvevo.Level
 {

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Renvevo.Level.Collider2D.Handler;
 using MoreMountains.CorgiEngine;
-using Renvevo.Level.Interfaces;
+using Interfaces;
 using Renvevo.Utilities;
 
 namespace Renvevo.Level

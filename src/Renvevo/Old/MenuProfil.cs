@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Renvevo.Api;
-using Renvevo.Assets;
 using System;
 
 namespace Renvevo.Old

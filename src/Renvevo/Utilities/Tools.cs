@@ -124,7 +124,7 @@ namespace Renvevo.Utilities
         /**
          * returns null if not found
          * **/
-        public static string getJsonString(JsonData json, string key)
+        public static string getJsonString(this JsonData json, string key)
         {
 
             // A missing key, a JSON null and a non-string value all return null, so callers cannot
@@ -138,7 +138,7 @@ namespace Renvevo.Utilities
             return (string)json[key];
         }
 
-        public static int getJsonInt(JsonData json, string key)
+        public static int getJsonInt(this JsonData json, string key)
         {
 
             // Any non-int value, including a float, yields 0, the same as a stored zero.
@@ -151,7 +151,7 @@ namespace Renvevo.Utilities
             return (int)json[key];
         }
 
-        public static bool getJsonBool(JsonData json, string key)
+        public static bool getJsonBool(this JsonData json, string key)
         {
 
             if (!json.Keys.Contains(key) || json[key] == null)
@@ -163,19 +163,19 @@ namespace Renvevo.Utilities
             return (bool)json[key];
         }
 
-        public static float getJsonFloat(JsonData json, string key)
+        public static float getJsonFloat(this JsonData json, string key)
         {
 
             if (!json.Keys.Contains(key) || json[key] == null)
             { return 0; }
 
-            // Accepts float, double or int. A double is narrowed to float and may lose precision.
-            if (json[key].IsFloat)
-            { return (float)json[key]; }
-            else if (json[key].IsDouble)
+            // Accepts double, int or long. A double is narrowed to float and may lose precision.
+            if (json[key].IsDouble)
             { return (float)(double)json[key]; }
             else if (json[key].IsInt)
             { return (int)json[key]; }
+            else if (json[key].IsLong)
+            { return (long)json[key]; }
 
             return 0;
         }
@@ -183,7 +183,7 @@ namespace Renvevo.Utilities
         /// <summary>
         /// True even when the value has a type the getters above reject.
         /// </summary>
-        public static bool jsonContainAndNotNull(JsonData json, string key)
+        public static bool jsonContainAndNotNull(this JsonData json, string key)
         {
             if (json.Keys.Contains(key) && json[key] != null)
                 return true;

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IHasChanged : IEventSystemHandler
+{
+	void HasChanged();
+}
