@@ -2,19 +2,10 @@ using MoreMountains.CorgiEngine;
 using UnityEngine;
 
 /// <summary>
-/// Gravity switch: flips the gravity when the player touches it (or when its IA switches gravity),
-/// showing it each time through Trigger.
+/// Gravity switch: its IA's SwitchGravity shows the switch through Trigger.
 /// </summary>
 public class Graviton : MonoBehaviour
 {
-    void OnTriggerEnter2D(Collider2D collider)
-    {
-        if (collider.GetComponent<CharacterBehavior>() == null)
-            return;
-        Trigger();
-        PhysicEvents.Instance.SwitchGravity();
-    }
-
     /// <summary>
     /// The switch's feedback: its "Trigger" animation and its activation sound.
     /// </summary>

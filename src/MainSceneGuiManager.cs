@@ -121,10 +121,9 @@ public class MainSceneGuiManager : MonoBehaviour
             iconUniverse.sprite = forestUniverseIcon;
         }
 
-        // Reopens the section the player left before entering a game, with no transition. NONE
-        // leads to the create section, not the start screen; only an unmatched value falls through
-        // to the main menu.
-        if (MenuManager.lastScreenBeforeGame == ScreenMainScene.NONE)
+        // Reopens the section the player left before entering a game, with no transition. Any
+        // other value (NONE at start-up) falls through to the main menu.
+        if (MenuManager.lastScreenBeforeGame == ScreenMainScene.CreateScreen)
         {
             StartCoroutine(cor_goToCreateMenu(btnCreate.transform.position, instant: true));
         }

@@ -27,9 +27,9 @@ public class MobileHelper : Singleton<MobileHelper>
 	protected override void Awake ()
 	{
 		base.Awake();
-		// Flags are set to Android and mobile without detecting the device; _isIOS stays false.
-		_isAndroid = true;
-		_isMobile = true;
+		// Flags come from the running platform; _isIOS stays false.
+		_isAndroid = Application.platform == RuntimePlatform.Android;
+		_isMobile = Application.isMobilePlatform;
 		InitPlayerprefs();
 	}
 

@@ -1,4 +1,6 @@
 // Device actions for the start program and tests (not Unity API): what a person's pointer and typing do to the UI and to objects with colliders.
+using System;
+using System.Collections.Generic;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -22,9 +24,9 @@ namespace UnityEngine.EventSystems
 		static bool HasCollider(GameObject go) => go != null && go.GetComponent<Collider2D>() != null;
 		static void Message(GameObject go, string name) { if (go != null && go.activeInHierarchy) go.SendMessage(name, SendMessageOptions.DontRequireReceiver); }
 
-		static PointerEventData NewPointer(GameObject go)
+		static PointerEventData NewPointer(GameObject go) => NewPointer(go, ScreenPoint(go));
+		static PointerEventData NewPointer(GameObject go, Vector2 pos)
 		{
-			var pos = ScreenPoint(go);
 			var cam = go.GetComponentInParent<Canvas>() != null ? Canvas.EventCameraOf(go) : Camera.main;
 			Input.SetMouse(pos, -1, false);
 			return new PointerEventData(EventSystem.current) { position = pos, button = PointerEventData.InputButton.Left, eligibleForClick = true, pressEventCamera = cam };
@@ -72,11 +74,15 @@ namespace UnityEngine.EventSystems
 
 		public static void PointerExit() => HoverTo(null, new PointerEventData(EventSystem.current));
 
-		// A left click on the object: enter, down, up and click (a Button fires onClick, a Toggle flips); false if it could not be clicked or nothing handled it.
-		public static bool Click(GameObject target)
+		// A left click on the object at its centre: enter, down, up and click (a Button fires onClick, a Toggle flips); false if it could not be clicked or nothing handled it.
+		public static bool Click(GameObject target) => Hittable(target) && Click(target, ScreenPoint(target));
+
+		// A left click at a screen point, on what lies there (see ObjectAt).
+		public static bool ClickAt(Vector2 screenPoint) => ObjectAt(screenPoint) is GameObject go && Click(go, screenPoint);
+
+		static bool Click(GameObject target, Vector2 at)
 		{
-			if (!Hittable(target)) return false;
-			var ev = NewPointer(target);
+			var ev = NewPointer(target, at);
 			HoverTo(target, ev);
 			bool collider = HasCollider(target);
 			var pressed = Press(target, ev);
@@ -126,17 +132,22 @@ namespace UnityEngine.EventSystems
 
 		// Presses on `from`, moves to `to` over `frames` frames (the engine loop steps once a frame), and releases there:
 		// begin-drag, drag and end-drag reach the nearest drag handler of `from`, drop the nearest drop handler of `to`.
-		public static bool Drag(GameObject from, GameObject to, int frames = 5)
+		public static bool Drag(GameObject from, GameObject to, int frames = 5) =>
+			Hittable(from) && to != null && Drag(from, ScreenPoint(from), to, ScreenPoint(to), frames);
+
+		// The same between screen points: the pointer passes over what lies under it (see ObjectAt) on the way.
+		public static bool DragAt(Vector2 from, Vector2 to, int frames = 5) => ObjectAt(from) is GameObject go && Drag(go, from, null, to, frames);
+
+		static bool Drag(GameObject from, Vector2 start, GameObject to, Vector2 end, int frames)
 		{
-			if (!Hittable(from) || to == null) return false;
 			frames = Mathf.Max(1, frames);
-			var ev = NewPointer(from);
-			Vector2 start = ev.position, end = ScreenPoint(to);
+			var ev = NewPointer(from, start);
 			HoverTo(from, ev);
 			Press(from, ev);
 			var drag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
 			ev.pointerDrag = drag;
 			EngineLoop.Step();
+			var over = from;
 			for (int i = 1; i <= frames; i++)
 			{
 				var pos = Vector2.Lerp(start, end, (float)i / frames);
@@ -154,21 +165,62 @@ namespace UnityEngine.EventSystems
 						ev.pointerPress = null;
 					}
 				}
-				if (i == frames) HoverTo(to, ev);
+				over = to != null ? (i == frames ? to : over) : ObjectAt(pos);
+				HoverTo(over, ev);
 				if (drag != null) ExecuteEvents.Execute<IDragHandler>(drag, h => h.OnDrag(ev));
 				if (HasCollider(from)) Message(from, "OnMouseDrag");
 				EngineLoop.Step();
 			}
+			if (to == null) HoverTo(over = ObjectAt(end), ev);
 			if (ev.pointerPress != null) ExecuteEvents.Execute<IPointerUpHandler>(ev.pointerPress, h => h.OnPointerUp(ev));
-			if (ev.eligibleForClick && ev.pointerPress != null && ev.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(to))
+			if (ev.eligibleForClick && ev.pointerPress != null && ev.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over))
 				ExecuteEvents.Execute<IPointerClickHandler>(ev.pointerPress, h => h.OnPointerClick(ev));
-			else if (drag != null && ev.dragging)
-				ExecuteEvents.ExecuteHierarchy<IDropHandler>(to, h => h.OnDrop(ev));
+			else if (drag != null && ev.dragging && over != null)
+				ExecuteEvents.ExecuteHierarchy<IDropHandler>(over, h => h.OnDrop(ev));
 			if (drag != null && ev.dragging) ExecuteEvents.Execute<IEndDragHandler>(drag, h => h.OnEndDrag(ev));
-			if (HasCollider(from)) { Message(from, "OnMouseUp"); if (to == from) Message(from, "OnMouseUpAsButton"); }
+			if (HasCollider(from)) { Message(from, "OnMouseUp"); if (over == from) Message(from, "OnMouseUpAsButton"); }
 			ev.dragging = false;
 			ev.pointerDrag = null;
 			return true;
+		}
+
+		// What a pointer at the screen point hits, as Unity's raycasters: the top UI graphic that is a raycast target on a canvas with a
+		// GraphicRaycaster (by sorting layer and order of its canvas, then drawing order), else the object of a 2D collider under it.
+		public static GameObject ObjectAt(Vector2 screenPoint)
+		{
+			Graphic best = null;
+			List<long> bestKey = null;
+			foreach (var g in Object.FindObjectsOfType<Graphic>())
+			{
+				var canvas = g.GetComponentInParent<Canvas>();
+				if (!g.isActiveAndEnabled || !g.raycastTarget || canvas == null || g.GetComponentInParent<GraphicRaycaster>() == null
+					|| !CanvasGroup.Allows(g.gameObject, true) || !RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, canvas.eventCamera)) continue;
+				var key = DrawKey(g.transform, canvas);
+				if (best == null || Compare(key, bestKey) > 0) { best = g; bestKey = key; }
+			}
+			if (best != null) return best.gameObject;
+			var cam = Camera.main;
+			var col = cam == null ? null : Physics2D.OverlapPoint(cam.ScreenToWorldPoint(screenPoint));
+			return col != null ? col.gameObject : null;
+		}
+
+		// Overlay canvases above camera ones, then the sorting canvas' layer and order, then the place in the hierarchy (later draws on top).
+		static List<long> DrawKey(Transform t, Canvas canvas)
+		{
+			var sorting = canvas;
+			while (!sorting.overrideSorting && !sorting.isRootCanvas) sorting = sorting.transform.parent.GetComponentInParent<Canvas>();
+			var key = new List<long> { canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? 1 : 0, SortingLayer.GetLayerValueFromID(sorting.sortingLayerID), sorting.sortingOrder };
+			var path = new List<long>();
+			for (; t != null; t = t.parent) path.Insert(0, t.GetSiblingIndex());
+			key.AddRange(path);
+			return key;
+		}
+
+		static int Compare(List<long> a, List<long> b)
+		{
+			for (int i = 0; i < Math.Min(a.Count, b.Count); i++)
+				if (a[i] != b[i]) return a[i].CompareTo(b[i]);
+			return a.Count.CompareTo(b.Count);
 		}
 	}
 }

@@ -6,13 +6,16 @@ namespace UnityEngine.EventSystems
 		GameObject m_Selected;
 		bool m_Selecting;
 
-		// Like Unity: the first enabled EventSystem.
+		static EventSystem s_Current;
+		// An enabled EventSystem (the one found last time while it still is).
 		public static EventSystem current
 		{
 			get
 			{
+				if (s_Current != null && s_Current.isActiveAndEnabled) return s_Current;
+				s_Current = null;
 				foreach (var es in FindObjectsOfType<EventSystem>())
-					if (es.isActiveAndEnabled) return es;
+					if (es.isActiveAndEnabled) return s_Current = es;
 				return null;
 			}
 		}

@@ -113,16 +113,14 @@ namespace UnityEngine
 	{
 		List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
-		public Vector2[] points { get => GetPath(0); set { if (paths.Count == 0) paths.Add(null); SetPath(0, value); } }
+		public Vector2[] points { get => paths.Count > 0 ? GetPath(0) : new Vector2[0]; set { if (paths.Count == 0) paths.Add(null); SetPath(0, value); } }
 		public int pathCount
 		{
 			get => paths.Count;
 			set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); version++; }
 		}
-		public int GetTotalPointCount() { int n = 0; foreach (var p in paths) n += p.Length; return n; }
 		public Vector2[] GetPath(int index) => (Vector2[])paths[index].Clone();
 		public void SetPath(int index, Vector2[] points) { paths[index] = points == null ? new Vector2[0] : (Vector2[])points.Clone(); version++; }
-		public void SetPath(int index, List<Vector2> points) => SetPath(index, points?.ToArray());
 
 		internal override Shape2D Build(Transform t)
 		{

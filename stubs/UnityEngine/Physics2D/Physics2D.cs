@@ -10,7 +10,8 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
 		public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 		public static bool queriesHitTriggers { get; set; } = true;
-		public static bool queriesStartInColliders { get; set; } = true;
+		// Off in this project's settings, as the Corgi controller needs: its rays start inside its own box.
+		public static bool queriesStartInColliders { get; set; }
 		public static float defaultContactOffset { get; set; } = 0.01f;
 
 		static readonly List<Collider2D> colliders = new List<Collider2D>();
@@ -37,7 +38,7 @@ namespace UnityEngine
 		// Fresh physics settings for a fresh engine (EngineLoop.Reset).
 		internal static void ResetState()
 		{
-			gravity = new Vector2(0, -9.81f); queriesHitTriggers = queriesStartInColliders = true; defaultContactOffset = 0.01f;
+			gravity = new Vector2(0, -9.81f); queriesHitTriggers = true; queriesStartInColliders = false; defaultContactOffset = 0.01f;
 			Array.Clear(layerIgnore, 0, 32); ignoredPairs.Clear(); contacts.Clear(); lastShapes.Clear();
 			colliders.Clear(); bodies.Clear(); effectors.Clear();
 		}
@@ -75,9 +76,6 @@ namespace UnityEngine
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 			=> RaycastList(origin, direction, distance, layerMask, minDepth, maxDepth).ToArray();
 
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-			=> Raycast(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth);
-
 		static List<RaycastHit2D> RaycastList(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth)
 		{
 			var hits = new List<RaycastHit2D>();
@@ -91,7 +89,7 @@ namespace UnityEngine
 				if (s.Raycast(origin, d, distance, queriesStartInColliders, out float t, out Vector2 n))
 				{
 					Vector2 p = origin + d * t;
-					hits.Add(new RaycastHit2D { collider = c, point = p, centroid = p, normal = n, distance = t, fraction = float.IsInfinity(distance) || distance == 0 ? 0 : t / distance });
+					hits.Add(new RaycastHit2D { collider = c, point = p, normal = n, distance = t, fraction = float.IsInfinity(distance) || distance == 0 ? 0 : t / distance });
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToList();
@@ -126,9 +124,6 @@ namespace UnityEngine
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 			=> Overlap(Shape2D.Circle(point, radius), point, layerMask, minDepth, maxDepth);
-
-		public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-			=> OverlapBoxAll((pointA + pointB) * 0.5f, Vector2.Max(pointA, pointB) - Vector2.Min(pointA, pointB), 0, layerMask, minDepth, maxDepth).FirstOrDefault();
 
 		// Colliders overlapping the area (or containing the point when area is null), by increasing z.
 		static Collider2D[] Overlap(Shape2D area, Vector2 point, int layerMask, float minDepth, float maxDepth)
@@ -194,8 +189,6 @@ namespace UnityEngine
 		}
 
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerIgnore[layer1] & (1 << layer2)) != 0;
-
-		public static int GetLayerCollisionMask(int layer) => ~layerIgnore[layer];
 
 		static bool Ignored(Collider2D a, Collider2D b) => GetIgnoreCollision(a, b) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer);
 	}

@@ -20,7 +20,7 @@ namespace UnityEngine
 			foreach (var rb in bodies) rb.preVelocity = rb.velocity;
 			ApplyEffectors(live);
 			foreach (var rb in bodies.ToArray())
-				if (rb != null && rb.simulated && rb.gameObject.activeInHierarchy) Move(rb, dt, live);
+				if (rb != null && rb.simulated && rb.m_go.m_scene != null && rb.gameObject.activeInHierarchy) Move(rb, dt, live);
 			Contacts(live);
 		}
 
@@ -103,14 +103,26 @@ namespace UnityEngine
 				float step = axis == 0 ? delta.x : delta.y;
 				if (step == 0) continue;
 				Vector2 move = axis == 0 ? new Vector2(step, 0) : new Vector2(0, step);
-				var free = near.FindAll(p => Gap(p, shift) >= Overlapping);
-				var blocker = free.Find(p => Gap(p, shift + move) < Overlapping);
-				if (blocker.mine == null) { shift += move; continue; }
-				float lo = 0, hi = 1;
-				for (int k = 0; k < 10; k++)
+				var free = new List<(Collider2D mine, Shape2D s, Collider2D other, Shape2D os)>();
+				var blocker = default((Collider2D mine, Shape2D s, Collider2D other, Shape2D os));
+				foreach (var p in near)
 				{
-					float mid = (lo + hi) * 0.5f;
-					if (free.Exists(p => Gap(p, shift + move * mid) < Overlapping)) hi = mid; else lo = mid;
+					float d = Shape2D.Distance(p.s.Offset(shift), p.os, out _, out _, out Vector2 n);
+					if (d < Overlapping) continue;
+					free.Add(p);
+					// Already resting against it in the direction of the move: no move on this axis.
+					if (d < 2e-4f && Vector2.Dot(n, move) > 0.5f * Mathf.Abs(step)) blocker = p;
+				}
+				float lo = 0, hi = 1;
+				if (blocker.mine == null)
+				{
+					blocker = free.Find(p => Gap(p, shift + move) < Overlapping);
+					if (blocker.mine == null) { shift += move; continue; }
+					for (int k = 0; k < 8; k++)
+					{
+						float mid = (lo + hi) * 0.5f;
+						if (free.Exists(p => Gap(p, shift + move * mid) < Overlapping)) hi = mid; else lo = mid;
+					}
 				}
 				shift += move * lo;
 				// Stopped: the speed into the surface is lost, and friction takes as much off the other axis.
@@ -184,8 +196,8 @@ namespace UnityEngine
 			var col = new Collision2D { collider = other, otherCollider = self, relativeVelocity = Vel(other) - Vel(self) };
 			if (!exit && self != null && other != null)
 			{
-				float d = Shape2D.Distance(self.Shape, other.Shape, out Vector2 pa, out Vector2 pb, out Vector2 n);
-				col.points = new[] { new ContactPoint2D { point = (pa + pb) * 0.5f, normal = -n, separation = d, relativeVelocity = col.relativeVelocity, collider = other, otherCollider = self } };
+				Shape2D.Distance(self.Shape, other.Shape, out Vector2 pa, out Vector2 pb, out Vector2 n);
+				col.points = new[] { new ContactPoint2D { point = (pa + pb) * 0.5f, normal = -n, relativeVelocity = col.relativeVelocity, collider = other, otherCollider = self } };
 			}
 			return col;
 		}

@@ -6,7 +6,6 @@ namespace UnityEngine
 		public Collider2D collider { get; set; }
 		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
-		public Vector2 centroid { get; set; }
 		public float distance { get; set; }
 		public float fraction { get; set; }
 		public Transform transform => collider != null ? collider.transform : null;
@@ -28,12 +27,9 @@ namespace UnityEngine
 	{
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public float separation { get; internal set; }
 		public Vector2 relativeVelocity { get; internal set; }
 		public Collider2D collider { get; internal set; }
 		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-		public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
 	}
 
 	public class Collision2D
@@ -46,10 +42,8 @@ namespace UnityEngine
 		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider != null ? collider.gameObject : null;
 		public Transform transform => gameObject != null ? gameObject.transform : null;
 		public Vector2 relativeVelocity { get; internal set; }
-		public bool enabled => true;
 		public ContactPoint2D[] contacts => (ContactPoint2D[])points.Clone();
 		public int contactCount => points.Length;
-		public ContactPoint2D GetContact(int index) => points[index];
 		public int GetContacts(ContactPoint2D[] contacts) { int n = System.Math.Min(contacts.Length, points.Length); System.Array.Copy(points, contacts, n); return n; }
 	}
 

@@ -60,7 +60,6 @@ namespace UnityEngine
 		public bool IsSleeping() => sleeping;
 		public void Sleep() => sleeping = true;
 		public void WakeUp() => sleeping = false;
-		public bool IsAwake() => !sleeping;
 
 		public bool IsTouching(Collider2D collider)
 		{

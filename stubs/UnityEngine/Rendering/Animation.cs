@@ -1,6 +1,5 @@
-// Stand-in for Unity's animation types (Animator, Animation, clips, states, AnimationCurve): what is set and the state played read back; nothing moves.
+// Stand-in for Unity's animation types (Animator, Animation, clips, states, AnimationCurve): parameters, states and clip events; nothing moves.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,17 +16,28 @@ namespace UnityEngine
 		public AnimationClip() { }
 		// Settable so the start program can give a clip its length (Unity computes it from the curves).
 		public float length { get; set; }
-		// Events are kept, not fired: no clip plays here.
 		public AnimationEvent[] events { get => m_Events.ToArray(); set { m_Events.Clear(); m_Events.AddRange(value); } }
 		public void AddEvent(AnimationEvent evt) => m_Events.Add(evt);
+
+		// Sends the events with a time in (from, to] ([0, to] when starting) to the object by name, each time and function once.
+		internal void FireEvents(GameObject go, float from, float to, bool starting)
+		{
+			HashSet<(float, string)> sent = null;
+			foreach (var e in m_Events.ToArray())
+				if ((e.time > from || starting && e.time >= from) && e.time <= to && (sent ??= new HashSet<(float, string)>()).Add((e.time, e.functionName)) && go != null && go.activeInHierarchy)
+					go.SendMessage(e.functionName);
+		}
 	}
 
 	public class RuntimeAnimatorController : Object
 	{
+		internal readonly List<(string trigger, string state)> m_Transitions = new List<(string, string)>();
 		internal RuntimeAnimatorController() { }
-		// For the start program: a controller with these clips (Unity builds them in the editor).
+		// For the start program (Unity's editor builds controllers): one state a clip, named after it; the first is the entry state.
 		public RuntimeAnimatorController(params AnimationClip[] clips) { animationClips = clips; }
 		public AnimationClip[] animationClips { get; } = Array.Empty<AnimationClip>();
+		// For the start program: from any state, setting the trigger moves to the state (and consumes the trigger).
+		public void AddTriggerTransition(string trigger, string stateName) => m_Transitions.Add((trigger, stateName));
 	}
 
 	public struct AnimatorStateInfo
@@ -38,11 +48,14 @@ namespace UnityEngine
 		public bool IsName(string name) => name == m_Name || name == "Base Layer." + m_Name;
 	}
 
+	// Parameters, and a state machine as small as the controllers the start program builds: trigger transitions from any state,
+	// each state playing its clip once and firing the clip's events while the animator is enabled.
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		string m_State;
-		float m_StateStart;
+		float m_StateTime;
+		bool m_Starting;
 		RuntimeAnimatorController m_Controller;
 
 		public float speed { get; set; } = 1f;
@@ -51,7 +64,7 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set { m_Controller = value; Rebind(); } }
 
 		T Get<T>(string name) => m_Params.TryGetValue(name, out var v) && v is T t ? t : default;
-		// A trigger reads back through GetBool until it is consumed (never here: no state machine runs).
+		// A trigger stays set (GetBool reads it) until a transition consumes it.
 		public void SetTrigger(string name) => m_Params[name] = true;
 		public void SetBool(string name, bool value) => m_Params[name] = value;
 		public bool GetBool(string name) => Get<bool>(name);
@@ -66,46 +79,57 @@ namespace UnityEngine
 		{
 			m_State = stateName;
 			var clip = Clip(stateName);
-			m_StateStart = Time.time - (clip != null && clip.length > 0 ? normalizedTime * clip.length : 0f);
+			m_StateTime = clip != null && clip.length > 0 ? normalizedTime * clip.length : 0f;
+			m_Starting = true;
 		}
 
-		AnimationClip Clip(string name) => m_Controller == null ? null : Array.Find(m_Controller.animationClips, c => c != null && c.name == name);
+		AnimationClip Clip(string name) => m_Controller == null || name == null ? null : Array.Find(m_Controller.animationClips, c => c != null && c.name == name);
 
-		// The state last played: its name, and how far it went since (in clip lengths) at this speed.
+		// The state playing: its name, and how far it went (in clip lengths).
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			var clip = m_State == null ? null : Clip(m_State);
-			float len = clip?.length ?? 0f;
-			return new AnimatorStateInfo
-			{
-				m_Name = m_State,
-				length = len,
-				normalizedTime = len > 0 ? (Time.time - m_StateStart) * speed / len : 0f,
-			};
+			float len = Clip(m_State)?.length ?? 0f;
+			return new AnimatorStateInfo { m_Name = m_State, length = len, normalizedTime = len > 0 ? m_StateTime / len : 0f };
 		}
 
-		// Back to the controller's defaults: no parameter set, no state played.
-		public void Rebind() { m_Params.Clear(); m_State = null; }
-		public void Update(float deltaTime) { }
+		// Back to the controller's defaults: no parameter set, in the entry state.
+		public void Rebind()
+		{
+			m_Params.Clear();
+			m_State = null;
+			if (m_Controller != null && m_Controller.animationClips.Length > 0) Play(m_Controller.animationClips[0]?.name);
+		}
+
+		void Update() => Update(Time.deltaTime);
+		public void Update(float deltaTime)
+		{
+			if (m_Controller == null) return;
+			foreach (var (trigger, state) in m_Controller.m_Transitions)
+				if (Get<bool>(trigger)) { m_Params[trigger] = false; Play(state); break; }
+			float from = m_StateTime;
+			bool starting = m_Starting;
+			m_StateTime += deltaTime * speed;
+			m_Starting = false;
+			Clip(m_State)?.FireEvents(gameObject, from, m_StateTime, starting);
+		}
+
 		public void StopPlayback() { }
 	}
 
 	public sealed class AnimationState
 	{
-		internal float m_Start;
-		internal bool m_Playing;
+		internal bool m_Playing, m_Starting;
 		internal AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; }
 		public string name { get; }
 		public AnimationClip clip { get; }
 		public float length => clip.length;
 		public float speed { get; set; } = 1f;
-		public float time { get => m_Playing ? (Time.time - m_Start) * speed : 0f; set => m_Start = Time.time - (speed == 0 ? 0 : value / speed); }
+		public float time { get; set; }
 		public float normalizedTime { get => length > 0 ? time / length : 0f; set => time = value * length; }
-		// A clip of unknown length (0: a blank placeholder) plays until stopped.
-		internal bool playing => m_Playing && (length <= 0 || time < length);
 	}
 
-	public sealed class Animation : Behaviour, IEnumerable
+	// Plays its clips once each, firing their events; a clip of unknown length (0: a blank placeholder) plays until stopped.
+	public sealed class Animation : Behaviour
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		public AnimationClip clip { get; set; }
@@ -131,14 +155,27 @@ namespace UnityEngine
 			var s = State(animation, true);
 			foreach (var o in m_States) o.m_Playing = false;
 			s.m_Playing = true;
-			s.m_Start = Time.time;
+			s.time = 0f;
+			s.m_Starting = true;
 			return true;
 		}
 		public void Stop() { foreach (var s in m_States) s.m_Playing = false; }
 		public void Stop(string name) { var s = State(name, false); if (s != null) s.m_Playing = false; }
-		public bool IsPlaying(string name) => State(name, false)?.playing ?? false;
-		public bool isPlaying => m_States.Exists(s => s.playing);
-		public IEnumerator GetEnumerator() => m_States.ToArray().GetEnumerator();
+		public bool IsPlaying(string name) => State(name, false)?.m_Playing ?? false;
+		public bool isPlaying => m_States.Exists(s => s.m_Playing);
+
+		void Update()
+		{
+			foreach (var s in m_States.ToArray())
+			{
+				if (!s.m_Playing) continue;
+				float from = s.time;
+				s.time += Time.deltaTime * s.speed;
+				s.clip.FireEvents(gameObject, from, s.time, s.m_Starting);
+				s.m_Starting = false;
+				if (s.length > 0 && s.time >= s.length) s.m_Playing = false;
+			}
+		}
 	}
 
 	public struct Keyframe

@@ -45,7 +45,7 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) => m_Props[name] = value;
 		public Color GetColor(string name) => Get<Color>(name);
 		public void SetFloat(string name, float value) => m_Props[name] = value;
-		public float GetFloat(string name) => m_Props.TryGetValue(name, out var v) && v is int i ? i : Get<float>(name);
+		public float GetFloat(string name) => Get<float>(name);
 		public void SetInt(string name, int value) => m_Props[name] = (float)value;
 		public int GetInt(string name) => (int)GetFloat(name);
 		public void SetTexture(string name, Texture value) => m_Props[name] = value;

@@ -26,13 +26,16 @@ namespace UnityEngine
 		static float ScreenW => Screen.width;
 		static float ScreenH => Screen.height;
 
-		// The enabled camera tagged "MainCamera".
+		static Camera s_Main;
+		// An enabled camera tagged "MainCamera" (the one found last time while it still is).
 		public static Camera main
 		{
 			get
 			{
+				if (s_Main != null && s_Main.isActiveAndEnabled && s_Main.CompareTag("MainCamera")) return s_Main;
+				s_Main = null;
 				foreach (var c in FindObjectsOfType<Camera>())
-					if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+					if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return s_Main = c;
 				return null;
 			}
 		}

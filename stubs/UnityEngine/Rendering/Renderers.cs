@@ -13,7 +13,6 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingLayerID { get => SortingLayer.NameToID(sortingLayerName); set => sortingLayerName = SortingLayer.IDToName(value); }
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 
 		public Material sharedMaterial { get => m_Shared.Length > 0 ? m_Shared[0] : null; set { m_Shared = new[] { value }; m_Instanced = false; } }
 
