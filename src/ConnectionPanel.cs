@@ -129,7 +129,7 @@ public class ConnectionPanel : MonoBehaviour
 
 	// Update is called once per frame
 	void Update () {
-        if (Input.GetKey(KeyCode.Return))
+        if (Input.GetKeyDown(KeyCode.Return))
         {
             validateConnection();
         }

@@ -178,7 +178,7 @@ public class MenuSettings : MonoBehaviour
     public void OnLogOutSuite()
     {
         Singleton<ControllerSystem>.Instance.ChangeState(ControllerSystem.State.MainMenu,true);
-        PlayerPrefs.SetInt("hasLoggedOutManuallyFromSteamConnection", 1);
+        PlayerPrefs.SetInt("hasLoggedOutManuallyFromMobileConnection", 1);
         PlayerPrefs.Save();
 
         Renvevo.Main.Logout();

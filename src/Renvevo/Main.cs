@@ -345,14 +345,11 @@ namespace Renvevo
             }
             else
             {
-                // The menus are closed only when the user pressed the button. An automatic sign-in
-                // leaves the current screen alone.
-                if(mobileBtnClicked)
-                {
-                    MainSceneGuiManager.instance.closeConnectionMenu();
-                    MainSceneGuiManager.instance.goToMainMenu();
-                    mobileBtnClicked = false;
-                }
+                // The main menu is shown whether the user pressed the button or the automatic
+                // sign-in followed the start screen.
+                MainSceneGuiManager.instance.closeConnectionMenu();
+                MainSceneGuiManager.instance.goToMainMenu();
+                mobileBtnClicked = false;
 
                 // Clearing both flags lets automatic mobile sign-in run again on later launches.
                 PlayerPrefs.SetInt("hasLoggedOutManuallyFromMobileConnection", 0);

@@ -63,7 +63,10 @@ namespace UnityEngine
 				s_made.Add(go);
 				if (t == typeof(GameObject)) return go;
 				if (t == typeof(Transform)) return go.transform;
-				return Lifecycle.AddComponent(go, t, false);
+				var c = Lifecycle.AddComponent(go, t, false);
+				// A blank graphic has no place on the screen: it takes no pointer hits.
+				if (c is UI.Graphic g) g.raycastTarget = false;
+				return c;
 			}
 			try { var a = (Object)Activator.CreateInstance(t, true); a.m_name = name; return a; }
 			catch (Exception) { return null; }

@@ -1,0 +1,190 @@
+// The start's device commands: what a person does with the screen, mouse, touch and keyboard, one command a line.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Commands
+	{
+		// Game time each action command runs so its effects show.
+		const float Settle = 0.1f;
+		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 | key NAME [SECONDS] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
+
+		// Runs one command line; false once the line is quit (or the game asked to quit).
+		public static bool Run(string line, TextWriter output)
+		{
+			var words = (line ?? "").Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) return true;
+			string cmd = words[0].ToLowerInvariant();
+			try
+			{
+				switch (cmd)
+				{
+					case "quit": case "exit": return false;
+					case "wait": Advance(F(words, 1)); break;
+					case "screen": Screen(output); break;
+					case "click":
+						if (!DeviceEvents.Click(Need(words, 1, false))) output.WriteLine("nothing to click at " + words[1]);
+						Advance(Settle); break;
+					case "type":
+						var field = Need(words, 1, false);
+						if (!DeviceEvents.Type(field, Rest(line, 2))) output.WriteLine("no input field to type in at " + words[1]);
+						Advance(Settle); break;
+					case "touch": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 1), F(words, 2))); break;
+					case "drag": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 3), F(words, 4))); break;
+					case "key": Key(words[1], words.Length > 2 ? F(words, 2) : 0f); break;
+					case "call": Call(Need(words, 1, true), words.Length > 2 ? words[2] : "", words.Skip(3).ToArray(), output); Advance(Settle); break;
+					default: output.WriteLine(Usage); break;
+				}
+			}
+			catch (Exception e) when (!(e is OutOfMemoryException))
+			{
+				output.WriteLine(e is IndexOutOfRangeException ? Usage : "error: " + (e.InnerException ?? e).Message);
+			}
+			output.Flush();
+			return !EngineLoop.QuitRequested;
+		}
+
+		// Runs the frames of that much game time at 60 a second, paced to the clock as a running game is (so the server's replies come in on time).
+		public static void Advance(float seconds)
+		{
+			int n = (int)Math.Ceiling(seconds * 60.0 - 1e-4);
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			for (int i = 1; i <= n; i++)
+			{
+				EngineLoop.Step();
+				double ahead = i * 1000.0 / 60.0 - clock.Elapsed.TotalMilliseconds;
+				if (ahead > 1) System.Threading.Thread.Sleep((int)ahead);
+			}
+		}
+
+		static float F(string[] w, int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
+		// The text after the first n words of the line.
+		static string Rest(string line, int n)
+		{
+			string s = line.TrimStart();
+			for (int i = 0; i < n; i++) { int k = s.IndexOfAny(new[] { ' ', '\t' }); s = k < 0 ? "" : s.Substring(k).TrimStart(); }
+			return s;
+		}
+		static GameObject Need(string[] w, int i, bool inactive) => Find(w[i], inactive) ?? throw new ArgumentException("no object at " + w[i]);
+
+		// Every loaded scene's roots, including the DontDestroyOnLoad ones.
+		public static IEnumerable<GameObject> Roots()
+		{
+			var scenes = new List<Scene>();
+			for (int i = 0; i < SceneManager.sceneCount; i++) scenes.Add(SceneManager.GetSceneAt(i));
+			foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+				if (!scenes.Contains(t.gameObject.scene)) scenes.Add(t.gameObject.scene);
+			return scenes.SelectMany(s => s.GetRootGameObjects());
+		}
+
+		// A hierarchy path (root/child/...); only active objects unless inactive is set.
+		public static GameObject Find(string path, bool inactive = true)
+		{
+			var parts = path.Trim('/').Split('/');
+			var found = Roots().Where(r => r.name == parts[0]).ToList();
+			for (int i = 1; i < parts.Length; i++)
+				found = found.SelectMany(g => Enumerable.Range(0, g.transform.childCount).Select(k => g.transform.GetChild(k).gameObject)).Where(g => g.name == parts[i]).ToList();
+			return found.FirstOrDefault(g => inactive || g.activeInHierarchy) ?? (inactive ? null : found.FirstOrDefault());
+		}
+
+		// A tap or a drag: the finger (and the left mouse button) goes down, moves, and lifts; the UI under it gets the pointer events.
+		static void Touch(Vector2 from, Vector2 to)
+		{
+			Input.SetTouch(0, from, TouchPhase.Began);
+			Input.SetMouse(from, 0, true);
+			if (from == to) { EngineLoop.Step(); DeviceEvents.ClickAt(from); }
+			else
+			{
+				EngineLoop.Step();
+				Input.SetTouch(0, to, TouchPhase.Moved);
+				DeviceEvents.DragAt(from, to);
+			}
+			Input.SetTouch(0, to, TouchPhase.Ended);
+			Input.SetMouse(to, 0, false);
+			Advance(Settle);
+		}
+
+		// A key by KeyCode name (Return, Tab, Escape, A, Alpha1, ...) or an input button by name (Submit, Cancel, ...), held for the given time.
+		static void Key(string name, float seconds)
+		{
+			bool isKey = Enum.TryParse(name, true, out KeyCode key) && !int.TryParse(name, out _);
+			if (isKey) Input.SetKey(key, true); else Input.SetButton(name, true);
+			EngineLoop.Step();
+			if (seconds > 1f / 60f) Advance(seconds - 1f / 60f);
+			if (isKey) Input.SetKey(key, false); else Input.SetButton(name, false);
+			Advance(Settle);
+		}
+
+		// The handler the scene's inspector wires to a control: Component.Method on the object, arguments parsed to its parameter types.
+		static void Call(GameObject go, string target, string[] args, TextWriter output)
+		{
+			int dot = target.LastIndexOf('.');
+			string typeName = target.Substring(0, Math.Max(0, dot)), method = target.Substring(dot + 1);
+			var comp = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName || c.GetType().FullName == typeName)
+				?? throw new ArgumentException("no component " + typeName + " on " + go.name);
+			var m = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length)
+				.OrderBy(x => x.GetParameters().Length).FirstOrDefault() ?? throw new ArgumentException("no method " + method + " taking " + args.Length + " arguments on " + typeName);
+			var ps = m.GetParameters();
+			var values = ps.Select((p, i) => i < args.Length ? Arg(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+			var result = m.Invoke(m.IsStatic ? null : comp, values);
+			if (result is System.Collections.IEnumerator e && comp is MonoBehaviour mb) mb.StartCoroutine(e);
+			else if (m.ReturnType != typeof(void)) output.WriteLine(result);
+		}
+
+		static object Arg(string s, Type t)
+		{
+			if (t == typeof(string)) return s;
+			if (t.IsEnum) return Enum.Parse(t, s, true);
+			if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+			{
+				var go = Find(s) ?? throw new ArgumentException("no object at " + s);
+				return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
+			}
+			return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+		}
+
+		// What a person sees: the active objects that carry a text, an input field, a button or a toggle, by path, with their text.
+		static void Screen(TextWriter output)
+		{
+			foreach (var root in Roots()) Print(root, "", output);
+		}
+
+		static void Print(GameObject go, string parent, TextWriter output)
+		{
+			if (!go.activeInHierarchy || !CanvasGroupShows(go)) return;
+			string path = parent == "" ? go.name : parent + "/" + go.name;
+			string line = null;
+			var input = go.GetComponent<InputField>();
+			var toggle = go.GetComponent<Toggle>();
+			var text = go.GetComponent<Text>();
+			if (input != null && input.enabled) line = "[input] \"" + input.text + "\"";
+			else if (go.GetComponent<Button>() is Button b && b.enabled) line = "[button]" + Label(go);
+			else if (toggle != null && toggle.enabled) line = "[toggle " + (toggle.isOn ? "on" : "off") + "]" + Label(go);
+			else if (text != null && text.enabled && text.text != "" && go.GetComponentInParent<Selectable>() == null) line = "\"" + text.text + "\"";
+			if (line != null) { var at = DeviceEvents.ScreenPoint(go); output.WriteLine(path + "  " + line + "  @" + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y)); }
+			for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, path, output);
+		}
+
+		static string Label(GameObject go)
+		{
+			var t = go.GetComponentsInChildren<Text>().FirstOrDefault(x => x.enabled && x.text != "");
+			return t == null ? "" : " \"" + t.text + "\"";
+		}
+
+		static bool CanvasGroupShows(GameObject go)
+		{
+			var g = go.GetComponent<CanvasGroup>();
+			return g == null || g.alpha > 0f;
+		}
+	}
+}

@@ -1,0 +1,109 @@
+// The first job from the start: sign-up, log-in, sign-in again with the kept token, mobile sign-in; through the start's scenes, commands and the server stand-in.
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using Renvevo;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public class StartTests : IDisposable
+	{
+		readonly GameServer.Server server = new GameServer.Server();
+		readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+		public StartTests()
+		{
+			server.Start(0);
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", null);
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", null);
+			server.Stop();
+			try { Directory.Delete(data, true); } catch (IOException) { }
+		}
+
+		// Starts the game as the start program does.
+		static void Boot()
+		{
+			EngineLoop.Reset();
+			Scenes.Register();
+			SceneManager.LoadScene("MainScene");
+			Commands.Advance(1f);
+		}
+
+		// Runs device commands; returns what the last one printed.
+		static string Do(params string[] lines)
+		{
+			var output = new StringWriter();
+			foreach (var line in lines) { output.GetStringBuilder().Clear(); Commands.Run(line, output); }
+			return output.ToString();
+		}
+
+		static void Form(string button, string email, string password, string name = null)
+		{
+			Do("click GUI/MenuConnection/" + button, "type GUI/MenuConnection/Form/Email " + email, "type GUI/MenuConnection/Form/Password " + password);
+			if (name != null) Do("type GUI/MenuConnection/Form/UserName " + name);
+			Do("click GUI/MenuConnection/Form/BtnValidate", "wait 2");
+		}
+
+		[Fact]
+		public void NewPlayerSignsUpLogsInAndIsSignedInAgainAfterARestart()
+		{
+			Boot();
+			Assert.Contains("GUI/PanelStart/BtnStart  [button] \"Press start\"", Do("screen"));
+			Do("click GUI/PanelStart/BtnStart", "wait 1");
+			Form("BtnSignUp", "zoe@example.com", "zoe-secret", "zoe");
+			var user = server.Store.Users.Single(u => u.Email == "zoe@example.com");
+			Assert.Equal("zoe", Main.UserData.username);
+			Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("token")));
+			var screen = Do("wait 1", "screen");
+			Assert.Contains("GUI/MainMenu/Panel/BtnPlay  [button] \"Play\"", screen);
+			Assert.Contains("GUI/Hud/Name/UserName  \"zoe\"", screen);
+			Assert.Contains("GUI/Hud/Coins/Soft  \"" + user.Soft + "\"", screen);
+			Assert.Contains("GUI/Hud/Gems/Hard  \"" + user.Hard + "\"", screen);
+
+			// Log out (the settings' handler), then log in: a wrong password is refused, the right one signs in.
+			Do("call StaticAcrossScenes/PopupManager/Settings MenuSettings.OnLogOutSuite", "wait 1");
+			Assert.False(PlayerPrefs.HasKey("token"));
+			Form("BtnLogin", "zoe@example.com", "wrong-password");
+			Assert.Contains("\"connect_error_wrongMailOrPwd\"", Do("screen"));
+			Assert.False(PlayerPrefs.HasKey("token"));
+			Do("type GUI/MenuConnection/Form/Password zoe-secret", "click GUI/MenuConnection/Form/BtnValidate", "wait 2");
+			string token = PlayerPrefs.GetString("token");
+			Assert.True(server.Store.Tokens.ContainsKey(token));
+			Assert.Equal(user.Id, Main.UserData.iD);
+
+			// A restart signs in by itself with the kept token.
+			Boot();
+			Do("wait 1");
+			Assert.Equal(token, Main.UserData.token);
+			Assert.Equal("zoe", Main.UserData.username);
+			Assert.Contains("GUI/Hud/Name/UserName  \"zoe\"", Do("screen"));
+		}
+
+		[Fact]
+		public void MobilePlayerIsSignedInByTheGameService()
+		{
+			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", "g-1234");
+			Boot();
+			Do("click GUI/PanelStart/BtnStart", "wait 2");
+			var user = server.Store.Users.Single(u => u.MobileId == "g-1234");
+			Assert.Equal(user.Id, Main.UserData.iD);
+			Assert.True(server.Store.Tokens.ContainsKey(PlayerPrefs.GetString("token")));
+			var screen = Do("wait 1", "screen");
+			Assert.Contains("GUI/MainMenu/Panel/BtnPlay  [button] \"Play\"", screen);
+			Assert.Contains("GUI/Hud/Name/UserName  \"" + user.Username + "\"", screen);
+		}
+	}
+}
