@@ -53,16 +53,17 @@ namespace Host
 			return !EngineLoop.QuitRequested;
 		}
 
-		// Runs the frames of that much game time at 60 a second, paced to the clock as a running game is (so the server's replies come in on time).
+		// Runs the frames of that much game time at 60 a second; while a request is under way they are paced to the clock, as a running game is (so the server's replies come in on time).
 		public static void Advance(float seconds)
 		{
 			int n = (int)Math.Ceiling(seconds * 60.0 - 1e-4);
 			var clock = System.Diagnostics.Stopwatch.StartNew();
 			for (int i = 1; i <= n; i++)
 			{
+				clock.Restart();
 				EngineLoop.Step();
-				double ahead = i * 1000.0 / 60.0 - clock.Elapsed.TotalMilliseconds;
-				if (ahead > 1) System.Threading.Thread.Sleep((int)ahead);
+				double ahead = 1000.0 / 60.0 - clock.Elapsed.TotalMilliseconds;
+				if (EngineLoop.PendingWork > 0 && ahead > 1) System.Threading.Thread.Sleep((int)ahead);
 			}
 		}
 

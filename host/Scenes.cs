@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		// The objects made by the build under way, by path.
 		static readonly Dictionary<string, GameObject> s_made = new Dictionary<string, GameObject>();
@@ -21,6 +21,15 @@ namespace Host
 		}
 
 		static void Build(Action build) { s_made.Clear(); build(); s_made.Clear(); }
+
+		// The parts each job's file (Scenes.<Job>.cs) adds to a scene ("MainScene", "main") or to the prefabs ("prefabs").
+		static void Parts(string where) { Menus(where); Shop(where); Level(where); Code(where); Missions(where); God(where); }
+		static partial void Menus(string where);
+		static partial void Shop(string where);
+		static partial void Level(string where);
+		static partial void Code(string where);
+		static partial void Missions(string where);
+		static partial void God(string where);
 
 		// The object at the path (made, with its parents, when missing), with these components added. Objects under a RectTransform are UI.
 		static GameObject Obj(string path, params Type[] components)
@@ -146,6 +155,7 @@ namespace Host
 			gui.DecorsCreate = Off(Obj("DecorsCreate"));
 			gui.IlesLearn = Off(Obj("IlesLearn"));
 			gui.IlesCreate = Off(Obj("IlesCreate"));
+			Parts("MainScene");
 		}
 
 		// The managers kept across scenes (StaticAcrossScenes, made once: later copies destroy themselves).
@@ -218,6 +228,7 @@ namespace Host
 			unreachable.data.title = "The server cannot be reached";
 			unreachable.close = Btn("ServerUnreachable/BtnClose", "OK", null);
 			Resources.Register("Host/ServerUnreachable", unreachable.gameObject);
+			Parts("prefabs");
 			s_made.Clear();
 		}
 
@@ -236,6 +247,7 @@ namespace Host
 			var camera = Obj("Main Camera", typeof(Camera));
 			camera.tag = "MainCamera";
 			Obj("EventSystem", typeof(EventSystem));
+			Parts("main");
 		}
 	}
 }

@@ -16,7 +16,8 @@ namespace StandInSupport
 		internal static Action<Action> Poster()
 		{
 			int g = generation;
-			return work => EngineLoop.Post(() => { if (g == generation) work(); });
+			System.Threading.Interlocked.Increment(ref EngineLoop.s_pending);
+			return work => { System.Threading.Interlocked.Decrement(ref EngineLoop.s_pending); EngineLoop.Post(() => { if (g == generation) work(); }); };
 		}
 	}
 }

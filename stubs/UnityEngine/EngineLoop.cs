@@ -90,6 +90,10 @@ namespace UnityEngine
 		// Runs an action at the start of the next frame, on the loop (callbacks of background work).
 		internal static void Post(Action a) => s_posted.Enqueue(a);
 
+		// Work under way off the frame loop (a stand-in's HTTP request, upload or sign-in) whose result will be posted.
+		public static int PendingWork => s_pending;
+		internal static int s_pending;
+
 		internal static void ScheduleDestroy(Object o, float t)
 		{
 			if (t <= 0) { if (!s_destroyNow.Contains(o)) s_destroyNow.Add(o); }
