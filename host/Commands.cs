@@ -53,12 +53,13 @@ namespace Host
 			return !EngineLoop.QuitRequested;
 		}
 
-		// Runs the frames of that much game time at 60 a second; while a request is under way they are paced to the clock, as a running game is (so the server's replies come in on time).
+		// Runs the frames of that much game time at 60 a second, and on while a request is still under way (up to 10 s more);
+		// while one is, frames are paced to the clock as a running game is (so the server's replies come in on time).
 		public static void Advance(float seconds)
 		{
 			int n = (int)Math.Ceiling(seconds * 60.0 - 1e-4);
 			var clock = System.Diagnostics.Stopwatch.StartNew();
-			for (int i = 1; i <= n; i++)
+			for (int i = 1; i <= n || EngineLoop.PendingWork > 0 && i <= n + 600; i++)
 			{
 				clock.Restart();
 				EngineLoop.Step();

@@ -23,10 +23,11 @@ namespace Host
 		static void Build(Action build) { s_made.Clear(); build(); s_made.Clear(); }
 
 		// The parts each job's file (Scenes.<Job>.cs) adds to a scene ("MainScene", "main") or to the prefabs ("prefabs").
-		static void Parts(string where) { Menus(where); Shop(where); Level(where); Code(where); Missions(where); God(where); }
+		static void Parts(string where) { Menus(where); Shop(where); Level(where); Editor(where); Code(where); Missions(where); God(where); }
 		static partial void Menus(string where);
 		static partial void Shop(string where);
 		static partial void Level(string where);
+		static partial void Editor(string where);
 		static partial void Code(string where);
 		static partial void Missions(string where);
 		static partial void God(string where);
@@ -216,7 +217,7 @@ namespace Host
 		static void Prefabs()
 		{
 			// The character's default skin parts (no sprites here), at the paths the scripts load them from.
-			foreach (var part in new[] { "default/fur_default", "default/hat_default", "default/clothes_default", "default/stick_default", "hat_default", "clothes_default", "stick_default" })
+			foreach (var part in new[] { "default/fur_default", "default/hat_default", "default/clothes_default", "default/stick_default" })
 				Resources.Register("prefab/perso/skinparts/" + part, new GameObject(part));
 			// Prefabs the scenes' inspectors point at: a field's error marker, the server-unreachable popup.
 			var marker = Add<warningPanelError>("ErrorMarker");

@@ -24,6 +24,7 @@ public class BuySlot : MonoBehaviour {
 
 	public void CallbackSlotBought(object purchaseSuccessful, int errorCode = -1)
 	{
+		if (purchaseSuccessful == null) return; // no answer: nothing was bought
         ProfilManagement.instance.SetHudFromFamily();
         CreateMenuManager.instance.closeBulleLevel();
         if (((bool)purchaseSuccessful))
@@ -33,9 +34,8 @@ public class BuySlot : MonoBehaviour {
 		}
 		else
 		{
-			// The missing soft currency is divided by the rate in integer division, so any
-			// remainder is dropped.
-			popup.OpenPopup((this.cost - Renvevo.Main.UserData.profile.softCurrency) / Renvevo.Main.hardCurrencyInSoft);
+			// The missing soft currency in gems, rounded up as the server charges it.
+			popup.OpenPopup(Mathf.CeilToInt((float)(this.cost - Renvevo.Main.UserData.profile.softCurrency) / Renvevo.Main.hardCurrencyInSoft));
 		}
 
 	}

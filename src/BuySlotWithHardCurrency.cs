@@ -32,6 +32,7 @@ public class BuySlotWithHardCurrency : MonoBehaviour {
     /// </summary>
     public void CallbackCompleteSlotPuchaseWithHard(object dataFromServer, int errorCode = -1)
     {
+        if (dataFromServer == null) return; // no answer: nothing was bought
         if ((bool)dataFromServer)
         {
             ClosePopup();

@@ -136,17 +136,17 @@ public class CharacterCustomizationManager : MonoBehaviour
         if (!hasHat)
         {
             Debug.LogWarning("Customization : the player doesn't have a hat equipped, going back to default");
-            hatSprites = RessourcesBank.GetAsset<GameObject>("prefab/perso/skinparts/hat_default");
+            hatSprites = RessourcesBank.GetAsset<GameObject>("prefab/perso/skinparts/default/hat_default");
         }
         if (!hasClothes)
         {
             Debug.LogWarning("Customization : the player doesn't have clothes equipped, going back to default");
-            clothesSprites = RessourcesBank.GetAsset<GameObject>("prefab/perso/skinparts/clothes_default");
+            clothesSprites = RessourcesBank.GetAsset<GameObject>("prefab/perso/skinparts/default/clothes_default");
         }
         if (!hasStick)
         {
             Debug.LogWarning("Customization : the player doesn't have a stick equipped, going back to default");
-            stickSprites = RessourcesBank.GetAsset<GameObject>("prefab/perso/skinparts/stick_default");
+            stickSprites = RessourcesBank.GetAsset<GameObject>("prefab/perso/skinparts/default/stick_default");
         }
     }
 

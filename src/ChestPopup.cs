@@ -173,6 +173,7 @@ public class ChestPopup : ShopPopup
 		if (pChest == null)
 		{
 			Debug.LogWarning("Chest is null");
+			Loader.Disable();
 			return;
 		}
 		currentChest = (Chest)pChest;

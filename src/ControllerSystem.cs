@@ -2120,12 +2120,11 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             states.RemoveAt(states.Count - 1);
         }
 
-        // The first pass always removes the earlier copy of the target, since it sits at tempInt.
-        // Entries above it are dropped as the loop continues.
+        // The earlier copy of the target and every entry above it are dropped.
         if (states.Contains(target))
         {
             var tempInt = states.IndexOf(target);
-            for (int i = tempInt; i < states.Count; i++)
+            while (tempInt < states.Count)
             {
                 Talk("delete " + states[tempInt]);
                 states.RemoveAt(tempInt);
@@ -2385,13 +2384,13 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                     InputManager.Back += MainSceneGuiManager.instance.goToMainMenu;
                     activeBackToMainMenu = true;
                 }
-                if (activeEscapeToSettings && !isInTuto && !isInTutoShop && !isInTutoEdit)
+                if (!activeEscapeToSettings && !isInTuto && !isInTutoShop && !isInTutoEdit)
                 {
                     InputManager.Escape += MainSceneGuiManager.instance.OnClickSettings;
                     activeEscapeToSettings = true;
                 }
             }
-            if(state == State.MainMenu && activeEscapeToSettings && !isInTuto && !isInTutoShop && !isInTutoEdit)
+            if(state == State.MainMenu && !activeEscapeToSettings && !isInTuto && !isInTutoShop && !isInTutoEdit)
             {
                 InputManager.Escape += MainSceneGuiManager.instance.OnClickSettings;
                 activeEscapeToSettings = true;

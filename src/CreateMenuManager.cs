@@ -343,7 +343,7 @@ public class CreateMenuManager : MonoBehaviour
 				break;
 			case BulleLevelMode.Buyable:
 				{
-					bulleLevelBuyablePanel.GetComponentInChildren<BuySlot>().InitializeCost();
+					bulleLevelBuyablePanel.GetComponentInChildren<BuySlot>(true).InitializeCost();
 					bulleLevelBuyablePanel.SetActive 		(true);
 					Singleton<ControllerSystem>.Instance.SetBulleLevelMode(btnBuyable);
 					currentBubble							= bulleLevelBuyablePanel;

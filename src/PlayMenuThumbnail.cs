@@ -123,11 +123,10 @@ public class PlayMenuThumbnail : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
   public void CallbackDownloadImage(Sprite thumbnailImage)
   {
-    // Dictionary.Add throws if the id is already present, e.g. when two cards of the same level
-    // finish downloading.
+    // The latest download of a level's picture is kept.
     if (levelPicture.sprite != null)
     {
-      Singleton<PlayMenu>.Instance.ImagePool.Add(LevelData.iD.ToString(), thumbnailImage);
+      Singleton<PlayMenu>.Instance.ImagePool[LevelData.iD.ToString()] = thumbnailImage;
     }
   }
 

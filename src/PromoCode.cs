@@ -34,11 +34,13 @@ public class PromoCode : MonoBehaviour {
 		Debug.Log("callbackValidatePromoCode");
 
 		PromoCodeData promoCodeObject = (PromoCodeData) objectFromServer;
+		if (promoCodeObject == null) return; // no answer
 
 		// success must equal 1; any other value shows the toast for that errorCode.
 		if(promoCodeObject.success == 1)
 		{
 			Renvevo.Singleton<ShopManager>.Instance.chestPopup.OpenCurrentChest (promoCodeObject.chest, -1);
+			Renvevo.Main.LoadProfile(null); // the chest's currencies reach the HUD
 		}else{
 			// The message term is "PromoCodeErrorCode" plus the number, so each server code needs
 			// a matching localization term.

@@ -112,6 +112,6 @@ public class SharingBoxManagement : MonoBehaviour {
 
 	public void CallbackGetSharingBox( object objectFromServer, int errorCode = -1 )
 	{
-
+		if (objectFromServer != null) Main.LoadProfile(null); // the collected coins reach the HUD
 	}
 }

@@ -315,12 +315,11 @@ public class ShopManager : Singleton<ShopManager>
     }
 
     /// <summary>
-    /// Spends hardCurrency on the hard chest, but only after the balance check against that chest's
-    /// own hard price.
+    /// Opens the soft chest, paying the missing gold with hardCurrency gems when the player has them.
     /// </summary>
     public void OpenChestWithHard(int hardCurrency)
     {
-        if(GetChest(4).costHardCurrency > Main.UserData.profile.hardCurrency)
+        if(hardCurrency > Main.UserData.profile.hardCurrency)
         {
             PopUpCameraManager.instance.closePopUp(complementWithHardPopup.gameObject);
             PopUpCameraManager.instance.openPopUp(goToHardPopup.gameObject);
@@ -328,7 +327,7 @@ public class ShopManager : Singleton<ShopManager>
         }
         else
         {
-            ApiConnection.OpenChest(ID_CHEST_HARD, hardCurrency, chestPopup.OpenCurrentChest);
+            ApiConnection.OpenChest(ID_CHEST_SOFT, hardCurrency, chestPopup.OpenCurrentChest);
         }
     }
 

@@ -32,8 +32,9 @@ namespace Renvevo
         }
         void Update()
         {
-            // Only touch input is polled each frame; DetectMouseInput is never called from here.
-            DetectMobileInput();
+            // Touch on mobile, mouse and keyboard elsewhere.
+            if (Singleton<MobileHelper>.Instance.IsPlatformMobile()) DetectMobileInput();
+            else DetectMouseInput();
 
         }
 
@@ -83,9 +84,7 @@ namespace Renvevo
                 }
             }
 
-            // The parentheses differ from the lines above: "&&" binds tighter than "||", so this
-            // is (mouse up or Cancel) and canControl, or the keyboard Cancel.
-            if (Input.GetMouseButtonUp(1) || (Input.GetButtonDown("Cancel")) && canControl || (Input.GetButtonDown("Cancel") && !Input.GetKeyDown(KeyCode.JoystickButton1)))
+            if (Input.GetMouseButtonUp(1) || (Input.GetButtonDown("Cancel") && canControl) || (Input.GetButtonDown("Cancel") && !Input.GetKeyDown(KeyCode.JoystickButton1)))
             {
                 if (MouseRightUp != null)
                 {

@@ -1086,6 +1086,13 @@ namespace Renvevo
         /// </summary>
         private void CallbackRenvevoLoadData(object userDataFromServer, int errorCode = -1)
         {
+            if (userDataFromServer == null)
+            {
+                MainSceneGuiManager.instance.goToConnectionMenu();
+                sm.Switch(sm.none);
+                return;
+            }
+
             //Parse user data
             object[] data = (object[])userDataFromServer;
             SetUserData((UserData)data[0]);
@@ -1117,8 +1124,9 @@ namespace Renvevo
                 UserData.customizationObjects = ((List<CustomizationObject>[])data[5])[1];
                 AddDefaultCustomizationIfAbsent(UserData.customizationObjects, false);
 
-                GameObject mainCat = GameObject.Find("MagicatsMainMenu");
-                CharacterCustomizationManager test = mainCat.GetComponentInChildren<CharacterCustomizationManager>();
+                // Found also while the menu's decor is hidden (a section reopened on return from a level).
+                GameObject mainCat = MainSceneGuiManager.instance.DecorsMenu.transform.Find("MagicatsMainMenu").gameObject;
+                CharacterCustomizationManager test = mainCat.GetComponentInChildren<CharacterCustomizationManager>(true);
                 test.Initialize();
             }
 
@@ -1635,6 +1643,7 @@ namespace Renvevo
             }
 
             UserData.profile = (UserData.Profile)userProfileFromServer;
+            ProfilManagement.instance.SetHudFromFamily(true, false);
             CreateMenuManager.instance.CollectLootAnim();
 
             sm.Switch(sm.none);

@@ -70,7 +70,8 @@ namespace Renvevo
             {
                 for (int j = 0; j < Main.LevelObject[i].Count; j++)
                 {
-                    items.Add(Main.LevelObject[i][j]);
+                    // An object of several universes is in each of their lists, and is listed once.
+                    if (!items.Contains(Main.LevelObject[i][j])) items.Add(Main.LevelObject[i][j]);
                 }
             }
 

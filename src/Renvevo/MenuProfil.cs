@@ -92,8 +92,8 @@ namespace Renvevo{
             NbLevelSucceed.text =  Main.UserData.statistics.nbLevelSucceed.ToString();
             NbLevelPlayByOthers.text =  Main.UserData.statistics.nbTimeLevelPlayedByOtherPlayer.ToString();
 
-            // Percentage of missions succeeded, e.g. 10 of 40 gives 100/40*10 = "25.00%".
-            NbTutoSucceed.text = ((100.0f / nbTotalMission) * Main.UserData.statistics.nbMissionLevelSucceed).ToString("F2") + "%" ;
+            // Percentage of missions succeeded, e.g. 10 of 40 gives 100/40*10 = "25.00%"; none without missions.
+            NbTutoSucceed.text = (nbTotalMission > 0 ? (100.0f / nbTotalMission) * Main.UserData.statistics.nbMissionLevelSucceed : 0f).ToString("F2") + "%" ;
 
             Username.text = Main.UserData.username;
             HardCurrency.text = Main.UserData.profile.hardCurrency.ToString();
@@ -115,10 +115,12 @@ namespace Renvevo{
                 for(int j = 0 ; j < Main.LevelObject[i].Count ; j++)
                 {
                     LevelObject o = Main.LevelObject[i][j];
-                    if(   o.type == BrickType.OBJECT 
+                    // An object of several universes is in each of their lists and counts once.
+                    if(  (o.type == BrickType.OBJECT 
                        || o.type == BrickType.BONUS 
                        || o.type == BrickType.IA 
                        || o.type == BrickType.DECO)
+                       && !listLevelObject.Contains(o))
                     {
                         listLevelObject.Add(o);
                     }

@@ -247,8 +247,8 @@ namespace GameServer
 			var m = J.O("apiElementIdElement", e.Id, "apiElementApiLevelDataIdLevelData", level);
 			foreach (var k in FlagKeys) m[k] = e.Flags.GetValueOrDefault(k);
 			return J.O("idElement", e.Id, "apiLevelDataIdLevelData", level, "type", e.Type, "layer", e.Layer, "health", e.Health, "positionX", e.X, "positionY", e.Y,
-				"ApiElementObject", J.O("apiElementIdElement", e.Id, "apiElementApiLevelDataIdLevelData", level, "gravity", e.Gravity, "moveSpeed", (int)e.MoveSpeed,
-					"fireSpeed", (int)e.FireSpeed, "apiPrefabObjectIdPrefabObject", e.Prefab, "rotationY", e.RotY, "rotationZ", e.RotZ),
+				"ApiElementObject", J.O("apiElementIdElement", e.Id, "apiElementApiLevelDataIdLevelData", level, "gravity", e.Gravity, "moveSpeed", e.MoveSpeed,
+					"fireSpeed", e.FireSpeed, "apiPrefabObjectIdPrefabObject", e.Prefab, "rotationY", e.RotY, "rotationZ", e.RotZ),
 				"ApiElementMission", m,
 				"ApiElementComplex", e.Complex == null ? null : J.O("complexData", e.Complex),
 				"ApiElementCode", e.Code == null ? null : J.O("codeBlock", e.Code));

@@ -39,17 +39,18 @@ namespace UnityEngine
 			["Escape"] = new[] { KeyCode.Escape, KeyCode.JoystickButton7 },
 			["SkipDialog"] = new[] { KeyCode.Space, KeyCode.Return },
 			["SkipDialog2"] = new[] { KeyCode.JoystickButton0 },
-			["Horizontal"] = new[] { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.A, KeyCode.D },
-			["Vertical"] = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.W, KeyCode.S },
+			["Horizontal"] = new[] { KeyCode.LeftArrow, KeyCode.RightArrow },
+			["Vertical"] = new[] { KeyCode.UpArrow, KeyCode.DownArrow },
 			["Fire1"] = new[] { KeyCode.LeftControl, KeyCode.Mouse0 },
 			["Jump"] = new[] { KeyCode.Space },
 		};
 		static readonly Dictionary<string, (KeyCode neg, KeyCode pos)[]> s_axisKeys = new Dictionary<string, (KeyCode, KeyCode)[]>
 		{
-			["HorizontalX"] = new[] { (KeyCode.LeftArrow, KeyCode.RightArrow), (KeyCode.A, KeyCode.D) },
-			["VerticalY"] = new[] { (KeyCode.DownArrow, KeyCode.UpArrow), (KeyCode.S, KeyCode.W) },
-			["Horizontal"] = new[] { (KeyCode.LeftArrow, KeyCode.RightArrow), (KeyCode.A, KeyCode.D) },
-			["Vertical"] = new[] { (KeyCode.DownArrow, KeyCode.UpArrow), (KeyCode.S, KeyCode.W) },
+			// The arrows move; the letters are the game's actions (S shoots, D strikes).
+			["HorizontalX"] = new[] { (KeyCode.LeftArrow, KeyCode.RightArrow) },
+			["VerticalY"] = new[] { (KeyCode.DownArrow, KeyCode.UpArrow) },
+			["Horizontal"] = new[] { (KeyCode.LeftArrow, KeyCode.RightArrow) },
+			["Vertical"] = new[] { (KeyCode.DownArrow, KeyCode.UpArrow) },
 			["CameraHorizontal"] = new (KeyCode, KeyCode)[0],
 			["CameraVertical"] = new (KeyCode, KeyCode)[0],
 			["CameraHorizontalArrow"] = new[] { (KeyCode.Keypad4, KeyCode.Keypad6) },
@@ -106,6 +107,7 @@ namespace UnityEngine
 			s_keys.Clear(); s_buttons.Clear(); s_axes.Clear(); s_touches.Clear();
 			Array.Clear(s_mouse, 0, 3); EndFrame();
 			mousePosition = Vector3.zero;
+			s_joysticks = new string[0];
 		}
 
 		public static bool GetKey(KeyCode key) => s_keys.Contains(key);
@@ -164,7 +166,10 @@ namespace UnityEngine
 		public static bool anyKey => s_keys.Count > 0 || s_buttons.Values.Any(b => b) || s_mouse.Any(b => b);
 		public static bool anyKeyDown => s_keysDown.Count > 0 || s_buttonsDown.Count > 0 || s_mouseDown.Any(b => b);
 		public static string inputString => new string(s_keysDown.Select(KeyChar).Where(c => c != '\0').ToArray());
-		public static string[] GetJoystickNames() => new string[0];
+		// The pads plugged in (none unless the start or a test plugs one in).
+		static string[] s_joysticks = new string[0];
+		public static void SetJoystickNames(params string[] names) => s_joysticks = names ?? new string[0];
+		public static string[] GetJoystickNames() => (string[])s_joysticks.Clone();
 		public static Vector3 acceleration => Vector3.zero;
 
 		static char KeyChar(KeyCode k) => k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 || k == KeyCode.Space ? (char)k : k == KeyCode.Return ? '\n' : k == KeyCode.Backspace ? '\b' : '\0';

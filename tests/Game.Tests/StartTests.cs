@@ -1,62 +1,14 @@
 // The first job from the start: sign-up, log-in, sign-in again with the kept token, mobile sign-in; through the start's scenes, commands and the server stand-in.
 using System;
-using System.IO;
 using System.Linq;
-using Host;
 using Renvevo;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Game.Tests
 {
-	public class StartTests : IDisposable
+	public class StartTests : GameTest
 	{
-		readonly GameServer.Server server = new GameServer.Server();
-		readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-		public StartTests()
-		{
-			server.Start(0);
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
-			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", null);
-		}
-
-		public void Dispose()
-		{
-			EngineLoop.Reset();
-			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", null);
-			server.Stop();
-			try { Directory.Delete(data, true); } catch (IOException) { }
-		}
-
-		// Starts the game as the start program does.
-		static void Boot()
-		{
-			EngineLoop.Reset();
-			Scenes.Register();
-			SceneManager.LoadScene("MainScene");
-			Commands.Advance(1f);
-		}
-
-		// Runs device commands; returns what the last one printed.
-		static string Do(params string[] lines)
-		{
-			var output = new StringWriter();
-			foreach (var line in lines) { output.GetStringBuilder().Clear(); Commands.Run(line, output); }
-			return output.ToString();
-		}
-
-		static void Form(string button, string email, string password, string name = null)
-		{
-			Do("click GUI/MenuConnection/" + button, "type GUI/MenuConnection/Form/Email " + email, "type GUI/MenuConnection/Form/Password " + password);
-			if (name != null) Do("type GUI/MenuConnection/Form/UserName " + name);
-			Do("click GUI/MenuConnection/Form/BtnValidate", "wait 2");
-		}
-
 		[Fact]
 		public void NewPlayerSignsUpLogsInAndIsSignedInAgainAfterARestart()
 		{

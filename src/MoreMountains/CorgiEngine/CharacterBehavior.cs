@@ -111,6 +111,9 @@ namespace MoreMountains.CorgiEngine
             pushing.SetContext(this);
             AddState(pushing);
 
+            ladder.SetContext(this);
+            AddState(ladder);
+
             StopHook(true);
             hasIinitialized = true;
             // This replaces the pivot that Awake set to this transform. The camera pivot is a
@@ -299,6 +302,8 @@ namespace MoreMountains.CorgiEngine
             // The event goes to the state before any permission check, so the current state sees
             // every press, including ones that are then refused.
             _currentState.TriggerEvent(CharacterEvent.JUMP);
+            // The press itself: a wall grip lands on the wall, a fall may still jump.
+            _currentState.TriggerEvent(CharacterEvent.KEY_JUMP);
             // A ceiling blocks a normal jump but not a jump off the hook.
             if (!Permissions.JumpEnabled ||
                 !JumpAuthorized ||
@@ -361,7 +366,7 @@ namespace MoreMountains.CorgiEngine
             Controller.ActivateGravity(true);
             SetCurrentState((int)CharacterState.Jump);
             // Collisions stay off for half a second so the jump clears the hooked object.
-            controller.DisableCollisions(.5f);
+            controller.StartCoroutine(controller.DisableCollisions(.5f));
         }
 
         public virtual void StopJump()

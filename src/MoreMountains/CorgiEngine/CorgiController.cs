@@ -220,11 +220,9 @@ namespace MoreMountains.CorgiEngine
             // we initialize our state class
             State = new CorgiControllerStateV1 ();
             State.Reset ();
-            GravityScale = DefaultParameters.gravityScale;
-            // GravityScale is read from DefaultParameters before this null check, so a null
-            // DefaultParameters fails earlier.
             if (DefaultParameters != null)
             {
+                GravityScale = DefaultParameters.gravityScale;
                 gravity = _gravityActive ? Physics2D.gravity * GravityScale : Vector2.zero; // pour calcul du dot product
             }
             ActivateGravity(gravity.magnitude > 0);

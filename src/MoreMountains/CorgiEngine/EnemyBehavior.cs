@@ -210,9 +210,8 @@ namespace MoreMountains.CorgiEngine
 				return;
 			}
 
-			// This condition is always true, so JustBeforeDie always runs 0.1 s in, even when the
-			// delay is shorter.
-			if (destroyDelayAfterDeath > destroyDelayAfterDeath - 0.1f)
+			// JustBeforeDie runs 0.1 s in, when the death lasts longer than that.
+			if (destroyDelayAfterDeath > 0.1f)
 			{
 				Invoke(nameof(JustBeforeDie), 0.1f);
 

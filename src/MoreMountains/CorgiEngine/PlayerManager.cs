@@ -167,6 +167,13 @@ namespace MoreMountains.CorgiEngine
 			}
 			player.RespawnAt(spawn);
 			player.OnRespawn();
+			// The camera's pivot and the play camera jump to the player, who would otherwise be held at the edge of the old view.
+			player.pivotPoint.position = player.transform.position;
+			CameraController camera = FindObjectOfType<CameraController>();
+			if (camera != null && camera.isActiveAndEnabled)
+			{
+				camera.Initialize(false, 0f, null);
+			}
 
 			// The listeners between the spawn point and the next checkpoint are told.
 			float from = currentCheckpoint != null ? spawn.position.x : float.NegativeInfinity;

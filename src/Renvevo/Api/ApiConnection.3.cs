@@ -688,8 +688,8 @@ namespace Renvevo.Api
                 public static object Convert(List<Data> dataList)
                 {
                     // Index 0 of substanceList is filled with a default Substance, so each loaded
-                    // substance follows it in server order. Every call appends again, so loading
-                    // twice leaves a second placeholder and a second copy of every substance.
+                    // substance follows it in server order. Each load replaces the list.
+                    Assets.Materials.physics.Substance.substanceList.Clear();
                     Assets.Materials.physics.Substance.substanceList.Add(new Assets.Materials.physics.Substance());
                     for (int i = 0; i < dataList.Count; i++)
                     {
@@ -820,13 +820,15 @@ namespace Renvevo.Api
                     achievementArray[i] = Achievement.Data.Convert(achievements[i]);
                     if (achievementArray[i].level != null)
                     {
-                        for (var j = 0; j < achievementArray[i].level.Length; j++)
+                        // Each server level gives the reward of the array slot of its number.
+                        for (var k = 0; k < achievements[i].levels.Count; k++)
                         {
+                            int j = achievements[i].levels[k].level - 1;
                             // A level whose chest id matches no loaded chest keeps whatever reward
                             // Convert gave it.
-                            if (ChestReferenceDataList.Exists(x => x.idInfoChest == achievements[i].levels[j].api_InfoChest_idInfoChest))
+                            if (ChestReferenceDataList.Exists(x => x.idInfoChest == achievements[i].levels[k].api_InfoChest_idInfoChest))
                             {
-                                ChestReference.Data chestReference = ChestReferenceDataList.Find(x => x.idInfoChest == achievements[i].levels[j].api_InfoChest_idInfoChest);
+                                ChestReference.Data chestReference = ChestReferenceDataList.Find(x => x.idInfoChest == achievements[i].levels[k].api_InfoChest_idInfoChest);
                                 // Each level gets one currency only, the larger of the chest's two
                                 // amounts; on a tie hard currency wins. For example soft 500 and
                                 // hard 5 gives a 500 soft reward, while soft 10 and hard 10 gives

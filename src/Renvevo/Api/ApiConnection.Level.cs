@@ -872,8 +872,7 @@ namespace Renvevo.Api
 					{
 						if (responseObj.Exception == null)
 						{
-							// The result text is only built up locally and never passed back to
-							// the callback.
+							// The result text is only built up locally; the callback gets the key.
 							result += string.Format(
 								"\nobject {0} posted to bucket {1}",
 								responseObj.Request.Key,
@@ -884,6 +883,8 @@ namespace Renvevo.Api
 						{
 							result += "Exception while posting the result object";
 						}
+						if (callback != null)
+							callback(responseObj.Exception == null ? responseObj.Request.Key : null, -1);
 					});
 			}
 		}

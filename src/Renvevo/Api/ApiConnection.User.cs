@@ -120,12 +120,10 @@ namespace Renvevo.Api
 
             static void CallbackSetABTesting(HTTPResponse response, Callback callback, int errorCode = (-1))
             {
-                // On success the callback is never invoked, so a caller waiting on it only hears
-                // back when the request fails.
                 if (response == null)
                     callback(null, -1);
                 else
-                    Debug.Log("Set ABTesting number");
+                    callback(true, -1);
             }
 
 
@@ -179,11 +177,9 @@ namespace Renvevo.Api
 
             static void CallbackTutorial(HTTPResponse response, Callback callback, int errorCode = (-1))
             {
-                // Unlike the other handlers, a null response returns without calling back, so the
-                // caller is never told the request failed.
                 if (response == null)
                 {
-                    return;
+                    callback(null, -1);
                 }
                 else
                 {

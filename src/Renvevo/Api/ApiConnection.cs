@@ -240,11 +240,9 @@ namespace Renvevo.Api
             Level.DownloadImage(url, image, thumbnail, callback);
         }
 
-        /// <summary>
-        /// This method sends no request and never calls the callback.
-        /// </summary>
         public static void LevelUploadImage(string fileName, string newName, string repositoryName, Callback callback = null)
         {
+            Level.UploadImage(fileName, newName, repositoryName, callback);
 		}
 
 		// MISSIONS
@@ -880,9 +878,10 @@ namespace Renvevo.Api
 				}
 
 				JsonData json = JsonMapper.ToObject(response.DataAsText);
-				// When the reply has no "ApiInfoChest" key the callback is never invoked, so a
-				// caller waiting on it gets no answer at all, not even null.
-				if (json.Keys.Contains("ApiInfoChest"))
+				// A reply with no "ApiInfoChest" key gives the caller null.
+				if (!json.Keys.Contains("ApiInfoChest"))
+					callback(null, errorCode);
+				else
 				{
 					JsonData jsonAll = json["ApiInfoChest"];
 					List<Data> result = new List<Data>();

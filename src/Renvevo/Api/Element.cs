@@ -80,9 +80,7 @@ namespace Renvevo.Api
 					{"CodeBlock", data.apiElementCode.codeBlock},
 				};
 
-				// No response handler and no caller callback are passed, so the callback argument
-				// is never invoked and the caller gets no completion signal for a code upload.
-				CreateHTTPRequest(body, token, "ApiElementCodes", "patchElementCode", HTTPMethods.Patch, null, null);
+				CreateHTTPRequest(body, token, "ApiElementCodes", "patchElementCode", HTTPMethods.Patch, CallbackDefault, callback);
 			}
 
 			public static void UpdateGround ([NotNull] string token, [NotNull] Data data, [NotNull] Callback callback)
@@ -414,14 +412,12 @@ namespace Renvevo.Api
 					[NotNull]
 					public static Object Load ([NotNull] JsonData json)
 					{
-						// moveSpeed and fireSpeed are read as ints, so any fractional part sent by
-						// the server is not kept in these float fields.
 						return new Object {
 							apiElementIdElement = Tools.getJsonInt (json, "apiElementIdElement"),
 							apiElementApiLevelDataIdLevelData = Tools.getJsonInt (json, "apiElementApiLevelDataIdLevelData"),
 							gravity = Tools.getJsonInt (json, "gravity"),
-							moveSpeed = Tools.getJsonInt (json, "moveSpeed"),
-							fireSpeed = Tools.getJsonInt (json, "fireSpeed"),
+							moveSpeed = Tools.getJsonFloat (json, "moveSpeed"),
+							fireSpeed = Tools.getJsonFloat (json, "fireSpeed"),
 							apiPrefabObjectIdPrefabObject = Tools.getJsonInt (json, "apiPrefabObjectIdPrefabObject"),
 							rotationY = Tools.getJsonFloat (json, "rotationY"),
 							rotationZ = Tools.getJsonFloat (json, "rotationZ"),

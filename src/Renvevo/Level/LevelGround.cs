@@ -1157,8 +1157,8 @@ namespace Renvevo.Level
 
 				// Offset of the current tile from the start tile, so a corner like (0.5,0.5) on
 				// the tile two to the right becomes (2.5,0.5) in the outline.
-				var posGridVectorZero = new Vector2(GridManager.Grid[runner].x - GridManager.Grid[i].x,
-					GridManager.Grid[runner].y - GridManager.Grid[i].y);
+				var posGridVectorZero = new Vector2((int)GridManager.Grid[runner].x - (int)GridManager.Grid[i].x,
+					(int)GridManager.Grid[runner].y - (int)GridManager.Grid[i].y);
 
 				tmpPoints = GridManager.Grid[runner].GroundObject[ghost].Points;
 				if (tmpPoints.Count == 4)

@@ -523,14 +523,13 @@ namespace Renvevo.Level
                     currentText += currentChar;
                     textToDisplay = textToDisplay.Remove(0, 1);
 
-                    // Rich-text tags are copied whole so no half tag is ever shown. This needs a
-                    // closing '>' later in the text.
+                    // Rich-text tags are copied whole, up to their '>', so no half tag is ever shown.
                     if (currentChar == '<')
                     {
                         int index = textToDisplay.IndexOf('>');
 
-                        currentText += textToDisplay.Substring(0, index - 1);
-                        textToDisplay = textToDisplay.Remove(0, index - 1);
+                        currentText += textToDisplay.Substring(0, index + 1);
+                        textToDisplay = textToDisplay.Remove(0, index + 1);
                     }
                     else if (currentChar == '.')
                     {
@@ -1608,15 +1607,15 @@ namespace Renvevo.Level
 				if (Settings.state == Settings.State.God)
 					gTCur.levelEntities[layer].wasPlacedByLD = true;
 
-				// Ids 0 and 1 are kept at fixed indices 0 and 1 of their layer list; other code
-				// relies on those slots, e.g. LevelObjectCur[0].Instances[0].
+				// The start (1001) and the flag (1002) are kept at fixed indices 0 and 1 of their
+				// layer list, as Load keeps them; other code relies on those slots.
 				if (val_addToData)
 				{
-                    if (gTCur.levelEntities[layer].levelObject.idBrickParent == 0)
+                    if (gTCur.levelEntities[layer].levelObject.idBrickParent == 1001)
                     {
                         Settings.levelData.objectInstance[layer].Insert(0, gTCur.levelEntities[layer]);
                     }
-                    else if (gTCur.levelEntities[layer].levelObject.idBrickParent == 1)
+                    else if (gTCur.levelEntities[layer].levelObject.idBrickParent == 1002)
                     {
                         Settings.levelData.objectInstance[layer].Insert(1, gTCur.levelEntities[layer]);
                     }
@@ -1733,8 +1732,7 @@ namespace Renvevo.Level
 
                 if (val_addToData)
 				{
-					// Load keeps its own fixed slots 0 and 1, keyed by ids 1001 and 1002, separate
-					// from the ids Create uses.
+					// The start (1001) and the flag (1002) keep the fixed slots 0 and 1.
 					if (val_objectInstance.levelObject.idBrickParent == 1001)
 						Settings.levelData.objectInstance[layer].Insert(0, gTCur.levelEntities[layer]);
 					else if (val_objectInstance.levelObject.idBrickParent == 1002)

@@ -202,7 +202,7 @@ namespace Renvevo.Level
                 // array element is added in order.
                 if (strValue.AsArray == null)
                 {
-                    tagList.Add((BlockTag)Enum.Parse(typeof(BlockTag), strValue.AsObject, true));
+                    tagList.Add((BlockTag)Enum.Parse(typeof(BlockTag), strValue.Value, true));
                 }
                 else
                 {

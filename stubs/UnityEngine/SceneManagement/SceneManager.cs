@@ -26,6 +26,7 @@ namespace UnityEngine.SceneManagement
 		{
 			s_registered.Clear(); s_loaded.Clear(); s_pending.Clear();
 			s_active = s_building = s_dontDestroy = null; s_loading = false; s_loadTime = 0;
+			SceneManager.ResetEvents();
 		}
 		internal static void Register(string name, Action build)
 		{
@@ -148,6 +149,8 @@ namespace UnityEngine.SceneManagement
 		internal static void RaiseLoaded(Scene s, LoadSceneMode m) => sceneLoaded?.Invoke(s, m);
 		internal static void RaiseUnloaded(Scene s) => sceneUnloaded?.Invoke(s);
 		internal static void RaiseActiveChanged(Scene a, Scene b) => activeSceneChanged?.Invoke(a, b);
+		// A fresh engine has no scene handlers.
+		internal static void ResetEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
 
 		public static int sceneCount => SceneData.s_loaded.Count;
 		public static int sceneCountInBuildSettings => SceneData.s_registered.Count;

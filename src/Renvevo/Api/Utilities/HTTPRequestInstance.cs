@@ -41,7 +41,8 @@ namespace Renvevo.Api.Utilities
             this.uri = uri;
             this.data = data;
             this.callback = callback;
-            this.callbackObject = callbackObject;
+            // A caller without a callback still has its reply parsed.
+            this.callbackObject = callbackObject ?? delegate { };
             this.method = method;
 
             HTTPManager.Setup();
@@ -49,8 +50,7 @@ namespace Renvevo.Api.Utilities
         }
 
         /// <summary>
-        /// GET overload with no callbackObject. The response callback is then skipped and a warning
-        /// is logged instead.
+        /// GET overload with no callbackObject: the reply is parsed, with no caller to tell.
         /// </summary>
         public HTTPRequestInstance(Uri uri, Dictionary<string, string> data, Callback callback)
         {
@@ -58,6 +58,7 @@ namespace Renvevo.Api.Utilities
             this.uri = uri;
             this.data = data;
             this.callback = callback;
+            this.callbackObject = delegate { };
             this.method = HTTPMethods.Get;
 
             HTTPManager.Setup();
@@ -82,16 +83,12 @@ namespace Renvevo.Api.Utilities
         }
 
         /// <summary>
-        /// Shared across all instances. While it is true, every send, including resends, is dropped
-        /// silently and no callback fires.
+        /// Shared across all instances. While it is true, no second unreachable-server popup opens.
         /// </summary>
         public static bool unreachableServerPopupIsShown = false;
 
         private void RequestSend(OnRequestFinishedDelegate callback)
         {
-            if (unreachableServerPopupIsShown)
-                return;
-
             bool handlePoco = false;
 
             HTTPRequest request = new HTTPRequest(this.uri, this.method, callback);
@@ -125,25 +122,19 @@ namespace Renvevo.Api.Utilities
                 ServerDebug.Instance.Print("[" + response.StatusCode + "]Response = " + response.DataAsText, ServerDebug.LogType.LOG);
 
                 HTTPResponse responcePoco = null;
-                // Status codes up to 398 are handed on as success. Codes 399 and 499 fall into the
-                // else branch, which treats them like server errors.
-                if (response.StatusCode < 399)
+                // Status codes below 400 are handed on as success, 4xx are refused requests and
+                // the rest server errors.
+                if (response.StatusCode < 400)
                 {
                     responcePoco = response;
                 }
-                else if(response.StatusCode >= 400 && response.StatusCode < 499)
+                else if(response.StatusCode >= 400 && response.StatusCode < 500)
                 {
                     responcePoco = null;
                     ToastManager.Instance.ShowToast(LocalizationManager.GetTermTranslation("ServerError"));
                     sendErrorAnalytics(request, response);
                     switch (response.StatusCode)
                     {
-                        // A 400 response also clears the stored token.
-                        case 400:
-
-                            InvalidateToken();
-                            ServerDebug.Instance.Print("Unauthorized error", ServerDebug.LogType.LOG);
-                            break;
                         case 401: //unauthorized error
                             
                             // The unreachable-server popup opens only when a token was actually
@@ -187,12 +178,7 @@ namespace Renvevo.Api.Utilities
                     }
                 }
 
-                // The callback runs only when callbackObject is set, so the GET overload never
-                // hears about a response.
-                if (callbackObject != null)
-                    callback(responcePoco, callbackObject, response.StatusCode);
-                else
-                    Debug.LogWarning("callbackObject == null");
+                callback(responcePoco, callbackObject, response.StatusCode);
 
                 if (awaitingInstances.Contains(this))
                 {
@@ -215,6 +201,8 @@ namespace Renvevo.Api.Utilities
                     if (Debug.isDebugBuild)
                         ServerDebug.Instance.Print("Abort Connection", ServerDebug.LogType.LOG);
                     ShowUnreachableServerPopup();
+                    if (awaitingInstances.Remove(this) && awaitingInstances.Count == 0)
+                        SaveLoader.Instance.ToggleInProgressFeedback(false);
                     callback(null, callbackObject, -1);
                 }
                 else
@@ -263,11 +251,13 @@ namespace Renvevo.Api.Utilities
         }
 
         /// <summary>
-        /// serverCode is not used; only tryReconnect reaches the popup.
+        /// serverCode is not used; only tryReconnect reaches the popup. A popup already shown is not
+        /// opened again.
         /// </summary>
         private void ShowUnreachableServerPopup(int serverCode = -1, bool tryReconnect = true)
         {
-            PopupManager.instance.OpenServerUnrechablePopup(tryReconnect);
+            if (!unreachableServerPopupIsShown)
+                PopupManager.instance.OpenServerUnrechablePopup(tryReconnect);
         }
 
         public delegate void Callback(HTTPResponse response, ApiConnection.Callback callbackObject, int errorCode = -1);

@@ -1,0 +1,145 @@
+// Scene parts of the shop and money jobs: the shop (chest and gem categories), its chest popups and the HUD's shop button.
+using Renvevo;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		static partial void Shop(string where)
+		{
+			if (where == "prefabs")
+			{
+				// One line of an opened chest's gains: an element or a customization.
+				var gain = Add<PrefabGain>("ShopGain");
+				gain.NbGainText = Label("ShopGain/Count", ""); gain.asset = Add<Image>("ShopGain/Image"); gain.objectName = Label("ShopGain/Name", "");
+				gain.particles = Obj("ShopGain/Particles");
+				Resources.Register("Host/Shop/Gain", gain.gameObject);
+				var custom = Add<PrefabCustomizationGain>("ShopCustomGain");
+				custom.asset = Add<Image>("ShopCustomGain/Image"); custom.objectName = Label("ShopCustomGain/Name", ""); custom.particles = Obj("ShopCustomGain/Particles");
+				Resources.Register("Host/Shop/CustomGain", custom.gameObject);
+				// A coin of the sharing box's reward, in the HUD's canvas.
+				Resources.Register("Host/Shop/Coin", Obj("ShopCoin", typeof(Image), typeof(CurrencyFloatingComponent)));
+				return;
+			}
+			if (where != "MainScene") return;
+			const string S = "StaticAcrossScenes/Shop/";
+			var shop = Obj("StaticAcrossScenes/Shop").GetComponent<ShopManager>();
+			var cs = Obj("StaticAcrossScenes/ControllerSystem").GetComponent<ControllerSystem>();
+			UnityEngine.Events.UnityAction back = cs.QuitShop;
+			Obj("StaticAcrossScenes", typeof(PopUpCameraManager));
+			var hudShop = Obj("GUI/BtnShop", typeof(BtnShop)).GetComponent<BtnShop>();
+			hudShop.GetComponent<Button>().onClick.AddListener(() => hudShop.OpenShop((int)ShopManager.eCategoryShop.ID_CHESTCATEGORY));
+
+			// The shop: category tabs, the chest offers (soft and hard chest) and the gem bundles.
+			Panel(S + "Shop", false);
+			const string P = S + "Shop/Panel/";
+			cs.objShop = shop.shop;
+			cs.btnShopA = Btn(P + "Tabs/Chests", "Chests", () => shop.ChangeCategory(1)).gameObject;
+			cs.btnShopB = Btn(P + "Tabs/Adventure", "Adventure", () => shop.ChangeCategory(2)).gameObject;
+			cs.btnShopC = Btn(P + "Tabs/Gems", "Gems", () => shop.ChangeCategory(3)).gameObject;
+			cs.btnShopClose = Btn(P + "BtnClose", "Close", shop.CloseShop).gameObject;
+			shop.Categories = new ShopManager.ShopCategories { Chest = Obj(P + "Chests"), ChestIcone = cs.btnShopA, Adventure = Obj(P + "Adventure"),
+				AdventureIcone = cs.btnShopB, Gems = Obj(P + "Gems"), GemsIcone = cs.btnShopC };
+			Btn(P + "Chests/Soft/BtnOpen", "Open", () => shop.chestPopup.OpenPopup(false));
+			Btn(P + "Chests/Hard/BtnOpen", "Open", () => shop.chestPopup.OpenPopup(true));
+			shop.Content = new ShopManager.ShopContent {
+				TextChestSoft = Label(P + "Chests/Soft/Name", "LABEL_GET_CHEST_SOFT"), TextChestHard = Label(P + "Chests/Hard/Name", "LABEL_GET_CHEST_HARD"),
+				TextCostSoftChest = Label(P + "Chests/Soft/Cost", ""), TextCostHardChest = Label(P + "Chests/Hard/Cost", ""),
+				TextGainSoftChest = Label(P + "Chests/Soft/Gain", ""), TextGainHardChest = Label(P + "Chests/Hard/Gain", "") };
+			// Six gem bundles: the child index i shows the server's bundle i and buys bundle i + 1 (the store's numbering).
+			for (int i = 0; i < 6; i++)
+			{
+				string b = P + "Gems/Bundle" + (i + 1) + "/Background/";
+				int id = i + 1;
+				Btn(b + "Button", "", () => shop.BuyHard(id));
+				Label(b + "HardGainGroup/HardCurrencyGain", "");
+				Label(b + "HardGainGroup/Bonus/HardCurrencyGainTextWhite", "");
+				Label(b + "HardGainGroup/Bonus/HardCurrencyGainTextBonus", "");
+			}
+			Label(P + "Gems/Title", "LABEL_DIAMONDS");
+			Off(shop.shop);
+
+			// The chest popup (price and buy button), what an opened chest gave, and the two popups for too little money.
+			var chest = shop.chestPopup;
+			Panel(S + "Chest");
+			chest.NameChest = Label(S + "Chest/Panel/Name", "");
+			chest.currencyImage = Add<Image>(S + "Chest/Panel/Currency");
+			chest.costText = Label(S + "Chest/Panel/Cost", "");
+			chest.ChestImage = Obj(S + "Chest/Panel/ChestImage");
+			chest.btnBuy = Btn(S + "Chest/Panel/BtnBuy", "Buy", null);
+			Btn(S + "Chest/Panel/BtnClose", "Close", back);
+			cs.objShopChest = chest.gameObject;
+
+			var gained = shop.chestPopupGain;
+			Panel(S + "ChestGain");
+			gained.title = Label(S + "ChestGain/Panel/Title", "");
+			Btn(S + "ChestGain/Panel/BtnClose", "OK", back);
+			gained.content = Obj(S + "ChestGain/Panel/Scroll/Content").transform;
+			gained.prefabGain = Resources.Load<GameObject>("Host/Shop/Gain").GetComponent<PrefabGain>();
+			gained.prefabCustomizationGain = Resources.Load<GameObject>("Host/Shop/CustomGain").GetComponent<PrefabCustomizationGain>();
+			gained.rarityColors = new[] { Color.white, Color.blue, Color.magenta, Color.yellow };
+			cs.objShopChestGain = gained.gameObject;
+
+			var complement = shop.complementWithHardPopup;
+			Panel(S + "ComplementWithHard");
+			Label(S + "ComplementWithHard/Panel/Text", "LABEL_NOT_ENOUGH_GOLD_PAY_WITH_GEMS");
+			complement.hardCurrencyCost = Label(S + "ComplementWithHard/Panel/Cost", "");
+			complement.btnBuy = Btn(S + "ComplementWithHard/Panel/BtnBuy", "Pay with gems", null);
+			Btn(S + "ComplementWithHard/Panel/BtnClose", "Close", back);
+			cs.objShopChestComplement = complement.gameObject;
+
+			var goToHard = shop.goToHardPopup;
+			Panel(S + "GoToHard");
+			Label(S + "GoToHard/Panel/Text", "LABEL_NOT_ENOUGH_GEMS");
+			Btn(S + "GoToHard/Panel/BtnGems", "Get gems", goToHard.GoToGems);
+			Btn(S + "GoToHard/Panel/BtnClose", "Close", back);
+			cs.objShopChestGoHard = goToHard.gameObject;
+
+			// A level slot with too little gold: pay the rest in gems, or go to the gems (the create island's BuySlot gets this popup, the only one).
+			const string H = "IlesCreate/BuySlotWithHard/";
+			var slot = Add<BuySlotWithHardCurrency>("IlesCreate/BuySlotWithHard");
+			var slotPopup = Obj("IlesCreate/BuySlotWithHard", typeof(Canvas), typeof(GraphicRaycaster)).AddComponent<OpenAndClosePopupManager>();
+			slot.manager = slotPopup;
+			slotPopup.background = Obj(H + "BG", typeof(Image), typeof(CanvasGroup));
+			slotPopup.panel = Obj(H + "Panel");
+			slot.expandable = (RectTransform)slotPopup.panel.transform;
+			Label(H + "Panel/Text", "LABEL_NOT_ENOUGH_GOLD_PAY_WITH_GEMS");
+			slot.completePurchaseButton = Btn(H + "Panel/BtnComplete", "", slot.ClickCompletePurchaseWithHardCurrency);
+			slot.completePurchaseButtonImage = slot.completePurchaseButton.GetComponent<Image>();
+			slot.completePurchaseButtonText = Add<Text>(H + "Panel/BtnComplete/Text");
+			slot.completePurchaseButtonCurrencyImage = Add<Image>(H + "Panel/BtnComplete/Gem");
+			slot.goToShopButton = Btn(H + "Panel/BtnShop", "Get gems", slot.GoToShop);
+			Btn(H + "Panel/BtnClose", "Close", slot.ClosePopup);
+			Off(slot.gameObject);
+
+			// The coins and gems a published level has earned float over its slot until collected; they fly to these points by the HUD.
+			var create = Add<CreateMenuManager>("IlesCreate");
+			create.nbMaxCoins = 10; create.nbMaxDiamonds = 5;
+			create.coinTarget = Obj("IlesCreate/CoinTarget"); create.coinTarget.transform.position = new Vector3(-6f, 8f, 0f);
+			create.diamondTarget = Obj("IlesCreate/GemTarget"); create.diamondTarget.transform.position = new Vector3(-3f, 8f, 0f);
+
+			// The sharing box: the reward for players who played the levels this player shared, collected with a click.
+			var box = Obj("GUI/SharingBox").GetComponent<SharingBoxManagement>();
+			box.image = Btn("GUI/SharingBox", "Sharing box", box.collectReward).GetComponent<Image>();
+			box.fx = Off(Obj("GUI/SharingBox/Fx", typeof(ParticleSystem)));
+			box.panelHelp = Off(Label("GUI/SharingBox/Help", "LABEL_SHARING_BOX_HELP").gameObject);
+			box.softCurrencyPrefab = Resources.Load<GameObject>("Host/Shop/Coin");
+			box.coinTarget = Obj("GUI/Hud/Coins");
+
+			// Promo codes, from the shop; ads (a video every few games or deaths; none is shown here).
+			var promo = Add<PromoCode>(S + "Shop/Panel/BtnPromoCode");
+			promo.PromoCodeBtn = Btn(S + "Shop/Panel/BtnPromoCode", "Promo code", promo.openPromoCodePopup).gameObject;
+			Set(Add<AdsManager>("StaticAcrossScenes/AdsManager"), "activated", true);
+		}
+
+		// A popup PopUpCameraManager opens and closes: a fading background and a scaled panel; the popups the controller goes back from also carry a GenericPopup.
+		static void Panel(string path, bool popup = true)
+		{
+			Obj(path + "/BG", typeof(Image), typeof(CanvasGroup));
+			Obj(path + "/Panel");
+			if (popup) EngineLoop.LeaveNull(Add<GenericPopup>(path), "close");
+		}
+	}
+}

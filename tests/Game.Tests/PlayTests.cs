@@ -1,0 +1,136 @@
+// The level scene: a published level played from the menu to the flag and graded; an enemy shot, coins, a death in a pit
+// and the respawn at the checkpoint, pause; a level deleted, the editor opened on a new one, its play test and back.
+using System;
+using System.Linq;
+using Host;
+using MoreMountains.CorgiEngine;
+using Renvevo.Level;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PlayTests : GameTest
+	{
+		GameServer.Level ForestRun => server.Store.Levels.Single(l => l.Name == "Forest Run");
+		static CharacterBehavior Player => GameManager.Player;
+		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
+
+		// From the community list: the level's card, its info, Play.
+		static void PlayFromTheMenu(string level)
+		{
+			Do("click GUI/MainMenu/Panel/BtnPlay", "wait 2");
+			DeviceEvents.Click(UnityEngine.Object.FindObjectsOfType<PlayMenuThumbnail>().First(c => c.levelName.text == level).gameObject);
+			Do("wait 1", "click GUI/MenuJeu/Background/LevelInfo/playBtn", "wait 3");
+		}
+
+		// Runs right, holding the arrow, until the player passes x (holding Space from half a tile before each given place to 2.5 past it).
+		static void RunTo(float x, params float[] jumps)
+		{
+			Input.SetKey(KeyCode.RightArrow, true);
+			for (int i = 0; i < 1200 && Player.transform.position.x < x; i++)
+			{
+				bool jump = jumps.Any(j => Player.transform.position.x > j - 0.5f && Player.transform.position.x < j + 2.5f);
+				Input.SetKey(KeyCode.Space, jump);
+				Do("wait 0.016");
+			}
+			Input.SetKey(KeyCode.Space, false);
+			Input.SetKey(KeyCode.RightArrow, false);
+		}
+
+		[Fact]
+		public void PublishedLevelIsPlayedToTheFlagThenGraded()
+		{
+			SignIn("designer@example.com", "designer");
+			var designer = server.Store.Users.Single(u => u.Username == "designer");
+			int soft = designer.Soft;
+			PlayFromTheMenu("Forest Run");
+			Assert.Equal(LevelManager.LevelState.Play, LevelManager.State);
+			Do("wait 1");
+			// The player fell from the start onto the ground: its top is y = 2, the body 1.4 high.
+			Assert.Equal(2.7f, Player.transform.position.y, 1);
+			Assert.Equal(3, Player.CurrentHealth);
+
+			// Over the hedge blob (x 15) and the pit (x 33-36), to the flag (x 46).
+			RunTo(45.5f, 12.5f, 32.7f);
+			Do("wait 4");
+			Assert.Equal(1, ForestRun.Successes);
+			Assert.Equal(soft + 20, designer.Soft);
+			var screen = Do("screen");
+			Assert.Contains("Play/GradePanel/Title  \"Level completed!\"", screen);
+			Assert.Contains("Play/GradePanel/Panel/Buttons/BtnSend  [button] \"Send\"", screen);
+
+			Do("click Play/GradePanel/Panel/Stars/Star4", "wait 1", "click Play/GradePanel/Panel/Buttons/BtnSend", "wait 3");
+			Assert.Equal(4, ForestRun.Grades[designer.Id]);
+			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void PlayerShootsAnEnemyTakesCoinsDiesInThePitRespawnsAtTheCheckpointAndPausesToTheMenu()
+		{
+			SignIn("designer@example.com", "designer");
+			var designer = server.Store.Users.Single(u => u.Username == "designer");
+			PlayFromTheMenu("Forest Run");
+			Do("wait 1");
+			// S shoots (the shot leaves the gun at the animation's event): the hedge blob at x 15 falls after 10 hits.
+			var blob = UnityEngine.Object.FindObjectOfType<HedgeBlobBehavior>();
+			Do("key RightArrow 0.5");
+			for (int i = 0; i < 20 && blob.gameObject.activeSelf; i++) Do("key S 0.05", "wait 0.4");
+			Assert.False(blob.gameObject.activeSelf);
+			Assert.Equal(1, designer.Stats["enemiesKilled"]);
+			// The two coins over x 10-11 are taken on a jump, the checkpoint at x 24 is passed, then the player drops into the pit.
+			RunTo(30f, 9.5f);
+			Assert.Equal("2", ProfilManagement.instance.score.text);
+			Assert.Equal(2, designer.Stats["collectiblesCollected"]);
+			RunTo(33.5f);
+			Do("wait 3");
+			Assert.Equal(1, ForestRun.Deaths);
+			Assert.Equal(24f, Player.transform.position.x, 1);
+			Assert.True(Player.IsGrounded());
+			Assert.Equal(3, Player.CurrentHealth);
+
+			Do("click Play/BtnPause");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Contains("Play/PopupPause/BtnResume  [button] \"Resume\"", Do("screen"));
+			Do("click Play/PopupPause/BtnRestart", "wait 1");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(3.5f, Player.transform.position.x, 1);
+			Do("click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 3");
+			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void LevelIsDeletedAndTheEditorOpensOnANewOneWhosePlayTestGoesBackToEditing()
+		{
+			Boot();
+			Do("click GUI/PanelStart/BtnStart", "wait 1");
+			Form("BtnSignUp", "zoe@example.com", "zoe-secret", "zoe");
+			var zoe = server.Store.Users.Single(u => u.Username == "zoe");
+			// The first slot holds the starter level: it is deleted, then a new level is made in its place.
+			Do("wait 1", "click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot1", "wait 1");
+			Do("click IlesCreate/Bubble/Bulle/Panel/Created/BtnDelete", "wait 1", "click StaticAcrossScenes/PopupManager/popupDeleteLevel/BtnYes", "wait 2");
+			Assert.DoesNotContain(server.Store.Levels, l => l.Owner == zoe.Id);
+			Do("click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Empty/BtnNew", "wait 4");
+			var level = server.Store.Levels.Single(l => l.Owner == zoe.Id && l.MapIndex == 1);
+			// The start, the flag and the starter ground (as tiles, or as outlines once the terrain is traced).
+			var types = level.Elements.Select(e => e.Type).ToList();
+			Assert.Equal(1, types.Count(t => t == 1001));
+			Assert.Equal(1, types.Count(t => t == 1002));
+			Assert.True(types.Contains(2001) || level.Grounds.Count > 0);
+			Assert.Equal(LevelManager.LevelState.Edit, LevelManager.State);
+			Assert.Contains("Edit/Canvas/UI/BtnPlayTest  [button] \"Play\"", Do("screen"));
+
+			Do("click Edit/Canvas/UI/BtnPlayTest", "wait 1");
+			Assert.Equal(LevelManager.LevelState.PlayTest, LevelManager.State);
+			Assert.True(Player.IsGrounded());
+			Do("key RightArrow 1");
+			Assert.True(Player.transform.position.x > 8f);
+			Do("click Play/BtnGoToEdit", "wait 1");
+			Assert.Equal(LevelManager.LevelState.Edit, LevelManager.State);
+			Assert.True(Player == null);
+			Assert.True(Shown("Edit/Canvas/UI/BtnPlayTest"));
+		}
+	}
+}
