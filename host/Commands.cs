@@ -16,7 +16,7 @@ namespace Host
 	{
 		// Game time each action command runs so its effects show.
 		const float Settle = 0.1f;
-		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 | key NAME [SECONDS] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
+		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 [HOLD] | drag PATH PATH | select PATH INDEX | key NAME [SECONDS] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
 
 		// Runs one command line; false once the line is quit (or the game asked to quit).
 		public static bool Run(string line, TextWriter output)
@@ -39,7 +39,9 @@ namespace Host
 						if (!DeviceEvents.Type(field, Rest(line, 2))) output.WriteLine("no input field to type in at " + words[1]);
 						Advance(Settle); break;
 					case "touch": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 1), F(words, 2))); break;
-					case "drag": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 3), F(words, 4))); break;
+					case "drag" when words.Length == 3: DeviceEvents.Drag(Need(words, 1, false), Need(words, 2, false)); Advance(Settle); break; // from one object to another
+					case "select": if (!DeviceEvents.SelectDropdown(Need(words, 1, false), (int)F(words, 2))) output.WriteLine("no option " + words[2] + " at " + words[1]); Advance(Settle); break;
+					case "drag": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 3), F(words, 4)), words.Length > 5 ? F(words, 5) : 0f); break; // the last: seconds held before moving
 					case "key": Key(words[1], words.Length > 2 ? F(words, 2) : 0f); break;
 					case "call": Call(Need(words, 1, true), words.Length > 2 ? words[2] : "", words.Skip(3).ToArray(), output); Advance(Settle); break;
 					default: output.WriteLine(Usage); break;
@@ -98,8 +100,9 @@ namespace Host
 			return found.FirstOrDefault(g => inactive || g.activeInHierarchy) ?? (inactive ? null : found.FirstOrDefault());
 		}
 
-		// A tap or a drag: the finger (and the left mouse button) goes down, moves, and lifts; the UI under it gets the pointer events.
-		static void Touch(Vector2 from, Vector2 to)
+		// A tap or a drag (held still for the given time first): the finger (and the left mouse button) goes down, moves, and lifts;
+		// the UI under it gets the pointer events.
+		static void Touch(Vector2 from, Vector2 to, float hold = 0f)
 		{
 			Input.SetTouch(0, from, TouchPhase.Began);
 			Input.SetMouse(from, 0, true);
@@ -107,6 +110,7 @@ namespace Host
 			else
 			{
 				EngineLoop.Step();
+				if (hold > 0f) { Input.SetTouch(0, from, TouchPhase.Stationary); Advance(hold); }
 				Input.SetTouch(0, to, TouchPhase.Moved);
 				DeviceEvents.DragAt(from, to);
 			}
@@ -173,6 +177,7 @@ namespace Host
 			else if (go.GetComponent<Button>() is Button b && b.enabled) line = "[button]" + Label(go);
 			else if (toggle != null && toggle.enabled) line = "[toggle " + (toggle.isOn ? "on" : "off") + "]" + Label(go);
 			else if (text != null && text.enabled && text.text != "" && go.GetComponentInParent<Selectable>() == null) line = "\"" + text.text + "\"";
+			else if (go.GetComponent<TextMesh>() is TextMesh mesh && mesh.text != "") line = "\"" + mesh.text + "\"";
 			if (line != null) { var at = DeviceEvents.ScreenPoint(go); output.WriteLine(path + "  " + line + "  @" + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y)); }
 			for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, path, output);
 		}

@@ -152,6 +152,8 @@ namespace Host
 			pause.optionBtn = Btn("Play/PopupPause/BtnOptions", "Options", null);
 			pause.reportBtn = Btn("Play/PopupPause/BtnReport", "Report", null);
 
+			// The level manager starts before the editor's manager (which shows the categories of objects a mission allows).
+			Obj("Managers/LevelManager", typeof(LevelManager));
 			// The editor: its manager (awake before the LevelEditor), the palette, the code inspector and zones, the end-of-test panels.
 			var rootEdit = Obj("Edit");
 			Obj("Edit/Canvas", typeof(Canvas), typeof(GraphicRaycaster));
@@ -162,10 +164,6 @@ namespace Host
 			edit.publishFeedBack = Obj("Edit/Canvas/UI/PublishFeedBack", typeof(Image));
 			Label("Edit/Canvas/UI/PublishFeedBack/Text", "");
 			edit.inspectorPanel = Off(Obj("Edit/Canvas/UI/Inspector", typeof(Image)));
-			edit.insp_codeField = Field("Edit/Canvas/UI/Inspector/Code", "");
-			edit.health = Field("Edit/Canvas/UI/Inspector/Values/Health", "");
-			edit.btnForward = Btn("Edit/Canvas/UI/Inspector/Values/BtnForward", ">", null);
-			edit.btnBackward = Btn("Edit/Canvas/UI/Inspector/Values/BtnBackward", "<", null);
 			edit.prefabParticleCreation = Resources.Load<GameObject>("Host/Dust");
 			// The palette: a thumbnail panel (its first child scrolls) with one content per category, opened by the category buttons.
 			edit.PanelThumbnail = Obj("Edit/Canvas/UI/PanelThumbnail", typeof(Image));
@@ -192,8 +190,8 @@ namespace Host
 			var editor = Add<LevelEditor>("Edit/LevelEditor");
 			editor.cameraEdit = camera.GetComponent<CameraBehaviour>();
 			editor.buildElement = Resources.Load<GameObject>("Host/Thumbnail");
-			editor.zoneCodeBlock = Obj("Edit/Canvas/UI/ZoneCodeBlock/Content", typeof(RectTransform)).transform.parent;
-			editor.zoneCodeBlockLocked = Obj("Edit/Canvas/UI/ZoneCodeBlockLocked/Content", typeof(RectTransform)).transform.parent;
+			editor.zoneCodeBlock = Obj("Edit/Canvas/UI/Inspector/ZoneCodeBlock/Content", typeof(RectTransform)).transform.parent;
+			editor.zoneCodeBlockLocked = Obj("Edit/Canvas/UI/Inspector/ZoneCodeBlockLocked/Content", typeof(RectTransform)).transform.parent;
 			edit.zoneCodeBlock = editor.zoneCodeBlock.gameObject;
 			edit.zoneLockedCodeBlock = editor.zoneCodeBlockLocked.gameObject;
 
@@ -234,10 +232,6 @@ namespace Host
 			thumb.feedbackSelect = Add<Image>("Thumbnail/Selected");
 			thumb.colors = new[] { Color.white, Color.blue, Color.magenta, Color.yellow };
 			Resources.Register("Host/Thumbnail", thumb.gameObject);
-			// A unit of the code inspector's panel (one per level object that code can name).
-			Obj("Block/V2/Unit", typeof(RectTransform), typeof(Block), typeof(UnitBlockInfo));
-			Obj("Block/V2/Unit/Image", typeof(Image));
-			Resources.Register("Block/V2/Unit", Obj("Block/V2/Unit"));
 			foreach (var fx in new[] { "Build/FeedBacks/RunAwayFeedBack", "Build/FeedBacks/MirrorFeedBack", "Build/FeedBacks/TeleportFeedBack", "Build/FeedBacks/EjectFeedBack",
 				"Build/FeedBacks/PlaySoundFeedBack", "Build/FeedBacks/SeeFeedBack", "Build/Prefab/LOGIC/ShieldRuntime", "Effects/HurtEffect", "Host/Effect" })
 				Resources.Register(fx, new GameObject(fx.Substring(fx.LastIndexOf('/') + 1)));
@@ -280,6 +274,10 @@ namespace Host
 				e.GetComponent<CorgiController>().PlatformMask = LayerMask.GetMask("Platforms", "Impassable", "LevelImpassable", "LevelLimit");
 				e.GetComponent<HedgeBlobBehavior>().bodyTransform = e.transform.GetChild(0);
 				Obj("IA/" + enemy + "/Gfx", typeof(Animator));
+				// Its solid body (the code's ground test and jumps stand on it).
+				var body = Add<BoxCollider2D>("IA/" + enemy + "/Body");
+				body.size = new Vector2(w, h);
+				body.gameObject.layer = e.layer;
 			}
 			Element("DECO/Tree", 2, 3);
 			Element("DECO/CastleTorch", 1, 2);

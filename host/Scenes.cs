@@ -87,7 +87,6 @@ namespace Host
 			Add<MenuManager>("GUI").connectionPanel = Add<MovePanel>("GUI/ChooseGame");
 			Obj("GUI/ChooseGame/BG"); Obj("GUI/ChooseGame/Panel");
 			Off(Obj("GUI/ChooseGame"));
-			gui.godModeInputField = Off(Obj("GUI/GodMode", typeof(InputField))).GetComponent<InputField>();
 
 			// Start screen.
 			gui.panelStart = Obj("GUI/PanelStart");
@@ -136,8 +135,6 @@ namespace Host
 			gui.hardCurrencyContainer = Obj("GUI/Hud/Gems");
 
 			Obj("GUI/SharingBox", typeof(SharingBoxManagement));
-			var tutoEdit = Add<TutoEditManager>("GUI/TutoEdit");
-			EngineLoop.LeaveNull(tutoEdit, "PointLevel");
 			gui.btnShop = Off(Btn("GUI/BtnShop", "Shop", null).gameObject);
 			gui.btnBack = Off(Btn("GUI/BtnBack", "Back", gui.goToMainMenu).gameObject);
 			gui.MenuJeu = Obj("GUI/MenuJeu", typeof(Canvas)).GetComponent<Canvas>();
@@ -211,6 +208,7 @@ namespace Host
 			Obj("StaticAcrossScenes/ServerDebug", typeof(Renvevo.Api.ServerDebug));
 			Obj("StaticAcrossScenes/SaveLoader", typeof(SaveLoader));
 			Obj("StaticAcrossScenes/MobileHelper", typeof(MobileHelper));
+			Obj("StaticAcrossScenes/TutoEdit", typeof(TutoEditManager));
 		}
 
 		// The prefabs the scripts load from Resources.
@@ -248,6 +246,8 @@ namespace Host
 			var camera = Obj("Main Camera", typeof(Camera));
 			camera.tag = "MainCamera";
 			Obj("EventSystem", typeof(EventSystem));
+			// The cursor (screen and world), updated before the scripts that read it.
+			Obj("Managers/Common", typeof(Renvevo.Utilities.Common));
 			Parts("main");
 		}
 	}

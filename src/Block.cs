@@ -126,7 +126,7 @@ public class Block : MonoBehaviour {
                 }
                 else
                 {
-                    VarInt = var.idVariable;
+                    VarInt = var.value;
                 }
                 return VarInt;
             }
@@ -402,7 +402,7 @@ public class Block : MonoBehaviour {
             else if (fName == BlockName.MathAnd)
             {
                 bool varBoolL = SlotBool.GetComponentInChildren<Block>().varBool;
-                bool varBoolR = SlotBoolTwo.GetComponentInChildren<Block>().VarBoolTwo;
+                bool varBoolR = SlotBoolTwo.GetComponentInChildren<Block>().varBoolTwo;
 
                 if (SlotDropDown != null && SlotDropDown.transform.childCount != 0)
                 {
@@ -496,7 +496,7 @@ public class Block : MonoBehaviour {
         {
             if (SlotDropDownTwo != null)
             {
-                Dropdown d = GetComponentInChildren<Dropdown>();
+                Dropdown d = SlotDropDownTwo.GetComponentInChildren<Dropdown>();
                 if (d != null)
                 {
                     d.value = value;
@@ -913,7 +913,7 @@ public class Block : MonoBehaviour {
 
     private void FillForArgValTwo(BlockInstance blockInstance)
     {
-        if (SlotIntFull == null)
+        if (SlotIntFull == null || SlotIntFull.activeInHierarchy == false)
         {
             return;
         }
@@ -1010,7 +1010,7 @@ public class Block : MonoBehaviour {
 
     private void FillForArgBool(BlockInstance blockInstance)
     {
-        if (SlotBool == null)
+        if (SlotBool == null || SlotBool.activeInHierarchy == false)
         {
             return;
         }
@@ -1035,7 +1035,7 @@ public class Block : MonoBehaviour {
 
     private void FillForArgBoolTwo(BlockInstance blockInstance)
     {
-        if (SlotBoolTwo == null)
+        if (SlotBoolTwo == null || SlotBoolTwo.activeInHierarchy == false)
         {
             return;
         }

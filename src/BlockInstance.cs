@@ -367,8 +367,8 @@ public class BlockInstance
 		argBoolB = (bool)json["argBoolB"];
 		argBool = (bool)json["argBool"];
 
-		argBoolTwoB = (bool)json["argBoolB"];
-		argBoolTwo = (bool)json["argBool"];
+		argBoolTwoB = (bool)json["argBoolTwoB"];
+		argBoolTwo = (bool)json["argBoolTwo"];
 
 
 
@@ -409,11 +409,11 @@ public class BlockInstance
     }
 
 	/// <summary>
-	/// A prefab needs the prefab type, the Prefab name and an assigned prefabID.
+	/// A function block (a saved block sequence) needs the prefab type, the CustomFonction name and an assigned prefabID.
 	/// </summary>
 	public bool isPrefab()
 	{
-		return BlockType == (int)Block.BlockType.tPrefabs && blockName == (int) BlockName.Prefab && prefabID != -1;
+		return BlockType == (int)Block.BlockType.tPrefabs && blockName == (int) BlockName.CustomFonction && prefabID != -1;
 	}
     public bool isControlBloc()
     {

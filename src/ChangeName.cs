@@ -14,7 +14,7 @@ public class ChangeName : MonoBehaviour
     public void ChangeActive()
     {
         string textInput = InputField.transform.GetComponent<InputField>().text;
-        Text.transform.GetComponentInChildren<Text>().text = textInput;
+        Text.transform.GetComponentInChildren<Text>(true).text = textInput;
         Text.SetActive(true);
         InputField.SetActive(false);
     }

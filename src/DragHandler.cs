@@ -451,7 +451,7 @@ public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 		//getting object
 		var helpBox = ContentFonction.instance.HoverText;
 		var helpBoxTransform = helpBox.transform;
-		var helpBoxText = helpBox.GetComponentInChildren<Text>();
+		var helpBoxText = helpBox.GetComponentInChildren<Text>(true);
 		//getting text
 
 		string key = "helpText_" + GetComponent<Block>().fName.ToString();

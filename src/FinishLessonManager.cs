@@ -175,7 +175,7 @@ public class FinishLessonManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The second star shown is star3 and the third is star2, each after 0.3 s.
+    /// The stars light in order, each after 0.3 s.
     /// </summary>
     public IEnumerator animStars(int nbStars)
     {
@@ -188,12 +188,12 @@ public class FinishLessonManager : MonoBehaviour {
         if (nbStars >= 2)
         {
             yield return new WaitForSeconds(0.3f);
-            star3.transform.GetChild(0).gameObject.SetActive(true);
+            star2.transform.GetChild(0).gameObject.SetActive(true);
         }
         if (nbStars >= 3)
         {
             yield return new WaitForSeconds(0.3f);
-            star2.transform.GetChild(0).gameObject.SetActive(true);
+            star3.transform.GetChild(0).gameObject.SetActive(true);
         }
 
         // The back button is shown on the mission whose mapIndex equals nbMissions.

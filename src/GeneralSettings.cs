@@ -82,14 +82,14 @@ public class GeneralSettings : MonoBehaviour
 
         // Only the 2- and 3-star thresholds and the required stars are sent here; the 1-star value
         // stays local.
-        ApiConnection.LevelMissionUpdateMissionSettings(UserData.token, Settings.levelData.adventure.Lesson_idLesson, Settings.levelData.adventure.numberBlocksToUse2Stars, Settings.levelData.adventure.numberBlocksToUse3Stars, Settings.levelData.adventure.nbStarsRequired, null);
+        ApiConnection.LevelMissionUpdateMissionSettings(UserData.token, Settings.levelData.iD, Settings.levelData.adventure.numberBlocksToUse2Stars, Settings.levelData.adventure.numberBlocksToUse3Stars, Settings.levelData.adventure.nbStarsRequired, null);
     }
 
     public void OnChangeRequirement()
     {
         // Throws on an empty or non-numeric field, so nothing is sent in that case.
         Settings.levelData.adventure.nbStarsRequired = int.Parse(nbStarsRequired.text);
-        ApiConnection.LevelMissionUpdateMissionSettings(UserData.token, Settings.levelData.adventure.Lesson_idLesson, Settings.levelData.adventure.numberBlocksToUse2Stars, Settings.levelData.adventure.numberBlocksToUse3Stars, Settings.levelData.adventure.nbStarsRequired, null);
+        ApiConnection.LevelMissionUpdateMissionSettings(UserData.token, Settings.levelData.iD, Settings.levelData.adventure.numberBlocksToUse2Stars, Settings.levelData.adventure.numberBlocksToUse3Stars, Settings.levelData.adventure.nbStarsRequired, null);
     }
 
     public void OnChangeIndex()
@@ -133,7 +133,7 @@ public class GeneralSettings : MonoBehaviour
             return;
         }
 
-        ApiConnection.LevelMissionUpdateIndex(UserData.token, Settings.levelData.adventure.Lesson_idLesson, mapIndex, islandIndex, null);
+        ApiConnection.LevelMissionUpdateIndex(UserData.token, Settings.levelData.iD, mapIndex, islandIndex, null);
     }
 
     public void OnChangeIdsRequired()

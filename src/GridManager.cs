@@ -143,9 +143,7 @@ public class GridManager : MonoBehaviour
         int gridTileX   = outsideGridX ? (int)((p_worldPos.x - transform.position.x) / tileSize) - 1 : (int)((p_worldPos.x - transform.position.x) / tileSize);
         int gridTileY   = outsideGridY ? (int)((p_worldPos.y - transform.position.y) / tileSize) - 1 : (int)((p_worldPos.y - transform.position.y) / tileSize);
 
-        // The test uses greater-than, so an index equal to grid.Length passes through to the array
-        // access.
-        if (GridIndex(gridTileX, gridTileY) > grid.Length)
+        if (GridIndex(gridTileX, gridTileY) >= grid.Length)
             return null;
         else
             return grid[GridIndex(gridTileX, gridTileY)];

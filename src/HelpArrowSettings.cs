@@ -27,8 +27,8 @@ public class HelpArrowSettings : MonoBehaviour {
             {
                 numberStepsInput.text = numSteps.ToString();
             }
-            // With zero steps the upper bound is -1 and Clamp gives -1, so the indexing below
-            // throws.
+            // With zero steps there is no step to show.
+            if (numSteps == 0) return;
             currentStepEdited = Mathf.Clamp(currentStepEdited, 0, numSteps - 1);
             if (currentStepInput != null)
             {

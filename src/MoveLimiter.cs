@@ -210,32 +210,32 @@ public class MoveLimiter : MonoBehaviour
 
     public void OnClickCanMove(bool val)
     {
-
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canMove = val;
     }
 
     public void OnClickCanFlip(bool val)
     {
-
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canFlip = val;
     }
     public void OnClickCanRotate(bool val)
     {
-
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canRotate = val;
     }
     public void OnClickCanErase(bool val)
     {
-
-     }
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canDelete = val;
+    }
     public void OnClickCanProgram(bool val)
     {
-
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canProgram = val;
     }
     public void OnClickCanSetLayer(bool val)
     {
-
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canSetLayer = val;
     }
     public void OnClickCanDuplicate(bool val)
     {
-
+        Renvevo.Level.LevelEditor.LevelObjectInstance.canClone = val;
     }
 
 

@@ -90,7 +90,8 @@ namespace Renvevo
 
         private void Initialize()
         {
-            UserData = new UserData();
+            // The signed-in user outlives a return from a level to this scene (logging out resets it).
+            if (UserData == null) UserData = new UserData();
             sm = new MainStateMachine(this);
 
             // Caching is turned off before Setup so that every request goes to the server.
@@ -1348,7 +1349,7 @@ namespace Renvevo
             //Before set updated profile, check if in tuto
             if ((UserData.profile.adventureTutorialStep == -1 && data.profile.adventureTutorialStep == -1) ||
                 (UserData.profile.adventureTutorialStep == TutoAdventureManager.nbMissions && data.profile.adventureTutorialStep == TutoAdventureManager.nbMissions) ||
-                (UserData.profile.adventureTutorialStep < data.profile.adventureTutorialStep) ||
+                (UserData.profile.adventureTutorialStep <= data.profile.adventureTutorialStep) ||
                 (UserData.profile.editTutorialStep == -1 && data.profile.editTutorialStep == -1) ||
                 (UserData.profile.editTutorialStep == 10 && data.profile.editTutorialStep == 10) ||
                 (UserData.profile.editTutorialStep < data.profile.editTutorialStep) ||
@@ -1711,6 +1712,7 @@ namespace Renvevo
             if(GameObject.Find("TutoAdventureManager") == null)
             {
                 GameObject tutoAdventureManager = Instantiate<GameObject>(Resources.Load<GameObject>("Prefab/TutoAdventureManager"));
+                tutoAdventureManager.name = "TutoAdventureManager";
                 RectTransform rect = tutoAdventureManager.GetComponent<RectTransform>();
                 tutoAdventureManager.transform.SetParent(PopupManager.instance.gameObject.transform);
 

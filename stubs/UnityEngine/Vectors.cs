@@ -1,13 +1,13 @@
-// Stand-in for Unity's vector types (Vector2, Vector3, Vector4, Vector2Int): value math as Unity does it.
+// Stand-in for Unity's vector types (Vector2, Vector3, Vector4, Vector2Int): value math as Unity does it; Json.NET writes Vector2 and Vector3 as their components.
 using System;
 using System.Globalization;
 
 namespace UnityEngine
 {
-	[Serializable]
+	[Serializable, System.Runtime.Serialization.DataContract]
 	public struct Vector2 : IEquatable<Vector2>
 	{
-		public float x, y;
+		[System.Runtime.Serialization.DataMember] public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public float this[int i] { get => i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException(); set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); } }
 		public static Vector2 zero => new Vector2(0, 0);
@@ -77,10 +77,10 @@ namespace UnityEngine
 		public string ToString(string f) => "(" + x.ToString(f, CultureInfo.InvariantCulture) + ", " + y.ToString(f, CultureInfo.InvariantCulture) + ")";
 	}
 
-	[Serializable]
+	[Serializable, System.Runtime.Serialization.DataContract]
 	public struct Vector3 : IEquatable<Vector3>
 	{
-		public float x, y, z;
+		[System.Runtime.Serialization.DataMember] public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 		public float this[int i] { get => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException(); set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); } }

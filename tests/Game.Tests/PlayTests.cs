@@ -108,6 +108,8 @@ namespace Game.Tests
 			Do("click GUI/PanelStart/BtnStart", "wait 1");
 			Form("BtnSignUp", "zoe@example.com", "zoe-secret", "zoe");
 			var zoe = server.Store.Users.Single(u => u.Username == "zoe");
+			// The edit tutorial opens on the starter level (see MissionTests); it is quit from the pause popup's menu.
+			Do("wait 3", "click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
 			// The first slot holds the starter level: it is deleted, then a new level is made in its place.
 			Do("wait 1", "click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot1", "wait 1");
 			Do("click IlesCreate/Bubble/Bulle/Panel/Created/BtnDelete", "wait 1", "click StaticAcrossScenes/PopupManager/popupDeleteLevel/BtnYes", "wait 2");

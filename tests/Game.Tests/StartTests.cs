@@ -19,8 +19,11 @@ namespace Game.Tests
 			var user = server.Store.Users.Single(u => u.Email == "zoe@example.com");
 			Assert.Equal("zoe", Main.UserData.username);
 			Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("token")));
-			var screen = Do("wait 1", "screen");
-			Assert.Contains("GUI/MainMenu/Panel/BtnPlay  [button] \"Play\"", screen);
+			// A new player is taken into the edit tutorial at once (see MissionTests); quitting it leads to the menus.
+			Do("wait 3");
+			Assert.Equal("MyFirstLevel", Settings.levelData.name);
+			Do("click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
+			var screen = Do("screen");
 			Assert.Contains("GUI/Hud/Name/UserName  \"zoe\"", screen);
 			Assert.Contains("GUI/Hud/Coins/Soft  \"" + user.Soft + "\"", screen);
 			Assert.Contains("GUI/Hud/Gems/Hard  \"" + user.Hard + "\"", screen);
@@ -53,9 +56,10 @@ namespace Game.Tests
 			var user = server.Store.Users.Single(u => u.MobileId == "g-1234");
 			Assert.Equal(user.Id, Main.UserData.iD);
 			Assert.True(server.Store.Tokens.ContainsKey(PlayerPrefs.GetString("token")));
-			var screen = Do("wait 1", "screen");
-			Assert.Contains("GUI/MainMenu/Panel/BtnPlay  [button] \"Play\"", screen);
-			Assert.Contains("GUI/Hud/Name/UserName  \"" + user.Username + "\"", screen);
+			// A new player: the edit tutorial's level (see MissionTests), the player's name in the profile.
+			Do("wait 3");
+			Assert.Equal("MyFirstLevel", Settings.levelData.name);
+			Assert.Equal(user.Username, Main.UserData.username);
 		}
 	}
 }

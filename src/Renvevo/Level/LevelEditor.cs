@@ -2622,6 +2622,9 @@ namespace Renvevo.Level
 			tempo = Tools.GetComponentsAt <ILevelEntity> (pos);
 			for (int j = 0; j < tempo.Count; j++)
 			{
+				// A pipe over several of the nine cells is erased (and recorded for undo) once.
+				if (tempo[j] is LevelPipe && !LevelPipe.Instances.Contains ((LevelPipe) tempo[j]))
+					continue;
 				if (tempo[j] is LevelGround)
 				{
 					hasReinit = true;
@@ -3290,11 +3293,9 @@ namespace Renvevo.Level
 				{
 					if ((Settings.levelData.adventure.authorizedObjects.ContainsKey (LevelManager.LevelObjectCur[i].idBrickParent) && Settings.levelData.adventure.authorizedObjects[LevelManager.LevelObjectCur[i].idBrickParent] > 0 && Settings.state != Settings.State.God && Settings.state == Settings.State.Adventure) || Settings.state == Settings.State.God || Settings.state != Settings.State.Adventure)
 					{
-						// This checks and adds by the loop index i, not by idBrickParent, so the
-						// keys added here are list positions.
-						if (Settings.levelData.adventure.authorizedObjects.ContainsKey (i) == false)
+						if (Settings.levelData.adventure.authorizedObjects.ContainsKey (LevelManager.LevelObjectCur[i].idBrickParent) == false)
 						{
-							Settings.levelData.adventure.authorizedObjects.Add (i, 0);
+							Settings.levelData.adventure.authorizedObjects.Add (LevelManager.LevelObjectCur[i].idBrickParent, 0);
 						}
 						// All tiles share one thumbnail, so only the first matching tile creates
 						// one.

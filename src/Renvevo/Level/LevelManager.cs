@@ -1681,16 +1681,16 @@ namespace Renvevo.Level
 
         /// <summary>
         /// When inventory or Adventure stock for the object reaches zero, this shows a toast,
-        /// deletes the editor's current instance and leaves the placing state. The toast and delete
-        /// use LevelEditor.LevelObjectInstance, not inst.
+        /// deletes the editor's preview of the object being placed, if any (an undo brings an
+        /// object back with none), and leaves the placing state.
         /// </summary>
         private static void CheckIfNoMoreObject(LevelObject obj, LevelObjectInstance inst)
         {
             if ((Main.UserData.inventory.ContainsKey(obj.idBrickParent) && !Main.UserData.god && Main.UserData.workshopState != 1 && Main.UserData.inventory[obj.idBrickParent] == 0) ||
                 (Settings.state == Settings.State.Adventure && Settings.levelData.adventure.authorizedObjects[inst.BrickParent_idBrickParent] == 0))
             {
-                Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("NoMoreObject") + " " + LocalizationManager.GetTermTranslation(LevelEditor.LevelObjectInstance.levelObject.readableName), 2f, false);
-                Delete(LevelEditor.LevelObjectInstance);
+                Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("NoMoreObject") + " " + LocalizationManager.GetTermTranslation(obj.readableName), 2f, false);
+                if (LevelEditor.LevelObjectInstance.thumbnail) Delete(LevelEditor.LevelObjectInstance);
                 LevelEditor.StopState();
             }
         }

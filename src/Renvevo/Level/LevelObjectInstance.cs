@@ -284,6 +284,7 @@ namespace Renvevo.Level
             LastPosAdd(new Vector2(x, y));
 
             // Saved instance json containing all Level Object information (Custom)
+            if (val_levelObject.custom != null) idPrefab = val_levelObject.custom.iD;
             if (idPrefab > 0)
             {
                 gravity = val_levelObject.custom.gravity;
@@ -1377,10 +1378,10 @@ namespace Renvevo.Level
                 return;
             }
             // If the instance was changed or recreated while the delete was pending, it is loaded
-            // and created again.
+            // (the undo that recreated it has already taken it from the inventory) and created again.
             if (needsUpdate || state == LevelEditor.LevelObjectState.Created)
             {
-                LevelManager.Load(this, false, true, true, true);
+                LevelManager.Load(this, false, true, true, false);
                 Api.ApiConnection.ElementCreate(this, CallbackCreate);
 
                 needsUpdate = false;

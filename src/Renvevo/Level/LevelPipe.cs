@@ -359,8 +359,7 @@ namespace Renvevo.Level
                 LevelPipe pipe = Instantiate(Resources.Load<GameObject>("Ferr2D/Pipe" + pipeData.skin), Point2f.PointToVector(pipeData.pos), Quaternion.identity).GetComponent<LevelPipe>();
                 pipe.Load(pipeData);
 
-                // The create request is sent for this object, not the new copy.
-                Api.ApiConnection.ElementCreate(this, CallbackCreate);
+                Api.ApiConnection.ElementCreate(pipe, pipe.CallbackCreate);
                 needsUpdate = false;
                 return;
             }

@@ -150,10 +150,7 @@ namespace UnityEngine.EventSystems
 			var over = from;
 			for (int i = 1; i <= frames; i++)
 			{
-				var pos = Vector2.Lerp(start, end, (float)i / frames);
-				ev.delta = pos - ev.position;
-				ev.position = pos;
-				Input.SetMouse(pos, -1, false);
+				// As Unity's drag threshold: the drag begins while the pointer is still about where it was pressed.
 				if (i == 1 && drag != null)
 				{
 					ev.dragging = true;
@@ -165,6 +162,10 @@ namespace UnityEngine.EventSystems
 						ev.pointerPress = null;
 					}
 				}
+				var pos = Vector2.Lerp(start, end, (float)i / frames);
+				ev.delta = pos - ev.position;
+				ev.position = pos;
+				Input.SetMouse(pos, -1, false);
 				over = to != null ? (i == frames ? to : over) : ObjectAt(pos);
 				HoverTo(over, ev);
 				if (drag != null) ExecuteEvents.Execute<IDragHandler>(drag, h => h.OnDrag(ev));
