@@ -251,33 +251,42 @@ namespace Host
 			var flag = Element("LOGIC/LevelEnd", 1, 4, typeof(FinishLevel)).GetComponent<FinishLevel>();
 			flag.GetComponent<BoxCollider2D>().offset = new Vector2(0f, -1f);
 			flag.winEffect = Resources.Load<GameObject>("Host/Effect");
-			Element("CHECKPOINT/Checkpoint", 1, 2, typeof(CheckPoint));
-			Element("BONUS/Coin", 1, 1, typeof(Coin), typeof(SFXObject)).GetComponent<Coin>().Effect = Resources.Load<GameObject>("Host/Effect");
-			// Solid bodies on the Platforms layer: a platform, a box (it breaks), a spring, a sign.
-			Solid(Element("BONUS/Platform_Forest", 3, 1));
-			Solid(Element("OBJECT/Box", 1, 1, typeof(Health)));
-			var spring = Solid(Element("OBJECT/Spring", 1, 1, typeof(ChampiBumper))).GetComponent<ChampiBumper>();
-			spring.anim = Add<Animation>("OBJECT/Spring/Gfx");
-			foreach (var clip in new[] { "Bump", "Bumper_Idle" }) spring.anim.AddClip(new AnimationClip { name = clip, length = 0.3f }, clip);
-			var panel = Element("OBJECT/Panel", 1, 2, typeof(Health), typeof(PanelBehavior)).GetComponent<PanelBehavior>();
+			// Every other placed object carries a PhysicController (its body in play) and the IABehaviour its code and the editor's flip drive.
+			// The checkpoint's flag is its first child (the editor reads its id there when it is deleted).
+			Physic(Element("CHECKPOINT/Checkpoint", 1, 2));
+			var mark = Add<BoxCollider2D>("CHECKPOINT/Checkpoint/Flag");
+			mark.size = new Vector2(1f, 2f);
+			mark.isTrigger = true;
+			mark.gameObject.AddComponent<CheckPoint>().transform.SetAsFirstSibling();
+			Physic(Element("BONUS/Coin", 1, 1, typeof(Coin), typeof(SFXObject))).GetComponent<Coin>().Effect = Resources.Load<GameObject>("Host/Effect");
+			// Solid bodies on the Platforms layer: a platform (moved by its code), a box (it falls, is pushed and breaks), a sign.
+			Physic(Solid(Element("BONUS/Platform_Forest", 3, 1)));
+			Physic(Solid(Element("OBJECT/Box", 1, 1, typeof(Health))), true);
+			var panel = Physic(Element("OBJECT/Panel", 1, 2, typeof(Health), typeof(PanelBehavior))).GetComponent<PanelBehavior>();
 			panel.health = panel.GetComponent<Health>();
 			panel.spriteRenderer = panel.GetComponentInChildren<SpriteRenderer>();
 			panel.sprites = new System.Collections.Generic.List<Sprite>();
 			for (int i = 0; i < 11; i++) panel.sprites.Add(Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero));
-			Element("TELEPORTER/TeleporterDuo", 3, 2, typeof(Teleporter));
+			// The spring throws up what enters it (its animator plays "bump").
+			var spring = Physic(Element("OBJECT/Spring", 1, 1, typeof(Jumper), typeof(SFXObject))).GetComponent<Jumper>();
+			spring.JumpPlatformBoost = 3f;
+			Obj("OBJECT/Spring/Gfx", typeof(Animator));
+			// The teleporter pair's element (the editor loads it from Object/ when it is placed).
+			var teleporter = Physic(Element("TELEPORTER/TeleporterDuo", 3, 2, typeof(Teleporter)));
+			teleporter.GetComponent<Teleporter>().isActivatable = true;
+			Resources.Register("Build/Prefab/Object/TeleporterDuo", teleporter);
 			// Enemies hurt the player they touch and take damage from its shots; a Corgi body moves them.
 			foreach (var (enemy, w, h) in new[] { ("HedgeBlob", 1, 1), ("GreedyBear", 2, 2) })
 			{
-				var e = Element("IA/" + enemy, w, h, typeof(Rigidbody2D), typeof(CorgiController), typeof(SimulatedBody), typeof(HedgeBlobBehavior), typeof(Health), typeof(SFXObject), typeof(GiveDamageToPlayer));
+				var e = Element("IA/" + enemy, w, h, typeof(HedgeBlobBehavior), typeof(Health), typeof(SFXObject), typeof(GiveDamageToPlayer));
 				e.layer = LayerMask.NameToLayer("Enemies");
-				e.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-				e.GetComponent<CorgiController>().PlatformMask = LayerMask.GetMask("Platforms", "Impassable", "LevelImpassable", "LevelLimit");
 				e.GetComponent<HedgeBlobBehavior>().bodyTransform = e.transform.GetChild(0);
 				Obj("IA/" + enemy + "/Gfx", typeof(Animator));
 				// Its solid body (the code's ground test and jumps stand on it).
 				var body = Add<BoxCollider2D>("IA/" + enemy + "/Body");
 				body.size = new Vector2(w, h);
 				body.gameObject.layer = e.layer;
+				Physic(e, false, body);
 			}
 			Element("DECO/Tree", 2, 3);
 			Element("DECO/CastleTorch", 1, 2);
@@ -294,6 +303,20 @@ namespace Host
 			box.size = new Vector2(w, h);
 			box.isTrigger = true;
 			Resources.Register("Build/Prefab/" + path, e);
+			return e;
+		}
+
+		// A placed object's physics: a Rigidbody2D and a Corgi controller (on the platform layers), the PhysicController over its body (the
+		// element's box unless given) in SIMULATED mode (moved by the controller), or in UNITY mode (a dynamic body: it falls and is pushed).
+		static GameObject Physic(GameObject e, bool unity = false, Collider2D body = null)
+		{
+			e.AddComponent<Rigidbody2D>().bodyType = unity ? RigidbodyType2D.Dynamic : RigidbodyType2D.Kinematic;
+			e.AddComponent<CorgiController>().PlatformMask = LayerMask.GetMask("Platforms", "Impassable", "LevelImpassable", "LevelLimit");
+			var physic = unity ? e.AddComponent<UnityPhysicController>() : (PhysicController)e.AddComponent<SimulatedPhysicController>();
+			physic.ActiveMode = unity ? PhysicController.PhysicMode.UNITY : PhysicController.PhysicMode.SIMULATED;
+			physic.CanSwitchToUnityPhysics = unity;
+			physic.unityPhysicsCollider = physic.simulatedPhysicsCollider = body ?? e.GetComponent<BoxCollider2D>();
+			e.AddComponent<IABehaviour>();
 			return e;
 		}
 
@@ -318,9 +341,15 @@ namespace Host
 			controller.PlatformMask = LayerMask.GetMask("Platforms", "Impassable", "LevelImpassable", "LevelLimit");
 			var shoot = Add<CharacterShoot>("Player");
 			var c = Add<CharacterBehavior>("Player");
+			// Its physics as the objects' code and pickups see it: a PhysicController over the Corgi controller (its SimulatedBody).
+			Add<Rigidbody2D>("Player").bodyType = RigidbodyType2D.Kinematic;
+			var physic = Add<SimulatedPhysicController>("Player");
+			physic.ActiveMode = PhysicController.PhysicMode.SIMULATED;
+			physic.unityPhysicsCollider = physic.simulatedPhysicsCollider = box;
 			var bounds = Add<PlayerBounds>("Player");
 			bounds.Left = bounds.Right = PlayerBounds.BoundsBehavior.Constrain;
 			c.DefaultBehaviorParameters.MaxHealth = 3;
+			c.playerPushSfx = Resources.Load<AudioClip>("Sounds/Push");
 			c.accelerationCurve = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f));
 			foreach (var (field, type) in new[] { ("idle", "CharacterStateIdle"), ("move", "CharacterStateMove"), ("death", "CharacterStateDead"), ("frozen", "CharacterStateFrozen"),
 				("jump", "CharacterStateJump"), ("wallGrip", "CharacterStateGrip"), ("fall", "CharacterStateFall"), ("bumped", "CharacterStateBumped"), ("wallclimb", "CharacterStateWallClimb") })

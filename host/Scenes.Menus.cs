@@ -66,13 +66,13 @@ namespace Host
 			music.soundEffectSlider.onValueChanged.AddListener(v => music.ModifySoundEffect());
 			foreach (var (field, code, label) in new[] { ("btnLangFr", "fr-FR", "Français"), ("btnLangEn", "en", "English"), ("btnLangRu", "ru", "Русский"), ("btnLangCh", "zh-CN", "中文"), ("btnLangPo", "pt-BR", "Português"), ("btnLangEs", "es", "Español") })
 				Set(settings, field, Btn(s + "/Language/" + field.Substring(3), label, () => settings.modifyLang(code)));
-			// The log-out confirmation: yes logs out, no goes back to the settings.
+			// The log-out confirmation: yes closes the settings and logs out (PopupConfirmationLogOut), no goes back to the settings.
 			var confirm = Popup<GenericPopup>("StaticAcrossScenes/PopupManager/ConfirmLogout");
 			confirm.title = Label("StaticAcrossScenes/PopupManager/ConfirmLogout/Title", "");
 			confirm.data.title = "Log out";
 			confirm.field = Label("StaticAcrossScenes/PopupManager/ConfirmLogout/Text", "Do you really want to log out of this device?");
 			EngineLoop.LeaveNull(confirm, "close");
-			Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnYes", "Yes", settings.onLogOut);
+			confirm.gameObject.AddComponent<PopupConfirmationLogOut>().btnQuit = Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnYes", "Yes", null);
 			Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnNo", "No", settings.back);
 			Add<PopupManager>("StaticAcrossScenes/PopupManager").popupAskConfirmationLogOut = confirm.gameObject;
 			settings.logOutButton.GetComponent<Button>().onClick.AddListener(() => settings.AskConfirmationLogOut(confirm.gameObject));
@@ -164,6 +164,8 @@ namespace Host
 			share.inputField = Field(sh + "/Panel/Link", "");
 			Btn(sh + "/Panel/BtnCopy", "Copy", share.activateInputField);
 			share.shareBtnText = Btn(sh + "/Panel/BtnShare", "Share", share.btn_Share).GetComponentInChildren<Text>();
+			Btn(sh + "/Panel/BtnFacebook", "Facebook", share.facebookShare);
+			Btn(sh + "/Panel/BtnTwitter", "Twitter", share.twitterShare);
 			Btn(sh + "/Panel/BtnClose", "Close", share.GetComponent<MovePanel>().closePanel);
 			Add<PopupManager>("StaticAcrossScenes/PopupManager").shareLevelPopup = Off(share.gameObject);
 

@@ -239,6 +239,10 @@ namespace Renvevo
                 // A stored token skips any provider sign-in and only loads the user id.
                 LoadUserID();
             }
+            else if (steamBtnClicked)
+            {
+                LoginWithSteam();
+            }
             else if (mobileBtnClicked || (PlayerPrefs.GetInt("hasLoggedOutManuallyFromMobileConnection", 0) == 0 && PlayerPrefs.GetInt("manuallyLoggedIn", 0) == 0))
             {
                 InitMobileConnection();

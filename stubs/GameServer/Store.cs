@@ -110,7 +110,7 @@ namespace GameServer
 				l.Created = l.PublishedAt = now.AddDays(-(int)(jl["DaysAgo"] ?? 0));
 				s.Size(l);
 				foreach (var o in jl["Objects"] ?? new JArray())
-					l.Elements.Add(new Elem { Id = ++l.LastElementId, Type = (int)o[0], X = (double)o[1], Y = (double)o[2], Health = s.ElemInt((int)o[0], "health") });
+					l.Elements.Add(new Elem { Id = ++l.LastElementId, Type = (int)o[0], X = (double)o[1], Y = (double)o[2], Health = s.ElemInt((int)o[0], "health"), Gravity = s.ElemInt((int)o[0], "gravity"), MoveSpeed = s.ElemInt((int)o[0], "speed") });
 				foreach (var g in jl["GroundRows"] ?? new JArray())
 					for (int x = (int)g[0]; x <= (int)g[1]; x++) l.Elements.Add(new Elem { Id = ++l.LastElementId, Type = 2001, X = x, Y = (int)g[2] });
 				s.Levels.Add(l);

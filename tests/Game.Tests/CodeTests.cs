@@ -27,18 +27,18 @@ namespace Game.Tests
 		static BlockName[] Names(List<BlockInstance> code) => code.Select(b => (BlockName)b.blockName).ToArray();
 
 		// A block as the editor saves it: its argument blocks and the blocks inside it (a frame) follow it in the flat list.
-		sealed class B
+		internal sealed class B
 		{
 			public BlockName name; public BT type = BT.tFonction; public int val; public B[] args = new B[0], inner;
 			public Action<BlockInstance> set;
 			public B(BlockName n, int v = 0, Action<BlockInstance> s = null) { name = n; val = v; set = s; }
 		}
-		static B Frame(BlockName n, B condition, params B[] inner) => new B(n) { type = BT.tControle, args = condition == null ? new B[0] : new[] { condition }, inner = inner };
+		internal static B Frame(BlockName n, B condition, params B[] inner) => new B(n) { type = BT.tControle, args = condition == null ? new B[0] : new[] { condition }, inner = inner };
 		static B Var(int id) => new B(BlockName.VariableInt, 0, b => b.prefabID = id) { type = BT.tVariable };
 		static B Inc(int var, int by) => new B(BlockName.IncrementVariable, by, b => b.argValB = true) { args = new[] { Var(var) } };
 		static B Is(int var, int value) => new B(BlockName.MathEgal, 0, b => { b.argValB = true; b.argValTwo = value; }) { type = BT.tVariable, args = new[] { Var(var) } };
 		static B Bool(bool value) => new B(BlockName.VariableBool, 0, b => b.argBool = value) { type = BT.tVariable };
-		static string Code(params B[] chain) { var list = new List<BlockInstance>(); Flatten(list, chain, -1, false); return JsonConvert.SerializeObject(list); }
+		internal static string Code(params B[] chain) { var list = new List<BlockInstance>(); Flatten(list, chain, -1, false); return JsonConvert.SerializeObject(list); }
 		static int Flatten(List<BlockInstance> list, B[] chain, int parent, bool inside)
 		{
 			int count = 0;
@@ -89,12 +89,12 @@ namespace Game.Tests
 			for (float t = 0; t < seconds; t += 0.25f) { Do("wait 0.25"); min = Mathf.Min(min, Blob.transform.position.x); }
 			return (min, Blob.transform.position.x, Blob.transform.localScale.x < 0f);
 		}
-		// The play test: the blob walks left (where it faces) two steps, waits, turns and walks back.
+		// The play test: the blob walks left (where it faces; two steps in a row make one move at its speed), waits, turns and walks back.
 		static void BlobPatrolsInThePlayTest()
 		{
 			Do("click Edit/Canvas/UI/BtnPlayTest");
 			var (min, x, flipped) = Watch(3.5f);
-			Assert.InRange(min, 12.8f, 13.6f);
+			Assert.InRange(min, 13.8f, 14.3f);
 			Assert.True(flipped && x > min + 0.2f, min + " " + x + " " + flipped);
 		}
 

@@ -161,6 +161,11 @@ namespace Game.Tests
 			Assert.Contains("\"Pos\":{\"x\":20.5,\"y\":8.5}", ghost.Data);
 			Do("key O");
 			Assert.Equal(0, LevelGround.GhostActive);
+			// Solid ground drawn beside it is a polygon of its own; the ghost one keeps its id and shape.
+			Do("touch " + Cell(21.5f, 8.5f), "wait 1");
+			Assert.Equal(ghost, Level(2).Grounds.Single(g => g.Ghost == 1));
+			Assert.Contains("\"Pos\":{\"x\":20.5,\"y\":8.5}", ghost.Data);
+			Assert.Contains("\"Pos\":{\"x\":21.5,\"y\":8.5}", Level(2).Grounds.Single(g => g.Ghost == 0 && g.Data.Contains("\"y\":8.5}")).Data);
 		}
 
 		[Fact]

@@ -1,5 +1,7 @@
 // The level scene: a published level played from the menu to the flag and graded; an enemy shot, coins, a death in a pit
-// and the respawn at the checkpoint, pause; a level deleted, the editor opened on a new one, its play test and back.
+// and the respawn at the checkpoint, pause; a level deleted, the editor opened on a new one, its play test and back; the
+// level objects at play (a sign's dialog, a checkpoint, a teleporter pair, a box pushed, a spring), an enemy's code that
+// jumps when touched, a box flipped in the editor.
 using System;
 using System.Linq;
 using Host;
@@ -17,6 +19,23 @@ namespace Game.Tests
 		GameServer.Level ForestRun => server.Store.Levels.Single(l => l.Name == "Forest Run");
 		static CharacterBehavior Player => GameManager.Player;
 		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
+		static LevelObjectInstance Placed(int type) => Settings.levelData.objectInstance.SelectMany(l => l).Single(i => i.BrickParent_idBrickParent == type);
+		static string Tap(float x, float y) { var p = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)); return "touch " + (int)p.x + " " + (int)p.y; }
+		// A code block's condition: the first object (0 the player, -2 the object itself) touches the second.
+		static CodeTests.B Touching(int a, int b) => new CodeTests.B(BlockName.IsTouching, 0, x => { x.argGoId = a; x.argGoIdTwo = b; }) { type = Block.BlockType.tVariable };
+		// The highest the object gets over that time.
+		static float Top(Transform t, float seconds) { float top = t.position.y; for (float s = 0; s < seconds; s += 0.05f) { Do("wait 0.05"); top = Mathf.Max(top, t.position.y); } return top; }
+
+		// Forest Run laid out anew: flat ground with a pit at x 13-16, and these objects (element, x, y) as the editor places them.
+		void Relay(params (int type, double x, double y)[] objects)
+		{
+			var level = ForestRun;
+			level.Elements.Clear();
+			foreach (var (t, x, y) in objects)
+				level.Elements.Add(new GameServer.Elem { Id = ++level.LastElementId, Type = t, X = x, Y = y, Gravity = server.Store.ElemInt(t, "gravity"), Health = server.Store.ElemInt(t, "health") });
+			for (int x = 0; x < 50; x++)
+				for (int y = 0; y < 2 && (x < 13 || x > 16); y++) level.Elements.Add(new GameServer.Elem { Id = ++level.LastElementId, Type = 2001, X = x, Y = y });
+		}
 
 		// From the community list: the level's card, its info, Play.
 		static void PlayFromTheMenu(string level)
@@ -133,6 +152,60 @@ namespace Game.Tests
 			Assert.Equal(LevelManager.LevelState.Edit, LevelManager.State);
 			Assert.True(Player == null);
 			Assert.True(Shown("Edit/Canvas/UI/BtnPlayTest"));
+		}
+
+		[Fact]
+		public void SignCheckpointBoxAndSpringDoTheirPartsInALevelPlayedThrough()
+		{
+			Relay((1001, 1.5, 4), (1002, 48, 5), (5901, 4, 3), (1003, 6, 3), (5001, 34.5, 2.5), (5045, 44.5, 2.5));
+			ForestRun.Elements.Single(e => e.Type == 5901).Code = CodeTests.Code(CodeTests.Frame(BlockName.Loop, null,
+				CodeTests.Frame(BlockName.If, Touching(0, -2), new CodeTests.B(BlockName.DrawText, 0, b => { b.argTextB = true; b.argText = "Mind the gap!"; }))));
+			SignIn("designer@example.com", "designer");
+			PlayFromTheMenu("Forest Run");
+			Do("wait 1");
+			// The sign's code (each block takes a second) speaks while the player touches it.
+			RunTo(4f);
+			Do("wait 2.5");
+			Assert.Contains("GeneralCanvasIngame/Dialog/Text  \"Mind the gap!\"", Do("screen"));
+			// Past the checkpoint into the pit: the player is back at the checkpoint.
+			RunTo(13.5f);
+			Do("wait 3");
+			Assert.Equal(6f, Player.transform.position.x, 1);
+			// The box is pushed ahead onto the spring, which throws it up; then the player.
+			var box = Placed(5001).obj.transform;
+			RunTo(40f, 12.2f);
+			Assert.True(box.position.x > 40f);
+			Input.SetKey(KeyCode.RightArrow, true);
+			Assert.True(Top(box, 3f) > 4f);
+			Assert.True(Top(Player.transform, 3f) > 6f);
+			Input.SetKey(KeyCode.RightArrow, false);
+		}
+
+		[Fact]
+		public void EnemysCodeMakesItJumpWhenThePlayerTouchesIt()
+		{
+			ForestRun.Elements.Single(e => e.Type == 6001).Code = CodeTests.Code(CodeTests.Frame(BlockName.Loop, null, CodeTests.Frame(BlockName.If, Touching(0, -2), new CodeTests.B(BlockName.Jump))));
+			SignIn("designer@example.com", "designer");
+			PlayFromTheMenu("Forest Run");
+			var blob = UnityEngine.Object.FindObjectOfType<HedgeBlobBehavior>().transform;
+			// Untouched, it stands on the ground (its top at y 2); once the player runs into it, it jumps (its code checks each other second).
+			Assert.Equal(2.5f, Top(blob, 1f), 1);
+			Input.SetKey(KeyCode.RightArrow, true);
+			Assert.True(Top(blob, 4f) > 4.5f);
+			Input.SetKey(KeyCode.RightArrow, false);
+		}
+
+		[Fact]
+		public void BoxIsFlippedInTheEditor()
+		{
+			SignIn("alice@example.com", "alice");
+			Do("click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Created/BtnEdit", "wait 4");
+			const string UI = "Edit/Canvas/UI/";
+			Do("click " + UI + "CategoryButtons/BtnObjects", "click " + UI + "PanelThumbnail/Scroll/Bonus/p_Box", Tap(18.5f, 2.5f), "wait 0.5", "click " + UI + "PanelThumbnail/BtnClose", "wait 0.5");
+			Do(Tap(18.5f, 2.5f), "wait 0.5", "click " + UI + "Tools/BtnExpand", "click " + UI + "Tools/BtnFlip", "wait 0.5");
+			Do(Tap(25.5f, 12.5f), "wait 1");
+			Assert.Equal(-1.0, ForestRun.Elements.Single(e => e.Type == 5001).RotY);
+			Assert.True(Placed(5001).obj.GetComponent<IABehaviour>().isStartingFliped);
 		}
 	}
 }

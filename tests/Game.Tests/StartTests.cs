@@ -1,5 +1,7 @@
-// The first job from the start: sign-up, log-in, sign-in again with the kept token, mobile sign-in; through the start's scenes, commands and the server stand-in.
+// The first job from the start: sign-up, log-in, sign-in again with the kept token, mobile and Steam sign-in, password reset, log-out;
+// through the start's scenes, commands and the server stand-in.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Renvevo;
 using UnityEngine;
@@ -15,8 +17,16 @@ namespace Game.Tests
 			Boot();
 			Assert.Contains("GUI/PanelStart/BtnStart  [button] \"Press start\"", Do("screen"));
 			Do("click GUI/PanelStart/BtnStart", "wait 1");
+			var sent = new List<string>();
+			Action<LogType, string> log = (type, line) => { if (line.StartsWith("Analytics ") || line.StartsWith("Amplitude.")) sent.Add(line); };
+			Debug.logged += log;
 			Form("BtnSignUp", "zoe@example.com", "zoe-secret", "zoe");
+			Debug.logged -= log;
 			var user = server.Store.Users.Single(u => u.Email == "zoe@example.com");
+			// The sign-up and the connection are reported to Amplitude and Unity Analytics, under the new player's id.
+			Assert.Equal(new[] { "Register", "Connection", "GameOpen" }, sent.Where(l => l.StartsWith("Amplitude.logEvent ")).Take(3).Select(l => l.Split(' ')[1]));
+			Assert.Contains("Amplitude.setUserId " + user.Id, sent);
+			Assert.Contains("Analytics user id: " + user.Id, sent);
 			Assert.Equal("zoe", Main.UserData.username);
 			Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("token")));
 			// A new player is taken into the edit tutorial at once (see MissionTests); quitting it leads to the menus.
@@ -60,6 +70,58 @@ namespace Game.Tests
 			Do("wait 3");
 			Assert.Equal("MyFirstLevel", Settings.levelData.name);
 			Assert.Equal(user.Username, Main.UserData.username);
+		}
+
+		[Fact]
+		public void SteamSignInReportsThatNoSteamClientRuns()
+		{
+			Boot();
+			Do("click GUI/PanelStart/BtnStart", "wait 1", "click GUI/MenuConnection/BtnSteam", "wait 1");
+			var screen = Do("screen");
+			Assert.Contains("Toast/Text  \"Error with Steam. Is it launched\"", screen);
+			Assert.Contains("GUI/MenuConnection/BtnSteam", screen);
+			Assert.DoesNotContain("Loading...", screen);
+			Assert.False(PlayerPrefs.HasKey("token"));
+		}
+
+		[Fact]
+		public void ForgottenPasswordIsConfirmedForAKnownEmailAndRefusedForAnUnknownOne()
+		{
+			Boot();
+			Do("click GUI/PanelStart/BtnStart", "wait 1", "click GUI/MenuConnection/BtnLogin");
+			string Reset(string email)
+			{
+				Do("click GUI/MenuConnection/Form/BtnResetPassword", "wait 1", "type Dialog/DialogPrompt/Panel/Content/InputField " + email,
+					"click Dialog/DialogPrompt/Panel/Content/Buttons/AffirmativeButton", "wait 2");
+				var screen = Do("screen");
+				Do("click Dialog/DialogAlert/Panel/Content/Buttons/AffirmativeButton", "wait 1");
+				return screen;
+			}
+			Assert.Contains("Dialog/DialogAlert/Panel/Content/Body  \"Password recovery\"", Reset("alice@example.com"));
+			Assert.Contains("Dialog/DialogAlert/Panel/Content/Body  \"Email unknown\"", Reset("nobody@example.com"));
+		}
+
+		[Fact]
+		public void LoggingOutInTheSettingsStopsTheAutomaticMobileSignIn()
+		{
+			var alice = server.Store.Users.Single(u => u.Email == "alice@example.com");
+			alice.MobileId = "g-alice";
+			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", "g-alice");
+			Boot();
+			Do("click GUI/PanelStart/BtnStart", "wait 3");
+			Assert.Equal(alice.Id, Main.UserData.iD);
+			Do("click GUI/MainMenu/Panel/BtnSettings", "wait 1", "click StaticAcrossScenes/PopupManager/Settings/Main/BtnLogout", "wait 1",
+				"click StaticAcrossScenes/PopupManager/ConfirmLogout/BtnYes", "wait 2");
+			var screen = Do("screen");
+			Assert.Contains("GUI/MenuConnection/BtnLogin", screen);
+			Assert.DoesNotContain("StaticAcrossScenes/PopupManager/Settings", screen);
+			// After a restart the game service no longer signs in by itself; its button still does.
+			Boot();
+			Do("click GUI/PanelStart/BtnStart", "wait 3");
+			Assert.False(PlayerPrefs.HasKey("token"));
+			Assert.Contains("GUI/MenuConnection/BtnLogin", Do("screen"));
+			Do("call Main Main.LoginWithMobileClicked", "wait 3");
+			Assert.Equal(alice.Id, Main.UserData.iD);
 		}
 	}
 }

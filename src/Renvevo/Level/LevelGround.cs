@@ -251,16 +251,17 @@ namespace Renvevo.Level
 						Settings.levelData.ferr2DGroundData.Grounds.Add(fg);
 						realGround.Add(newGroundId);
 					}
-					else if (tmp == eFerr2DGroundState.UPDATE)
+					else
 					{
-						// The update branch indexes Grounds by the LevelGround index i, so it
-						// relies on both lists staying in the same order.
-						Settings.levelData.ferr2DGroundData.Grounds[i].Points = new List<Vector2>(LevelGround.Instances[i].Points);
-						Settings.levelData.ferr2DGroundData.Grounds[i].Pos = LevelGround.Instances[i].Position;
-						temp.Add(Settings.levelData.ferr2DGroundData.Grounds[i]);
-						realGround.Add(Settings.levelData.ferr2DGroundData.Grounds[i].ID);
+						Ferr2DGround stored = Settings.levelData.ferr2DGroundData.Grounds.Find(g => g.ID == LevelGround.Instances[i].Ferr2DGroundId);
+						if (tmp == eFerr2DGroundState.UPDATE)
+						{
+							stored.Points = new List<Vector2>(LevelGround.Instances[i].Points);
+							stored.Pos = LevelGround.Instances[i].Position;
+							temp.Add(stored);
+						}
+						realGround.Add(stored.ID);
 					}
-					else realGround.Add(Settings.levelData.ferr2DGroundData.Grounds[i].ID);
 				}
 
 				for (int i = 0; i < temp.Count; i++)
@@ -658,8 +659,8 @@ namespace Renvevo.Level
 		#region ReInitialize
 		/// <summary>
 		/// Rebuilds all terrain from the tiles: points are regenerated, old terrain objects are
-		/// destroyed, layers 0 and 1 are traced again, and then ids are copied from the stored
-		/// polygon list by index.
+		/// destroyed, layers 0 and 1 are traced again, and then each shape takes its stored
+		/// polygon's id.
 		/// </summary>
 		public static void ReInitializeAll()
 		{
@@ -1584,16 +1585,25 @@ namespace Renvevo.Level
 			}
 		}
 
+		/// <summary>
+		/// Each traced shape takes the id of a stored polygon of its own layer (solid or ghost): the
+		/// one at its position first, else one left over.
+		/// </summary>
 		private static void SetFerr2DGroundIds(Ferr2DLevel ferr2Dlevel)
 		{
-			for (int i = 0; i < Instances.Count; i++)
+			List<Ferr2DGround> left = new List<Ferr2DGround>(ferr2Dlevel.Grounds);
+			for (int pass = 0; pass < 2; pass++)
 			{
-				if (i < ferr2Dlevel.Grounds.Count)
+				for (int i = 0; i < Instances.Count; i++)
 				{
-					Instances[i].Ferr2DGroundId = ferr2Dlevel.Grounds[i].ID;
+					Ferr2DGround stored = Instances[i].Ferr2DGroundId != 0 ? null : left.Find(g => g.Ghost == Instances[i].ghost && (pass == 1 || g.Pos == Instances[i].Position));
+					if (stored != null)
+					{
+						Instances[i].Ferr2DGroundId = stored.ID;
+						left.Remove(stored);
+					}
 				}
 			}
-
 		}
 
 		private static void CallbackRemoveEmpty(System.Object obj, int errorCode = -1)
