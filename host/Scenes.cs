@@ -78,6 +78,7 @@ namespace Host
 			camera.tag = "MainCamera";
 			Obj("EventSystem", typeof(EventSystem));
 			Kept();
+			SaveLoaderObj();
 
 			Obj("Main", typeof(Main));
 			Obj("MenuManagerGlobal", typeof(MenuManagerGlobal));
@@ -206,7 +207,6 @@ namespace Host
 			music.ambientObject = Obj("StaticAcrossScenes/MusicManager/Ambient", typeof(AudioSource));
 			Obj("StaticAcrossScenes/SoundManager", typeof(MoreMountains.CorgiEngine.SoundManager));
 			Obj("StaticAcrossScenes/ServerDebug", typeof(Renvevo.Api.ServerDebug));
-			Obj("StaticAcrossScenes/SaveLoader", typeof(SaveLoader));
 			Obj("StaticAcrossScenes/MobileHelper", typeof(MobileHelper));
 			Obj("StaticAcrossScenes/TutoEdit", typeof(TutoEditManager));
 		}
@@ -248,7 +248,11 @@ namespace Host
 			Obj("EventSystem", typeof(EventSystem));
 			// The cursor (screen and world), updated before the scripts that read it.
 			Obj("Managers/Common", typeof(Renvevo.Utilities.Common));
+			SaveLoaderObj();
 			Parts("main");
 		}
+
+		// The saving feedback: each scene holds its own (SaveLoader.Instance looks in the loaded scenes).
+		static void SaveLoaderObj() { Obj("SaveLoader/Circle Indicator"); Off(Obj("SaveLoader", typeof(SaveLoader))); }
 	}
 }

@@ -15,7 +15,6 @@ namespace Game.Tests
 	{
 		const string UI = "Edit/Canvas/UI/", Tools = UI + "Tools/", Palette = UI + "PanelThumbnail/Scroll/", Prompt = "Dialog/DialogPrompt/Panel/Content/";
 		GameServer.Level ForestRun => server.Store.Levels.Single(l => l.Id == 1001);
-		GameServer.User Alice => server.Store.Users.Single(u => u.Username == "alice");
 
 		// Alice opens her first level, Forest Run, in the editor.
 		static void EditForestRun()

@@ -1,6 +1,8 @@
 // Shared test setup: the in-process server stand-in, the settings, the start's boot, device commands and sign-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,8 +17,14 @@ namespace Game.Tests
 		protected readonly GameServer.Server server = new GameServer.Server();
 		protected readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+		// Every job must run without an exception in the game's code.
+		readonly List<string> exceptions = new List<string>();
+		readonly Action<LogType, string> onLog;
+
 		protected GameTest()
 		{
+			onLog = (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
+			Debug.logged += onLog;
 			server.Start(0);
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
@@ -25,11 +33,16 @@ namespace Game.Tests
 
 		public virtual void Dispose()
 		{
+			Debug.logged -= onLog;
 			EngineLoop.Reset();
 			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", null);
 			server.Stop();
 			try { Directory.Delete(data, true); } catch (IOException) { }
+			Assert.True(exceptions.Count == 0, string.Join("\n", exceptions.Take(2)));
 		}
+
+		protected GameServer.User Alice => server.Store.Users.Single(u => u.Username == "alice");
+		protected static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
 
 		// Starts the game as the start program does, in a fresh process.
 		protected static void Boot()

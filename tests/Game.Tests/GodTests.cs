@@ -15,7 +15,6 @@ namespace Game.Tests
 	{
 		GameServer.Level Level(int id) => server.Store.Levels.Single(l => l.Id == id);
 		GameServer.User Designer => server.Store.Users.Single(u => u.Username == "designer");
-		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
 		// The screen point of a level cell.
 		static string Cell(float x, float y)
 		{

@@ -16,8 +16,6 @@ namespace Game.Tests
 	{
 		const string Play = "GUI/MenuJeu/", Info = "GUI/MenuJeu/Background/LevelInfo/", Profile = "StaticAcrossScenes/PopupManager/Profil/";
 
-		GameServer.User Alice => server.Store.Users.Single(u => u.Username == "alice");
-		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
 		// The level cards on screen, by level name.
 		static PlayMenuThumbnail Card(string name) => UnityEngine.Object.FindObjectsOfType<PlayMenuThumbnail>().Single(c => c.levelName.text == name);
 		static string[] Cards() => UnityEngine.Object.FindObjectsOfType<PlayMenuThumbnail>().Where(c => c.gameObject.activeInHierarchy).Select(c => c.levelName.text).ToArray();

@@ -16,25 +16,6 @@ namespace Game.Tests
 	public class MissionTests : GameTest
 	{
 		const string Bubble = "GUI/MenuAdventure/BulleMission/Panel/", Finish = "Play/FinishLesson/";
-		readonly List<string> exceptions = new List<string>();
-		readonly Action<LogType, string> onLog;
-
-		// Every job must run without an exception in the game's code.
-		public MissionTests()
-		{
-			onLog = (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
-			UnityEngine.Debug.logged += onLog;
-		}
-
-		public override void Dispose()
-		{
-			UnityEngine.Debug.logged -= onLog;
-			base.Dispose();
-			Assert.True(exceptions.Count == 0, string.Join("\n", exceptions.Take(2)));
-		}
-
-		GameServer.User Alice => server.Store.Users.Single(u => u.Username == "alice");
-		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
 		// The markers of the island shown, by mission number.
 		static MissionElement Mission(int number) => UnityEngine.Object.FindObjectsOfType<MissionElement>().Single(m => m.missionID == number && m.gameObject.activeInHierarchy);
 		void Won(int missionLevel, int stars) => server.Store.Scores[Alice.Id + ":" + missionLevel] = new GameServer.Score { Stars = stars };

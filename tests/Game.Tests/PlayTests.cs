@@ -18,7 +18,6 @@ namespace Game.Tests
 	{
 		GameServer.Level ForestRun => server.Store.Levels.Single(l => l.Name == "Forest Run");
 		static CharacterBehavior Player => GameManager.Player;
-		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
 		static LevelObjectInstance Placed(int type) => Settings.levelData.objectInstance.SelectMany(l => l).Single(i => i.BrickParent_idBrickParent == type);
 		static string Tap(float x, float y) { var p = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)); return "touch " + (int)p.x + " " + (int)p.y; }
 		// A code block's condition: the first object (0 the player, -2 the object itself) touches the second.

@@ -13,25 +13,6 @@ namespace Game.Tests
 	public class ShopTests : GameTest
 	{
 		const string Shop = "StaticAcrossScenes/Shop/", Offers = Shop + "Shop/Panel/", Bubble = "IlesCreate/Bubble/Bulle/Panel/Buyable/BuySlot/";
-		readonly List<string> exceptions = new List<string>();
-		readonly Action<LogType, string> onLog;
-
-		// Every job must run without an exception in the game's code.
-		public ShopTests()
-		{
-			onLog = (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
-			UnityEngine.Debug.logged += onLog;
-		}
-
-		public override void Dispose()
-		{
-			UnityEngine.Debug.logged -= onLog;
-			base.Dispose();
-			Assert.True(exceptions.Count == 0, string.Join("\n", exceptions.Take(2)));
-		}
-
-		GameServer.User Alice => server.Store.Users.Single(u => u.Username == "alice");
-		static bool Shown(string path) => Commands.Find(path, false) is GameObject g && g.activeInHierarchy;
 		// The HUD shows the player's currencies as the server holds them.
 		void AssertHud(int soft, int hard)
 		{

@@ -1690,6 +1690,8 @@ namespace Renvevo.Level
                 (Settings.state == Settings.State.Adventure && Settings.levelData.adventure.authorizedObjects[inst.BrickParent_idBrickParent] == 0))
             {
                 Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("NoMoreObject") + " " + LocalizationManager.GetTermTranslation(obj.readableName), 2f, false);
+                // The red cross of a blocked preview goes back to the editor before the preview is deleted.
+                LevelEditor.ResetRendererColor();
                 if (LevelEditor.LevelObjectInstance.thumbnail) Delete(LevelEditor.LevelObjectInstance);
                 LevelEditor.StopState();
             }
