@@ -195,7 +195,7 @@ public class PopupManager : MonoBehaviour
             if (tryReconnect)
             {
                 // Clears the manual log-out flags so re-authentication is not skipped.
-                PlayerPrefs.SetInt("hasLoggedOutManuallyFromSteamConnection", 0);
+                PlayerPrefs.SetInt("hasLoggedOutManuallyFromMobileConnection", 0);
                 PlayerPrefs.SetInt("manuallyLoggedIn", 0);
                 PlayerPrefs.Save();
                 Main.ReAuthentificate();

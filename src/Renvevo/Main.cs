@@ -35,7 +35,7 @@ namespace Renvevo
         public static int idLevelDoneOnWebGL = -1;
         public static bool playAsGuest = false;
         private static int idGameToPlay = -1;
-        private static string idUserShowShared = string.Empty;
+        private static string idUserShowShared = null;
 
         public static int hardCurrencyInSoft;
         public static int slotPriceInitial;

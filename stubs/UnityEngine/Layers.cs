@@ -35,7 +35,7 @@ namespace UnityEngine
 	public struct SortingLayer
 	{
 		// The project's sorting layers, back to front.
-		static readonly string[] s_names = { "PreBackground", "BackgroundDeco", "Default", "default", "Platforms", "IA", "PreForGround", "PreForground", "Foreground", "GhostObjects", "UI", "popup", "PopupSystem", "ContextualMenu", "Loader" };
+		static readonly string[] s_names = { "PreBackground", "BackgroundDeco", "Default", "default", "Platforms", "IA", "PreForground", "Foreground", "GhostObjects", "UI", "popup", "PopupSystem", "ContextualMenu", "Loader" };
 		static readonly SortingLayer[] s_layers = s_names.Select((n, i) => new SortingLayer { m_Id = n == "Default" ? 0 : 1000 + i }).ToArray();
 		int m_Id;
 		public int id => m_Id;

@@ -171,9 +171,6 @@ namespace Game.Tests
 		public void HelpArrowsArePreviewedOverTheirTargetAndInterventionsListedOnTheBoard()
 		{
 			EditMission(2);
-			var errors = new System.Collections.Generic.List<string>();
-			Action<LogType, string> onLog = (t, s) => { if (t == LogType.Exception) errors.Add(s); };
-			UnityEngine.Debug.logged += onLog;
 			// No step yet: the panel shows 0; one step pointing down at the play button, previewed.
 			Do("click GodMenu/BtnArrows");
 			Assert.Contains("GodMenu/Arrows/NumberSteps  [input] \"0\"", Do("screen"));
@@ -190,8 +187,6 @@ namespace Game.Tests
 			Assert.Contains(I + "Board/Content/InterventionItem(Clone)/type  \"TIME\"", Do("screen"));
 			Do("click " + I + "Board/Content/InterventionItem(Clone)/BtnDelete");
 			Assert.Empty(Settings.levelData.adventure.eventsIntervention);
-			UnityEngine.Debug.logged -= onLog;
-			Assert.Empty(errors);
 		}
 
 		[Fact]

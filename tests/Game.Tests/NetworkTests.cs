@@ -109,6 +109,13 @@ namespace Game.Tests
 			Assert.Equal(((object)null, 401), replies.Last());
 			Assert.False(PlayerPrefs.HasKey("token"));
 			Assert.Equal(1, Popups());
+			// Closing it signs in again, by the game service even after an earlier log-out (the flag the settings' log-out sets).
+			PlayerPrefs.SetInt("hasLoggedOutManuallyFromMobileConnection", 1);
+			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", "g-1234");
+			ClosePopup();
+			Do("wait 3");
+			Assert.Equal(server.Store.Users.Single(u => u.MobileId == "g-1234").Id, Main.UserData.iD);
+			Assert.True(Shown("GUI/MainMenu/Panel/BtnPlay"));
 		}
 
 		[Fact]

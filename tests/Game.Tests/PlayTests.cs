@@ -92,6 +92,9 @@ namespace Game.Tests
 			var designer = server.Store.Users.Single(u => u.Username == "designer");
 			PlayFromTheMenu("Forest Run");
 			Do("wait 1");
+			// Bonuses (the coins, the platform) are drawn in front, on the PreForground sorting layer.
+			Assert.All(Settings.levelData.objectInstance.SelectMany(l => l).Where(i => i.levelObject.type == BrickType.BONUS),
+				i => Assert.Equal("PreForground", i.obj.GetComponentInChildren<SpriteRenderer>().sortingLayerName));
 			// S shoots (the shot leaves the gun at the animation's event): the hedge blob at x 15 falls after 10 hits.
 			var blob = UnityEngine.Object.FindObjectOfType<HedgeBlobBehavior>();
 			Do("key RightArrow 0.5");

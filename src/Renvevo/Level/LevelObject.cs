@@ -155,7 +155,7 @@ namespace Renvevo.Level
                     sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "PreBackground");
                     break;
                 case BrickType.BONUS:
-                    sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "PreForGround");
+                    sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "PreForground");
                     break;
                 case BrickType.LOGIC:
                     sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "Default");
@@ -170,7 +170,7 @@ namespace Renvevo.Level
                     sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "BackgroundDeco");
                     break;
                 case BrickType.LESSON:
-                    sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "PreForGround");
+                    sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "PreForground");
                     break;
                 case BrickType.CHECKPOINT:
                     sortingLayer = Array.Find(SortingLayer.layers, x => x.name == "Default");
