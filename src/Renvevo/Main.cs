@@ -394,6 +394,7 @@ namespace Renvevo
         {
             if (SteamClient == null || !SteamClient.IsValid)
             {
+                steamBtnClicked = false;
                 Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("Error with Steam. Is it launched"), 2.0f);
                 sm.Switch(sm.none);
                 return;
