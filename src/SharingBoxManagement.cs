@@ -84,6 +84,7 @@ public class SharingBoxManagement : MonoBehaviour {
 	{
 		if (hasToCollect)
 		{
+			hasToCollect = false;
 			fx.SetActive(false);
 			iTween.Stop(image.gameObject);
 			image.transform.localScale = Vector3.one;

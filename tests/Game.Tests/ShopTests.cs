@@ -154,6 +154,9 @@ namespace Game.Tests
 			Do("click GUI/SharingBox", "wait 2");
 			AssertHud(820, 20);
 			Assert.Equal(0, Alice.Stats["sharingRewardToGet"]);
+			// A second tap shows the help.
+			Do("click GUI/SharingBox");
+			Assert.True(Shown("GUI/SharingBox/Help"));
 
 			Do("click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot1", "wait 2");
 			Assert.False(Shown(Bubble));
