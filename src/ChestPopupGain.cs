@@ -2,6 +2,7 @@ using I2.Loc;
 using Renvevo;
 using Renvevo.Shop;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,7 +36,7 @@ public class ChestPopupGain : MonoBehaviour
         // Elements unknown to the catalogue are left out, as ChestPopup does.
         foreach (Chest.Element element in elements)
         {
-            var levelObject = Main.LevelObject[0].Find(x => x.idBrickParent == element.api_infoElement_idInfoElement);
+            var levelObject = Main.LevelObject.SelectMany(l => l).FirstOrDefault(x => x.idBrickParent == element.api_infoElement_idInfoElement);
             if (levelObject == null)
                 continue;
             PrefabGain gain = Instantiate(prefabGain, content);
