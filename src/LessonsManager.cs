@@ -162,6 +162,10 @@ public class LessonsManager : MonoBehaviour
             missionType.value = (int)Settings.levelData.adventure.type;
 
             // POUVOIRS
+            // Each toggle sends the whole list, so it starts from the mission's powers.
+            bool[] powers = { Settings.levelData.adventure.hasJetpack, Settings.levelData.adventure.hasDash, Settings.levelData.adventure.hasMelee, Settings.levelData.adventure.hasShoot,
+                Settings.levelData.adventure.hasMove, Settings.levelData.adventure.hasJump, Settings.levelData.adventure.CenterCamera };
+            for (int i = 0; i < powers.Length; i++) actions[i] = powers[i] ? 1 : 0;
             pouv_jetpack.isOn = Settings.levelData.adventure.hasJetpack;
             pouv_dash.isOn = Settings.levelData.adventure.hasDash;
             pouv_shoot.isOn = Settings.levelData.adventure.hasShoot;

@@ -70,8 +70,12 @@ namespace Game.Tests
 		[Fact]
 		public void MissionPowersStarsRequirementsPlaceAndCameraAreSavedOnTheStoredMission()
 		{
-			EditMission(2);
 			var m = Level(2).Mission;
+			// Opening the mission sends its powers: none of the requests leaves Jump out.
+			bool lost = false;
+			server.Log = r => lost |= r.Contains("patchMission") && m.Jump == 0;
+			EditMission(2);
+			Assert.False(lost);
 			Do("click GodMenu/BtnPowers");
 			Assert.Contains("GodMenu/Powers/Move  [toggle on] \"Move\"", Do("screen"));
 			// Shoot is added: the other powers are sent as they are.
