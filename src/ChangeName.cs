@@ -31,7 +31,8 @@ public class ChangeName : MonoBehaviour
         string nameInput = InputField.transform.GetComponent<InputField>().text;
 
 
-        // If the name is already taken, the whole enclosing block is removed instead of renamed.
+        // If the name is already taken, the whole enclosing block and its variable are removed
+        // instead of renamed.
         if (VariableManager.Instance.isNameAvailable(nameInput))
         {
             VariableManager.Instance.actualizeLastVariableName(nameInput);
@@ -39,6 +40,7 @@ public class ChangeName : MonoBehaviour
         else
         {
             Block block = GetComponentInParent<Block>();
+            VariableManager.Instance.RemoveVariable(block.CustomId);
             // The block is unparented first because Destroy only takes effect at frame end, so the
             // layout refresh below no longer sees it.
             block.transform.SetParent(null);

@@ -176,6 +176,9 @@ namespace Game.Tests
 			const string list = Palette + "Variables/Viewport/VariablesScroll/Viewport/Content/";
 			Do("type " + list + "Variable(Clone)/BG/Info/InputField count", "wait 1");
 			Assert.Equal("count", JsonConvert.DeserializeObject<List<Variable>>(ForestRun.Variables).Single().name);
+			// A second variable named "count" is refused: it goes with its block.
+			Do("click " + Palette + "Variables/BtnNewVariable", "type " + list + "Variable(Clone)/BG/Info/InputField count", "wait 1");
+			Assert.Equal("count", VariableManager.Instance.variables().Single().name);
 
 			Drag(Palette + "Variables/Viewport/Blocs/BlocsContent/f_SetVariable", I + "ZoneCodeBlock");
 			Drag(list + "Variable(Clone)", Zone + "f_SetVariable/BG/Variable/Slot");
