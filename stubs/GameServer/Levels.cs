@@ -306,6 +306,7 @@ namespace GameServer
 		void FreeSlot(User u, int map)
 		{
 			if (map < 0) throw new Fail(422, "bad map index");
+			if (map > u.Unlocked) throw new Fail(422, "this slot is locked");
 			if (S.Levels.Any(l => l.Owner == u.Id && l.Mission == null && l.MapIndex == map)) throw new Fail(422, "this slot already holds a level");
 		}
 

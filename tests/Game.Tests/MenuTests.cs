@@ -99,6 +99,11 @@ namespace Game.Tests
 			Assert.Equal("https://links.example/LINK_ID?gameId=1005&userId=2", GUIUtility.systemCopyBuffer);
 			Do("click StaticAcrossScenes/PopupManager/ShareLevel/Panel/BtnClose");
 
+			// Alice's three unlocked slots hold her levels: the copy is refused and the shop offered, until a fourth is unlocked.
+			Do("click " + Info + "downloadBtn", "wait 2");
+			Assert.Contains("\"Go to shop\"", Do("screen"));
+			Do("click StaticAcrossScenes/PopupManager/CopyResult/BtnOk", "wait 1");
+			Alice.Unlocked = 4;
 			Do("click " + Info + "downloadBtn", "wait 2");
 			var copy = server.Store.Levels.Single(l => l.Owner == "2" && l.From == 1005);
 			Assert.Equal(4, copy.MapIndex);
