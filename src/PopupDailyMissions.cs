@@ -339,6 +339,7 @@ public class PopupDailyMissions : MonoBehaviour {
 
 
 			Main.UserData.profile = profileUpdated;
+			ProfilManagement.instance.SetHudFromFamily();
 			
 			statePlayer = (int)eState.endOfMissions;
 			MenuManager.stateOnDailyMission = statePlayer;

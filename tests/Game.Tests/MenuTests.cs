@@ -161,6 +161,7 @@ namespace Game.Tests
 			Do("click " + Play + "DailyMissions/Main/BtnValidate", "wait 2");
 			Assert.Equal(honor + 50, Alice.Honor);
 			Assert.Equal(Alice.Honor, Main.UserData.profile.honor);
+			Assert.Contains("GUI/Hud/Coins/Soft  \"" + Alice.Soft + "\"", Do("screen"));
 			Assert.Contains("Main/BtnValidate  [button] \"Quit\"", Do("screen"));
 		}
 
