@@ -16,7 +16,7 @@ namespace Host
 	{
 		// Game time each action command runs so its effects show.
 		const float Settle = 0.1f;
-		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 [HOLD] | drag PATH PATH | select PATH INDEX | key NAME [SECONDS] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
+		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 [HOLD] | drag PATH PATH | select PATH INDEX | slide PATH VALUE | key NAME[+NAME...] [SECONDS] | pad [NAME] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
 
 		// Runs one command line; false once the line is quit (or the game asked to quit).
 		public static bool Run(string line, TextWriter output)
@@ -41,6 +41,9 @@ namespace Host
 					case "touch": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 1), F(words, 2))); break;
 					case "drag" when words.Length == 3: DeviceEvents.Drag(Need(words, 1, false), Need(words, 2, false)); Advance(Settle); break; // from one object to another
 					case "select": if (!DeviceEvents.SelectDropdown(Need(words, 1, false), (int)F(words, 2))) output.WriteLine("no option " + words[2] + " at " + words[1]); Advance(Settle); break;
+					case "slide": if (!DeviceEvents.Slide(Need(words, 1, false), F(words, 2))) output.WriteLine("no slider to move at " + words[1]); Advance(Settle); break;
+					// A pad plugged in by name; with no name, its slot is left empty (unplugged), as Unity reports it.
+					case "pad": Input.SetJoystickNames(Rest(line, 1)); Advance(Settle); break;
 					case "drag": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 3), F(words, 4)), words.Length > 5 ? F(words, 5) : 0f); break; // the last: seconds held before moving
 					case "key": Key(words[1], words.Length > 2 ? F(words, 2) : 0f); break;
 					case "call": Call(Need(words, 1, true), words.Length > 2 ? words[2] : "", words.Skip(3).ToArray(), output); Advance(Settle); break;
@@ -90,20 +93,41 @@ namespace Host
 			return scenes.SelectMany(s => s.GetRootGameObjects());
 		}
 
-		// A hierarchy path (root/child/...); only active objects unless inactive is set.
+		// A hierarchy path (root/child/...; NAME#N is the n-th active one of that name among its siblings); only active objects unless inactive is set.
 		public static GameObject Find(string path, bool inactive = true)
 		{
 			var parts = path.Trim('/').Split('/');
-			var found = Roots().Where(r => r.name == parts[0]).ToList();
+			var found = Step(Roots(), parts[0]);
 			for (int i = 1; i < parts.Length; i++)
-				found = found.SelectMany(g => Enumerable.Range(0, g.transform.childCount).Select(k => g.transform.GetChild(k).gameObject)).Where(g => g.name == parts[i]).ToList();
+				found = found.SelectMany(g => Step(Children(g), parts[i])).ToList();
 			return found.FirstOrDefault(g => inactive || g.activeInHierarchy) ?? (inactive ? null : found.FirstOrDefault());
+		}
+
+		static List<GameObject> Children(GameObject go) => Enumerable.Range(0, go.transform.childCount).Select(k => go.transform.GetChild(k).gameObject).ToList();
+
+		// The siblings a path step names: all of that name, or (NAME#N) the n-th active one of them.
+		static List<GameObject> Step(IEnumerable<GameObject> siblings, string step)
+		{
+			int hash = step.LastIndexOf('#'), n = 0;
+			bool nth = hash > 0 && int.TryParse(step.Substring(hash + 1), out n) && n > 0;
+			var named = siblings.Where(g => g.name == (nth ? step.Substring(0, hash) : step)).ToList();
+			return nth ? named.Where(g => g.activeSelf).Skip(n - 1).Take(1).ToList() : named;
+		}
+
+		// The path step of an active object: its name, with #N when it is the n-th (from the second) active one of that name among its siblings.
+		static string StepOf(GameObject go, List<GameObject> siblings)
+		{
+			int n = siblings.TakeWhile(g => g != go).Count(g => g.name == go.name && g.activeSelf) + 1;
+			return n > 1 ? go.name + "#" + n : go.name;
 		}
 
 		// A tap or a drag (held still for the given time first): the finger (and the left mouse button) goes down, moves, and lifts;
 		// the UI under it gets the pointer events.
 		static void Touch(Vector2 from, Vector2 to, float hold = 0f)
 		{
+			// As a mouse does, the pointer comes to the point and rests there a moment (3 frames) before it presses.
+			Input.SetMouse(from, -1, false);
+			Advance(0.05f);
 			Input.SetTouch(0, from, TouchPhase.Began);
 			Input.SetMouse(from, 0, true);
 			if (from == to) { EngineLoop.Step(); DeviceEvents.ClickAt(from); }
@@ -119,15 +143,21 @@ namespace Host
 			Advance(Settle);
 		}
 
-		// A key by KeyCode name (Return, Tab, Escape, A, Alpha1, ...) or an input button by name (Submit, Cancel, ...), held for the given time.
-		static void Key(string name, float seconds)
+		// Keys by KeyCode name (Return, Tab, Escape, A, Alpha1, ...) or input buttons by name (Submit, Cancel, ...), several joined by +,
+		// pressed together and held for the given time.
+		static void Key(string names, float seconds)
 		{
-			bool isKey = Enum.TryParse(name, true, out KeyCode key) && !int.TryParse(name, out _);
-			if (isKey) Input.SetKey(key, true); else Input.SetButton(name, true);
+			var all = names.Split('+');
+			foreach (var name in all) Press(name, true);
 			EngineLoop.Step();
 			if (seconds > 1f / 60f) Advance(seconds - 1f / 60f);
-			if (isKey) Input.SetKey(key, false); else Input.SetButton(name, false);
+			foreach (var name in all) Press(name, false);
 			Advance(Settle);
+		}
+
+		static void Press(string name, bool down)
+		{
+			if (Enum.TryParse(name, true, out KeyCode key) && !int.TryParse(name, out _)) Input.SetKey(key, down); else Input.SetButton(name, down);
 		}
 
 		// The handler the scene's inspector wires to a control: Component.Method on the object, arguments parsed to its parameter types.
@@ -159,16 +189,16 @@ namespace Host
 			return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 		}
 
-		// What a person sees: the active objects that carry a text, an input field, a button or a toggle, by path, with their text.
+		// What a person sees: the active objects that carry a text, an input field, a button, a toggle or a slider, by path, with their text (and value).
 		static void Screen(TextWriter output)
 		{
-			foreach (var root in Roots()) Print(root, "", output);
+			var roots = Roots().ToList();
+			foreach (var root in roots) Print(root, StepOf(root, roots), output);
 		}
 
-		static void Print(GameObject go, string parent, TextWriter output)
+		static void Print(GameObject go, string path, TextWriter output)
 		{
 			if (!go.activeInHierarchy || !CanvasGroupShows(go)) return;
-			string path = parent == "" ? go.name : parent + "/" + go.name;
 			string line = null;
 			var input = go.GetComponent<InputField>();
 			var toggle = go.GetComponent<Toggle>();
@@ -176,10 +206,12 @@ namespace Host
 			if (input != null && input.enabled) line = "[input] \"" + input.text + "\"";
 			else if (go.GetComponent<Button>() is Button b && b.enabled) line = "[button]" + Label(go);
 			else if (toggle != null && toggle.enabled) line = "[toggle " + (toggle.isOn ? "on" : "off") + "]" + Label(go);
+			else if (go.GetComponent<Slider>() is Slider slider && slider.enabled) line = "[slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]" + Label(go);
 			else if (text != null && text.enabled && text.text != "" && go.GetComponentInParent<Selectable>() == null) line = "\"" + text.text + "\"";
 			else if (go.GetComponent<TextMesh>() is TextMesh mesh && mesh.text != "") line = "\"" + mesh.text + "\"";
 			if (line != null) { var at = DeviceEvents.ScreenPoint(go); output.WriteLine(path + "  " + line + "  @" + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y)); }
-			for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, path, output);
+			var children = Children(go);
+			foreach (var child in children) Print(child, path + "/" + StepOf(child, children), output);
 		}
 
 		static string Label(GameObject go)

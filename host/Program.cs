@@ -13,7 +13,7 @@ namespace Host
 			Scenes.Register();
 			SceneManager.LoadScene("MainScene");
 			Commands.Advance(1f);
-			Console.WriteLine("ready: screen | click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 | key NAME [SECONDS] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | quit");
+			Console.WriteLine("ready: screen | click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 | slide PATH VALUE | key NAME[+NAME] [SECONDS] | pad [NAME] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | quit");
 			string line;
 			while ((line = Console.ReadLine()) != null && Commands.Run(line, Console.Out)) { }
 		}

@@ -35,7 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, KeyCode[]> s_buttonKeys = new Dictionary<string, KeyCode[]>
 		{
 			["Submit"] = new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.JoystickButton0 },
-			["Cancel"] = new[] { KeyCode.Escape, KeyCode.JoystickButton1 },
+			["Cancel"] = new[] { KeyCode.JoystickButton1 },
 			["Escape"] = new[] { KeyCode.Escape, KeyCode.JoystickButton7 },
 			["SkipDialog"] = new[] { KeyCode.Space, KeyCode.Return },
 			["SkipDialog2"] = new[] { KeyCode.JoystickButton0 },
