@@ -172,6 +172,19 @@ namespace Host
 			Value(V + "VariableAleat/BG/Min/Slot/Value", BlockName.IntValue, RT.rtInt, 70);
 			Value(V + "VariableAleat/BG/Max/Slot/Value", BlockName.IntValue, RT.rtInt, 70);
 			Reg(V + "VariableAleat");
+			// The distance between two units; an attribute of a unit (picked in its dropdown, whose options the palette sets); a sound, by name.
+			var dist = Blk(V + "VariableDist", BT.tVariable, RT.rtInt, BlockName.DistanceEntre, "", 260);
+			dist.SlotObject = Arg(V + "VariableDist", "Unit", RT.rtIdObj, 130, true);
+			dist.SlotObjectTwo = Arg(V + "VariableDist", "UnitTwo", RT.rtIdObj, 215, true);
+			Reg(V + "VariableDist");
+			var attrib = Blk(V + "UnitAttrib", BT.tVariable, RT.rtInt, BlockName.UnitAttribInt, null, 300);
+			attrib.SlotDropDown = P(Obj(V + "UnitAttrib/BG/Attribute"), 60, 20, 110, 34);
+			P(Choice(V + "UnitAttrib/BG/Attribute/Dropdown", new string[0]).gameObject, 0, 0, 110, 40);
+			attrib.Text = (Text)P(Tag(V + "UnitAttrib/BG/Text", "of").gameObject, 150, 20, 40, 36).GetComponent<Text>();
+			attrib.SlotObject = Arg(V + "UnitAttrib", "Unit", RT.rtIdObj, 230, true);
+			Reg(V + "UnitAttrib");
+			Blk(V + "VariableSound", BT.tVariable, RT.rtSound, BlockName.Sound, "", 160);
+			Reg(V + "VariableSound");
 
 			// The dropdown arguments of the blocks that take one ("Block/V2/Variable" + the block's name).
 			foreach (var (name, options) in new (string, string[])[] { ("Jump", new[] { "Up", "Right", "Left" }), ("Emoji", new[] { "Smile", "Angry", "Cry", "Think", "Scared" }),

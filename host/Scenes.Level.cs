@@ -62,16 +62,24 @@ namespace Host
 			menu.btnDelete = Btn(b + "Created/BtnDelete", "Delete", menu.OnClickDeleteLevel).gameObject;
 			menu.btnShare = Btn(b + "Created/BtnShare", "Share", menu.OnClickShare).gameObject;
 			Off(menu.bulleLevel);
-			// Confirmations: a new level in place of this one, deleting this one.
-			foreach (var (field, title, action) in new (string, string, UnityEngine.Events.UnityAction)[] { ("popupCreateNewLevel", "Replace this level with a new one?", menu.createGame), ("popupDeleteLevel", "Delete this level?", menu.OnConfirmDelete) })
+			// Confirmations: a new level in place of this one, deleting this one (Yes wired persistently: the popup clears its runtime listeners on closing).
+			foreach (var (field, title, action) in new[] { ("popupCreateNewLevel", "Replace this level with a new one?", nameof(menu.createGame)), ("popupDeleteLevel", "Delete this level?", nameof(menu.OnConfirmDelete)) })
 			{
 				var popup = Popup<Assets.Scripts.GUI.PopupChoice>("IlesCreate/" + field);
 				popup.title = Label("IlesCreate/" + field + "/Title", title);
 				popup.data.title = title;
 				popup.close = Btn("IlesCreate/" + field + "/BtnNo", "No", null);
-				popup.onComfirm = Btn("IlesCreate/" + field + "/BtnYes", "Yes", action);
+				popup.onComfirm = Btn("IlesCreate/" + field + "/BtnYes", "Yes", null);
+				popup.onComfirm.onClick.AddPersistentListener(menu, action);
 				Set(menu, field, popup);
 			}
+		}
+
+		// A button that also counts one finished game (MobileAdsHelper, wired as the scene's inspector does).
+		static Button AdCount(Button b)
+		{
+			b.onClick.AddPersistentListener(b.gameObject.AddComponent<MobileAdsHelper>(), nameof(MobileAdsHelper.CallAdIncrement));
+			return b;
 		}
 
 		// "main": the managers, the play HUD (rootPlay "Play"), the editor (rootEdit "Edit"), in the order their Awake and Start need each other.
@@ -141,14 +149,15 @@ namespace Host
 			grade.rewardPanel = Obj("Play/GradePanel/Panel/Reward");
 			grade.currenciesText = Label("Play/GradePanel/Panel/Reward/Value", "");
 			grade.buttons = Obj("Play/GradePanel/Panel/Buttons");
-			Btn("Play/GradePanel/Panel/Buttons/BtnSend", "Send", grade.Send);
+			// Send (or skip, with no star given) ends the game: it counts one finished game for the ads, as the pause menu's Menu does.
+			AdCount(Btn("Play/GradePanel/Panel/Buttons/BtnSend", "Send", grade.Send));
 			Btn("Play/GradePanel/Panel/Buttons/BtnRestart", "Restart", grade.Restart);
 			grade.waitPanel = Obj("Play/GradePanel/Panel/Wait");
 			Off(grade.gameObject);
 			var pause = Add<PopupPause>("Play/PopupPause");
 			pause.resumeBtn = Btn("Play/PopupPause/BtnResume", "Resume", null);
 			pause.restartBtn = Btn("Play/PopupPause/BtnRestart", "Restart", null);
-			pause.menuBtn = Btn("Play/PopupPause/BtnMenu", "Menu", null);
+			pause.menuBtn = AdCount(Btn("Play/PopupPause/BtnMenu", "Menu", null));
 			pause.optionBtn = Btn("Play/PopupPause/BtnOptions", "Options", null);
 			pause.reportBtn = Btn("Play/PopupPause/BtnReport", "Report", null);
 

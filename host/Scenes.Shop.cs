@@ -21,6 +21,25 @@ namespace Host
 				Resources.Register("Host/Shop/CustomGain", custom.gameObject);
 				// A coin of the sharing box's reward, in the HUD's canvas.
 				Resources.Register("Host/Shop/Coin", Obj("ShopCoin", typeof(Image), typeof(CurrencyFloatingComponent)));
+				// The shop tutorial and its overlay: a dimmed background, the quit button and popup, the bubbles (the highlighted copy comes fifth).
+				const string T = "TutoShopStep/";
+				var step = Add<TutoStepItem>("TutoShopStep");
+				Obj("TutoShopStep", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
+				step.bgBtn = Btn(T + "BG", null, null);
+				step.quitBtn = Btn(T + "BtnQuit", "Quit", null);
+				step.popup = Off(Obj(T + "PopupQuitTuto", typeof(PopupQuitTuto)));
+				step.popup.GetComponent<PopupQuitTuto>().btnQuit = Btn(T + "PopupQuitTuto/BtnQuit", "Quit", null);
+				step.bubbleContainer = Obj(T + "Bubbles", typeof(RectTransform));
+				var bubble = Add<BubbleTutoItem>(T + "Bubbles/Bubble");
+				bubble.panelBtn = Btn(T + "Bubbles/Bubble/Panel", null, null);
+				bubble.panel = bubble.panelBtn.transform;
+				bubble.text = Label(T + "Bubbles/Bubble/Panel/Text", "");
+				bubble.okBtn = Btn(T + "Bubbles/Bubble/Panel/BtnOk", "OK", null);
+				bubble.arrow = Add<Image>(T + "Bubbles/Bubble/Arrow").transform;
+				step.bubbles = new System.Collections.Generic.List<GameObject> { Off(bubble.gameObject) };
+				Add<TutoShop>("TutoShop").prefabItem = step.gameObject;
+				Resources.Register("Prefab/TutoShop", Obj("TutoShop"));
+				Resources.Register("Host/TutoShopStep", step.gameObject);
 				return;
 			}
 			if (where != "MainScene") return;
@@ -30,7 +49,8 @@ namespace Host
 			UnityEngine.Events.UnityAction back = cs.QuitShop;
 			Obj("StaticAcrossScenes", typeof(PopUpCameraManager));
 			var hudShop = Obj("GUI/BtnShop", typeof(BtnShop)).GetComponent<BtnShop>();
-			hudShop.GetComponent<Button>().onClick.AddListener(() => hudShop.OpenShop((int)ShopManager.eCategoryShop.ID_CHESTCATEGORY));
+			// (Wired persistently, as the inspector does: the shop tutorial's copy of the button opens the shop too.)
+			hudShop.GetComponent<Button>().onClick.AddPersistentListener(hudShop, nameof(BtnShop.OpenShop), (int)ShopManager.eCategoryShop.ID_CHESTCATEGORY);
 
 			// The shop: category tabs, the chest offers (soft and hard chest) and the gem bundles.
 			Panel(S + "Shop", false);
@@ -42,10 +62,17 @@ namespace Host
 			cs.btnShopClose = Btn(P + "BtnClose", "Close", shop.CloseShop).gameObject;
 			shop.Categories = new ShopManager.ShopCategories { Chest = Obj(P + "Chests"), ChestIcone = cs.btnShopA, Adventure = Obj(P + "Adventure"),
 				AdventureIcone = cs.btnShopB, Gems = Obj(P + "Gems"), GemsIcone = cs.btnShopC };
-			Btn(P + "Chests/Soft/BtnOpen", "Open", () => shop.chestPopup.OpenPopup(false));
-			Btn(P + "Chests/Hard/BtnOpen", "Open", () => shop.chestPopup.OpenPopup(true));
+			// Each chest offer: its card (the name, the boosters' canvases) and its Open button, wired persistently (the shop tutorial clicks
+			// its copy of the soft card's Button); the price and gain below.
+			foreach (var (which, hard) in new[] { ("Soft", false), ("Hard", true) })
+			{
+				Btn(P + "Chests/" + which + "/Offer", null, null);
+				Label(P + "Chests/" + which + "/Offer/Name", "LABEL_GET_CHEST_" + which.ToUpperInvariant());
+				Obj(P + "Chests/" + which + "/Offer/ClassicBooster/Bot", typeof(Canvas)); Obj(P + "Chests/" + which + "/Offer/ClassicBooster/Top", typeof(Canvas));
+				Btn(P + "Chests/" + which + "/Offer/Button", "Open", null).onClick.AddPersistentListener(shop.chestPopup, nameof(ChestPopup.OpenPopup), hard);
+			}
 			shop.Content = new ShopManager.ShopContent {
-				TextChestSoft = Label(P + "Chests/Soft/Name", "LABEL_GET_CHEST_SOFT"), TextChestHard = Label(P + "Chests/Hard/Name", "LABEL_GET_CHEST_HARD"),
+				TextChestSoft = Add<Text>(P + "Chests/Soft/Offer/Name"), TextChestHard = Add<Text>(P + "Chests/Hard/Offer/Name"),
 				TextCostSoftChest = Label(P + "Chests/Soft/Cost", ""), TextCostHardChest = Label(P + "Chests/Hard/Cost", ""),
 				TextGainSoftChest = Label(P + "Chests/Soft/Gain", ""), TextGainHardChest = Label(P + "Chests/Hard/Gain", "") };
 			// Six gem bundles: the child index i shows the server's bundle i and buys bundle i + 1 (the store's numbering).

@@ -1,6 +1,6 @@
 // The level scene: a published level played from the menu to the flag and graded; an enemy shot, coins, a death in a pit
-// and the respawn at the checkpoint, pause; a level deleted, the editor opened on a new one, its play test and back; the
-// level objects at play (a sign's dialog, a checkpoint, a teleporter pair, a box pushed, a spring), an enemy's code that
+// and the respawn at the checkpoint, pause; a game's end counted for the ads; levels deleted, the editor opened on a new one,
+// its play test and back; the level objects at play (a sign's dialog, a checkpoint, a teleporter pair, a box pushed, a spring), an enemy's code that
 // jumps when touched, a box flipped in the editor.
 using System;
 using System.Linq;
@@ -115,11 +115,26 @@ namespace Game.Tests
 			Do("click Play/BtnPause");
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Contains("Play/PopupPause/BtnResume  [button] \"Resume\"", Do("screen"));
+			// Escape resumes, and pauses again.
+			Do("key Escape");
+			Assert.Equal(1f, Time.timeScale);
+			Do("key Escape");
+			Assert.Equal(0f, Time.timeScale);
 			Do("click Play/PopupPause/BtnRestart", "wait 1");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(3.5f, Player.transform.position.x, 1);
 			Do("click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 3");
 			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void AGameLeftFromThePauseMenuIsCountedForTheAds()
+		{
+			SignIn("alice@example.com", "alice");
+			PlayFromTheMenu("Forest Run");
+			Do("click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 3");
+			var played = typeof(AdsManager).GetField("amountOfGamePlayed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			Assert.Equal(1, played.GetValue(Renvevo.Singleton<AdsManager>.Instance));
 		}
 
 		[Fact]
@@ -131,9 +146,11 @@ namespace Game.Tests
 			var zoe = server.Store.Users.Single(u => u.Username == "zoe");
 			// The edit tutorial opens on the starter level (see MissionTests); it is quit from the pause popup's menu.
 			Do("wait 3", "click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
-			// The first slot holds the starter level: it is deleted, then a new level is made in its place.
-			Do("wait 1", "click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot1", "wait 1");
-			Do("click IlesCreate/Bubble/Bulle/Panel/Created/BtnDelete", "wait 1", "click StaticAcrossScenes/PopupManager/popupDeleteLevel/BtnYes", "wait 2");
+			// The first slot holds the starter level, the second another of hers: both are deleted, then a new level is made in the first.
+			server.Store.Levels.Add(new GameServer.Level { Id = server.Store.NextLevelId(), Owner = zoe.Id, MapIndex = 2, Created = DateTime.UtcNow });
+			Do("wait 1", "click GUI/MainMenu/Panel/BtnCreate", "wait 2");
+			foreach (var slot in new[] { "Slot1", "Slot2" })
+				Do("click IlesCreate/" + slot, "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Created/BtnDelete", "wait 1", "click StaticAcrossScenes/PopupManager/popupDeleteLevel/BtnYes", "wait 2");
 			Assert.DoesNotContain(server.Store.Levels, l => l.Owner == zoe.Id);
 			Do("click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Empty/BtnNew", "wait 4");
 			var level = server.Store.Levels.Single(l => l.Owner == zoe.Id && l.MapIndex == 1);

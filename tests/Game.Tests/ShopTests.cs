@@ -21,7 +21,7 @@ namespace Game.Tests
 			Assert.Contains("GUI/Hud/Coins/Soft  \"" + soft + "\"", screen);
 			Assert.Contains("GUI/Hud/Gems/Hard  \"" + hard + "\"", screen);
 		}
-		static void BuyChest(string which) => Do("click " + Offers + "Chests/" + which + "/BtnOpen", "wait 1", "click " + Shop + "Chest/Panel/BtnBuy", "wait 2");
+		static void BuyChest(string which) => Do("click " + Offers + "Chests/" + which + "/Offer/Button", "wait 1", "click " + Shop + "Chest/Panel/BtnBuy", "wait 2");
 
 		[Fact]
 		public void ShopShowsItsChestsAndGemBundlesAndSellsAChestForGold()
