@@ -198,7 +198,7 @@ namespace Host
 
 		static void Print(GameObject go, string path, TextWriter output)
 		{
-			if (!go.activeInHierarchy || !CanvasGroupShows(go)) return;
+			if (!go.activeInHierarchy || !Shows(go)) return;
 			string line = null;
 			var input = go.GetComponent<InputField>();
 			var toggle = go.GetComponent<Toggle>();
@@ -220,10 +220,12 @@ namespace Host
 			return t == null ? "" : " \"" + t.text + "\"";
 		}
 
-		static bool CanvasGroupShows(GameObject go)
+		// Hidden with what it holds: a canvas group faded out, or a scale of zero (a panel not yet popped in).
+		static bool Shows(GameObject go)
 		{
 			var g = go.GetComponent<CanvasGroup>();
-			return g == null || g.alpha > 0f;
+			var scale = go.transform.localScale;
+			return (g == null || g.alpha > 0f) && scale.x != 0f && scale.y != 0f;
 		}
 	}
 }

@@ -136,7 +136,7 @@ namespace Host
 			gui.hardCurrencyContainer = Obj("GUI/Hud/Gems");
 
 			Obj("GUI/SharingBox", typeof(SharingBoxManagement));
-			gui.btnShop = Off(Btn("GUI/BtnShop", "Shop", null).gameObject);
+			gui.btnShop = Btn("GUI/BtnShop", "Shop", null).gameObject;
 			gui.btnBack = Off(Btn("GUI/BtnBack", "Back", gui.goToMainMenu).gameObject);
 			gui.MenuJeu = Obj("GUI/MenuJeu", typeof(Canvas)).GetComponent<Canvas>();
 			var play = Add<PlayMenu>("GUI/MenuJeu");

@@ -78,14 +78,15 @@ namespace Game.Tests
 			Assert.Equal(soft + 20, designer.Soft);
 			var screen = Do("screen");
 			Assert.Contains("Play/GradePanel/Title  \"Level completed!\"", screen);
-			Assert.Contains("Play/GradePanel/Panel/Buttons/BtnSend  [button] \"Send\"", screen);
-			// Honor shows the reward and the honor (120 + 10 is 30 of 50 towards the next level) counted up.
-			Do("click Play/GradePanel/Panel/BtnHonor", "wait 5");
+			Assert.DoesNotContain("Play/GradePanel/Panel/Reward", screen);
+			// Honor shows the reward and the honor (120 + 10 is 30 of 50 towards the next level) counted up, and Send.
+			Do("click Play/GradePanel/Panel/Stars/Star4", "wait 1", "click Play/GradePanel/Panel/BtnHonor", "wait 5");
 			screen = Do("screen");
 			Assert.Contains("Play/GradePanel/Panel/Reward/Value  \"20 x\"", screen);
 			Assert.Contains("Play/GradePanel/Panel/Honor/Honor  \"30 / 50\"", screen);
+			Assert.Contains("Play/GradePanel/Panel/Buttons/BtnSend  [button] \"Send\"", screen);
 
-			Do("click Play/GradePanel/Panel/Stars/Star4", "wait 1", "click Play/GradePanel/Panel/Buttons/BtnSend", "wait 3");
+			Do("click Play/GradePanel/Panel/Buttons/BtnSend", "wait 3");
 			Assert.Equal(4, ForestRun.Grades[designer.Id]);
 			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
 		}
