@@ -2623,8 +2623,7 @@ namespace Renvevo.Level
 			for (int j = 0; j < tempo.Count; j++)
 			{
 				// A pipe over several of the nine cells is erased (and recorded for undo) once.
-				if (tempo[j] is LevelPipe && !LevelPipe.Instances.Contains ((LevelPipe) tempo[j]))
-					continue;
+				if (tempo[j] is LevelPipe && !LevelPipe.Instances.Contains ((LevelPipe) tempo[j])) continue;
 				if (tempo[j] is LevelGround)
 				{
 					hasReinit = true;

@@ -251,17 +251,15 @@ namespace Renvevo.Level
 						Settings.levelData.ferr2DGroundData.Grounds.Add(fg);
 						realGround.Add(newGroundId);
 					}
-					else
+					else if (tmp == eFerr2DGroundState.UPDATE)
 					{
 						Ferr2DGround stored = Settings.levelData.ferr2DGroundData.Grounds.Find(g => g.ID == LevelGround.Instances[i].Ferr2DGroundId);
-						if (tmp == eFerr2DGroundState.UPDATE)
-						{
-							stored.Points = new List<Vector2>(LevelGround.Instances[i].Points);
-							stored.Pos = LevelGround.Instances[i].Position;
-							temp.Add(stored);
-						}
+						stored.Points = new List<Vector2>(LevelGround.Instances[i].Points);
+						stored.Pos = LevelGround.Instances[i].Position;
+						temp.Add(stored);
 						realGround.Add(stored.ID);
 					}
+					else realGround.Add(LevelGround.Instances[i].Ferr2DGroundId);
 				}
 
 				for (int i = 0; i < temp.Count; i++)
@@ -659,8 +657,8 @@ namespace Renvevo.Level
 		#region ReInitialize
 		/// <summary>
 		/// Rebuilds all terrain from the tiles: points are regenerated, old terrain objects are
-		/// destroyed, layers 0 and 1 are traced again, and then each shape takes its stored
-		/// polygon's id.
+		/// destroyed, layers 0 and 1 are traced again, and then each shape takes the id of the
+		/// stored polygon of its layer at its position.
 		/// </summary>
 		public static void ReInitializeAll()
 		{
@@ -1585,25 +1583,17 @@ namespace Renvevo.Level
 			}
 		}
 
-		/// <summary>
-		/// Each traced shape takes the id of a stored polygon of its own layer (solid or ghost): the
-		/// one at its position first, else one left over.
-		/// </summary>
 		private static void SetFerr2DGroundIds(Ferr2DLevel ferr2Dlevel)
 		{
-			List<Ferr2DGround> left = new List<Ferr2DGround>(ferr2Dlevel.Grounds);
-			for (int pass = 0; pass < 2; pass++)
+			for (int i = 0; i < Instances.Count; i++)
 			{
-				for (int i = 0; i < Instances.Count; i++)
+				Ferr2DGround stored = ferr2Dlevel.Grounds.Find(g => g.Ghost == Instances[i].ghost && g.Pos == Instances[i].Position);
+				if (stored != null)
 				{
-					Ferr2DGround stored = Instances[i].Ferr2DGroundId != 0 ? null : left.Find(g => g.Ghost == Instances[i].ghost && (pass == 1 || g.Pos == Instances[i].Position));
-					if (stored != null)
-					{
-						Instances[i].Ferr2DGroundId = stored.ID;
-						left.Remove(stored);
-					}
+					Instances[i].Ferr2DGroundId = stored.ID;
 				}
 			}
+
 		}
 
 		private static void CallbackRemoveEmpty(System.Object obj, int errorCode = -1)

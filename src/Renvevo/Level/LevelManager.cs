@@ -1681,16 +1681,15 @@ namespace Renvevo.Level
 
         /// <summary>
         /// When inventory or Adventure stock for the object reaches zero, this shows a toast,
-        /// deletes the editor's preview of the object being placed, if any (an undo brings an
-        /// object back with none), and leaves the placing state.
+        /// deletes the editor's current instance if it is a placing preview (its red cross taken back
+        /// first) and leaves the placing state. The toast and delete use LevelEditor.LevelObjectInstance, not inst.
         /// </summary>
         private static void CheckIfNoMoreObject(LevelObject obj, LevelObjectInstance inst)
         {
             if ((Main.UserData.inventory.ContainsKey(obj.idBrickParent) && !Main.UserData.god && Main.UserData.workshopState != 1 && Main.UserData.inventory[obj.idBrickParent] == 0) ||
                 (Settings.state == Settings.State.Adventure && Settings.levelData.adventure.authorizedObjects[inst.BrickParent_idBrickParent] == 0))
             {
-                Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("NoMoreObject") + " " + LocalizationManager.GetTermTranslation(obj.readableName), 2f, false);
-                // The red cross of a blocked preview goes back to the editor before the preview is deleted.
+                Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("NoMoreObject") + " " + LocalizationManager.GetTermTranslation(LevelEditor.LevelObjectInstance.levelObject.readableName), 2f, false);
                 LevelEditor.ResetRendererColor();
                 if (LevelEditor.LevelObjectInstance.thumbnail) Delete(LevelEditor.LevelObjectInstance);
                 LevelEditor.StopState();

@@ -1378,7 +1378,7 @@ namespace Renvevo.Level
                 return;
             }
             // If the instance was changed or recreated while the delete was pending, it is loaded
-            // (the undo that recreated it has already taken it from the inventory) and created again.
+            // and created again.
             if (needsUpdate || state == LevelEditor.LevelObjectState.Created)
             {
                 LevelManager.Load(this, false, true, true, false);
