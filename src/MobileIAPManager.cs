@@ -261,8 +261,8 @@ public class MobileIAPManager : Renvevo.Singleton<MobileIAPManager>, IStoreListe
     public string GetBundleLocalPriceString(int bundleID)
     {
         // Reads products.all at position bundleID-1, so bundle 1 reads the first entry and 6 the
-        // sixth, once the store is initialized.
-        if (bundleID > 0 && bundleID < 7 && IsInitialized())
+        // sixth. The store controller must already be set.
+        if (bundleID > 0 && bundleID < 7)
         {
             return m_StoreController.products.all[(bundleID-1)].metadata.localizedPriceString;
         }

@@ -556,9 +556,9 @@ namespace Renvevo.Api
 						}
 
 						// The dictionaries are passed by reference, so the adventure and the
-						// mission share them; a reply without them keeps the adventure's empty ones.
+						// mission share them.
 						adventure.availableBlocs = data.availableBlocs ?? adventure.availableBlocs;
-						adventure.authorizedObjects = data.authorizedObjects ?? adventure.authorizedObjects;
+						adventure.authorizedObjects = data.authorizedObjects;
 
 						return adventure;
 					}
