@@ -34,8 +34,9 @@ public class BuySlot : MonoBehaviour {
 		}
 		else
 		{
-			// The missing soft currency in gems, rounded up as the server charges it.
-			popup.OpenPopup(Mathf.CeilToInt((float)(this.cost - Renvevo.Main.UserData.profile.softCurrency) / Renvevo.Main.hardCurrencyInSoft));
+			// The missing soft currency is divided by the rate in integer division, so any
+			// remainder is dropped.
+			popup.OpenPopup((this.cost - Renvevo.Main.UserData.profile.softCurrency) / Renvevo.Main.hardCurrencyInSoft);
 		}
 
 	}

@@ -46,7 +46,7 @@ namespace GameServer
 			{
 				var u = c.U;
 				int rate = S.Set("hardCurrencyInSoft"), cost = (int)Math.Floor(S.Set("slotPriceInitial") * Math.Pow(S.Set("slotPriceCoef"), u.Bought));
-				int missing = Math.Max(0, cost - u.Soft), hard = missing == 0 ? 0 : c.B("canUseHardCurrency") ? (missing + rate - 1) / rate : int.MaxValue;
+				int missing = Math.Max(0, cost - u.Soft), hard = missing == 0 ? 0 : c.B("canUseHardCurrency") ? missing / rate : int.MaxValue;
 				bool refused = hard > u.Hard;
 				if (!refused) { u.Soft -= cost - missing; u.Hard -= hard; u.Unlocked++; u.Bought++; S.Stat(u, "levelsUnlocked"); }
 				return J.O("ApiUserData", J.O("userData", S.P(u), "errorCurrency", refused));

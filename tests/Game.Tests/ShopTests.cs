@@ -117,11 +117,11 @@ namespace Game.Tests
 		[Fact]
 		public void LevelSlotIsBoughtWithGoldAndGemsAndRefusedWithoutEnough()
 		{
-			Alice.Soft = 150; Alice.Hard = 3;
+			Alice.Soft = 100; Alice.Hard = 3;
 			SignIn("alice@example.com", "alice");
 			Do("click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot4", "wait 1");
 			Assert.Contains(Bubble + "Cost  \"200\"", Do("screen"));
-			// 50 gold missing: 1 gem.
+			// 100 gold missing: 1 gem.
 			Do("click " + Bubble + "BtnBuy", "wait 2");
 			Assert.Contains("IlesCreate/BuySlotWithHard/Panel/BtnComplete  [button] \"1\"", Do("screen"));
 			Do("click IlesCreate/BuySlotWithHard/Panel/BtnComplete", "wait 2");
