@@ -124,6 +124,7 @@ namespace Host
 			f.SlotObject = Arg(V + "Fonction", "Object", RT.rtIdObj, 170);
 			f.SlotObjectTwo = Arg(V + "Fonction", "ObjectTwo", RT.rtIdObj, 255);
 			f.SlotDropDown = Arg(V + "Fonction", "DropDown", RT.rtNothing, 200);
+			f.SlotDropDownTwo = Arg(V + "Fonction", "DropDownTwo", RT.rtNothing, 285);
 			f.SlotSound = Arg(V + "Fonction", "Sound", RT.rtSound, 200);
 			f.SlotBool = Arg(V + "Fonction", "Bool", RT.rtBool, 200);
 			f.SlotIntFull = Arg(V + "Fonction", "Int", RT.rtInt, 255);

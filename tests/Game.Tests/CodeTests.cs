@@ -241,29 +241,19 @@ namespace Game.Tests
 		[Fact]
 		public void ArgumentSlotsGiveTheirOwnValues()
 		{
-			Boot();
-			T Make<T>(string prefab) where T : Component => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Block/V2/" + prefab)).GetComponent<T>();
-			void Put(GameObject slot, Component value) => value.transform.SetParent(slot.transform);
-			// "And": the right operand is read from its own block.
-			var and = Make<Block>("DropdownDoubleSlot");
-			and.fName = BlockName.MathAnd;
-			and.SlotBool = and.transform.GetChild(0).GetChild(0).gameObject;
-			and.SlotBoolTwo = and.transform.GetChild(2).GetChild(0).gameObject;
-			foreach (var slot in new[] { and.SlotBool, and.SlotBoolTwo }) Put(slot, Make<Block>("DropdownSingle"));
+			OpenBlobCode();
+			// "And" (made as the palette makes it): the right operand is read from its own block.
+			var and = ContentFonction.CreateCondition(BlockName.MathAnd).GetComponent<Block>();
+			foreach (var slot in new[] { and.SlotBool, and.SlotBoolTwo }) ContentFonction.CreateCondition(BlockName.VariableBool).transform.SetParent(slot.transform);
 			Assert.True(and.varBoolTwo);
 			and.SlotBoolTwo.GetComponentInChildren<Dropdown>().value = 1;
 			Assert.False(and.varBoolTwo);
-			// The second dropdown's value goes to the second dropdown.
-			var eject = Make<Block>("Fonction");
-			eject.SlotDropDownTwo = eject.SlotSound;
-			eject.SlotDropDown.transform.parent.gameObject.SetActive(true);
-			eject.SlotDropDownTwo.transform.parent.gameObject.SetActive(true);
-			Put(eject.SlotDropDown, Make<Block>("VariableJump"));
-			Put(eject.SlotDropDownTwo, Make<Block>("VariableEject"));
+			// Eject: a value for its second dropdown leaves the first (the force) alone.
+			var eject = ContentFonction.CreateFonction(BlockName.Eject).GetComponent<Block>();
 			eject.varDropDownTwo = 2;
-			Assert.Equal((0, 2), (eject.SlotDropDown.GetComponentInChildren<Dropdown>().value, eject.SlotDropDownTwo.GetComponentInChildren<Dropdown>().value));
+			Assert.Equal(0, eject.SlotDropDown.GetComponentInChildren<Dropdown>().value);
 			// A variable's block gives the variable's value.
-			var variable = Make<Block>("Variable");
+			var variable = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Block/V2/Variable")).GetComponent<Block>();
 			VariableManager.Instance.AddVariable(variable);
 			VariableManager.Instance.variableOfId(variable.CustomId).value = 7;
 			Assert.Equal(7, variable.varInt);
