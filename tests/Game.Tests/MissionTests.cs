@@ -213,29 +213,37 @@ namespace Game.Tests
 		[Fact]
 		public void StarsFallWithTheBlocksAddedAndOnlyMoreStarsAreRewarded()
 		{
-			// Mission 2 gives 3 stars for up to 6 blocks added, 2 for up to 8; its coin takes code.
-			server.Store.Levels.Single(l => l.Id == 2).Elements.Single(e => e.Type == 4002).Layer = 0;
-			Won(1, 1);
-			Alice.Stats["nbTotalStars"] = 1;
+			// The code island's mission 1, set as a run to the flag: 3 stars for up to 4 blocks added, 2 for up to 6; its hedge blob
+			// (on layer 0, the one the blocks are counted on) takes the player's code, five Wait blocks allowed.
+			var mission = server.Store.Levels.Single(l => l.Id == 8);
+			var blob = mission.Elements.Single(e => e.Type == 6001);
+			(blob.Layer, blob.Flags["canProgram"], mission.Mission.Type) = (0, 1, 1);
+			mission.Mission.Blocks = new Dictionary<int, int> { [(int)BlockName.Wait] = 5 };
+			foreach (int id in new[] { 1, 2, 3, 4, 5, 7 }) Won(id, 3);
+			Alice.Stats["nbTotalStars"] = 18;
 			SignIn("alice@example.com", "alice");
-			Do("click GUI/MainMenu/Panel/BtnAdventure", "wait 3");
-			Launch(2);
-			// The player's code: 7 blocks on the coin. Over the pit (x 11-13) to the flag at x 24.
-			Settings.levelData.objectInstance[0].Single().blockList.AddRange(Enumerable.Range(0, 7).Select(i => new BlockInstance()));
-			RunTo(24f, 10.7f);
+			Do("click GUI/MainMenu/Panel/BtnAdventure", "wait 3", "click GUI/MenuAdventure/Islands/Code", "wait 1");
+			Launch(1);
+			// The player's code: 5 blocks put on the blob from the palette. Over the blob (x 15) to the flag at x 30.
+			const string I = "Edit/Canvas/UI/Inspector/";
+			Do("click Play/BtnGoToEdit", "wait 1");
+			Do("touch " + Cell(15f, 2.5f), "wait 1", "click Edit/Canvas/UI/Tools/BtnCode", "wait 1");
+			for (int i = 0; i < 5; i++) Do("drag " + I + "Content/Fonctions/Viewport/Content/Tag(Clone)/Content/f_Wait/BG " + I + "ZoneCodeBlock");
+			Do("click " + I + "BtnClose", "wait 1", "click Edit/Canvas/UI/BtnPlayTest", "wait 1");
+			RunTo(30f, 13f);
 			Do("wait 4");
 			Assert.Equal(new[] { true, true, false }, new[] { 1, 2, 3 }.Select(n => Shown(Finish + "Stars/Star" + n + "/Full")));
 			Assert.Contains(Finish + "Reward/Value  \"20\"", Do("screen"));
-			Assert.Equal((2, 820), (server.Store.Scores[Alice.Id + ":2"].Stars, Alice.Soft));
+			Assert.Equal((2, 820), (server.Store.Scores[Alice.Id + ":8"].Stars, Alice.Soft));
 
 			// Again with no block: the third star is won (10 coins); a third time, three stars again win nothing.
 			Do("click " + Finish + "BtnRetry", "wait 5");
-			RunTo(24f, 10.7f);
+			RunTo(30f, 13f);
 			Do("wait 4");
 			Assert.Contains(Finish + "Reward/Value  \"10\"", Do("screen"));
-			Assert.Equal((3, 830), (server.Store.Scores[Alice.Id + ":2"].Stars, Alice.Soft));
+			Assert.Equal((3, 830), (server.Store.Scores[Alice.Id + ":8"].Stars, Alice.Soft));
 			Do("click " + Finish + "BtnRetry", "wait 5");
-			RunTo(24f, 10.7f);
+			RunTo(30f, 13f);
 			Do("wait 4");
 			Assert.True(Shown(Finish + "NoReward") && !Shown(Finish + "Reward") && Shown(Finish + "Stars/Star3/Full"));
 			Assert.Equal(830, Alice.Soft);
