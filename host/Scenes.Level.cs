@@ -111,6 +111,11 @@ namespace Host
 			gui.Play = gui.gameObject;
 			gui.panelHurt = Off(Obj("Play/PanelHurt", typeof(Image), typeof(CanvasGroup)));
 			gui.finishLessonMgr = Popup<FinishLessonManager>("Play/FinishLesson");
+			// A guest's end of level: the title, and the button to the sign-in screen.
+			var ask = gui.askLoginWebGL = Popup<AskLoginPanel>("Play/AskLogin");
+			ask.Panel = Obj("Play/AskLogin/Panel", typeof(Image));
+			ask.TextTitle = Label("Play/AskLogin/Panel/Title", "WellDone");
+			ask.Button = Btn("Play/AskLogin/Panel/BtnLogin", "Login", ask.LaunchConnection).gameObject;
 			var health = Add<HealthBar>("Play/HealthBar");
 			health.hearthContainer = Obj("Play/HealthBar/Hearts", typeof(RectTransform)).transform;
 			health.heartPrefab = Resources.Load<GameObject>("Host/Heart");

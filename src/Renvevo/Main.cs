@@ -121,9 +121,9 @@ namespace Renvevo
             UM_GameServiceManager.OnPlayerConnected += OnPlayerConnected;
             UM_GameServiceManager.OnPlayerDisconnected += OnPlayerDisconnected;
 
-            string url = string.Empty;
+            string url = Application.absoluteURL;
 
-            if (url.Contains("gameId"))
+            if (url.Contains("gameId") && idLevelDoneOnWebGL == -1)
             {
                 Uri myUri = new Uri(url);
                 string idGame = null;
@@ -155,14 +155,22 @@ namespace Renvevo
                 }
             }
 
-            // Priority: a shared link first, then a stored token, then the start menu.
-            if (playAsGuest)
+            // Priority: a shared link first (followed until its level is done), then a stored
+            // token, then the start menu.
+            if (playAsGuest && idLevelDoneOnWebGL == -1)
             {
                 sm.Switch(sm.playAsGuest);
             }
             else if (PlayerPrefs.HasKey("token"))
             {
                 sm.Switch(sm.authentification);
+            }
+            else if (idLevelDoneOnWebGL != -1)
+            {
+                // A guest back from the shared level's sign-in button: the state that loaded this
+                // scene belongs to the machine Awake replaced, so its exit (the sign-in screen)
+                // runs here.
+                MainSceneLoginExit();
             }
             else
             {
@@ -1155,7 +1163,9 @@ namespace Renvevo
                 // open a community level.
                 if (!playAsGuest && (idGameToPlay == -1 || idGameToPlay <= 1000))
                 {
-                    if (idLevelDoneOnWebGL != -1)
+                    // A mission a guest finished counts for the account now signed in (a community
+                    // level has no mission score).
+                    if (idLevelDoneOnWebGL != -1 && idLevelDoneOnWebGL < 1000)
                     {
                         LevelMissionLoad(idLevelDoneOnWebGL, CallbackCreateLevelScore);
                     }

@@ -154,13 +154,14 @@ namespace GameServer
 				if (S.Score(c.U, l) is Score sc) o["ApiLevelScore"] = S.Sc(sc, l);
 				return o;
 			})));
+			// A guest plays a shared mission too.
 			On("GET ApiMissions/playMissionLevel", c =>
 			{
 				var l = MissionLevel(c);
-				var o = J.O("ApiLevelData", S.L(l, c.U, true), "ApiMission", S.M(l, false));
-				if (S.Score(c.U, l) is Score sc) o["ApilevelScore"] = S.Sc(sc, l);
+				var o = J.O("ApiLevelData", S.L(l, c.User, true), "ApiMission", S.M(l, false));
+				if (S.Score(c.User, l) is Score sc) o["ApilevelScore"] = S.Sc(sc, l);
 				return J.O("Result", o);
-			});
+			}, false);
 			On("PATCH ApiMissions/patchMission", c =>
 			{
 				God(c);
@@ -334,8 +335,9 @@ namespace GameServer
 				S.Score(u, l, true);
 				S.Stat(u, "communityLevelsPlayed");
 				if (S.UserById(l.Owner) is User owner) S.Stat(owner, "nbTimeLevelPlayedByOtherPlayer");
-				if (S.UserById(c.S("IdUserShare") ?? "") is User sharer && sharer != u) { S.Stat(sharer, "nbOtherLevelShared"); S.Stat(sharer, "sharingRewardToGet"); }
 			}
+			// A play from a shared link counts for the sharing user, a guest's play too.
+			if (u?.Id != l.Owner && S.UserById(c.S("IdUserShare") ?? "") is User sharer && sharer != u) { S.Stat(sharer, "nbOtherLevelShared"); S.Stat(sharer, "sharingRewardToGet"); }
 			return J.O("ApiLevelData", S.L(l, u, true));
 		}
 

@@ -36,6 +36,8 @@ namespace UnityEngine
 		public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
 		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 		public static string temporaryCachePath => Path.GetTempPath();
+		// The address the game was opened with (a web build's page address): the setting GAME_URL, empty when unset.
+		public static string absoluteURL => Environment.GetEnvironmentVariable("GAME_URL") ?? string.Empty;
 		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
 		public static bool isMobilePlatform => false;
 		public static bool isEditor => false;

@@ -29,6 +29,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
 			Environment.SetEnvironmentVariable("MOBILE_PLAYER_ID", null);
+			Environment.SetEnvironmentVariable("GAME_URL", null);
 		}
 
 		public virtual void Dispose()

@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Host;
 using Renvevo;
+using Renvevo.Level;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +57,31 @@ namespace Game.Tests
 			Assert.Equal(token, Main.UserData.token);
 			Assert.Equal("zoe", Main.UserData.username);
 			Assert.Contains("GUI/Hud/Name/UserName  \"zoe\"", Do("screen"));
+		}
+
+		[Fact]
+		public void GuestOpensASharedLinkPlaysTheLevelToTheFlagAndTheSharingUsersBoxGivesItsReward()
+		{
+			// Opened with a shared link and no account: the level is played as a guest, and its flag asks to sign in.
+			Environment.SetEnvironmentVariable("GAME_URL", "https://links.example/LINK_ID?gameId=1005&userId=2");
+			Boot();
+			Assert.Equal((1005, LevelManager.LevelState.Play), (Settings.levelData.iD, LevelManager.State));
+			Do("key RightArrow 10", "wait 3");
+			Assert.Contains("Play/AskLogin/Panel/Title  \"WellDone\"", Do("screen"));
+			Assert.Equal(1, Alice.Stats["sharingRewardToGet"]);
+			// Its button leads to the sign-in screen, not back into the level.
+			Do("click Play/AskLogin/Panel/BtnLogin", "wait 3");
+			Assert.True(Shown("GUI/MenuConnection/BtnLogin"));
+			Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+			// The sharing user, signed in again on the next start, finds the play's reward in the box; a tap brings it to the HUD.
+			Environment.SetEnvironmentVariable("GAME_URL", null);
+			SignIn("alice@example.com", "alice");
+			Boot();
+			Do("wait 2");
+			Assert.Equal(20, Commands.Find("GUI/SharingBox").GetComponentsInChildren<CurrencyFloatingComponent>().Length);
+			Do("click GUI/SharingBox", "wait 2");
+			Assert.Contains("GUI/Hud/Coins/Soft  \"810\"", Do("screen"));
 		}
 
 		[Fact]
