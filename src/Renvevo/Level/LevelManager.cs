@@ -1681,8 +1681,8 @@ namespace Renvevo.Level
 
         /// <summary>
         /// When inventory or Adventure stock for the object reaches zero, this shows a toast,
-        /// deletes the editor's current instance if it is a placing preview (its red cross taken back
-        /// first) and leaves the placing state. The toast and delete use LevelEditor.LevelObjectInstance, not inst.
+        /// deletes the editor's current instance if it is a placing preview and leaves the placing
+        /// state. The toast and delete use LevelEditor.LevelObjectInstance, not inst.
         /// </summary>
         private static void CheckIfNoMoreObject(LevelObject obj, LevelObjectInstance inst)
         {
@@ -1690,7 +1690,6 @@ namespace Renvevo.Level
                 (Settings.state == Settings.State.Adventure && Settings.levelData.adventure.authorizedObjects[inst.BrickParent_idBrickParent] == 0))
             {
                 Singleton<ToastManager>.Instance.ShowToast(LocalizationManager.GetTermTranslation("NoMoreObject") + " " + LocalizationManager.GetTermTranslation(LevelEditor.LevelObjectInstance.levelObject.readableName), 2f, false);
-                LevelEditor.ResetRendererColor();
                 if (LevelEditor.LevelObjectInstance.thumbnail) Delete(LevelEditor.LevelObjectInstance);
                 LevelEditor.StopState();
             }
