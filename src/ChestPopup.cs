@@ -3,6 +3,7 @@ using Renvevo;
 using Renvevo.Shop;
 using I2.Loc;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -183,7 +184,7 @@ public class ChestPopup : ShopPopup
 		{
 			// Elements with no matching level object are skipped, but the comma is chosen by
 			// index, so the text can end with a separator.
-			var levelObject = Renvevo.Main.LevelObject[0].Find(x => x.idBrickParent == currentChest.elements[i].api_infoElement_idInfoElement);
+			var levelObject = Renvevo.Main.LevelObject.SelectMany(l => l).FirstOrDefault(x => x.idBrickParent == currentChest.elements[i].api_infoElement_idInfoElement);
 			if (levelObject == null)
 			{
 				Debug.LogWarning("levelObject == null");

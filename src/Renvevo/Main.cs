@@ -146,12 +146,15 @@ namespace Renvevo
 
                 if (idGame != null && idGame.Length > 1)
                 {
-                    // Guest play is enabled only when the id parses as an integer. On failure the
-                    // id becomes 0.
+                    // Guest play is enabled only when the id parses as an integer; only then is
+                    // the link's state kept.
                     playAsGuest = int.TryParse(idGame, out int id);
-                    idGameToPlay = id;
-                    idUserShowShared = idUserShared;
-                    Loader.Enable();
+                    if (playAsGuest)
+                    {
+                        idGameToPlay = id;
+                        idUserShowShared = idUserShared;
+                        Loader.Enable();
+                    }
                 }
             }
 

@@ -60,6 +60,11 @@ namespace Game.Tests
 			var back = ForestRun.Elements.Single(e => e.Type == 7001 && e != copy);
 			Assert.Equal((tree.Id, 24.0, 8.5, 45.0), (back.Id, back.X, back.Y, back.RotZ));
 			Assert.Equal(0, Alice.Inventory[7001]);
+			// The copy, the move and the flip undone: the level reopened has the tree where it was placed, turned and not flipped.
+			for (int i = 0; i < 3; i++) Do("click " + UI + "LateralBar/BtnUndo", "wait 1");
+			Do("click " + UI + "LateralBar/BtnQuit", "wait 4", "click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Created/BtnEdit", "wait 4");
+			var reopened = Settings.levelData.objectInstance.SelectMany(l => l).Single(o => o.levelObject?.idBrickParent == 7001);
+			Assert.Equal((20f, 6.5f, 45f, 1f), (reopened.x, reopened.y, Mathf.Round(reopened.r), reopened.f));
 		}
 
 		[Fact]

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -51,6 +52,16 @@ namespace Game.Tests
 			Assert.Equal(100, Alice.Soft);
 			Do("click " + Shop + "Chest/Panel/BtnClose", "wait 1", "click " + Offers + "BtnClose", "wait 1");
 			Assert.False(Shown(Shop + "Shop") || Shown(Shop + "Chest"));
+
+			// The gem chest's red fur is worn at once, without a restart.
+			Do("click GUI/BtnShop", "wait 2", "click " + Offers + "Tabs/Chests");
+			BuyChest("Hard");
+			Do("click " + Shop + "ChestGain/Panel/BtnClose", "wait 1", "click " + Offers + "BtnClose", "wait 1");
+			const string custom = "StaticAcrossScenes/PopupManager/MenuCharacter/";
+			Do("click GUI/Hud/BtnProfil", "wait 2", "click StaticAcrossScenes/PopupManager/Profil/BtnCustomize", "wait 1", "click " + custom + "Categories/Fur", "wait 1");
+			DeviceEvents.Click(UnityEngine.Object.FindObjectsOfType<SkinPartUI>().Single(t => t.customizationObject.id == 1).gameObject);
+			Do("click " + custom + "BtnBack", "wait 2");
+			Assert.Equal(1, Alice.Customs[1]);
 		}
 
 		[Fact]

@@ -7,6 +7,7 @@ using Host;
 using Renvevo;
 using Renvevo.Level;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -82,6 +83,15 @@ namespace Game.Tests
 			Assert.Equal(20, Commands.Find("GUI/SharingBox").GetComponentsInChildren<CurrencyFloatingComponent>().Length);
 			Do("click GUI/SharingBox", "wait 2");
 			Assert.Contains("GUI/Hud/Coins/Soft  \"810\"", Do("screen"));
+
+			// A link whose game id is no number starts as usual: her next play from the menu is her own, not a shared one.
+			Environment.SetEnvironmentVariable("GAME_URL", "https://links.example/LINK_ID?gameId=abc&userId=1");
+			Boot();
+			Do("wait 2", "click GUI/MainMenu/Panel/BtnPlay", "wait 2", "click GUI/MenuJeu/Tabs/BtnNew", "wait 2");
+			DeviceEvents.Click(UnityEngine.Object.FindObjectsOfType<PlayMenuThumbnail>().First(c => c.levelName.text == "Coin Valley").gameObject);
+			Do("wait 1", "click GUI/MenuJeu/Background/LevelInfo/playBtn", "wait 1");
+			Assert.Equal(1, Alice.Stats.GetValueOrDefault("communityLevelsPlayed"));
+			Assert.Equal(0, server.Store.Users.Single(u => u.Id == "1").Stats.GetValueOrDefault("sharingRewardToGet"));
 		}
 
 		[Fact]

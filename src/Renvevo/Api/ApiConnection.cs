@@ -744,7 +744,16 @@ namespace Renvevo.Api
 				// "ApiChest" must be a single object here, not an array, because Data.Load reads
 				// its fields directly.
 				Data data = Data.Load(jsonChest);
-				callback(Data.Convert(data), -1);
+				Renvevo.Shop.Chest chest = Data.Convert(data);
+				// The customizations the chest gives are owned at once.
+				foreach (CustomizationObject custo in chest.customizationObjects)
+				{
+					if (Main.UserData.customizationObjects.FindIndex(x => x.id == custo.id) == -1)
+					{
+						Main.UserData.customizationObjects.Add(custo);
+					}
+				}
+				callback(chest, -1);
                 // The profile is reloaded only after the caller's callback has run, so the caller
                 // sees the opened chest before currencies and inventory are refreshed.
                 Main.LoadProfile(null);

@@ -1518,12 +1518,15 @@ namespace Renvevo.Level
 								break;
 							case Memory.MemoryType.move:
 								member[i].levelObjectInstance.LastPosForward ();
+								SendElement (member[i].levelObjectInstance);
 								break;
 							case Memory.MemoryType.rotate:
 								LevelManager.Rotate (member[i].levelObjectInstance, false);
+								SendElement (member[i].levelObjectInstance);
 								break;
 							case Memory.MemoryType.flip:
 								LevelManager.Flip (member[i].levelObjectInstance, false);
+								SendElement (member[i].levelObjectInstance);
 								break;
 								
 						}
@@ -1535,6 +1538,15 @@ namespace Renvevo.Level
 					}
 				}
 				
+				// A moved, rotated or flipped object is sent as leaving its selection sends it.
+				private static void SendElement (LevelObjectInstance instance)
+				{
+					if (Settings.state != Settings.State.Adventure)
+					{
+						Renvevo.Api.ApiConnection.ElementUpdate (instance, instance.CallbackUpdate);
+					}
+				}
+
 				/// <summary>
 				/// Does the reverse of each member: set deletes, remove recreates, move and rotate
 				/// step back, and flip is applied again because flipping undoes itself.
@@ -1599,12 +1611,15 @@ namespace Renvevo.Level
 								break;
 							case Memory.MemoryType.move:
 								member[i].levelObjectInstance.LastPosBackward ();
+								SendElement (member[i].levelObjectInstance);
 								break;
 							case Memory.MemoryType.rotate:
 								LevelManager.RotateBackward (member[i].levelObjectInstance);
+								SendElement (member[i].levelObjectInstance);
 								break;
 							case Memory.MemoryType.flip:
 								LevelManager.Flip (member[i].levelObjectInstance, false);
+								SendElement (member[i].levelObjectInstance);
 								break;
 						}
 					}
