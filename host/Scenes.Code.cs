@@ -186,6 +186,8 @@ namespace Host
 			Reg(V + "UnitAttrib");
 			Blk(V + "VariableSound", BT.tVariable, RT.rtSound, BlockName.Sound, "", 160);
 			Reg(V + "VariableSound");
+			// The sounds' clips (blank), one a file the sound blocks name: the sound palette has a block for each.
+			for (int i = 0; i < 32; i++) { var clip = SoundBlockContent.defaultPath + new SoundBlockContent(i).fileName; Resources.Register(clip, Resources.Load<AudioClip>(clip)); }
 
 			// The dropdown arguments of the blocks that take one ("Block/V2/Variable" + the block's name).
 			foreach (var (name, options) in new (string, string[])[] { ("Jump", new[] { "Up", "Right", "Left" }), ("Emoji", new[] { "Smile", "Angry", "Cry", "Think", "Scared" }),
@@ -265,7 +267,7 @@ namespace Host
 			(BlockName.Follow, ContentFonction.BlockTag.Move), (BlockName.RunAway, ContentFonction.BlockTag.Move),
 			(BlockName.Wait, ContentFonction.BlockTag.Basic), (BlockName.TurnOver, ContentFonction.BlockTag.Basic), (BlockName.Speak, ContentFonction.BlockTag.Basic),
 			(BlockName.DrawText, ContentFonction.BlockTag.Basic), (BlockName.Emoji, ContentFonction.BlockTag.Basic), (BlockName.OutLoop, ContentFonction.BlockTag.Basic),
-			(BlockName.SelfDestruction, ContentFonction.BlockTag.Basic),
+			(BlockName.SelfDestruction, ContentFonction.BlockTag.Basic), (BlockName.PlaySound, ContentFonction.BlockTag.Basic),
 			(BlockName.GoUp, ContentFonction.BlockTag.Fly), (BlockName.GoDown, ContentFonction.BlockTag.Fly),
 			(BlockName.Attack, ContentFonction.BlockTag.Armed), (BlockName.Eject, ContentFonction.BlockTag.Bump),
 			(BlockName.Activate, ContentFonction.BlockTag.Logic), (BlockName.Desactivate, ContentFonction.BlockTag.Logic),
@@ -348,8 +350,8 @@ namespace Host
 			code.categoryButtons = new List<GameObject>(buttons.Values);
 			code.fonctionsDesc = new List<ContentFonction.BlockStruct>(Array.ConvertAll(s_fonctions, d => new ContentFonction.BlockStruct { name = d.name, tag = d.tag }));
 			code.controlesDesc = Descs(BlockName.If, BlockName.ElseIf, BlockName.Else, BlockName.Loop, BlockName.LoopIf, BlockName.LoopTime);
-			code.conditionDesc = Descs(BlockName.VariableBool, BlockName.IsTouching, BlockName.MathEgal, BlockName.MathAnd, BlockName.MathCondition);
-			code.operationsDesc = Descs(BlockName.IntValue, BlockName.MathPlus, BlockName.NbAleatoireEntre);
+			code.conditionDesc = Descs(BlockName.VariableBool, BlockName.IsTouching, BlockName.MathEgal, BlockName.MathAnd, BlockName.MathCondition, BlockName.UnitAttribBool);
+			code.operationsDesc = Descs(BlockName.IntValue, BlockName.MathPlus, BlockName.NbAleatoireEntre, BlockName.DistanceEntre, BlockName.UnitAttribInt);
 			code.soundsDesc = new List<ContentFonction.BlockStruct>();
 			// The tags shown for the selected object, over its blocks.
 			code.tagObjectsFeedback_parent = P(Obj(I + "TagFeedback", typeof(RectTransform)), 1180, 250, 600, 30);
@@ -379,6 +381,8 @@ namespace Host
 				unit.name = "f_" + label;
 				unit.GetComponent<UnitBlockInfo>().idBrick = id;
 				unit.GetComponent<Block>().Name.text = label;
+				// Its unset references stay null, as a block made at run time has them (no blank child to drag with it).
+				var block = unit.GetComponent<Block>(); foreach (var field in typeof(Block).GetFields()) if (field.GetValue(block) == null) EngineLoop.LeaveNull(block, field.Name);
 			}
 			// Dropping a dragged block on the palette deletes it; the trash shows there while a block is dragged.
 			edit.codeTrash = Off(P(Obj(C + "Trash", typeof(Image), typeof(CanvasGroup)), 310, 870, 600, 50));

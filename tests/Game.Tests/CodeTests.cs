@@ -182,10 +182,22 @@ namespace Game.Tests
 
 			Drag(Palette + "Variables/Viewport/Blocs/BlocsContent/f_SetVariable", I + "ZoneCodeBlock");
 			Drag(list + "Variable(Clone)", Zone + "f_SetVariable/BG/Variable/Slot");
-			Do("type " + Zone + "f_SetVariable/BG/Int/Slot/VariableInt(Clone)/BG/Input 3", "click " + I + "BtnClose", "wait 1");
-			Assert.Equal(new[] { BlockName.SetVariable, BlockName.VariableInt }, Names(Read(BlobElement.Code)));
+			// Its value: the distance from the player to the blob (in place of the typed int), then a sound from the palette plays.
+			Drag(Zone + "f_SetVariable/BG/Int/Slot/VariableInt(Clone)", Palette + "Variables");
+			Do("click " + I + "Categories/Operations");
+			Drag(Palette + "Operations/Viewport/Content/f_DistanceEntre", Zone + "f_SetVariable/BG/Int/Slot");
+			Do("click " + I + "Categories/Units");
+			Drag(Palette + "Units/Viewport/Content/f_Player", Zone + "f_SetVariable/BG/Int/Slot/f_DistanceEntre/BG/Unit/Slot");
+			Drag(Palette + "Units/Viewport/Content/f_Me", Zone + "f_SetVariable/BG/Int/Slot/f_DistanceEntre/BG/UnitTwo/Slot");
+			Do("click " + I + "Categories/Fonctions");
+			Drag(Actions + "f_PlaySound", Zone + "f_SetVariable/next");
+			Do("click " + I + "Categories/Sounds");
+			Drag(Palette + "Sounds/Viewport/Content/VariableSound(Clone)#10", Zone + "f_SetVariable/next/f_PlaySound/BG/Sound/Slot");
+			Do("click " + I + "BtnClose", "wait 1");
+			Assert.Equal(new[] { BlockName.SetVariable, BlockName.VariableInt, BlockName.DistanceEntre, BlockName.PlaySound }, Names(Read(BlobElement.Code)));
 			Do("click Edit/Canvas/UI/BtnPlayTest", "wait 2");
-			Assert.Equal(3, VariableManager.Instance.variables().Single(v => v.name == "count").value);
+			Assert.Equal((int)Vector2.Distance(GameManager.Player.transform.position, Blob.transform.position), VariableManager.Instance.variables().Single(v => v.name == "count").value);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.lastOneShot?.name == "Bubblegum_Pop");
 		}
 
 		// Plays Forest Run from the community list as the designer.
