@@ -17,6 +17,7 @@ namespace Host
 		{
 			EngineLoop.RegisterScene("MainScene", () => Build(MainScene));
 			EngineLoop.RegisterScene("main", () => Build(LevelScene));
+			EngineLoop.SetExecutionOrder(typeof(Renvevo.InputManager), -100);
 			Prefabs();
 		}
 

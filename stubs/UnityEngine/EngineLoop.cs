@@ -40,6 +40,9 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) => SceneData.Register(name, build);
 
+		// The project's Script Execution Order (set before the scenes load): scripts of a lower order get their messages first (default 0).
+		public static void SetExecutionOrder(Type script, int order) => Lifecycle.s_executionOrder[script] = order;
+
 		// Inside a scene build: keeps this serialized field of a component null (no placeholder).
 		public static void LeaveNull(Object component, string field) => Placeholders.s_leaveNull.Add((component, field));
 
@@ -115,7 +118,10 @@ namespace UnityEngine
 	// Script lifecycle: messages found by reflection at any access level, as Unity does.
 	static class Lifecycle
 	{
+		// Every component, in the project's execution order, then in creation order.
 		internal static readonly List<Component> s_all = new List<Component>();
+		internal static readonly Dictionary<Type, int> s_executionOrder = new Dictionary<Type, int>();
+		static int Order(Component c) => s_executionOrder.GetValueOrDefault(c.GetType());
 		static long s_order;
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -200,7 +206,7 @@ namespace UnityEngine
 		{
 			c.m_go = go; c.m_order = ++s_order;
 			go.m_components.Add(c);
-			s_all.Add(c);
+			s_all.Insert(s_all.FindLastIndex(o => Order(o) <= Order(c)) + 1, c);
 		}
 		static RectTransform ToRect(GameObject go)
 		{

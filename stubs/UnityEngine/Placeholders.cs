@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal static readonly HashSet<(Object, string)> s_leaveNull = new HashSet<(Object, string)>();
 		static readonly HashSet<GameObject> s_made = new HashSet<GameObject>();
 
-		// After a scene's build: every serialized reference of its game scripts that is still null gets a blank of its type.
+		// After a scene's build: every serialized reference of its game scripts that the inspector shows and that is still null gets a blank of its type.
 		internal static void Fill(SceneData scene)
 		{
 			foreach (var c in Lifecycle.s_all.ToArray())
@@ -25,7 +25,7 @@ namespace UnityEngine
 		static void FillObject(Component owner, object o, int depth, int nest)
 		{
 			if (nest > 5) return;
-			foreach (var f in Serializer.SerializedFields(o.GetType()))
+			foreach (var f in Serializer.SerializedFields(o.GetType()).Where(f => !f.IsDefined(typeof(HideInInspector), false)))
 			{
 				var t = f.FieldType; var v = f.GetValue(o);
 				if (typeof(Object).IsAssignableFrom(t))

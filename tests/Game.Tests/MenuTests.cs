@@ -229,12 +229,19 @@ namespace Game.Tests
 			Do("key JoystickButton1", "wait 1");
 			Assert.False(Shown("StaticAcrossScenes/PopupManager/Settings"));
 			Assert.Equal(ControllerSystem.State.MainMenu, ControllerSystem.Instance.GetState());
+			// Start on the main menu opens the settings too.
+			Do("key JoystickButton7", "wait 1");
+			Assert.True(Shown("StaticAcrossScenes/PopupManager/Settings/Main/BtnLogout"));
+			Do("key JoystickButton1", "wait 1");
 			// Going to a state lower in the stack drops every state above it: back then leads below it.
 			var cs = ControllerSystem.Instance;
 			foreach (var st in new[] { ControllerSystem.State.MenuPlay, ControllerSystem.State.MenuPlayPopinLevel, ControllerSystem.State.MenuPlayPopinReport, ControllerSystem.State.MenuPlay })
 				cs.ChangeState(st, true);
 			cs.ChangeState(true);
 			Assert.Equal(ControllerSystem.State.MainMenu, cs.GetState());
+			// In the create menu, Submit opens the highlighted slot.
+			Do("click GUI/MainMenu/Panel/BtnCreate", "wait 2", "key JoystickButton0", "wait 1");
+			Assert.True(Shown("IlesCreate/Bubble/Bulle/Panel/Created/BtnEdit"));
 		}
 	}
 }
