@@ -192,7 +192,7 @@ namespace Host
 			Obj("StaticAcrossScenes/Loader", typeof(Canvas));
 			loader.loader = Off(Obj("StaticAcrossScenes/Loader/Loader"));
 			Label("StaticAcrossScenes/Loader/Loader/Spinner", "Loading...");
-			Obj("StaticAcrossScenes/ControllerSystem", typeof(ControllerSystem));
+			Obj("StaticAcrossScenes/ControllerSystem", typeof(ControllerSystem), typeof(Image));
 			var music = Add<MusicManager>("StaticAcrossScenes/MusicManager");
 			music.musics = new List<AudioClip>();
 			foreach (var m in new[] { "Main", "Edit", "Play", "Tuto" }) music.musics.Add(Resources.Load<AudioClip>("Music/" + m));
