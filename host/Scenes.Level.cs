@@ -159,12 +159,15 @@ namespace Host
 			Btn("Play/GradePanel/Panel/Buttons/BtnRestart", "Restart", grade.Restart);
 			grade.waitPanel = Obj("Play/GradePanel/Panel/Wait");
 			Off(grade.gameObject);
-			var pause = Add<PopupPause>("Play/PopupPause");
-			pause.resumeBtn = Btn("Play/PopupPause/BtnResume", "Resume", null);
-			pause.restartBtn = Btn("Play/PopupPause/BtnRestart", "Restart", null);
-			pause.menuBtn = AdCount(Btn("Play/PopupPause/BtnMenu", "Menu", null));
-			pause.optionBtn = Btn("Play/PopupPause/BtnOptions", "Options", null);
-			pause.reportBtn = Btn("Play/PopupPause/BtnReport", "Report", null);
+			// The pause popup (Escape opens it in play and in the editor) on its own canvas over both; its buttons in a panel whose background takes the pointer.
+			var pause = Obj("PopupPause", typeof(Canvas), typeof(GraphicRaycaster), typeof(PopupPause)).GetComponent<PopupPause>();
+			pause.GetComponent<Canvas>().sortingOrder = 1;
+			Stretch(Obj("PopupPause/Panel", typeof(Image)));
+			pause.resumeBtn = Btn("PopupPause/Panel/BtnResume", "Resume", null);
+			pause.restartBtn = Btn("PopupPause/Panel/BtnRestart", "Restart", null);
+			pause.menuBtn = AdCount(Btn("PopupPause/Panel/BtnMenu", "Menu", null));
+			pause.optionBtn = Btn("PopupPause/Panel/BtnOptions", "Options", null);
+			pause.reportBtn = Btn("PopupPause/Panel/BtnReport", "Report", null);
 
 			// The level manager starts before the editor's manager (which shows the categories of objects a mission allows).
 			Obj("Managers/LevelManager", typeof(LevelManager));

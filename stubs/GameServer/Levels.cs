@@ -64,7 +64,7 @@ namespace GameServer
 				God(c);
 				int id = c.I("ChosenLevelId", 0);
 				if (id > 0 && S.Levels.Any(l => l.Id == id)) throw new Fail(422, "level id already used");
-				var l = new Level { Id = id > 0 ? id : S.NextLevelId(), Owner = c.U.Id, Mission = new Mission(), Created = DateTime.UtcNow };
+				var l = new Level { Id = id > 0 ? id : S.NextLevelId(), Owner = c.U.Id, Mission = new Mission { Move = 0, Jump = 0 }, Created = DateTime.UtcNow };
 				S.Size(l);
 				S.Levels.Add(l);
 				return J.O("ApiLevelData", S.L(l, c.U, true));

@@ -158,7 +158,7 @@ namespace GameServer
 			int r = 0;
 			for (int d = 0; d < Ranks.Count; d++)
 				for (int i = 0; i < Ranks[d].Count(); i++)
-					if (honor >= (int)Ranks[d][i]) r = d * 10 + i;
+					if (honor > (int)Ranks[d][i]) r = d * 10 + i;
 			return r;
 		}
 

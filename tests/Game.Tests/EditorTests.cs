@@ -80,7 +80,8 @@ namespace Game.Tests
 			Assert.DoesNotContain(square, ForestRun.Grounds);
 			Assert.Equal(2, ForestRun.Grounds.Count);
 
-			Do("click " + UI + "GroundTools/BtnTheme", "wait 1");
+			// A tap on the theme button behind the pause popup (Escape opens and closes it) does not reach it.
+			Do("key Escape", "touch 1660 1020", "key Escape", "click " + UI + "GroundTools/BtnTheme", "wait 1");
 			Assert.Equal(1, ForestRun.Theme);
 			Assert.Equal("Terrainforest1", LevelManager.GroundPrefab.name);
 		}

@@ -50,6 +50,8 @@ namespace Game.Tests
 			// The start and the flag, placed by the level designer, with the player's rights on them.
 			var mission = Level(60);
 			Assert.NotNull(mission.Mission);
+			// Its powers are stored as its powers panel shows them: Move and Jump off.
+			Assert.Equal((0, 0), (mission.Mission.Move, mission.Mission.Jump));
 			foreach (var type in new[] { 1001, 1002 })
 			{
 				var e = mission.Elements.Single(x => x.Type == type);

@@ -55,9 +55,9 @@ namespace Game.Tests
 			Assert.Contains(Profile + "NbLevelSucceed  \"4\"", screen);
 			// No mission on the server: none done.
 			Assert.Contains(Profile + "NbTutoSucceed  \"0.00%\"", screen);
-			// Honor 60 is level 3 of division 0 (thresholds 0 20 40 60 80): shown as level 4, 0 of 20 towards level 5.
-			Assert.Contains(Profile + "Rank/Level  \"4\"", screen);
-			Assert.Contains(Profile + "Rank/Honor  \"0 / 20\"", screen);
+			// Honor 60 is the threshold of level 4 of division 0 (thresholds 0 20 40 60 80); a level is reached only above its threshold, as the end-of-level panel counts: shown as level 3, 20 of 20 towards level 4.
+			Assert.Contains(Profile + "Rank/Level  \"3\"", screen);
+			Assert.Contains(Profile + "Rank/Honor  \"20 / 20\"", screen);
 			Do("click " + Profile + "BtnRanking", "wait 2");
 			Assert.Contains("Ranking/Panel/Content/PlayerDetail(Clone)/Name  \"alice\"", Do("screen"));
 			Do("click StaticAcrossScenes/PopupManager/Ranking/Panel/BtnClose", "wait 1");

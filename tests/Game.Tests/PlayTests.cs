@@ -120,16 +120,17 @@ namespace Game.Tests
 
 			Do("click Play/BtnPause");
 			Assert.Equal(0f, Time.timeScale);
-			Assert.Contains("Play/PopupPause/BtnResume  [button] \"Resume\"", Do("screen"));
-			// Escape resumes, and pauses again.
+			Assert.Contains("PopupPause/Panel/BtnResume  [button] \"Resume\"", Do("screen"));
+			// Escape resumes (the popup's Restart goes with it), and pauses again.
 			Do("key Escape");
 			Assert.Equal(1f, Time.timeScale);
+			Assert.DoesNotContain("\"Restart\"", Do("screen"));
 			Do("key Escape");
 			Assert.Equal(0f, Time.timeScale);
-			Do("click Play/PopupPause/BtnRestart", "wait 1");
+			Do("click PopupPause/Panel/BtnRestart", "wait 1");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(3.5f, Player.transform.position.x, 1);
-			Do("click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 3");
+			Do("click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 3");
 			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
 		}
 
@@ -138,7 +139,7 @@ namespace Game.Tests
 		{
 			SignIn("alice@example.com", "alice");
 			PlayFromTheMenu("Forest Run");
-			Do("click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 3");
+			Do("click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 3");
 			var played = typeof(AdsManager).GetField("amountOfGamePlayed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 			Assert.Equal(1, played.GetValue(Renvevo.Singleton<AdsManager>.Instance));
 		}
@@ -151,7 +152,7 @@ namespace Game.Tests
 			Form("BtnSignUp", "zoe@example.com", "zoe-secret", "zoe");
 			var zoe = server.Store.Users.Single(u => u.Username == "zoe");
 			// The edit tutorial opens on the starter level (see MissionTests); it is quit from the pause popup's menu.
-			Do("wait 3", "click Play/BtnPause", "click Play/PopupPause/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
+			Do("wait 3", "click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
 			// The first slot holds the starter level, the second another of hers: both are deleted, then a new level is made in the first.
 			server.Store.Levels.Add(new GameServer.Level { Id = server.Store.NextLevelId(), Owner = zoe.Id, MapIndex = 2, Created = DateTime.UtcNow });
 			Do("wait 1", "click GUI/MainMenu/Panel/BtnCreate", "wait 2");
