@@ -163,7 +163,8 @@ namespace Host
 		{
 			Obj("StaticAcrossScenes", typeof(StaticAcrossScenes));
 			var popups = Add<PopupManager>("StaticAcrossScenes/PopupManager");
-			Obj("StaticAcrossScenes/PopupManager", typeof(Canvas), typeof(GraphicRaycaster));
+			// Its popups draw over the scenes' canvases and the pause popup (whose Options opens the settings).
+			Obj("StaticAcrossScenes/PopupManager", typeof(Canvas), typeof(GraphicRaycaster)).GetComponent<Canvas>().sortingOrder = 2;
 			Set(popups, "backgroundMask", Obj("StaticAcrossScenes/PopupManager/Background", typeof(Image), typeof(Button)).GetComponent<Image>());
 			Off(Obj("StaticAcrossScenes/PopupManager/Background"));
 			foreach (var anim in new[] { "animClassic", "animScale", "animFromBottom" }) Set(popups, anim, PopupAnimator());

@@ -346,7 +346,9 @@ namespace UnityEngine
 		static bool s_inFixed;
 		const float Frame = 1f / 60f;
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		// As in Unity, the fixed step is never set below 0.0001 s (a paused game's 0 would never end a frame).
+		static float s_fixedDelta = 0.02f;
+		public static float fixedDeltaTime { get => s_fixedDelta; set => s_fixedDelta = Math.Max(value, 0.0001f); }
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float deltaTime => s_inFixed ? fixedDeltaTime : Frame * timeScale;
 		public static float smoothDeltaTime => deltaTime;
