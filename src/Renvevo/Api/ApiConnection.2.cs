@@ -354,7 +354,7 @@ namespace Renvevo.Api
                 /// <summary>
                 /// Adds only if no entry with the same id exists; returns whether it was added.
                 /// </summary>
-                private static bool AddIfAbsent(List<CustomizationObject> customizationObjects, CustomizationObject newObject)
+                internal static bool AddIfAbsent(List<CustomizationObject> customizationObjects, CustomizationObject newObject)
                 {
                     // Linear search, so sorting n items costs O(n²) comparisons.
                     if(customizationObjects.FindIndex(x => x.id == newObject.id) == -1)

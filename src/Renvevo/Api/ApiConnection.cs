@@ -748,10 +748,7 @@ namespace Renvevo.Api
 				// The customizations the chest gives are owned at once.
 				foreach (CustomizationObject custo in chest.customizationObjects)
 				{
-					if (Main.UserData.customizationObjects.FindIndex(x => x.id == custo.id) == -1)
-					{
-						Main.UserData.customizationObjects.Add(custo);
-					}
+					Customization.Data.AddIfAbsent(Main.UserData.customizationObjects, custo);
 				}
 				callback(chest, -1);
                 // The profile is reloaded only after the caller's callback has run, so the caller
