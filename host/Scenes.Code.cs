@@ -128,6 +128,8 @@ namespace Host
 			f.SlotSound = Arg(V + "Fonction", "Sound", RT.rtSound, 200);
 			f.SlotBool = Arg(V + "Fonction", "Bool", RT.rtBool, 200);
 			f.SlotIntFull = Arg(V + "Fonction", "Int", RT.rtInt, 255);
+			// A first int argument's slot, never shown (no function takes one): a saved block's refill needs it before it fills the sound.
+			f.SlotIntEmpty = Arg(V + "Fonction", "IntEmpty", RT.rtInt, 170);
 			f.Next = Next(V + "Fonction");
 			Reg(V + "Fonction");
 
@@ -142,7 +144,7 @@ namespace Host
 			Obj(V + "Loop", typeof(BlockCadre));
 			l.SlotBool = Off(Arg(V + "Loop", "Bool", RT.rtBool, 150));
 			Off(P(Tag(V + "Loop/BG/Alors", "then").gameObject, 250, 20, 60, 36));
-			l.SlotIntFull = Arg(V + "Loop", "Int", RT.rtInt, 340, true);
+			l.SlotIntFull = Off(Arg(V + "Loop", "Int", RT.rtInt, 340, true));
 			Value(V + "Loop/BG/Int/Slot/Count", BlockName.IntValue, RT.rtInt, 70);
 			l.Child = Next(V + "Loop", "child", 30);
 			l.Next = Next(V + "Loop");

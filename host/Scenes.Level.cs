@@ -124,6 +124,9 @@ namespace Host
 			gui.PauseBtn = Btn("Play/BtnPause", "Pause", () => PopupPause.Instance.Pause()).gameObject;
 			var closer = Add<GuiGameManager>("Play/GuiGameManager");
 			gui.btnGoToEdit = Btn("Play/BtnGoToEdit", "Edit", closer.closeGame);
+			// The pause button shows on mobile during play only (Escape and the pad's Start pause elsewhere).
+			gui.btnGoEdit = gui.btnGoToEdit.gameObject;
+			Add<PauseBtnController>("Play");
 			closer.finishLevelToPublishMessage = Off(Label("Play/FinishLevelToPublish", "FinishLevelToPublish").gameObject);
 
 			// Grade panel (the gamepad selects its child 2/8/0, Send): time, best time, stars to give, honor, reward, then Send.

@@ -54,6 +54,8 @@ namespace Host
 		static Button Btn(string path, string text, UnityEngine.Events.UnityAction onClick)
 		{
 			var b = Add<Button>(path);
+			// A pad moves between the scene's buttons by the links the game sets (explicit navigation).
+			b.navigation = new Navigation { mode = Navigation.Mode.Explicit };
 			Obj(path, typeof(Image));
 			if (text != null) Label(path + "/Text", text);
 			if (onClick != null) b.onClick.AddListener(onClick);

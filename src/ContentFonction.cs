@@ -1260,8 +1260,7 @@ public class ContentFonction : MonoBehaviour
         foreach (var b in soundsDesc)
         {
             var name = b.name;
-            // The index counts descriptors, not created blocks. Music entries still advance it and
-            // are still added to SoundBlockContent.list.
+            // The index counts descriptors, not created blocks. Music entries still advance it.
             var go = CreateSound(i);
 
             if (go != null)
@@ -1281,9 +1280,7 @@ public class ContentFonction : MonoBehaviour
     public static GameObject CreateSound(int soundIndex)
     {
         SoundBlockContent sbc = new SoundBlockContent(soundIndex);
-        SoundBlockContent.list.Add(sbc);
-        // A music clip creates no block, but its content entry has already been added to the list
-        // above.
+        // A music clip creates no block.
         if (sbc.isMusic)
         {
             return null;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -14,10 +15,10 @@ public class SoundBlockContent
     public string fileName;
 
     /// <summary>
-    /// Lookups index this list directly by sound index, so entry i must be built with index i; an
-    /// out-of-order or gapped list returns the wrong sound.
+    /// Lookups index this list directly by sound index, so entry i is built with index i, for the
+    /// 32 sounds of the table below, before any lookup.
     /// </summary>
-    public static List<SoundBlockContent> list = new List<SoundBlockContent>();
+    public static List<SoundBlockContent> list = Enumerable.Range(0, 32).Select(i => new SoundBlockContent(i)).ToList();
     public int index = -1;
 
     public SoundBlockContent(int i)

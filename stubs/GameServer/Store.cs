@@ -113,6 +113,14 @@ namespace GameServer
 					l.Elements.Add(new Elem { Id = ++l.LastElementId, Type = (int)o[0], X = (double)o[1], Y = (double)o[2], Health = s.ElemInt((int)o[0], "health"), Gravity = s.ElemInt((int)o[0], "gravity"), MoveSpeed = s.ElemInt((int)o[0], "speed") });
 				foreach (var g in jl["GroundRows"] ?? new JArray())
 					for (int x = (int)g[0]; x <= (int)g[1]; x++) l.Elements.Add(new Elem { Id = ++l.LastElementId, Type = 2001, X = x, Y = (int)g[2] });
+				// The ground's polygons as the client stores them beside its tiles (each shape's outline, centred): Pos, then the points.
+				foreach (var g in jl["Polygons"] ?? new JArray())
+				{
+					var n = g.Select(v => (double)v).ToArray();
+					var points = Enumerable.Range(1, n.Length / 2 - 1).Select(i => J.O("x", n[2 * i], "y", n[2 * i + 1]));
+					var data = J.O("Pos", J.O("x", n[0], "y", n[1]), "Points", new JArray(points), "Ghost", 0, "ID", ++l.LastGround, "Health", 5);
+					l.Grounds.Add(new Ground { Id = l.LastGround, Health = 5, Data = data.ToString(Formatting.None) });
+				}
 				s.Levels.Add(l);
 			}
 			return s;

@@ -66,13 +66,14 @@ namespace UnityEngine
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 		public Component[] GetComponents(Type type) => m_components.Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
 
-		internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
+		// selfAlways: the object is searched even when inactive in the hierarchy, then the children active themselves (GetComponentInChildren, as in Unity).
+		internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive, bool selfAlways = false)
 		{
-			if (!includeInactive && !activeInHierarchy) yield break;
+			if (!includeInactive && !selfAlways && !activeInHierarchy) yield break;
 			yield return this;
 			foreach (var ch in m_transform.m_children.ToArray())
 				if (includeInactive || ch.m_go.m_activeSelf)
-					foreach (var g in ch.m_go.SelfAndDescendants(includeInactive)) yield return g;
+					foreach (var g in ch.m_go.SelfAndDescendants(includeInactive, selfAlways)) yield return g;
 		}
 		IEnumerable<GameObject> SelfAndAncestors(bool includeInactive)
 		{
@@ -80,9 +81,9 @@ namespace UnityEngine
 				if (includeInactive || t.m_go.activeInHierarchy) yield return t.m_go;
 		}
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive) { foreach (var g in SelfAndDescendants(includeInactive)) { var c = g.GetComponent<T>(); if (c != null) return c; } return default; }
+		public T GetComponentInChildren<T>(bool includeInactive) { foreach (var g in SelfAndDescendants(includeInactive, true)) { var c = g.GetComponent<T>(); if (c != null) return c; } return default; }
 		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-		public Component GetComponentInChildren(Type type, bool includeInactive) { foreach (var g in SelfAndDescendants(includeInactive)) { var c = g.GetComponent(type); if ((object)c != null) return c; } return null; }
+		public Component GetComponentInChildren(Type type, bool includeInactive) { foreach (var g in SelfAndDescendants(includeInactive, true)) { var c = g.GetComponent(type); if ((object)c != null) return c; } return null; }
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }

@@ -101,21 +101,23 @@ namespace Game.Tests
 		[Fact]
 		public void InspectorShowsTheEnemysSavedCodeAndClosingSavesItsEdits()
 		{
-			BlobElement.Code = Code(Frame(BlockName.Loop, null, new B(BlockName.MoveForward, 2), new B(BlockName.TurnOver)));
+			BlobElement.Code = Code(Frame(BlockName.Loop, null, new B(BlockName.MoveForward, 2), new B(BlockName.TurnOver), new B(BlockName.PlaySound, 0, b => b.argVal = 9)));
 			OpenBlobCode();
 			var screen = Do("screen");
 			Assert.Contains(Zone + "Loop/BG/Name  \"Loop\"", screen);
 			Assert.Contains(Zone + "Loop/child/MoveForward/BG/Int/Slot/VariableInt(Clone)/BG/Input  [input] \"2\"", screen);
 			Assert.Contains(Zone + "Loop/child/MoveForward/next/TurnOver/BG/Name  \"Turn over\"", screen);
+			Assert.Contains(Zone + "Loop/child/MoveForward/next/TurnOver/next/PlaySound/BG/Sound/Slot/VariableSound(Clone)/BG/Name  \"Bubble\"", screen);
 			Assert.Contains(I + "Values/Name  \"HedgeBlob\"", screen);
 
 			Do("type " + Zone + "Loop/child/MoveForward/BG/Int/Slot/VariableInt(Clone)/BG/Input 4", "click " + I + "BtnClose", "wait 1");
 			var saved = Read(BlobElement.Code);
-			Assert.Equal(new[] { BlockName.Loop, BlockName.MoveForward, BlockName.TurnOver }, Names(saved));
+			Assert.Equal(new[] { BlockName.Loop, BlockName.MoveForward, BlockName.TurnOver, BlockName.PlaySound }, Names(saved));
 			Assert.Equal(4, saved[1].argValTwo);
+			Assert.Equal(9, saved[3].argVal);
 			Assert.Equal(saved[0].idBlockInstance, saved[1].BlockChildID);
 			Assert.Equal(saved[1].idBlockInstance, saved[2].BlockNextID);
-			Assert.Equal(2, saved[0].NbChildCadre);
+			Assert.Equal(3, saved[0].NbChildCadre);
 		}
 
 		[Fact]
@@ -123,9 +125,10 @@ namespace Game.Tests
 		{
 			OpenBlobCode();
 			BuildPatrol();
-			// A block dropped back on the palette is deleted.
+			// A block dropped back on the palette is deleted; the loop shows no count (only a counted loop does).
 			Drag(Actions + "f_Speak", I + "ZoneCodeBlock");
 			Assert.Contains(Zone + "f_Speak/BG/Name", Do("screen"));
+			Assert.DoesNotContain(Zone + "f_Loop/BG/Int/", Do("screen"));
 			Drag(Zone + "f_Speak", Palette + "Fonctions");
 			Do("click " + I + "BtnClose", "wait 1");
 			Assert.DoesNotContain(Zone + "f_Speak", Do("screen"));
@@ -232,13 +235,15 @@ namespace Game.Tests
 				Frame(BlockName.If, Is(0, 10), Inc(1, 1)), Frame(BlockName.Else, null, Inc(1, 50)),
 				new B(BlockName.LoopTime, 3) { type = BT.tControle, inner = new[] { Inc(2, 1) } },
 				Frame(BlockName.Loop, null, Inc(3, 1), Frame(BlockName.If, Is(3, 2), new B(BlockName.OutLoop))),
-				new B(BlockName.Wait, 4), Inc(4, 1));
+				new B(BlockName.Wait, 4), Inc(4, 1), new B(BlockName.PlaySound, 0, b => b.argVal = 9));
 			PlayForestRun();
 			// The first block waits a second, the blocks after a variable's change run at once, a wait takes its seconds.
 			Do("wait 2.5");
 			Assert.Equal(new[] { 10, 1, 3, 2, 0 }, VariableManager.Instance.variables().Select(x => x.value));
 			Do("wait 3");
 			Assert.Equal(1, VariableManager.Instance.variableOfId(4).value);
+			// Its sound plays, though no code screen was opened.
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.lastOneShot?.name == "Bubblegum_Pop");
 		}
 
 		[Fact]

@@ -65,6 +65,8 @@ namespace Game.Tests
 			Do("click " + UI + "LateralBar/BtnQuit", "wait 4", "click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Created/BtnEdit", "wait 4");
 			var reopened = Settings.levelData.objectInstance.SelectMany(l => l).Single(o => o.levelObject?.idBrickParent == 7001);
 			Assert.Equal((20f, 6.5f, 45f, 1f), (reopened.x, reopened.y, Mathf.Round(reopened.r), reopened.f));
+			// Its ground, untouched, is kept through the quit: every tile is back.
+			Assert.Equal(ForestRun.Elements.Count(e => e.Type == 2001), LevelGround.Object.Instances.Count);
 		}
 
 		[Fact]

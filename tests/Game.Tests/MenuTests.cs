@@ -239,9 +239,12 @@ namespace Game.Tests
 				cs.ChangeState(st, true);
 			cs.ChangeState(true);
 			Assert.Equal(ControllerSystem.State.MainMenu, cs.GetState());
-			// In the create menu, Submit opens the highlighted slot.
+			// In the create menu, Submit opens the highlighted slot, then presses its selected Edit: the level opens in the editor.
 			Do("click GUI/MainMenu/Panel/BtnCreate", "wait 2", "key JoystickButton0", "wait 1");
 			Assert.True(Shown("IlesCreate/Bubble/Bulle/Panel/Created/BtnEdit"));
+			Assert.Equal("BtnEdit", EventSystem.current.currentSelectedGameObject.name);
+			Do("key JoystickButton0", "wait 4");
+			Assert.Equal(Renvevo.Level.LevelManager.LevelState.Edit, Renvevo.Level.LevelManager.State);
 		}
 	}
 }

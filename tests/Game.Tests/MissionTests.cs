@@ -143,7 +143,7 @@ namespace Game.Tests
 			Assert.True(Commands.Find("Edit/Canvas/UI/PanelThumbnail/Scroll/Tile/p_Dirt", false).GetComponent<Animation>().isPlaying);
 
 			// Quitting it (the menu of the pause popup, then Quit): the edit and shop tutorials are over, the menus show.
-			Do("click Edit/Canvas/UI/BtnPlayTest", "wait 1", "click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 1");
+			Do("click Edit/Canvas/UI/BtnPlayTest", "wait 1", "key Escape", "click PopupPause/Panel/BtnMenu", "wait 1");
 			Assert.Contains("Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton  [button] \"QUIT\"", Do("screen"));
 			Do("click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 5");
 			Assert.Equal((-1, -1), (zoe.Tuto[3], zoe.Tuto[4]));

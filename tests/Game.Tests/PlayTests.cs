@@ -25,11 +25,12 @@ namespace Game.Tests
 		// The highest the object gets over that time.
 		static float Top(Transform t, float seconds) { float top = t.position.y; for (float s = 0; s < seconds; s += 0.05f) { Do("wait 0.05"); top = Mathf.Max(top, t.position.y); } return top; }
 
-		// Forest Run laid out anew: flat ground with a pit at x 13-16, and these objects (element, x, y) as the editor places them.
+		// Forest Run laid out anew: flat ground (tiles only) with a pit at x 13-16, and these objects (element, x, y) as the editor places them.
 		void Relay(params (int type, double x, double y)[] objects)
 		{
 			var level = ForestRun;
 			level.Elements.Clear();
+			level.Grounds.Clear();
 			foreach (var (t, x, y) in objects)
 				level.Elements.Add(new GameServer.Elem { Id = ++level.LastElementId, Type = t, X = x, Y = y, Gravity = server.Store.ElemInt(t, "gravity"), Health = server.Store.ElemInt(t, "health") });
 			for (int x = 0; x < 50; x++)
@@ -79,6 +80,7 @@ namespace Game.Tests
 			var screen = Do("screen");
 			Assert.Contains("Play/GradePanel/Title  \"Level completed!\"", screen);
 			Assert.DoesNotContain("Play/GradePanel/Panel/Reward", screen);
+			Assert.DoesNotContain("Play/BtnPause", screen);
 			// Honor shows the reward and the honor (120 + 10 is 30 of 50 towards the next level) counted up, and Send.
 			Do("click Play/GradePanel/Panel/Stars/Star4", "wait 1", "click Play/GradePanel/Panel/BtnHonor", "wait 5");
 			screen = Do("screen");
@@ -118,7 +120,7 @@ namespace Game.Tests
 			Assert.True(Player.IsGrounded());
 			Assert.Equal(3, Player.CurrentHealth);
 
-			Do("click Play/BtnPause");
+			Do("key Escape");
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Contains("PopupPause/Panel/BtnResume  [button] \"Resume\"", Do("screen"));
 			// Escape resumes (the popup's Restart goes with it), and pauses again.
@@ -130,7 +132,7 @@ namespace Game.Tests
 			Do("click PopupPause/Panel/BtnRestart", "wait 1");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(3.5f, Player.transform.position.x, 1);
-			Do("click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 3");
+			Do("key Escape", "click PopupPause/Panel/BtnMenu", "wait 3");
 			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
 		}
 
@@ -139,7 +141,7 @@ namespace Game.Tests
 		{
 			SignIn("alice@example.com", "alice");
 			PlayFromTheMenu("Forest Run");
-			Do("click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 3");
+			Do("key Escape", "click PopupPause/Panel/BtnMenu", "wait 3");
 			var played = typeof(AdsManager).GetField("amountOfGamePlayed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 			Assert.Equal(1, played.GetValue(Renvevo.Singleton<AdsManager>.Instance));
 		}
@@ -152,7 +154,7 @@ namespace Game.Tests
 			Form("BtnSignUp", "zoe@example.com", "zoe-secret", "zoe");
 			var zoe = server.Store.Users.Single(u => u.Username == "zoe");
 			// The edit tutorial opens on the starter level (see MissionTests); it is quit from the pause popup's menu.
-			Do("wait 3", "click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
+			Do("wait 3", "key Escape", "click PopupPause/Panel/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
 			// The first slot holds the starter level, the second another of hers: both are deleted, then a new level is made in the first.
 			server.Store.Levels.Add(new GameServer.Level { Id = server.Store.NextLevelId(), Owner = zoe.Id, MapIndex = 2, Created = DateTime.UtcNow });
 			Do("wait 1", "click GUI/MainMenu/Panel/BtnCreate", "wait 2");

@@ -35,7 +35,7 @@ namespace Game.Tests
 			// A new player is taken into the edit tutorial at once (see MissionTests); quitting it leads to the menus.
 			Do("wait 3");
 			Assert.Equal("MyFirstLevel", Settings.levelData.name);
-			Do("click Play/BtnPause", "click PopupPause/Panel/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
+			Do("key Escape", "click PopupPause/Panel/BtnMenu", "wait 1", "click Dialog/DialogAlert/Panel/Content/Buttons/DismissiveButton", "wait 4");
 			var screen = Do("screen");
 			Assert.Contains("GUI/Hud/Name/UserName  \"zoe\"", screen);
 			Assert.Contains("GUI/Hud/Coins/Soft  \"" + user.Soft + "\"", screen);

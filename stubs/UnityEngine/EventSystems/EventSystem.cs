@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the current selection, with select/deselect events.
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the current selection, with select/deselect events, and the scene's
+// standalone input module's part for it: Submit goes to the selected object, the move axes move the selection.
 namespace UnityEngine.EventSystems
 {
 	public class EventSystem : UIBehaviour
@@ -21,6 +22,24 @@ namespace UnityEngine.EventSystems
 		}
 
 		public GameObject currentSelectedGameObject => m_Selected;
+
+		// As the standalone input module: a move on a new direction, repeated after 0.5 s held, then 10 a second.
+		Vector2 m_LastMove;
+		float m_NextMove;
+		void Update()
+		{
+			if (m_Selected == null || current != this) return;
+			var move = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
+			if (move == Vector2.zero) m_LastMove = move;
+			else if (Vector2.Dot(move, m_LastMove) <= 0f || Time.unscaledTime >= m_NextMove)
+			{
+				m_NextMove = Time.unscaledTime + (Vector2.Dot(move, m_LastMove) > 0f ? 0.1f : 0.5f);
+				m_LastMove = move;
+				var dir = Mathf.Abs(move.x) > Mathf.Abs(move.y) ? (move.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (move.y > 0 ? MoveDirection.Up : MoveDirection.Down);
+				ExecuteEvents.Execute<IMoveHandler>(m_Selected, h => h.OnMove(new AxisEventData(this) { moveDir = dir }));
+			}
+			if (Input.GetButtonDown("Submit")) ExecuteEvents.Execute<ISubmitHandler>(m_Selected, h => h.OnSubmit(new BaseEventData(this)));
+		}
 
 		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 

@@ -13,6 +13,16 @@ namespace UnityEngine.EventSystems
 	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+	public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+
+	public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
+
+	public class AxisEventData : BaseEventData
+	{
+		public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public MoveDirection moveDir { get; set; }
+	}
 
 	public class BaseEventData
 	{

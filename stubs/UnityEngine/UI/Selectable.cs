@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI selectables (Selectable, Navigation, ColorBlock, Button, Toggle): state and the events a pointer sends them.
+// Stand-in for Unity's UnityEngine.UI selectables (Selectable, Navigation, ColorBlock, Button, Toggle): state and the events a pointer
+// and the event system's Submit and move send them.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -27,7 +28,7 @@ namespace UnityEngine.UI
 	}
 
 	[RequireComponent(typeof(RectTransform))]
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler, IMoveHandler
 	{
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
@@ -70,9 +71,18 @@ namespace UnityEngine.UI
 		public virtual void OnPointerExit(PointerEventData eventData) { }
 		public virtual void OnSelect(BaseEventData eventData) { }
 		public virtual void OnDeselect(BaseEventData eventData) { }
+
+		// A move selects the explicit link of that side (the start's buttons navigate explicitly, by the links the game sets).
+		public virtual void OnMove(AxisEventData eventData)
+		{
+			var nav = navigation;
+			var dir = eventData.moveDir;
+			var next = nav.mode != Navigation.Mode.Explicit ? null : dir == MoveDirection.Left ? nav.selectOnLeft : dir == MoveDirection.Right ? nav.selectOnRight : dir == MoveDirection.Up ? nav.selectOnUp : nav.selectOnDown;
+			if (next != null && next.isActiveAndEnabled && next.IsInteractable()) next.Select();
+		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 
@@ -84,9 +94,14 @@ namespace UnityEngine.UI
 			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
 			m_OnClick.Invoke();
 		}
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) m_OnClick.Invoke();
+		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
@@ -109,6 +124,11 @@ namespace UnityEngine.UI
 		{
 			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
 			isOn = !isOn;
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) isOn = !isOn;
 		}
 	}
 }
