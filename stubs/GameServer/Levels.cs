@@ -15,7 +15,10 @@ namespace GameServer
 				var l = new Level { Id = S.NextLevelId(), Owner = c.U.Id, MapIndex = map, Universe = universe, Created = DateTime.UtcNow };
 				S.Size(l);
 				S.Levels.Add(l);
-				return J.O("ApiLevelData", S.L(l, c.U, true));
+				// A level just made has no polygon record yet: the client makes its store and uploads the first outlines.
+				var made = S.L(l, c.U, true);
+				made.Remove("ApiGroundPolygons");
+				return J.O("ApiLevelData", made);
 			});
 			On("GET ApiLevelData/getOneLevelDataInfo", c => J.O("ApiLevelData", S.L(Readable(c, c.U), c.U, true)));
 			On("GET ApiLevelData/getUserLevelPreview", c => J.O("ApiLevelsData", J.A(S.Levels.Where(l => l.Owner == c.U.Id && l.Mission == null).OrderBy(l => l.MapIndex), l => S.L(l, c.U, false))));

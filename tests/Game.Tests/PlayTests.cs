@@ -1,5 +1,5 @@
 // The level scene: a published level played from the menu to the flag and graded; an enemy shot, coins, a death in a pit
-// and the respawn at the checkpoint, pause; a game's end counted for the ads; levels deleted, the editor opened on a new one,
+// and the respawn at the checkpoint, pause; a game's end counted for the ads; levels deleted, the editor opened on a new one (kept with its ground when reopened),
 // its play test and back; the level objects at play (a sign's dialog, a checkpoint, a teleporter pair, a box pushed, a spring), an enemy's code that
 // jumps when touched, a box flipped in the editor.
 using System;
@@ -180,6 +180,14 @@ namespace Game.Tests
 			Assert.Equal(LevelManager.LevelState.Edit, LevelManager.State);
 			Assert.True(Player == null);
 			Assert.True(Shown("Edit/Canvas/UI/BtnPlayTest"));
+
+			// Quit, then opened again in a new start: its ground is back (its polygons kept on the server), and the play test stands on it.
+			Do("click Edit/Canvas/UI/LateralBar/BtnQuit", "wait 4");
+			SignIn("zoe@example.com", "zoe-secret");
+			Do("click GUI/MainMenu/Panel/BtnCreate", "wait 2", "click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Created/BtnEdit", "wait 4");
+			Assert.Contains(level.Grounds, g => g.Data != null && g.Data.Contains("Points"));
+			Do("click Edit/Canvas/UI/BtnPlayTest", "wait 1");
+			Assert.True(Player.IsGrounded());
 		}
 
 		[Fact]
