@@ -19,6 +19,8 @@ namespace Host
 			Obj("InputManager", typeof(Renvevo.InputManager));
 			var cs = Add<ControllerSystem>("StaticAcrossScenes/ControllerSystem");
 			cs.objSettings = Obj("StaticAcrossScenes/PopupManager/Settings");
+			// The mission panel's button: the controller takes the one it is given.
+			EngineLoop.LeaveNull(cs, "btnLearnMenuPanel");
 			// The frame a pad's selection shows.
 			cs.SourceSelector = Obj("StaticAcrossScenes/ControllerSystem/Selector", typeof(Image));
 			MenuSettingsPopup();
@@ -72,10 +74,17 @@ namespace Host
 			confirm.data.title = "Log out";
 			confirm.field = Label("StaticAcrossScenes/PopupManager/ConfirmLogout/Text", "Do you really want to log out of this device?");
 			EngineLoop.LeaveNull(confirm, "close");
-			confirm.gameObject.AddComponent<PopupConfirmationLogOut>().btnQuit = Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnYes", "Yes", null);
-			Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnNo", "No", settings.back);
+			var yes = confirm.gameObject.AddComponent<PopupConfirmationLogOut>().btnQuit = Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnYes", "Yes", null);
+			var no = Btn("StaticAcrossScenes/PopupManager/ConfirmLogout/BtnNo", "No", settings.back);
 			Add<PopupManager>("StaticAcrossScenes/PopupManager").popupAskConfirmationLogOut = confirm.gameObject;
 			settings.logOutButton.GetComponent<Button>().onClick.AddListener(() => settings.AskConfirmationLogOut(confirm.gameObject));
+			// A pad's ways through the settings, each selected first: the main list (log out last), each sub-page's controls, the confirmation.
+			var cs = Add<ControllerSystem>("StaticAcrossScenes/ControllerSystem");
+			cs.btnSettings = Links(Add<Button>(s + "/Main/BtnSound"), Add<Button>(s + "/Main/BtnLanguage"), Add<Button>(s + "/Main/BtnControls"), settings.btnAbout, settings.logOutButton.GetComponent<Button>());
+			cs.btnSettingsAudio = Links(settings.soundMenu.GetComponentsInChildren<Selectable>(true));
+			cs.btnSettingsLangue = Links(settings.langMenu.GetComponentsInChildren<Selectable>(true));
+			cs.btnControls = Links(settings.controlsMenu.GetComponentsInChildren<Selectable>(true));
+			cs.btnSettingsLogout = Links(yes, no);
 		}
 
 		// The community list ("Play" section): sorting tabs, period, pages, search, level cards; level info, report, share and daily missions.
@@ -215,6 +224,7 @@ namespace Host
 			gain.rankObject = MenuRank(path + "/Panel/Rank");
 			gain.navigationModule.canBack = true;
 			gain.navigationModule.backButton = Btn(path + "/Panel/BtnOk", "OK", () => { gain.ClosePopup(); ControllerSystem.Instance.SetBackToPrevSituation(); }).gameObject;
+			gain.navigationModule.defaultSelectedButton = gain.navigationModule.backButton;
 			Off(gain.gameObject);
 			return gain;
 		}
@@ -307,6 +317,7 @@ namespace Host
 				sc.HighlightBackground = Obj(c + "/Categories/" + cat + "/Highlight");
 				menu.categories.Add(sc);
 			}
+			cnav.defaultSelectedButton = menu.categories[0].gameObject;
 			const string ts = c + "/ToShop";
 			var toShop = Add<CharacterToShop>(ts);
 			toShop.manager = MenuPanel(ts);
@@ -315,7 +326,7 @@ namespace Host
 			tnav.state = "ProfilCustoPopupShop";
 			tnav.canBack = true;
 			tnav.backButton = Btn(ts + "/Panel/BtnClose", "Close", () => { toShop.ClosePopup(); tnav.Back(); }).gameObject;
-			Btn(ts + "/Panel/BtnShop", "Go to the shop", toShop.GoToShop);
+			tnav.defaultSelectedButton = Btn(ts + "/Panel/BtnShop", "Go to the shop", toShop.GoToShop).gameObject;
 			toShop.menuCharacter = cnav;
 			toShop.menuProfil = nav;
 			menu.popupCharacterToShop = Off(toShop.gameObject).GetComponent<CharacterToShop>();
@@ -333,6 +344,8 @@ namespace Host
 				Set(collection, field, Btn(o + "/Btn" + cat, cat, click).GetComponent<Image>());
 			MenuClose(collection.GetComponent<GenericPopup>());
 			Btn(pr + "/BtnCollection", "Collection", collection.OpenPopup);
+			// The profile's buttons, the first selected when it opens (its close button is the back button).
+			nav.defaultSelectedButton = Links(Add<Button>(pr + "/BtnAchievements"), Add<Button>(pr + "/BtnRanking"), Add<Button>(pr + "/BtnCustomize"), Add<Button>(pr + "/BtnCollection"));
 			const string d = "StaticAcrossScenes/PopupManager/ItemDetail";
 			var detail = Popup<ItemDetailPopup>(d);
 			Obj(d, typeof(GenericPopup));

@@ -98,11 +98,12 @@ namespace Host
 			chest.btnBuy = Btn(S + "Chest/Panel/BtnBuy", "Buy", null);
 			Btn(S + "Chest/Panel/BtnClose", "Close", back);
 			cs.objShopChest = chest.gameObject;
+			cs.btnShopChest = chest.btnBuy.gameObject;
 
 			var gained = shop.chestPopupGain;
 			Panel(S + "ChestGain");
 			gained.title = Label(S + "ChestGain/Panel/Title", "");
-			Btn(S + "ChestGain/Panel/BtnClose", "OK", back);
+			cs.btnShopChestGain = Btn(S + "ChestGain/Panel/BtnClose", "OK", back).gameObject;
 			gained.content = Obj(S + "ChestGain/Panel/Scroll/Content").transform;
 			gained.prefabGain = Resources.Load<GameObject>("Host/Shop/Gain").GetComponent<PrefabGain>();
 			gained.prefabCustomizationGain = Resources.Load<GameObject>("Host/Shop/CustomGain").GetComponent<PrefabCustomizationGain>();
@@ -116,11 +117,12 @@ namespace Host
 			complement.btnBuy = Btn(S + "ComplementWithHard/Panel/BtnBuy", "Pay with gems", null);
 			Btn(S + "ComplementWithHard/Panel/BtnClose", "Close", back);
 			cs.objShopChestComplement = complement.gameObject;
+			cs.btnShopChestComplement = complement.btnBuy.gameObject;
 
 			var goToHard = shop.goToHardPopup;
 			Panel(S + "GoToHard");
 			Label(S + "GoToHard/Panel/Text", "LABEL_NOT_ENOUGH_GEMS");
-			Btn(S + "GoToHard/Panel/BtnGems", "Get gems", goToHard.GoToGems);
+			cs.btnShopChestGoToHard = Btn(S + "GoToHard/Panel/BtnGems", "Get gems", goToHard.GoToGems).gameObject;
 			Btn(S + "GoToHard/Panel/BtnClose", "Close", back);
 			cs.objShopChestGoHard = goToHard.gameObject;
 

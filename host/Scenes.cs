@@ -54,12 +54,25 @@ namespace Host
 		static Button Btn(string path, string text, UnityEngine.Events.UnityAction onClick)
 		{
 			var b = Add<Button>(path);
-			// A pad moves between the scene's buttons by the links the game sets (explicit navigation).
+			// A pad moves between the scene's buttons by explicit links: those the game sets, and those the scene holds (Links).
 			b.navigation = new Navigation { mode = Navigation.Mode.Explicit };
 			Obj(path, typeof(Image));
 			if (text != null) Label(path + "/Text", text);
 			if (onClick != null) b.onClick.AddListener(onClick);
 			return b;
+		}
+		// A menu's controls, top to bottom: each links up to the one before it and down to the one after it; the first (or null), which the controller selects.
+		static GameObject Links(params Selectable[] controls)
+		{
+			for (int i = 0; i < controls.Length; i++)
+			{
+				var nav = controls[i].navigation;
+				nav.mode = Navigation.Mode.Explicit;
+				if (i > 0) nav.selectOnUp = controls[i - 1];
+				if (i < controls.Length - 1) nav.selectOnDown = controls[i + 1];
+				controls[i].navigation = nav;
+			}
+			return controls.Length > 0 ? controls[0].gameObject : null;
 		}
 		static InputField Field(string path, string hint)
 		{
@@ -94,7 +107,8 @@ namespace Host
 
 			// Start screen.
 			gui.panelStart = Obj("GUI/PanelStart");
-			Btn("GUI/PanelStart/BtnStart", "Press start", gui.pressStart);
+			var cs = Add<ControllerSystem>("StaticAcrossScenes/ControllerSystem");
+			cs.btnStart = Btn("GUI/PanelStart/BtnStart", "Press start", gui.pressStart).gameObject;
 			Off(gui.panelStart);
 
 			// Sign-in: the sign-up and log-in forms share one set of fields.
@@ -110,6 +124,7 @@ namespace Host
 			foreach (var f in new[] { co.inputMail, co.inputPwd, co.inputPseudo })
 				EngineLoop.LeaveNull(f.gameObject.AddComponent<Assets.Scripts.GUI.InputErrorField>(), "errorMarker");
 			co.validateInscription = Btn("GUI/MenuConnection/Form/BtnValidate", "Sign up", co.OnValidateInscription);
+			Links(co.inputMail, co.inputPwd, co.inputPseudo, co.validateInscription);
 			co.resetPassBtn = Btn("GUI/MenuConnection/Form/BtnResetPassword", "Forgot your password?", co.OnResetPassword);
 			var main = Obj("Main").GetComponent<Main>();
 			co.steamBtnObj = Btn("GUI/MenuConnection/BtnSteam", "Steam", main.LoginWithSteamClicked).gameObject;
@@ -128,7 +143,9 @@ namespace Host
 			gui.btnCreate = Btn("GUI/MainMenu/Panel/BtnCreate", "Create", () => gui.goToCreateMenu()).transform;
 			gui.btnLearn = Btn("GUI/MainMenu/Panel/BtnAdventure", "Adventure", () => gui.goToLearnMenu()).transform;
 			gui.btnPlay = Btn("GUI/MainMenu/Panel/BtnPlay", "Play", () => gui.goToPlayMenu()).transform;
-			Btn("GUI/MainMenu/Panel/BtnSettings", "Settings", gui.OnClickSettings);
+			var settings = Btn("GUI/MainMenu/Panel/BtnSettings", "Settings", gui.OnClickSettings);
+			cs.btnMenu = gui.MainMenu.GetComponent<NavigationModulePopup>().defaultSelectedButton =
+				Links(gui.btnCreate.GetComponent<Button>(), gui.btnLearn.GetComponent<Button>(), gui.btnPlay.GetComponent<Button>(), settings);
 			var hud = Add<ProfilManagement>("GUI/Hud");
 			gui.hud = hud.gameObject;
 			hud.userName = Label("GUI/Hud/Name/UserName", "");

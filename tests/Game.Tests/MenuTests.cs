@@ -219,7 +219,12 @@ namespace Game.Tests
 		{
 			SignIn("alice@example.com", "alice");
 			Input.SetJoystickNames("Pad");
-			Do("wait 2.5", "click GUI/MainMenu/Panel/BtnPlay", "wait 2");
+			Do("wait 2.5");
+			// The main menu selects its first button; Down then Submit opens the next one's section.
+			Assert.Equal("BtnCreate", EventSystem.current.currentSelectedGameObject.name);
+			Do("key DownArrow", "key JoystickButton0", "wait 2");
+			Assert.True(Shown("GUI/MenuAdventure/Islands/Tuto"));
+			Do("key JoystickButton1", "wait 1", "click GUI/MainMenu/Panel/BtnPlay", "wait 2");
 			Assert.Equal(ControllerSystem.State.MenuPlay, ControllerSystem.Instance.GetState());
 			Do("key JoystickButton1", "wait 1");
 			Assert.True(Shown("GUI/MainMenu/Panel/BtnPlay") && !Shown("GUI/MenuJeu"));
