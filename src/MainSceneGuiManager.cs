@@ -135,9 +135,9 @@ public class MainSceneGuiManager : MonoBehaviour
         {
             StartCoroutine(cor_goToLearnMenu(btnLearn.transform.position, instant: true));
         }
-        else
+        else if (!panelStart.activeSelf)
         {
-            // forcer le display du start
+            // The main menu's navigation; the start screen keeps the Start state goToStartMenu set.
             NavigationModulePopup navModuleMenu = MainMenu.GetComponent<NavigationModulePopup>();
             if(navModuleMenu != null) navModuleMenu.LaunchDataToConSys(true);
         }

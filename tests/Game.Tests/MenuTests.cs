@@ -217,9 +217,13 @@ namespace Game.Tests
 		[Fact]
 		public void WithAPadEscapeOpensTheSettingsAndBackLeadsToTheMainMenu()
 		{
-			SignIn("alice@example.com", "alice");
+			Boot();
 			Input.SetJoystickNames("Pad");
-			Do("wait 2.5");
+			// At "Press start" the pad's first push selects it, and Submit passes it to the connection screen.
+			Do("wait 2.5", "key DownArrow", "key JoystickButton0", "wait 1");
+			Assert.True(Shown("GUI/MenuConnection/BtnLogin"));
+			Form("BtnLogin", "alice@example.com", "alice");
+			Do("wait 1");
 			// The main menu selects its first button; Down then Submit opens the next one's section.
 			Assert.Equal("BtnCreate", EventSystem.current.currentSelectedGameObject.name);
 			Do("key DownArrow", "key JoystickButton0", "wait 2");
