@@ -217,9 +217,18 @@ namespace Game.Tests
 		[Fact]
 		public void WithAPadEscapeOpensTheSettingsAndBackLeadsToTheMainMenu()
 		{
-			SignIn("alice@example.com", "alice");
+			Boot();
 			Input.SetJoystickNames("Pad");
-			Do("wait 2.5", "click GUI/MainMenu/Panel/BtnPlay", "wait 2");
+			// At "Press start" the pad's first push selects it, and Submit passes it to the connection screen.
+			Do("wait 2.5", "key DownArrow", "key JoystickButton0", "wait 1");
+			Assert.True(Shown("GUI/MenuConnection/BtnLogin"));
+			Form("BtnLogin", "alice@example.com", "alice");
+			Do("wait 1");
+			// The main menu selects its first button; Down then Submit opens the next one's section.
+			Assert.Equal("BtnCreate", EventSystem.current.currentSelectedGameObject.name);
+			Do("key DownArrow", "key JoystickButton0", "wait 2");
+			Assert.True(Shown("GUI/MenuAdventure/Islands/Tuto"));
+			Do("key JoystickButton1", "wait 1", "click GUI/MainMenu/Panel/BtnPlay", "wait 2");
 			Assert.Equal(ControllerSystem.State.MenuPlay, ControllerSystem.Instance.GetState());
 			Do("key JoystickButton1", "wait 1");
 			Assert.True(Shown("GUI/MainMenu/Panel/BtnPlay") && !Shown("GUI/MenuJeu"));
