@@ -16,7 +16,7 @@ namespace Host
 	{
 		// Game time each action command runs so its effects show.
 		const float Settle = 0.1f;
-		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y | drag X1 Y1 X2 Y2 [HOLD] | drag PATH PATH | select PATH INDEX | slide PATH VALUE | key NAME[+NAME...] [SECONDS] | pad [NAME] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
+		const string Usage = "commands: click PATH | type PATH TEXT | touch X Y [X Y...] [HOLD] | drag X1 Y1 X2 Y2 [HOLD] | drag PATH PATH | select PATH INDEX | slide PATH VALUE | key NAME[+NAME...] [SECONDS] | pad [NAME] | call PATH COMPONENT.METHOD [ARGS] | wait SECONDS | screen | quit";
 
 		// Runs one command line; false once the line is quit (or the game asked to quit).
 		public static bool Run(string line, TextWriter output)
@@ -38,7 +38,10 @@ namespace Host
 						var field = Need(words, 1, false);
 						if (!DeviceEvents.Type(field, Rest(line, 2))) output.WriteLine("no input field to type in at " + words[1]);
 						Advance(Settle); break;
-					case "touch": Touch(new Vector2(F(words, 1), F(words, 2)), new Vector2(F(words, 1), F(words, 2))); break;
+					// Fingers at X Y, several at once; an odd last number: the seconds they are held.
+					case "touch":
+						var at = Enumerable.Range(0, (words.Length - 1) / 2).Select(k => new Vector2(F(words, 2 * k + 1), F(words, 2 * k + 2))).ToArray();
+						Touch(at[0], at[0], words.Length % 2 == 0 ? F(words, words.Length - 1) : 0f, at[1..]); break;
 					case "drag" when words.Length == 3: DeviceEvents.Drag(Need(words, 1, false), Need(words, 2, false)); Advance(Settle); break; // from one object to another
 					case "select": if (!DeviceEvents.SelectDropdown(Need(words, 1, false), (int)F(words, 2))) output.WriteLine("no option " + words[2] + " at " + words[1]); Advance(Settle); break;
 					case "slide": if (!DeviceEvents.Slide(Need(words, 1, false), F(words, 2))) output.WriteLine("no slider to move at " + words[1]); Advance(Settle); break;
@@ -121,16 +124,18 @@ namespace Host
 			return n > 1 ? go.name + "#" + n : go.name;
 		}
 
-		// A tap or a drag (held still for the given time first): the finger (and the left mouse button) goes down, moves, and lifts;
-		// the UI under it gets the pointer events.
-		static void Touch(Vector2 from, Vector2 to, float hold = 0f)
+		// A tap or a drag (held still for the given time first; a tap held that long before it lifts, with the other fingers of `more`):
+		// the finger (and the left mouse button) goes down, moves, and lifts; the UI under it gets the pointer events.
+		static void Touch(Vector2 from, Vector2 to, float hold = 0f, Vector2[] more = null)
 		{
+			more = more ?? new Vector2[0];
 			// As a mouse does, the pointer comes to the point and rests there a moment (3 frames) before it presses.
 			Input.SetMouse(from, -1, false);
 			Advance(0.05f);
 			Input.SetTouch(0, from, TouchPhase.Began);
+			for (int k = 0; k < more.Length; k++) Input.SetTouch(k + 1, more[k], TouchPhase.Began);
 			Input.SetMouse(from, 0, true);
-			if (from == to) { EngineLoop.Step(); DeviceEvents.ClickAt(from); }
+			if (from == to) { EngineLoop.Step(); DeviceEvents.ClickAt(from, Mathf.RoundToInt(hold * 60f), more); }
 			else
 			{
 				EngineLoop.Step();
@@ -139,6 +144,7 @@ namespace Host
 				DeviceEvents.DragAt(from, to);
 			}
 			Input.SetTouch(0, to, TouchPhase.Ended);
+			for (int k = 0; k < more.Length; k++) Input.SetTouch(k + 1, more[k], TouchPhase.Ended);
 			Input.SetMouse(to, 0, false);
 			Advance(Settle);
 		}

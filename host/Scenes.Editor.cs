@@ -102,6 +102,10 @@ namespace Host
 			shop.GetComponent<Button>().onClick.AddListener(() => shop.OpenShop((int)ShopManager.eCategoryShop.ID_CHESTCATEGORY));
 			edit.btnShop = shop.gameObject;
 			edit.lateralBarQuitBtn = Side("BtnQuit", "Quit", menus.quitBuilding, 7);
+			// On a phone the tools, the lateral bar and the palette keep these places and sizes.
+			edit.mobileToolScale = edit.mobileLateralBarScale = edit.mobileThumbnailPanelScale = Vector2.one;
+			edit.mobileLateralBarPos = edit.lateralBar.transform.localPosition;
+			edit.mobileLateralBarQuitBtnPos = ((RectTransform)edit.lateralBarQuitBtn.transform).anchoredPosition;
 
 			// Ground tools: one tile or nine, the theme, the decorations' plane; the eraser's size.
 			edit.btnTileModeOne = At(Btn(U + "GroundTools/BtnTile1", "1x1", editor.Btn_Tile1).gameObject, 1400, 1020).GetComponent<Image>();

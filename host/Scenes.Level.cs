@@ -4,10 +4,20 @@ using MoreMountains.CorgiEngine;
 using Renvevo;
 using Renvevo.Level;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
 {
+	// A press trigger as the scene's inspector wires one (Unity's EventTrigger): pointer down and up call their handlers.
+	public class PressTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+	{
+		public UnityEvent down = new UnityEvent(), up = new UnityEvent();
+		public void OnPointerDown(PointerEventData e) => down.Invoke();
+		public void OnPointerUp(PointerEventData e) => up.Invoke();
+	}
+
 	public static partial class Scenes
 	{
 		static partial void Level(string where)
@@ -127,6 +137,36 @@ namespace Host
 			// The pause button shows on mobile during play only (Escape and the pad's Start pause elsewhere).
 			gui.btnGoEdit = gui.btnGoToEdit.gameObject;
 			Add<PauseBtnController>("Play");
+			// The touch controls (shown on a phone only): the arrows, or the floating joystick, bottom left; fire and jump bottom right.
+			const string M = "Play/Mobile/Inputs/";
+			var mobile = Add<MobileInputDisplayer>("Play/Mobile");
+			Stretch(mobile.gameObject);
+			Set(mobile, "InputsParent", Stretch(Obj("Play/Mobile/Inputs")));
+			var arrows = Add<CnControls.MobileDirectionalButtons>(M + "Arrows");
+			Set(mobile, "directionalButtons", At(arrows.gameObject, 260, 150, 440, 220));
+			foreach (var (side, name, text, x) in new[] { ("left", "Left", "<", 110), ("right", "Right", ">", 330) })
+			{
+				Set(arrows, side + "BtnHitBox", At(Obj(M + "Arrows/" + name), x, 110, 220, 220).transform);
+				Set(mobile, side + "Arrow", Stretch(Obj(M + "Arrows/" + name + "/Arrow", typeof(Image))));
+				Label(M + "Arrows/" + name + "/Arrow/Text", text);
+				Set(arrows, side + "BtnBorder", Stretch(Obj(M + "Arrows/" + name + "/Border", typeof(Image))));
+			}
+			Set(mobile, "downBtnActifObj", At(Obj(M + "Down"), 260, 340, 160, 120));
+			var stick = Add<CnControls.VirtualJoystickPositioner>(M + "Joystick");
+			Set(mobile, "virtualFloatingJoystick", At(Obj(M + "Joystick", typeof(Image)), 450, 300, 900, 600));
+			Set(stick, "_virtualJoystick", At(Obj(M + "Joystick/Stick", typeof(Image), typeof(CnControls.VirtualJoystick)), 450, 300, 200, 200).transform);
+			Add<Image>(M + "Joystick/Stick/Knob");
+			Label(M + "Joystick/Text", "Joystick");
+			// Jump and fire: their press and release reach the player (the scene's event triggers).
+			var corgi = Obj("Managers/InputManager").GetComponent<MoreMountains.CorgiEngine.InputManager>();
+			foreach (var (name, x, down, up) in new (string, int, UnityAction, UnityAction)[] { ("Fire", 1540, corgi.ShootButtonDown, corgi.ShootButtonUp), ("Jump", 1780, corgi.JumpButtonDown, corgi.JumpButtonUp) })
+			{
+				var press = At(Obj(M + name, typeof(Image), typeof(PressTrigger)), x, 140, 200, 200).GetComponent<PressTrigger>();
+				press.down.AddListener(down);
+				press.up.AddListener(up);
+				Label(M + name + "/Text", name);
+				Set(mobile, name.ToLowerInvariant() + "Button", press.gameObject);
+			}
 			closer.finishLevelToPublishMessage = Off(Label("Play/FinishLevelToPublish", "FinishLevelToPublish").gameObject);
 
 			// Grade panel (the gamepad selects its child 2/8/0, Send): time, best time, stars to give, honor, reward, then Send.

@@ -52,6 +52,17 @@ namespace Host
 			settings.soundMenu = Sub("Sound", "Sound", ControllerSystem.State.SettingsAudio);
 			settings.langMenu = Sub("Language", "Language", ControllerSystem.State.SettingsLangue);
 			settings.controlsMenu = Sub("Controls", "Controls", ControllerSystem.State.SettingsControls);
+			// A phone's controls: the arrows or the joystick, each choice giving the other back.
+			var helper = Obj("StaticAcrossScenes/MobileHelper").GetComponent<MobileHelper>();
+			var byButtons = Btn(s + "/Controls/BtnButtons", "Buttons", helper.SetControlsToButtons);
+			var byJoystick = Btn(s + "/Controls/BtnJoystick", "Joystick", helper.SetControlsToJoystick);
+			foreach (var (b, other, type) in new[] { (byButtons, byJoystick, MobileHelper.ControllerType.BUTTONS), (byJoystick, byButtons, MobileHelper.ControllerType.JOYSTICK) })
+			{
+				var selector = b.gameObject.AddComponent<MobileControlSelector>();
+				Set(selector, "_btnToActivate", other);
+				Set(selector, "_buttonType", type);
+				b.onClick.AddListener(selector.Toogle);
+			}
 			settings.aboutMenu = Sub("About", "About", ControllerSystem.State.SettingsAPropos);
 			settings.btnAbout = Add<Button>(s + "/Main/BtnAbout");
 			settings.BugsnSuggestions = Obj(s + "/Main/BtnFeedback");

@@ -212,6 +212,7 @@ namespace Host
 			Obj("StaticAcrossScenes/SoundManager", typeof(MoreMountains.CorgiEngine.SoundManager));
 			Obj("StaticAcrossScenes/ServerDebug", typeof(Renvevo.Api.ServerDebug));
 			Obj("StaticAcrossScenes/MobileHelper", typeof(MobileHelper));
+			Obj("StaticAcrossScenes/MobileIAPManager", typeof(MobileIAPManager));
 			Obj("StaticAcrossScenes/TutoEdit", typeof(TutoEditManager));
 		}
 

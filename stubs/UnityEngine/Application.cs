@@ -38,8 +38,9 @@ namespace UnityEngine
 		public static string temporaryCachePath => Path.GetTempPath();
 		// The address the game was opened with (a web build's page address): the setting GAME_URL, empty when unset.
 		public static string absoluteURL => Environment.GetEnvironmentVariable("GAME_URL") ?? string.Empty;
-		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
-		public static bool isMobilePlatform => false;
+		// The platform the game runs as: the setting GAME_PLATFORM (e.g. Android), the desktop when unset.
+		public static RuntimePlatform platform => Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), true, out RuntimePlatform p) ? p : RuntimePlatform.WindowsPlayer;
+		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
 		public static bool isFocused => true;

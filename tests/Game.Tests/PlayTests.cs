@@ -1,7 +1,7 @@
 // The level scene: a published level played from the menu to the flag and graded; an enemy shot, coins, a death in a pit
 // and the respawn at the checkpoint, pause; a game's end counted for the ads; levels deleted, the editor opened on a new one,
 // its play test and back; the level objects at play (a sign's dialog, a checkpoint, a teleporter pair, a box pushed, a spring), an enemy's code that
-// jumps when touched, a box flipped in the editor.
+// jumps when touched, a box flipped in the editor; on a phone, the touch controls' arrow and jump.
 using System;
 using System.Linq;
 using Host;
@@ -234,6 +234,26 @@ namespace Game.Tests
 			Do(Tap(25.5f, 12.5f), "wait 1");
 			Assert.Equal(-1.0, ForestRun.Elements.Single(e => e.Type == 5001).RotY);
 			Assert.True(Placed(5001).obj.GetComponent<IABehaviour>().isStartingFliped);
+		}
+
+		[Fact]
+		public void OnAPhoneTheTouchControlsMoveAndJumpThePlayer()
+		{
+			Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");
+			try
+			{
+				SignIn("designer@example.com", "designer");
+				PlayFromTheMenu("Forest Run");
+				Do("wait 1");
+				// A touch held on the right arrow (bottom left), then on jump (bottom right).
+				float x = Player.transform.position.x;
+				Do("touch 370 150 1");
+				Assert.True(Player.transform.position.x > x + 2f);
+				float y = Player.transform.position.y;
+				Do("touch 1780 140 0.2");
+				Assert.True(Player.transform.position.y > y + 1f);
+			}
+			finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
 		}
 	}
 }

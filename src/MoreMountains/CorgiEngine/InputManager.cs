@@ -7,8 +7,8 @@ namespace MoreMountains.CorgiEngine
 	/// <summary>
 	/// Reads the play controls each frame and drives GameManager.Player:
 	/// move: arrow keys, the gamepad axes HorizontalX/VerticalY, the CnControls axes
-	/// Horizontal/Vertical (touch); jump: Space, gamepad button 0;
-	/// shoot: S, gamepad button 2; melee: D, gamepad button 3 (held for a
+	/// Horizontal/Vertical (touch); jump: Space, gamepad button 0, the touch jump button;
+	/// shoot: S, gamepad button 2, the touch fire button; melee: D, gamepad button 3 (held for a
 	/// charged attack when the melee weapon carries a MeleeWeapon).
 	/// Nothing reaches the player while GameManager.CanMove is false or the player is dead, and
 	/// banned controls are dropped. (Not Renvevo.InputManager, which serves the menus.)
@@ -21,6 +21,7 @@ namespace MoreMountains.CorgiEngine
 		public float accelerationTime;
 
 		readonly bool[] bans = new bool[5];
+		bool touchJump, touchShoot;
 		bool jumpHeld, shootHeld, meleeHeld, controlling;
 		float lastHorizontal;
 
@@ -28,6 +29,12 @@ namespace MoreMountains.CorgiEngine
 		{
 			bans[(int)control] = banned;
 		}
+
+		// Wired to the touch buttons' press and release.
+		public void JumpButtonDown() { touchJump = true; }
+		public void JumpButtonUp() { touchJump = false; }
+		public void ShootButtonDown() { touchShoot = true; }
+		public void ShootButtonUp() { touchShoot = false; }
 
 		protected virtual void Update()
 		{
@@ -59,7 +66,7 @@ namespace MoreMountains.CorgiEngine
 			player.SetHorizontalMove(h);
 			player.SetVerticalMove(v);
 
-			bool jump = Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton0);
+			bool jump = Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton0) || touchJump;
 			if (jump && !jumpHeld)
 			{
 				player.JumpStart();
@@ -70,7 +77,7 @@ namespace MoreMountains.CorgiEngine
 			}
 			jumpHeld = jump;
 
-			bool fire = Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.JoystickButton2);
+			bool fire = Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.JoystickButton2) || touchShoot;
 			CharacterShoot shoot = player.shoot;
 			if (shoot != null && shoot.isActiveAndEnabled)
 			{

@@ -77,15 +77,29 @@ namespace UnityEngine.EventSystems
 		// A left click on the object at its centre: enter, down, up and click (a Button fires onClick, a Toggle flips); false if it could not be clicked or nothing handled it.
 		public static bool Click(GameObject target) => Hittable(target) && Click(target, ScreenPoint(target));
 
-		// A left click at a screen point, on what lies there (see ObjectAt).
-		public static bool ClickAt(Vector2 screenPoint) => ObjectAt(screenPoint) is GameObject go && Click(go, screenPoint);
+		// A left click at a screen point, on what lies there (see ObjectAt), held down for that many frames (the engine loop steps once a
+		// frame) while other fingers press at the points `more` (each on what lies there).
+		public static bool ClickAt(Vector2 screenPoint, int frames = 0, params Vector2[] more)
+		{
+			if (ObjectAt(screenPoint) is GameObject go) return Click(go, screenPoint, frames, more);
+			Hold(frames, more);
+			return false;
+		}
 
-		static bool Click(GameObject target, Vector2 at)
+		// While a finger is down: the other fingers press theirs, then the frames pass.
+		static void Hold(int frames, Vector2[] more)
+		{
+			if (more.Length > 0) ClickAt(more[0], frames, more[1..]);
+			else for (int i = 0; i < frames; i++) EngineLoop.Step();
+		}
+
+		static bool Click(GameObject target, Vector2 at, int frames = 0, Vector2[] more = null)
 		{
 			var ev = NewPointer(target, at);
 			HoverTo(target, ev);
 			bool collider = HasCollider(target);
 			var pressed = Press(target, ev);
+			Hold(frames, more ?? new Vector2[0]);
 			if (pressed != null) ExecuteEvents.Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(ev));
 			if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
 				ExecuteEvents.Execute<IPointerClickHandler>(pressed, h => h.OnPointerClick(ev));
