@@ -71,6 +71,9 @@ namespace Host
 			menu.btnEdit = Btn(b + "Created/BtnEdit", "Edit", menu.editGame).gameObject;
 			menu.btnDelete = Btn(b + "Created/BtnDelete", "Delete", menu.OnClickDeleteLevel).gameObject;
 			menu.btnShare = Btn(b + "Created/BtnShare", "Share", menu.OnClickShare).gameObject;
+			// Delete on top, Share under it (a published level's), New level and Edit side by side below: the links the game does not set (SetEditPublished).
+			Links(Add<Button>(b + "Created/BtnDelete"), Add<Button>(b + "Created/BtnShare"), Add<Button>(b + "Created/BtnEdit"));
+			Row(Add<Button>(b + "Created/BtnNew"), Add<Button>(b + "Created/BtnEdit"));
 			Off(menu.bulleLevel);
 			// Confirmations: a new level in place of this one, deleting this one (Yes wired persistently: the popup clears its runtime listeners on closing).
 			foreach (var (field, title, action) in new[] { ("popupCreateNewLevel", "Replace this level with a new one?", nameof(menu.createGame)), ("popupDeleteLevel", "Delete this level?", nameof(menu.OnConfirmDelete)) })
@@ -211,6 +214,8 @@ namespace Host
 			pause.menuBtn = AdCount(Btn("PopupPause/Panel/BtnMenu", "Menu", null));
 			pause.optionBtn = Btn("PopupPause/Panel/BtnOptions", "Options", null);
 			pause.reportBtn = Btn("PopupPause/Panel/BtnReport", "Report", null);
+			// The game links Resume down to Report (PopupPause.SetVisibility); Menu is below Report.
+			Links(pause.reportBtn, pause.menuBtn);
 
 			// The level manager starts before the editor's manager (which shows the categories of objects a mission allows).
 			Obj("Managers/LevelManager", typeof(LevelManager));

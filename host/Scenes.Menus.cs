@@ -136,6 +136,7 @@ namespace Host
 			foreach (var (field, label) in new[] { ("playBtn", "Play"), ("reportBtn", "Report"), ("downloadBtn", "Make a copy"), ("closeBtn", "Close") })
 				Set(info, field, Btn(i + "/" + field, label, null));
 			Btn(i + "/shareBtn", "Share", info.shareLevel);
+			Links(Add<Button>(i + "/playBtn"), Add<Button>(i + "/reportBtn"), Add<Button>(i + "/downloadBtn"), Add<Button>(i + "/shareBtn"), Add<Button>(i + "/closeBtn"));
 			foreach (var field in new[] { "levelName", "successNumber", "bestTime" }) Set(info, field, Label(i + "/" + field, ""));
 			info.nbVoteText = Label(i + "/nbVote", "");
 			Set(info, "starsContainer", Obj(i + "/Stars"));
@@ -281,9 +282,9 @@ namespace Host
 			achievements.AchievementDetailsPrefab = MenuPrefab("AchievementDetails");
 			achievements.content = Obj(a + "/Panel/Content");
 			achievements.achievementsProgression = Label(a + "/Panel/Progression", "");
-			Btn(a + "/Panel/BtnClose", "Close", achievements.ClosePopup);
+			var achievementsClose = Btn(a + "/Panel/BtnClose", "Close", achievements.ClosePopup);
 			Off(achievements.gameObject);
-			Btn(pr + "/BtnAchievements", "Achievements", achievements.OpenPopup);
+			MenuPage(Btn(pr + "/BtnAchievements", "Achievements", achievements.OpenPopup), achievements.gameObject, "ProfilAchievement", achievementsClose, achievementsClose);
 			var manager = Add<AchievementManager>("StaticAcrossScenes/PopupManager/AchievementPopup");
 			manager.uI.panel = achievements;
 			manager.uI.spriteReward = new[] { MenuArt("check"), MenuArt("coin"), MenuArt("gem") };
@@ -298,9 +299,9 @@ namespace Host
 			for (int n = 0; n < 5; n++) ranking.ranks.Add(MenuArt("division" + n));
 			ranking.playerPrefab = MenuPrefab("PlayerDetail");
 			ranking.content = Obj(k + "/Panel/Content");
-			Btn(k + "/Panel/BtnClose", "Close", ranking.ClosePopup);
+			var rankingClose = Btn(k + "/Panel/BtnClose", "Close", ranking.ClosePopup);
 			Off(ranking.gameObject);
-			Btn(pr + "/BtnRanking", "Ranking", ranking.OpenPopup);
+			MenuPage(Btn(pr + "/BtnRanking", "Ranking", ranking.OpenPopup), ranking.gameObject, "ProfilRanking", rankingClose, rankingClose);
 
 			// Customization: categories, the owned and not owned parts, the character trying them on.
 			const string c = "StaticAcrossScenes/PopupManager/MenuCharacter";
@@ -328,7 +329,7 @@ namespace Host
 				sc.HighlightBackground = Obj(c + "/Categories/" + cat + "/Highlight");
 				menu.categories.Add(sc);
 			}
-			cnav.defaultSelectedButton = menu.categories[0].gameObject;
+			cnav.defaultSelectedButton = Links(menu.categories.ConvertAll(sc => (Selectable)sc.GetComponent<Button>()).ToArray());
 			const string ts = c + "/ToShop";
 			var toShop = Add<CharacterToShop>(ts);
 			toShop.manager = MenuPanel(ts);
@@ -353,8 +354,7 @@ namespace Host
 			collection.scrollViewport = (RectTransform)Obj(o + "/Scroll/Viewport").transform;
 			foreach (var (cat, field, click) in new (string, string, UnityEngine.Events.UnityAction)[] { ("Characters", "spriteBtnIA", collection.OnClickIACategory), ("Objects", "spriteBtnObject", collection.OnClickObjectCategory), ("Environment", "spriteBtnDecor", collection.OnClickDecorCategory) })
 				Set(collection, field, Btn(o + "/Btn" + cat, cat, click).GetComponent<Image>());
-			MenuClose(collection.GetComponent<GenericPopup>());
-			Btn(pr + "/BtnCollection", "Collection", collection.OpenPopup);
+			MenuPage(Btn(pr + "/BtnCollection", "Collection", collection.OpenPopup), collection.gameObject, "ProfilLevel", MenuClose(collection.GetComponent<GenericPopup>()), Add<Button>(o + "/BtnCharacters"));
 			// The profile's buttons, the first selected when it opens (its close button is the back button).
 			nav.defaultSelectedButton = Links(Add<Button>(pr + "/BtnAchievements"), Add<Button>(pr + "/BtnRanking"), Add<Button>(pr + "/BtnCustomize"), Add<Button>(pr + "/BtnCollection"));
 			const string d = "StaticAcrossScenes/PopupManager/ItemDetail";
@@ -374,11 +374,23 @@ namespace Host
 				Btn(f + "/Btn" + name, name, click);
 		}
 
-		// A popup that no controller state follows: its close button closes it (the popup's own close field would also leave a controller state).
-		static void MenuClose(GenericPopup popup)
+		// A popup's close button, closing it alone (the popup's own close field would also run the controller's QuitPopup, leaving a state the popup never entered).
+		static Button MenuClose(GenericPopup popup)
 		{
 			EngineLoop.LeaveNull(popup, "close");
-			Btn(MenuPath(popup.transform) + "/BtnClose", "Close", popup.CloseFromOutside);
+			return Btn(MenuPath(popup.transform) + "/BtnClose", "Close", popup.CloseFromOutside);
+		}
+
+		// A profile page with the navigation module of its controller state, launched as the page opens: its close is the back button (B), back to the profile.
+		static void MenuPage(Button open, GameObject page, string state, Button close, Selectable first)
+		{
+			var nav = page.AddComponent<NavigationModulePopup>();
+			nav.state = state;
+			nav.canBack = true;
+			nav.backButton = close.gameObject;
+			nav.defaultSelectedButton = first.gameObject;
+			close.onClick.AddListener(nav.Back);
+			open.onClick.AddListener(() => nav.LaunchDataToConSys(true));
 		}
 		static string MenuPath(Transform t) => t.parent == null ? t.name : MenuPath(t.parent) + "/" + t.name;
 

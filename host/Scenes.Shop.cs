@@ -76,16 +76,21 @@ namespace Host
 				TextCostSoftChest = Label(P + "Chests/Soft/Cost", ""), TextCostHardChest = Label(P + "Chests/Hard/Cost", ""),
 				TextGainSoftChest = Label(P + "Chests/Soft/Gain", ""), TextGainHardChest = Label(P + "Chests/Hard/Gain", "") };
 			// Six gem bundles: the child index i shows the server's bundle i and buys bundle i + 1 (the store's numbering).
+			var bundles = new Selectable[6];
 			for (int i = 0; i < 6; i++)
 			{
 				string b = P + "Gems/Bundle" + (i + 1) + "/Background/";
 				int id = i + 1;
-				Btn(b + "Button", "", () => shop.BuyHard(id));
+				bundles[i] = Btn(b + "Button", "", () => shop.BuyHard(id));
 				Label(b + "HardGainGroup/HardCurrencyGain", "");
 				Label(b + "HardGainGroup/Bonus/HardCurrencyGainTextWhite", "");
 				Label(b + "HardGainGroup/Bonus/HardCurrencyGainTextBonus", "");
 			}
 			Label(P + "Gems/Title", "LABEL_DIAMONDS");
+			// A pad moves along the tabs (the controller opens the category of the one selected) and down to that category's offers.
+			Row(cs.btnShopA.GetComponent<Button>(), cs.btnShopB.GetComponent<Button>(), cs.btnShopC.GetComponent<Button>());
+			Below(cs.btnShopA.GetComponent<Button>(), Add<Button>(P + "Chests/Soft/Offer/Button"), Add<Button>(P + "Chests/Hard/Offer/Button"));
+			Below(cs.btnShopC.GetComponent<Button>(), bundles);
 			Off(shop.shop);
 
 			// The chest popup (price and buy button), what an opened chest gave, and the two popups for too little money.

@@ -61,18 +61,29 @@ namespace Host
 			if (onClick != null) b.onClick.AddListener(onClick);
 			return b;
 		}
-		// A menu's controls, top to bottom: each links up to the one before it and down to the one after it; the first (or null), which the controller selects.
-		static GameObject Links(params Selectable[] controls)
+		// A menu's controls, top to bottom (Row: left to right): each links to the one before it and to the one after it; the first (or null), which the controller selects.
+		static GameObject Links(params Selectable[] controls) => Chain(false, controls);
+		static GameObject Row(params Selectable[] controls) => Chain(true, controls);
+		static GameObject Chain(bool row, Selectable[] controls)
 		{
 			for (int i = 0; i < controls.Length; i++)
 			{
 				var nav = controls[i].navigation;
 				nav.mode = Navigation.Mode.Explicit;
-				if (i > 0) nav.selectOnUp = controls[i - 1];
-				if (i < controls.Length - 1) nav.selectOnDown = controls[i + 1];
+				if (i > 0) { if (row) nav.selectOnLeft = controls[i - 1]; else nav.selectOnUp = controls[i - 1]; }
+				if (i < controls.Length - 1) { if (row) nav.selectOnRight = controls[i + 1]; else nav.selectOnDown = controls[i + 1]; }
 				controls[i].navigation = nav;
 			}
 			return controls.Length > 0 ? controls[0].gameObject : null;
+		}
+		// A row of controls below another: linked left and right, each up to it, and it down to the row's first.
+		static void Below(Selectable above, params Selectable[] row)
+		{
+			Row(row);
+			foreach (var s in row) { var nav = s.navigation; nav.selectOnUp = above; s.navigation = nav; }
+			var down = above.navigation;
+			down.selectOnDown = row[0];
+			above.navigation = down;
 		}
 		static InputField Field(string path, string hint)
 		{
@@ -124,7 +135,8 @@ namespace Host
 			foreach (var f in new[] { co.inputMail, co.inputPwd, co.inputPseudo })
 				EngineLoop.LeaveNull(f.gameObject.AddComponent<Assets.Scripts.GUI.InputErrorField>(), "errorMarker");
 			co.validateInscription = Btn("GUI/MenuConnection/Form/BtnValidate", "Sign up", co.OnValidateInscription);
-			Links(co.inputMail, co.inputPwd, co.inputPseudo, co.validateInscription);
+			// The user name (hidden when logging in) comes first, so the others stay linked in either mode.
+			Links(co.inputPseudo, co.inputMail, co.inputPwd, co.validateInscription);
 			co.resetPassBtn = Btn("GUI/MenuConnection/Form/BtnResetPassword", "Forgot your password?", co.OnResetPassword);
 			var main = Obj("Main").GetComponent<Main>();
 			co.steamBtnObj = Btn("GUI/MenuConnection/BtnSteam", "Steam", main.LoginWithSteamClicked).gameObject;
@@ -133,6 +145,8 @@ namespace Host
 			co.FBBtn = Btn("GUI/MenuConnection/BtnFacebook", "Facebook", co.OnFBLogin);
 			co.twitterBtn = Btn("GUI/MenuConnection/BtnTwitter", "Twitter", co.OnTwitterLogin);
 			Off(co.FBBtn.gameObject); Off(co.twitterBtn.gameObject);
+			// The choices shown before the form: sign up, log in, and the platform's own sign-in (Steam, or Google Play on a phone).
+			Links(co.inscriptionBtn, co.alreadyAccountBtn, (Application.isMobilePlatform ? co.googlePlayGamesBtnObj : co.steamBtnObj).GetComponent<Button>());
 			co.errorPrefab = Resources.Load<GameObject>("Host/ErrorMarker");
 			Off(gui.MenuConnection.gameObject);
 

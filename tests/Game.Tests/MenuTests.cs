@@ -222,8 +222,9 @@ namespace Game.Tests
 			// At "Press start" the pad's first push selects it, and Submit passes it to the connection screen.
 			Do("wait 2.5", "key DownArrow", "key JoystickButton0", "wait 1");
 			Assert.True(Shown("GUI/MenuConnection/BtnLogin"));
-			Form("BtnLogin", "alice@example.com", "alice");
-			Do("wait 1");
+			// Down reaches "I already have an account"; after the typing, Down from the password reaches Validate.
+			Do("key DownArrow", "key JoystickButton0", "type GUI/MenuConnection/Form/Email alice@example.com", "type GUI/MenuConnection/Form/Password alice",
+				"key DownArrow", "key JoystickButton0", "wait 3");
 			// The main menu selects its first button; Down then Submit opens the next one's section.
 			Assert.Equal("BtnCreate", EventSystem.current.currentSelectedGameObject.name);
 			Do("key DownArrow", "key JoystickButton0", "wait 2");
@@ -242,6 +243,16 @@ namespace Game.Tests
 			Do("key JoystickButton7", "wait 1");
 			Assert.True(Shown("StaticAcrossScenes/PopupManager/Settings/Main/BtnLogout"));
 			Do("key JoystickButton1", "wait 1");
+			// Y opens the shop on its Chests tab: Down reaches the first chest's Open, A opens its popup, A buys it (150 of 800 gold).
+			Do("key JoystickButton3", "wait 1", "key DownArrow", "key JoystickButton0", "wait 1", "key JoystickButton0", "wait 2");
+			Assert.Equal(650, Alice.Soft);
+			Do("key JoystickButton0", "wait 1", "key JoystickButton1", "wait 1");
+			// X opens the profile: A opens Achievements, and B closes it, back to the profile.
+			Do("key JoystickButton2", "wait 1", "key JoystickButton0", "wait 1", "key JoystickButton1", "wait 1");
+			Assert.Equal(("BtnAchievements", ControllerSystem.State.Profil), (EventSystem.current.currentSelectedGameObject.name, ControllerSystem.Instance.GetState()));
+			// In the settings' Sound page the stick steps the music slider down a tenth.
+			Do("key JoystickButton1", "wait 1", "key JoystickButton7", "wait 1", "key JoystickButton0", "wait 1", "key LeftArrow", "key JoystickButton1", "wait 1", "key JoystickButton1", "wait 1");
+			Assert.Equal(0.9f, PlayerPrefs.GetFloat("soundMusic"), 3);
 			// Going to a state lower in the stack drops every state above it: back then leads below it.
 			var cs = ControllerSystem.Instance;
 			foreach (var st in new[] { ControllerSystem.State.MenuPlay, ControllerSystem.State.MenuPlayPopinLevel, ControllerSystem.State.MenuPlayPopinReport, ControllerSystem.State.MenuPlay })
@@ -254,6 +265,9 @@ namespace Game.Tests
 			Assert.Equal("BtnEdit", EventSystem.current.currentSelectedGameObject.name);
 			Do("key JoystickButton0", "wait 4");
 			Assert.Equal(Renvevo.Level.LevelManager.LevelState.Edit, Renvevo.Level.LevelManager.State);
+			// Start pauses; Down passes Options and Report to Menu, which leaves the level for the menus.
+			Do("key JoystickButton7", "wait 1", "key DownArrow", "key DownArrow", "key DownArrow", "key JoystickButton0", "wait 4");
+			Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
 		}
 	}
 }
