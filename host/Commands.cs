@@ -125,26 +125,28 @@ namespace Host
 		}
 
 		// A tap or a drag (held still for the given time first; a tap held that long before it lifts, with the other fingers of `more`):
-		// the finger (and the left mouse button) goes down, moves, and lifts; the UI under it gets the pointer events.
+		// the finger on a phone (and the left mouse button) goes down, moves, and lifts; the UI under it gets the pointer events.
 		static void Touch(Vector2 from, Vector2 to, float hold = 0f, Vector2[] more = null)
 		{
 			more = more ?? new Vector2[0];
-			// As a mouse does, the pointer comes to the point and rests there a moment (3 frames) before it presses.
+			void SetTouch(int finger, Vector2 at, TouchPhase phase) { if (Application.isMobilePlatform) Input.SetTouch(finger, at, phase); }
+			// As a mouse does, the pointer comes to the point (what lies there gets its enter) and rests there a moment (3 frames) before it presses.
+			if (!Application.isMobilePlatform) DeviceEvents.PointerEnter(DeviceEvents.ObjectAt(from));
 			Input.SetMouse(from, -1, false);
 			Advance(0.05f);
-			Input.SetTouch(0, from, TouchPhase.Began);
-			for (int k = 0; k < more.Length; k++) Input.SetTouch(k + 1, more[k], TouchPhase.Began);
+			SetTouch(0, from, TouchPhase.Began);
+			for (int k = 0; k < more.Length; k++) SetTouch(k + 1, more[k], TouchPhase.Began);
 			Input.SetMouse(from, 0, true);
 			if (from == to) { EngineLoop.Step(); DeviceEvents.ClickAt(from, Mathf.RoundToInt(hold * 60f), more); }
 			else
 			{
 				EngineLoop.Step();
-				if (hold > 0f) { Input.SetTouch(0, from, TouchPhase.Stationary); Advance(hold); }
-				Input.SetTouch(0, to, TouchPhase.Moved);
+				if (hold > 0f) { SetTouch(0, from, TouchPhase.Stationary); Advance(hold); }
+				SetTouch(0, to, TouchPhase.Moved);
 				DeviceEvents.DragAt(from, to);
 			}
-			Input.SetTouch(0, to, TouchPhase.Ended);
-			for (int k = 0; k < more.Length; k++) Input.SetTouch(k + 1, more[k], TouchPhase.Ended);
+			SetTouch(0, to, TouchPhase.Ended);
+			for (int k = 0; k < more.Length; k++) SetTouch(k + 1, more[k], TouchPhase.Ended);
 			Input.SetMouse(to, 0, false);
 			Advance(Settle);
 		}

@@ -74,13 +74,13 @@ namespace Host
 			area.transform.SetAsFirstSibling();
 			edit.ui = Obj("Edit/Canvas").GetComponent<Canvas>();
 
-			// The level's controls along the edges: categories and play test at the top, the palette at the bottom.
+			// The level's controls along the edges: categories and play test at the top, the palette at the bottom, over the grid (the camera stops with 81 px of screen below row 0).
 			string[] cats = { "BtnGround", "BtnEnemies", "BtnObjects", "BtnDecorations" };
 			for (int i = 0; i < cats.Length; i++) At(Obj(U + "CategoryButtons/" + cats[i]), 400 + 140 * i, 1020);
 			edit.btn_Custom = At(Btn(U + "CategoryButtons/BtnCreations", "Creations", () => edit.OnClickCategoryFromBtn("CUSTOM")).gameObject, 960, 1020);
 			At(Obj(U + "BtnPlayTest"), 1840, 1020);
 			At(Obj(U + "PublishFeedBack"), 1840, 940);
-			At(Obj(U + "PanelThumbnail"), 960, 60, 1400, 100);
+			At(Obj(U + "PanelThumbnail"), 960, 160, 1400, 100);
 			Btn(U + "PanelThumbnail/BtnClose", "Close", editor.Btn_CloseThumbnail);
 			At(Obj(U + "PanelThumbnail/BtnClose"), 1340, 50);
 			// Dropping a dragged object here saves it as a creation.

@@ -70,6 +70,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PaletteItemTouchedAtItsScreenPointIsPlacedOnATouchedCell()
+		{
+			EditForestRun();
+			// The camera as low as it goes: the box touched where the screen shows it, then a cell.
+			Do("click " + UI + "CategoryButtons/BtnObjects");
+			var box = Do("screen").Split('\n').Single(l => l.StartsWith(Palette + "Bonus/p_Box ")).Split('@')[1].Trim().Replace(',', ' ');
+			Do("touch " + box, Tap(18.5f, 2.5f), "wait 1");
+			Assert.Equal((18.5, 2.5), ForestRun.Elements.Where(e => e.Type == 5001).Select(e => (e.X, e.Y)).Single());
+			Assert.Equal(2, Alice.Inventory[5001]);
+		}
+
+		[Fact]
 		public void GroundIsPaintedFilledErasedAndTheThemeSwitched()
 		{
 			EditForestRun();
@@ -119,8 +131,8 @@ namespace Game.Tests
 		{
 			EditForestRun();
 			Do("click " + UI + "CategoryButtons/BtnObjects", "click " + Palette + "Bonus/p_Box", Tap(18.5f, 2.5f), "wait 0.5", "click " + UI + "PanelThumbnail/BtnClose", "wait 0.5");
-			// Held, then dragged onto the palette's drop zone, and named.
-			Do(Tap(18.5f, 2.5f), "wait 0.5", "drag " + At(18.5f, 2.5f) + " 360 210 0.4", "wait 0.5");
+			// Pressed (which selects it) and held, then dragged onto the palette's drop zone, and named.
+			Do("drag " + At(18.5f, 2.5f) + " 360 310 0.4", "wait 0.5");
 			Do("type " + Prompt + "InputField Crate", "click " + Prompt + "Buttons/AffirmativeButton", "wait 1");
 			var crate = server.Store.PrefabObjects.Single();
 			Assert.Equal(("Crate", 5001, Alice.Id), (crate.Name, crate.Element, crate.User));
@@ -139,9 +151,9 @@ namespace Game.Tests
 		public void LevelIsPlayTestedToTheFlagPublishedWithItsPictureAndTheMenusShowIt()
 		{
 			EditForestRun();
-			// The flag is brought near the start: the camera pans to it, and it is moved in two hops (points are taken after each pan).
-			Do("drag 1500 540 500 540", "wait 0.5");
-			Do(Tap(46f, 5f), "wait 0.5", "click " + Tools + "BtnMove", Tap(18.5f, 5.5f), "wait 0.5", "drag 500 540 1500 540", "wait 0.5");
+			// The flag is brought near the start: the camera pans to it (the keypad arrows), and it is moved in two hops (points are taken after each pan).
+			Do("key Keypad6 3", "wait 0.5");
+			Do(Tap(46f, 5f), "wait 0.5", "click " + Tools + "BtnMove", Tap(18.5f, 5.5f), "wait 0.5", "key Keypad4 3", "wait 0.5");
 			Do(Tap(18.5f, 5f), "wait 0.5", "click " + Tools + "BtnMove", Tap(12.5f, 5.5f), "wait 1");
 			Assert.Equal((12.5, 5.0), ForestRun.Elements.Where(e => e.Type == 1002).Select(e => (e.X, e.Y)).Single());
 

@@ -35,7 +35,7 @@ namespace UnityEngine
 
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
-			return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
+			return rect.lossyScale.x != 0f && rect.lossyScale.y != 0f && ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
 		}
 	}
 }
