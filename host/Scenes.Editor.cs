@@ -134,6 +134,9 @@ namespace Host
 			Add<Image>(T + "BtnLayer/Icon");
 			edit.ghostButton = Btn(T + "BtnGhost", "Ghost", editor.Btn_Ghost).gameObject;
 			edit.inspectorClose = Off(Btn(T + "BtnCodeClose", "Close code", editor.Btn_InspectorClose).gameObject);
+			// In a ring around the object, its own point left free (a press there is on the object: a long press drags it).
+			for (int i = 0; i < edit.toolsPanel.transform.childCount; i++)
+				((RectTransform)edit.toolsPanel.transform.GetChild(i)).anchoredPosition = 150f * new Vector2(Mathf.Cos(i * Mathf.PI / 6f), Mathf.Sin(i * Mathf.PI / 6f));
 			edit.btnTrash = Off(Trigger(At(Btn(U + "Trash", "Trash", editor.Btn_Trash).gameObject, 1840, 90), edit.PointerEnter_Trash, edit.PointerExit_Trash));
 			// The tools' and palette's hover labels.
 			foreach (var (name, set) in new (string, System.Action<GameObject>)[] { ("HoverText", g => edit.hoverText = g), ("HoverThumbnail", g => edit.hoverThumbnailText = g),

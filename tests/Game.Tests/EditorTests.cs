@@ -131,8 +131,8 @@ namespace Game.Tests
 		{
 			EditForestRun();
 			Do("click " + UI + "CategoryButtons/BtnObjects", "click " + Palette + "Bonus/p_Box", Tap(18.5f, 2.5f), "wait 0.5", "click " + UI + "PanelThumbnail/BtnClose", "wait 0.5");
-			// Pressed (which selects it) and held, then dragged onto the palette's drop zone, and named.
-			Do("drag " + At(18.5f, 2.5f) + " 360 310 0.4", "wait 0.5");
+			// Held, then dragged onto the palette's drop zone, and named.
+			Do(Tap(18.5f, 2.5f), "wait 0.5", "drag " + At(18.5f, 2.5f) + " 360 310 0.4", "wait 0.5");
 			Do("type " + Prompt + "InputField Crate", "click " + Prompt + "Buttons/AffirmativeButton", "wait 1");
 			var crate = server.Store.PrefabObjects.Single();
 			Assert.Equal(("Crate", 5001, Alice.Id), (crate.Name, crate.Element, crate.User));

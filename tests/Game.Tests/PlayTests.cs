@@ -77,6 +77,8 @@ namespace Game.Tests
 			Do("wait 4");
 			Assert.Equal(1, ForestRun.Successes);
 			Assert.Equal(soft + 20, designer.Soft);
+			// A touch where nothing shows leaves the panel as it is (its hidden row of buttons holds no point).
+			Do("touch 1700 900", "wait 1");
 			var screen = Do("screen");
 			Assert.Contains("Play/GradePanel/Title  \"Level completed!\"", screen);
 			Assert.DoesNotContain("Play/GradePanel/Panel/Reward", screen);
