@@ -124,7 +124,8 @@ namespace Host
 			return n > 1 ? go.name + "#" + n : go.name;
 		}
 
-		// A tap or a drag (held still for the given time first; a tap held that long before it lifts, with the other fingers of `more`):
+		// A tap or a drag (a tap held for the given time before it lifts, with the other fingers of `more`; the mouse held still that long before it moves,
+		// a phone's finger moving along its way over that time, at least 5 frames, as a finger does: phase Moved each frame):
 		// the finger on a phone (and the left mouse button) goes down, moves, and lifts; the UI under it gets the pointer events.
 		static void Touch(Vector2 from, Vector2 to, float hold = 0f, Vector2[] more = null)
 		{
@@ -141,9 +142,11 @@ namespace Host
 			else
 			{
 				EngineLoop.Step();
-				if (hold > 0f) { SetTouch(0, from, TouchPhase.Stationary); Advance(hold); }
-				SetTouch(0, to, TouchPhase.Moved);
-				DeviceEvents.DragAt(from, to);
+				if (hold > 0f && !Application.isMobilePlatform) Advance(hold);
+				int frames = Application.isMobilePlatform ? Mathf.Max(5, Mathf.RoundToInt(hold * 60f)) : 5;
+				void Move(Vector2 at) { SetTouch(0, at, TouchPhase.Moved); Input.SetMouse(at, -1, false); }
+				if (!DeviceEvents.DragAt(from, to, frames, Move))
+					for (int i = 1; i <= frames; i++) { Move(Vector2.Lerp(from, to, (float)i / frames)); EngineLoop.Step(); }
 			}
 			SetTouch(0, to, TouchPhase.Ended);
 			for (int k = 0; k < more.Length; k++) SetTouch(k + 1, more[k], TouchPhase.Ended);

@@ -26,9 +26,12 @@ namespace Host
 			Resources.Register("Host/ColoredSquare", Obj("ColoredSquare", typeof(SpriteRenderer)));
 			// The pipe tool's marker (the pipe itself is a Ferr2D path).
 			Element("PIPE/Pipe", 1, 1);
-			// A palette thumbnail of the player's creation: its name and delete button.
+			// A palette thumbnail of the player's creation: its name, and its delete button, small in the top right corner (the thumbnail's own point chooses it).
 			Off(Label("Thumbnail/CreationName", "").gameObject);
-			Off(Btn("Thumbnail/DeleteBtn", "Delete", null).gameObject);
+			var delete = (RectTransform)Off(Btn("Thumbnail/DeleteBtn", "Delete", null).gameObject).transform;
+			delete.anchorMin = delete.anchorMax = delete.pivot = Vector2.one;
+			delete.sizeDelta = new Vector2(30, 30);
+			Stretch(Obj("Thumbnail/DeleteBtn/Text"));
 		}
 
 		// A UI object placed at a screen point (the editor's canvas covers the screen).
@@ -145,13 +148,15 @@ namespace Host
 			edit.redCross = Off(Obj(U + "RedCross", typeof(Image)));
 			edit.arrowDir = Off(Obj(U + "ArrowDir", typeof(Image)));
 
-			// After a play test reaches the flag (on the play HUD, the editor being hidden then): back to editing, or publish (child 4, selected by the pad).
+			// After a play test reaches the flag (on the play HUD, the editor being hidden then): back to editing as the play test's own return does (the HUD's Edit),
+			// or publish (child 4, selected by the pad); either closes the panel.
 			const string E = U + "LevelEndPanel/Panel/";
 			Label(E + "Title", "Level completed!");
 			Label(E + "Text", "Publish your level?");
 			Obj(E + "Stars");
-			Btn(E + "BtnModify", "Modify", edit.CloseGameToPublish);
-			Btn(E + "BtnPublish", "Publish", editor.Btn_Screenshot);
+			var end = edit.levelEndPanel;
+			Btn(E + "BtnModify", "Modify", () => { end.closePanel(); GuiGameManager.instance.closeGame(); });
+			Btn(E + "BtnPublish", "Publish", () => { end.closePanel(); editor.Btn_Screenshot(); });
 			Obj(U + "LevelEndPanel").transform.SetParent(Obj("Play").transform, false);
 			// The screenshot's frame (nine parts) and its shutter (child 9).
 			edit.btnTakeScreenshot = At(Obj(U + "Screenshot"), 960, 540, 1632, 864);

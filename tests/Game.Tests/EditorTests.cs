@@ -1,6 +1,7 @@
 // Editing a level as a player does with the mouse and the palette: objects placed, turned, moved, cloned, deleted and the delete undone;
-// ground painted and erased, the theme; pipes drawn, erased and brought back; a creation saved, used and deleted; a play test
-// to the flag, the level published with its picture, and back to the menus; an element that runs out, a placement the server refuses.
+// an object dragged by a phone's finger; ground painted and erased, the theme; pipes drawn, erased and brought back; a creation saved,
+// used and deleted; a play test to the flag and back to editing, the level published with its picture, and back to the menus;
+// an element that runs out, a placement the server refuses.
 using System.Globalization;
 using System.Linq;
 using Host;
@@ -30,6 +31,8 @@ namespace Game.Tests
 			return p.x.ToString("0", CultureInfo.InvariantCulture) + " " + p.y.ToString("0", CultureInfo.InvariantCulture);
 		}
 		static string Tap(float x, float y) => "touch " + At(x, y);
+		// Where `screen` shows the object at this path.
+		static string Point(string path) => Do("screen").Split('\n').Single(l => l.StartsWith(path + "  ")).Split('@')[1].Trim().Replace(',', ' ');
 
 		[Fact]
 		public void ObjectIsPlacedTurnedFlippedMovedClonedDeletedAndTheDeleteUndone()
@@ -75,10 +78,27 @@ namespace Game.Tests
 			EditForestRun();
 			// The camera as low as it goes: the box touched where the screen shows it, then a cell.
 			Do("click " + UI + "CategoryButtons/BtnObjects");
-			var box = Do("screen").Split('\n').Single(l => l.StartsWith(Palette + "Bonus/p_Box ")).Split('@')[1].Trim().Replace(',', ' ');
-			Do("touch " + box, Tap(18.5f, 2.5f), "wait 1");
+			Do("touch " + Point(Palette + "Bonus/p_Box"), Tap(18.5f, 2.5f), "wait 1");
 			Assert.Equal((18.5, 2.5), ForestRun.Elements.Where(e => e.Type == 5001).Select(e => (e.X, e.Y)).Single());
 			Assert.Equal(2, Alice.Inventory[5001]);
+		}
+
+		[Fact]
+		public void OnAPhoneAPlacedObjectIsDraggedByTouchToAnotherCell()
+		{
+			System.Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");
+			try
+			{
+				EditForestRun();
+				Do("click " + UI + "CategoryButtons/BtnObjects", "click " + Palette + "Bonus/p_Box", Tap(18.5f, 6.5f), "wait 0.5", "click " + UI + "PanelThumbnail/BtnClose", "wait 0.5");
+				// Tapped, then a finger moving for 0.6 s: the editor's long drag takes the box, which lands in the cell under the finger (the view pans until the drag begins).
+				string end = At(22.5f, 6.5f);
+				Do(Tap(18.5f, 6.5f), "wait 0.5", "drag " + At(18.5f, 6.5f) + " " + end + " 0.6", "wait 1");
+				var p = end.Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+				var under = Camera.main.ScreenToWorldPoint(new Vector3(p[0], p[1], 0f));
+				Assert.Equal((Mathf.Floor(under.x) + 0.5, 6.5), ForestRun.Elements.Where(e => e.Type == 5001).Select(e => (e.X, e.Y)).Single());
+			}
+			finally { System.Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
 		}
 
 		[Fact]
@@ -137,12 +157,15 @@ namespace Game.Tests
 			var crate = server.Store.PrefabObjects.Single();
 			Assert.Equal(("Crate", 5001, Alice.Id), (crate.Name, crate.Element, crate.User));
 
-			// Placed from the player's creations: the element names the creation.
-			Do("click " + UI + "CategoryButtons/BtnCreations", "click " + Palette + "Creation/p_Crate", Tap(22.5f, 6.5f), "wait 1");
+			// Placed from the player's creations, touched where the screen shows it: the element names the creation.
+			Do("click " + UI + "CategoryButtons/BtnCreations");
+			Do("touch " + Point(Palette + "Creation/p_Crate"), Tap(22.5f, 6.5f), "wait 1");
 			Assert.Equal(crate.Id, ForestRun.Elements.Single(e => e.X == 22.5 && e.Y == 6.5).Prefab);
 			Assert.Equal(crate.Id, Settings.levelData.objectInstance[2].Single(i => i.x == 22.5f).idPrefab);
+			Assert.Single(server.Store.PrefabObjects);
 
-			Do("click " + Palette + "Creation/p_Crate/DeleteBtn", "wait 1");
+			// Its delete button, touched at its own point.
+			Do("touch " + Point(Palette + "Creation/p_Crate/DeleteBtn"), "wait 1");
 			Assert.Empty(server.Store.PrefabObjects);
 			Assert.Null(Commands.Find(Palette + "Creation/p_Crate"));
 		}
@@ -157,10 +180,19 @@ namespace Game.Tests
 			Do(Tap(18.5f, 5f), "wait 0.5", "click " + Tools + "BtnMove", Tap(12.5f, 5.5f), "wait 1");
 			Assert.Equal((12.5, 5.0), ForestRun.Elements.Where(e => e.Type == 1002).Select(e => (e.X, e.Y)).Single());
 
-			// Publishing starts a play test; at the flag: publish, the picture, the name.
+			// A play test to the flag, and back to editing: the end panel closes.
+			Do("click " + UI + "BtnPlayTest", "wait 1", "key RightArrow 2", "wait 3", "click Play/LevelEndPanel/Panel/BtnModify", "wait 1");
+			Assert.True(Shown(UI + "BtnPlayTest"));
+			Assert.False(Commands.Find("Play/LevelEndPanel/Panel").activeSelf);
+			Assert.Equal(ControllerSystem.State.Edit, ControllerSystem.Instance.GetState());
+
+			// Publishing starts a play test, with no end panel until the flag; there: publish, the picture, the name.
 			Do("click " + UI + "LateralBar/BtnPublish", "wait 1");
-			Assert.Contains("Play/FinishLevelToPublish  \"FinishLevelToPublish\"", Do("screen"));
+			var test = Do("screen");
+			Assert.Contains("Play/FinishLevelToPublish  \"FinishLevelToPublish\"", test);
+			Assert.DoesNotContain("Level completed!", test);
 			Do("key RightArrow 2", "wait 3", "click Play/LevelEndPanel/Panel/BtnPublish", "wait 1", "click " + UI + "Screenshot/BtnTake", "wait 1");
+			Assert.False(Commands.Find("Play/LevelEndPanel/Panel").activeSelf);
 			Do("type " + Prompt + "InputField Hop", "click " + Prompt + "Buttons/AffirmativeButton", "wait 3");
 			Assert.True(ForestRun.Published);
 			Assert.Equal("Hop", ForestRun.Name);

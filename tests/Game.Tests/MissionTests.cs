@@ -61,8 +61,8 @@ namespace Game.Tests
 			Assert.Equal(LevelManager.LevelState.Adventure, LevelManager.State);
 			Assert.Contains("Lesson/Intro/Title  \"Mission 1\"", Do("screen"));
 
-			// In the editor, a platform over each half of the pit (x 11-19); a third is refused.
-			Do("click Play/BtnGoToEdit", "wait 1");
+			// In the editor (entered once the view has settled on the player, so the palette covers no cell of row 3), a platform over each half of the pit (x 11-19); a third is refused.
+			Do("wait 3", "click Play/BtnGoToEdit", "wait 1");
 			foreach (var x in new[] { 13.5f, 17.5f, 8.5f })
 			{
 				Do("click Edit/Canvas/UI/CategoryButtons/BtnObjects", "click Edit/Canvas/UI/PanelThumbnail/Scroll/Bonus/p_Platform_Forest", "wait 0.5");

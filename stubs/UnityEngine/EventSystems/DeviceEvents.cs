@@ -149,10 +149,10 @@ namespace UnityEngine.EventSystems
 		public static bool Drag(GameObject from, GameObject to, int frames = 5) =>
 			Hittable(from) && to != null && Drag(from, ScreenPoint(from), to, ScreenPoint(to), frames);
 
-		// The same between screen points: the pointer passes over what lies under it (see ObjectAt) on the way.
-		public static bool DragAt(Vector2 from, Vector2 to, int frames = 5) => ObjectAt(from) is GameObject go && Drag(go, from, null, to, frames);
+		// The same between screen points: the pointer passes over what lies under it (see ObjectAt) on the way; `moved` is told each frame's point before it runs.
+		public static bool DragAt(Vector2 from, Vector2 to, int frames = 5, Action<Vector2> moved = null) => ObjectAt(from) is GameObject go && Drag(go, from, null, to, frames, moved);
 
-		static bool Drag(GameObject from, Vector2 start, GameObject to, Vector2 end, int frames)
+		static bool Drag(GameObject from, Vector2 start, GameObject to, Vector2 end, int frames, Action<Vector2> moved = null)
 		{
 			frames = Mathf.Max(1, frames);
 			var ev = NewPointer(from, start);
@@ -184,6 +184,7 @@ namespace UnityEngine.EventSystems
 				HoverTo(over, ev);
 				if (drag != null) ExecuteEvents.Execute<IDragHandler>(drag, h => h.OnDrag(ev));
 				if (HasCollider(from)) Message(from, "OnMouseDrag");
+				moved?.Invoke(pos);
 				EngineLoop.Step();
 			}
 			if (to == null) HoverTo(over = ObjectAt(end), ev);
