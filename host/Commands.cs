@@ -144,9 +144,7 @@ namespace Host
 				EngineLoop.Step();
 				if (hold > 0f && !Application.isMobilePlatform) Advance(hold);
 				int frames = Application.isMobilePlatform ? Mathf.Max(5, Mathf.RoundToInt(hold * 60f)) : 5;
-				void Move(Vector2 at) { SetTouch(0, at, TouchPhase.Moved); Input.SetMouse(at, -1, false); }
-				if (!DeviceEvents.DragAt(from, to, frames, Move))
-					for (int i = 1; i <= frames; i++) { Move(Vector2.Lerp(from, to, (float)i / frames)); EngineLoop.Step(); }
+				DeviceEvents.DragAt(from, to, frames, at => SetTouch(0, at, TouchPhase.Moved));
 			}
 			SetTouch(0, to, TouchPhase.Ended);
 			for (int k = 0; k < more.Length; k++) SetTouch(k + 1, more[k], TouchPhase.Ended);
