@@ -34,7 +34,7 @@ public static class AppearenceBank
 			// Strips the root so the key is only the sub-folder name; on Windows GetDirectories
 			// may return a backslash, which this Replace would leave in.
 			string key = s.Replace (ROOT + MAIN_PATH, string.Empty);
-			SkinBank.Add (key, new Dictionary<string, SpriteMesh> ());
+			SkinBank.Add (key.ToLower(), new Dictionary<string, SpriteMesh> ());
 
 			foreach (string sFile in currentFile) 
 			{
@@ -53,7 +53,7 @@ public static class AppearenceBank
 				tempSkinMesh.name = tempSkinMesh.name.Remove (0, (tempSkinMesh.name.IndexOf ("_")+1));
 				// Add throws if two files in one folder reduce to the same name after the prefix
 				// is stripped.
-				SkinBank [key].Add (tempSkinMesh.name, tempSkinMesh);
+				SkinBank [key.ToLower()].Add (tempSkinMesh.name, tempSkinMesh);
 			}//for 
 		}//foreach
 	}
@@ -65,14 +65,14 @@ public static class AppearenceBank
 		// mesh file.
 		foreach (var _var in typeof(AppearenceDesc).GetFields ()) 
 		{
-			SkinBank.Add (_var.Name,new Dictionary<string, SpriteMesh> ());
+			SkinBank.Add (_var.Name.ToLower(),new Dictionary<string, SpriteMesh> ());
 
 			// Loads only the DEFAULT_COLLECTION_SKIN variant, for example
 			// "Character/Mesh/head/head_0"; a missing file gives a null and the rename below
 			// throws.
 			SpriteMesh tempSkinMesh = (SpriteMesh)Resources.Load (MAIN_PATH + _var.Name +"/"+ _var.Name+"_"+DEFAULT_COLLECTION_SKIN);
 			tempSkinMesh.name = tempSkinMesh.name.Remove (0, (tempSkinMesh.name.IndexOf ("_")+1));
-			SkinBank[_var.Name].Add (tempSkinMesh.name, tempSkinMesh);
+			SkinBank[_var.Name.ToLower()].Add (tempSkinMesh.name, tempSkinMesh);
 		}
 	}
 
