@@ -163,9 +163,9 @@ namespace Assets.AssetManagment
 
                 for (int i = 0, cpt = t.Length; i < cpt; i++)
                 {
-                    // KeyList lines up with t by index, so null parts are skipped without shifting
-                    // keys.
-                    if (t[i])
+                    // KeyList lines up with t by index, so null parts and keys already cached are
+                    // skipped without shifting keys.
+                    if (t[i] && !assetBank.ContainsKey(KeyList[i]))
                     {
                         assetBank.Add(KeyList[i], new MonoAsset(t[i], src));
                         if (logProcess)
