@@ -38,10 +38,10 @@ namespace Assets.Scripts.GUI
 
         protected void onAccept()
         {
-            // The scale path calls onResult inside onClose, so that path sees hasAccepted set to
-            // false. Only the Animator path, which reports later, sees the true value.
-            onClose();
+            // The scale path calls onResult inside onClose, so the acceptance is set before the
+            // base close runs and both the scale and Animator paths see the true value.
             result.hasAccepted = true;
+            base.onClose();
         }
     }
 }
