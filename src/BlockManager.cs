@@ -6,6 +6,7 @@ using Renvevo.Api;
 using Renvevo.Level;
 using Interfaces;
 using MoreMountains.CorgiEngine;
+using Newtonsoft.Json;
 using UnityEngine;
 
 public class BlockManager : MonoBehaviour, IReinitializable
@@ -95,9 +96,9 @@ public class BlockManager : MonoBehaviour, IReinitializable
 				BlocsPrefabs blocsPrefabs = BlockPrefabsManager.Instance.prefabOfId(blockInstance.prefabID);
 				if (blocsPrefabs != null)
 				{
-					// The prefab's BlockInstance objects are inserted themselves, not copies, so
-					// later edits to these list entries also reach the prefab.
-					List<BlockInstance> blockList = blocsPrefabs.blockList;
+					// Copies of the prefab's blocks, with their ids and links, are inserted, so later
+					// edits to these list entries do not reach the prefab.
+					List<BlockInstance> blockList = JsonConvert.DeserializeObject<List<BlockInstance>>(JsonConvert.SerializeObject(blocsPrefabs.blockList));
 					// Insert after i and then remove i, so the prefab's content takes its place.
 					// The loop then resumes at i+1 and walks into the inserted blocks, so a nested
 					// prefab is expanded too. A prefab whose content is empty would make list[i]
@@ -180,13 +181,9 @@ public class BlockManager : MonoBehaviour, IReinitializable
 		for (int i = 0; i < ExAct.Count; i++)
 		{
 			ExAct[i] = new ExecuteActions();
-			// The list is new, but it holds the source's BlockInstance objects, so the Copy call
-			// below writes each source block onto itself.
-			ExAct[i].blockList = new List<BlockInstance>(from.ExAct[i].blockList);
-			for (int j = 0; j < ExAct[i].blockList.Count; j++)
-			{
-				ExAct[i].blockList[j].Copy(from.ExAct[i].blockList[j]);
-			}
+			// A copy of the source's blocks, with their ids and links, so the two objects share no
+			// BlockInstance.
+			ExAct[i].blockList = JsonConvert.DeserializeObject<List<BlockInstance>>(JsonConvert.SerializeObject(from.ExAct[i].blockList));
 			// Shallow copy: the list is new, but LoopInfo entries are shared when LoopInfo is a
 			// class.
 			ExAct[i].Loops = new List<ExecuteActions.LoopInfo>(from.ExAct[i].Loops);
