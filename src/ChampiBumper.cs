@@ -26,9 +26,9 @@ public class ChampiBumper : MonoBehaviour
 			controller.SetHorizontalForce(Mathf.Sqrt(2f * JumpPlatformBoost * controller.gravity.magnitude) * transform.up.x, false, Space.Self);
 		}
 
-		// Physics bodies are looked up on the collider's parent, so the colliding object needs a
-		// parent.
-		PhysicBody physicBody = collider.transform.parent.GetComponent<PhysicBody>();
+		// Physics bodies are looked up on the collider's parent; objects without a parent are
+		// skipped.
+		PhysicBody physicBody = collider.transform.parent != null ? collider.transform.parent.GetComponent<PhysicBody>() : null;
 		if(physicBody != null)
 		{
 			StopAllCoroutines();
