@@ -70,6 +70,8 @@ namespace CharacterControl.Renvevo {
             if ( isExiting )
                 return;
             base.onExit( toState );
+            StopAllCoroutines();
+            jumpLock = false;
             character.BehaviorState.CanMoveFreely = true;
             global::Renvevo.Singleton<GameManager>.Instance.CanMove = true;
             // Makes AirControl skip steering until the flag is cleared.
