@@ -92,7 +92,7 @@ namespace CharacterControl.Renvevo {
 
         IEnumerator SmoothGrip() {
             actualSlow = 0.1f;
-            while ( actualSlow >= gripSlowFactor ) {
+            while ( actualSlow < gripSlowFactor ) {
                 actualSlow *= gripSlowAccelerationFactor;
                 yield return new WaitForEndOfFrame();
             }
