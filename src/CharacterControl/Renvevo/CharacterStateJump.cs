@@ -192,7 +192,7 @@ namespace CharacterControl.Renvevo
 			if (pEvent == CharacterEvent.JUMP_END)
 			{
 				JumpBoosted = false;
-				IsJumping = false;
+				if (currentJumpPhase == JumpPhase.None) IsJumping = false;
 			}
 		}
 		#endregion

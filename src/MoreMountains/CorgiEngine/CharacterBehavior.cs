@@ -871,6 +871,7 @@ namespace MoreMountains.CorgiEngine
 
             isHook = true;
             StopJump();
+            StopVelocityIfJumping();
             hookTransform = trans;
 
             // ignore collisions
