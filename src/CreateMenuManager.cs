@@ -123,13 +123,19 @@ public class CreateMenuManager : MonoBehaviour
 
 	public void AllocateGames()
 	{
-		CheckUnlockGrid();
-
 		if(Main.UserData == null)
 		{
 			Debug.LogWarning("AllocateGames: UserData is null");
 			return;
 		}
+
+		if(Main.UserData.profile == null)
+		{
+			Debug.LogWarning("AllocateGames: profile is null");
+			return;
+		}
+
+		CheckUnlockGrid();
 
 		if(Main.UserData.levelData == null)
 		{
