@@ -39,9 +39,14 @@ public class DamageArea : MonoBehaviour
     void DamageEntity(Collider2D collider)
     {
 
-        // Assumes every collider that passes the filter has a PhysicController in its parents; the
-        // push goes to whichever body matches its active mode.
+        // Colliders without a PhysicController in their parents have no body to push, so their
+        // Health takes the damage; otherwise the push goes to whichever body matches its active mode.
         PhysicController p = collider.GetComponentInParent<PhysicController>();
+        if (p == null)
+        {
+            collider.GetComponentInParent<Health>().TakeDamage(DamageToGive, gameObject);
+            return;
+        }
         p.TakeDamage(DamageToGive);
 
         // Knockback points from the area's centre to the victim, e.g. victim at (3,0) and area at
