@@ -54,11 +54,15 @@ public class DisplayOptimizations : MonoBehaviour
                 Bones.SetActive(!(LevelManager.State == LevelManager.LevelState.Edit));
             }
 
-            // Leaving Edit does not turn the Animator back on here; that happens in
-            // ToggleComponentsActivation once the object is inside the camera area.
+            // Leaving Edit requests a display refresh, so ToggleComponentsActivation turns the
+            // Animator back on once the object is inside the camera area.
             if (objectAnimator != null && objectAnimator.enabled && LevelManager.State == LevelManager.LevelState.Edit)
             {
                 objectAnimator.enabled = false;
+            }
+            else if (currentState == LevelManager.LevelState.Edit && LevelManager.State != LevelManager.LevelState.Edit)
+            {
+                needsDisplayChange = true;
             }
             currentState = LevelManager.State;
         }
