@@ -10,9 +10,9 @@ public class DisplayTools
         for (int i = result.Length - 1; i >= 0; i--)
         {
             count++;
-            if (count % 4 == 0)
+            if (count % 3 == 0 && i > 0 && result[i - 1] != '-')
             {
-                result = result.Insert(i + 1, " ");
+                result = result.Insert(i, " ");
             }
         }
         return result;
