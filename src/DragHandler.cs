@@ -238,6 +238,9 @@ public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
 	public void OnEndDrag(PointerEventData eventData)
 	{
+		if (itemBeingDragged == null) {
+			return;
+		}
 		Block block = GetComponent<Block>();
 		BlockName nameBloc = block.fName;
 		Transform blocChild = block.Child != null ? block.Child.transform : null;
@@ -262,6 +265,10 @@ public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 			ContentFonction.instance.showDragCodeHelp();
 			// Deleting returns early, so the shadow, raycast and analytics steps below never run
 			// for a destroyed block.
+			return;
+		} else if (WasModelBloc()) {
+			deleteBlock(block);
+			ContentFonction.instance.showDragCodeHelp();
 			return;
 		} else {
 			itemBeingDragged.transform.SetParent(startParent);

@@ -125,6 +125,9 @@ namespace Game.Tests
 		{
 			OpenBlobCode();
 			BuildPatrol();
+			// A block taken from the palette and dropped where nothing takes it is deleted: the palette holds it once.
+			Do("drag 610 228 1900 600");
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<DragHandler>(), d => d.name == "f_Speak");
 			// A block dropped back on the palette is deleted; the loop shows no count (only a counted loop does).
 			Drag(Actions + "f_Speak", I + "ZoneCodeBlock");
 			Assert.Contains(Zone + "f_Speak/BG/Name", Do("screen"));
