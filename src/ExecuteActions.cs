@@ -994,7 +994,7 @@ public class ExecuteActions
                 }
 
                 int soundIndex = SoundBlockContent.GetIndexByName(musicName);
-                BlockManager.BrickAudioSource bas = BlockManager.FindOrCreateBrickAudioSource(soundIndex);
+                BlockManager.BrickAudioSource bas = BlockManager.FindOrCreateBrickAudioSource(currentBlock.argBrickInstanceID);
 
                 if (bas.myGameObject_Music == null)
                 {
@@ -1526,8 +1526,8 @@ public class ExecuteActions
             IABehaviour.TurnBack();
         }
 
-        index = savedIndex;
         int steps = currentBlock.argValTwoB ? FindArgVal() : currentBlock.argValTwo;
+        index = savedIndex;
 
         if (steps <= 0)
         {
@@ -1585,8 +1585,8 @@ public class ExecuteActions
 
         if (input)
         {
-            // The input ends the wait at once; on a frame where the count is not decremented it
-            // reaches 0 and the block finishes.
+            // The input ends the wait at once: the count drops to 0 or below and the block
+            // finishes.
             argValpos = 0;
         }
 
@@ -1596,7 +1596,7 @@ public class ExecuteActions
             argValpos--;
         }
 
-        if (argValpos == 0)
+        if (argValpos <= 0)
         {
             firstargval = true;
         }

@@ -238,7 +238,7 @@ namespace Game.Tests
 				Frame(BlockName.If, Is(0, 10), Inc(1, 1)), Frame(BlockName.Else, null, Inc(1, 50)),
 				new B(BlockName.LoopTime, 3) { type = BT.tControle, inner = new[] { Inc(2, 1) } },
 				Frame(BlockName.Loop, null, Inc(3, 1), Frame(BlockName.If, Is(3, 2), new B(BlockName.OutLoop))),
-				new B(BlockName.Wait, 4), Inc(4, 1), new B(BlockName.PlaySound, 0, b => b.argVal = 9));
+				new B(BlockName.Wait, 4), Inc(4, 1), new B(BlockName.PlaySound, 0, b => b.argVal = 9), new B(BlockName.WaitUntilInput, 100), Inc(4, 1));
 			PlayForestRun();
 			// The first block waits a second, the blocks after a variable's change run at once, a wait takes its seconds.
 			Do("wait 2.5");
@@ -247,6 +247,13 @@ namespace Game.Tests
 			Assert.Equal(1, VariableManager.Instance.variableOfId(4).value);
 			// Its sound plays, though no code screen was opened.
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.lastOneShot?.name == "Bubblegum_Pop");
+			// A wait for the skip key ends when the key is pressed as the block runs.
+			Do("wait 2");
+			Assert.Equal(1, VariableManager.Instance.variableOfId(4).value);
+			var run = Blob.GetComponent<BlockManager>().ExAct[0];
+			while (run.timer + Time.deltaTime < run.timeBetweenTwoExcecutions) Do("wait 0.01");
+			Do("key Return", "wait 2.5");
+			Assert.Equal(2, VariableManager.Instance.variableOfId(4).value);
 		}
 
 		[Fact]
