@@ -24,6 +24,7 @@ public class GeneralLayerManager : MonoBehaviour
 		if (instance != null)
 		{
 			Destroy(instance);
+			instance = this;
 		}
 		else
 		{
@@ -94,8 +95,8 @@ public class GeneralLayerManager : MonoBehaviour
 			l = transform.GetChild(it).GetComponent<LayerManager>();
 			if (l != null)
 			{ 
-				layerList.Add(l);
 				DefineOffsetIndex(l);
+				layerList.Add(l);
 				l.InitBackground(reference);
 			}
 		}
@@ -136,8 +137,8 @@ public class GeneralLayerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Child destruction is deferred until the end of the frame, so the children can still be
-	/// counted right after this call; the layer list is emptied at once.
+	/// Child destruction is deferred until the end of the frame, so the children are detached at
+	/// once; the layer list is emptied at once.
 	/// </summary>
 	public void LeaveEnvironment()
 	{
@@ -145,6 +146,7 @@ public class GeneralLayerManager : MonoBehaviour
 		{
 			Destroy(transform.GetChild(i).gameObject);
 		}
+		transform.DetachChildren();
 		layerList = new List<LayerManager>();
 	}
 	/// <summary>
