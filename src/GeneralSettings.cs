@@ -104,8 +104,6 @@ public class GeneralSettings : MonoBehaviour
     private void CallbackLoadAllMissionPreview(object obj, int errorCode = -1)
     {
         int mapIndex = -1;
-        // A blank island field leaves -1, which is then both matched against and sent as the
-        // island index.
         int islandIndex = -1;
 
         List<LevelData> allMissions = (List<LevelData>)obj;
@@ -122,6 +120,11 @@ public class GeneralSettings : MonoBehaviour
         if (!string.IsNullOrEmpty(this.islandIndex.text))
         {
             islandIndex = int.Parse(this.islandIndex.text);
+        }
+        else
+        {
+            // A blank island field falls back to the current mission's island index.
+            islandIndex = Settings.levelData.adventure.islandIndex;
         }
 
         // The current mission is in this list too, so re-saving its own unchanged indices is

@@ -111,6 +111,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABlankIslandFieldKeepsTheMissionsIsland()
+		{
+			EditMission(2);
+			Do("click GodMenu/BtnGeneral", "type GodMenu/General/MapIndex 6", "click GodMenu/General/BtnPlace", "wait 1");
+			Assert.Equal((6, 0), (Level(2).MapIndex, Level(2).Mission.Island));
+		}
+
+		[Fact]
 		public void TheObjectsThePlayerMayPlaceAreCountedInAPopup()
 		{
 			EditMission(2);
