@@ -58,6 +58,7 @@ public class GradeManagement : MonoBehaviour
     private int seconds;
     private int fraction;
     private SelectDivisionRank displayRank;
+    private float baseSpeedTimeText = -1f;
 
     private void OnEnable()
     {
@@ -206,6 +207,18 @@ public class GradeManagement : MonoBehaviour
     {
         maxTime = (int)(timeToComplete * 100);
         currentRank = 0;
+        if (baseSpeedTimeText < 0) baseSpeedTimeText = speedTimeText;
+        else speedTimeText = baseSpeedTimeText;
+        currentTime = 0;
+        currentCurrency = 0;
+        currentHonor = 0;
+        maxCurrencies = 0;
+        cooldownTime = 0;
+        cooldownCurrency = 0;
+        cooldownHonor = 0;
+        timingCurrency = 0;
+        timingHonor = 0;
+        currenciesText.text = currentCurrency.ToString() + " x";
 
         objTime.transform.localScale = Vector3.zero;
         objBestTime.transform.localScale = Vector3.zero;
