@@ -861,7 +861,7 @@ public class GuiEditManager : MonoBehaviour
             // Restores x and y from startScaleObj and keeps z. A negative startScaleObj, from a
             // flipped sprite, puts the sign on x only, matching how corouPosObject writes y as
             // Mathf.Abs(scale).
-            currentObj.obj.transform.GetChild(0).localScale = new Vector3(startScaleObj, startScaleObj, currentObj.obj.transform.GetChild(0).localScale.z);
+            currentObj.obj.transform.GetChild(0).localScale = new Vector3(startScaleObj, Mathf.Abs(startScaleObj), currentObj.obj.transform.GetChild(0).localScale.z);
         }
     }
 
