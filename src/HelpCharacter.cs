@@ -400,6 +400,7 @@ public class HelpCharacter : MonoBehaviour
 			bg.SetActive(false);
 
 			bubbleIntervention.SetActive(false);
+			characterHelp.SetActive(true);
 			bubbleHelp.SetActive(true);
 
 			hand.SetActive(false);
