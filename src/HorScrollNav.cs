@@ -24,9 +24,9 @@ public class HorScrollNav : MonoBehaviour
         }
         if (_lerp)
         {
-            // Frame-rate independent easing: fraction 1 - e^(-lerpSpeed*dt); with 0.1 and dt 0.016
-            // it covers about 0.16% of the gap per frame.
-            ScreensContainer.transform.localPosition = Vector3.Lerp(ScreensContainer.transform.localPosition, _lerp_target, 1f - Mathf.Exp(-lerpSpeed * Time.deltaTime));
+            // Eases by covering the lerpSpeed fraction of the remaining gap each frame; with 0.1
+            // it covers 10% of the gap per frame.
+            ScreensContainer.transform.localPosition = Vector3.Lerp(ScreensContainer.transform.localPosition, _lerp_target, lerpSpeed);
             // Within 1 unit, the animation stops and the ScrollRect is handed back to the user.
             if (Vector3.Distance(ScreensContainer.transform.localPosition, _lerp_target) < 1f)
             {
