@@ -919,7 +919,7 @@ public class IABehaviour : MonoBehaviour, IReinitializable
         // Without a projectile start point, the clone spawns 2 to the right. If a wall lies within
         // 1.6 on the right, it spawns 2 to the left. If both sides are blocked, it spawns 1 above.
         // The result is then jittered by up to 0.5 on both axes.
-        if (enemyBehavior.projectileStartingTransform == null)
+        if (enemyBehavior == null || enemyBehavior.projectileStartingTransform == null)
         {
             Vector3 offsetCalc = new Vector3(2f, 0f, 0f);
             float distance = 1.6f;
