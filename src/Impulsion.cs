@@ -100,6 +100,7 @@ public class Impulsion : MonoBehaviour
         for (int i = 0; i < length; i++)
         {
             PhysicController entity = colInfo.entityAffectedList[i];
+            if (entity == null) continue;
             bool canDamage = true;
             foreach (var i2 in ignoredCollider)
             {
@@ -132,7 +133,6 @@ public class Impulsion : MonoBehaviour
             // do damage
             if (!canDamage) continue;
             float damageTake = damageBase;
-            if (entity == null) continue;
             if (decreaseDamageOverDistance)
             {
                 if (distanceCoef == -1 && otherCollider != null)
@@ -194,6 +194,7 @@ public class Impulsion : MonoBehaviour
         
         foreach (var entity in colInfo.entityAffectedList)
         {
+            if (entity == null) continue;
             entity.isGravityImpacted = !shouldNotCollide;
             Physics2D.IgnoreCollision(entity.ActiveCollider, concerned.ActiveCollider, shouldNotCollide);
         }

@@ -57,7 +57,7 @@ public class RepulsoMaxima : MonoBehaviour
         for (int i = colliderInfo.entityAffectedList.Count - 1; i >= 0; i--)
         {
             PhysicController entity = colliderInfo.entityAffectedList[i];
-            if (entity == owner)
+            if (entity == owner || entity == null)
                 continue;
             Vector2 dirRepulse = (entity.transform.position - transform.position).normalized;
             if (entity.ActiveMode == PhysicController.PhysicMode.UNITY)
@@ -80,7 +80,7 @@ public class RepulsoMaxima : MonoBehaviour
         yield return new WaitForSeconds(shieldTime);
         for (int i = colliderInfo.entityAffectedList.Count - 1; i >= 0 ; i--)
         {
-            if (colliderInfo.entityAffectedList[i] == owner)
+            if (colliderInfo.entityAffectedList[i] == owner || colliderInfo.entityAffectedList[i] == null)
                 continue;
             // Each remaining body leaves with the opposite of its entry velocity.
             colliderInfo.entityAffectedList[i].myRigidbody.velocity = -forceEnter[i];
