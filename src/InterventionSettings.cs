@@ -48,7 +48,7 @@ public class InterventionSettings : MonoBehaviour {
             eventDropdown.options.Add(option); 
         }
         eventDropdown.captionText.text = eventDropdown.options[eventDropdown.value].text;
-        valueField.text = "0.0";
+        valueField.text = 0.0f.ToString("0.0");
 
         OnChangeEventDropdown();
         OnChangeIsMoving();

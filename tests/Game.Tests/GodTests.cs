@@ -204,6 +204,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnInterventionWithTheDefaultValueIsAddedWhereTheDecimalSeparatorIsAComma()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			try
+			{
+				EditMission(2);
+				const string I = "GodMenu/Interventions/";
+				Do("click GodMenu/BtnInterventions", "type " + I + "Text Hello", "click " + I + "BtnAdd");
+				var evt = Settings.levelData.adventure.eventsIntervention.Single();
+				Assert.Equal((0f, "Hello"), (evt.value, evt.text));
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		[Fact]
 		public void CheatChestsGiveCurrencyAndOnlyASuperuserGetsThePanel()
 		{
 			GodPanel();
