@@ -173,6 +173,8 @@ public class LayerScraper : MonoBehaviour
 
             GetAllScrollBarTargetImages();
             GetAllToggleTargetImages();
+            GetAllScrollRectImage();
+            graphicTarget.UnionWith(imgOfScrollRect);
 
             // Must run after the target sets are filled, because any image not in graphicTarget
             // loses raycastTarget.
@@ -328,7 +330,8 @@ public class LayerScraper : MonoBehaviour
 
                 for (int k = 0; k < transObj.Length; k++)
                 {
-                    allObjects.Add(transObj[k].gameObject);
+                    if (!(transObj[k] is RectTransform))
+                        allObjects.Add(transObj[k].gameObject);
                 }
                 for (int l = 0; l < rectTransObj.Length; l++)
                 {
