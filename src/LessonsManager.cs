@@ -96,6 +96,7 @@ public class LessonsManager : MonoBehaviour
     int startBricksNumber;
     int endBricksNumber;
     float timer;
+    int lastNbStars;
 
     List<EventIntervention> deathIntervention;
 
@@ -571,6 +572,7 @@ public class LessonsManager : MonoBehaviour
         if (Settings.levelData.score == null || nbStars > Settings.levelData.score.stars)
 		{
 			Loader.Enable();
+            lastNbStars = nbStars;
             ApiConnection.LevelMissionFinish(Settings.levelData.adventure.Lesson_idLesson, nbStars, chrono, 0, CallbackMissionFinish);
 		}
 		else
@@ -598,6 +600,11 @@ public class LessonsManager : MonoBehaviour
     private void CallbackMissionFinish(object obj, int errorCode = -1)
 	{
 		Loader.Disable();
+		if (Settings.levelData.score == null)
+		{
+			GUIManager.Instance.finishLessonMgr.setStars(lastNbStars);
+			return;
+		}
 		// Stars come from levelData.score after the call, so the display reflects the stored best,
 		// not just this run.
 		GUIManager.Instance.finishLessonMgr.setStars(Settings.levelData.score.stars);

@@ -93,6 +93,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMissionWonWhileTheServerLosesItStillShowsItsStars()
+		{
+			SignIn("alice@example.com", "alice");
+			Do("click GUI/MainMenu/Panel/BtnAdventure", "wait 3");
+			Launch(1);
+			// The server no longer has the mission: its finish is refused, and the stars are this run's.
+			server.Store.Levels.RemoveAll(l => l.Id == 1);
+			RunTo(21f);
+			Do("wait 4");
+			Assert.True(Shown(Finish + "Stars/Star1/Full") && Shown(Finish + "Stars/Star2/Full") && Shown(Finish + "Stars/Star3/Full"));
+		}
+
+		[Fact]
 		public void QuittingAMissionAbortsTheAdventureTutorialAndGoesBackToTheMap()
 		{
 			Alice.Tuto[3] = 5;
