@@ -896,9 +896,14 @@ namespace MoreMountains.CorgiEngine
             // physic
             controller.ActivateGravity(false);
             BehaviorState.Initialize();
-            // This also cancels every pending coroutine on this behaviour, including hurt timers
-            // and delayed collision resets.
+            // This also cancels every pending coroutine on this behaviour, so what the hurt timers
+            // and delayed collision resets would undo is undone here.
             StopAllCoroutines();
+            Physics2D.IgnoreLayerCollision(9, 12, false);
+            Physics2D.IgnoreLayerCollision(9, 13, false);
+            IsHurt = false;
+            IsInvicible = false;
+            BehaviorState.IsHit = false;
             controller.DisableAllCollisions();
         }
 
@@ -1121,6 +1126,7 @@ namespace MoreMountains.CorgiEngine
         void Update()
         {
             EveryFrame();
+            UpdateHook();
             // Landing without a jump in progress returns to Idle.
             if (controller.State.JustGotGrounded && !BehaviorState.Jumping)
             {
