@@ -61,14 +61,14 @@ namespace MoreMountains.CorgiEngine
 
 			// Once the window passes, this runs every frame and keeps clearing the flags and
 			// comboProgress until the next Shoot resets the timer.
-			if(_fireTimer > timerMaxForCombo){
+			if(_weapon != null && _fireTimer > _weapon.FireRate + timerMaxForCombo){
 				_characterBehavior.BehaviorState.StopCombo = true ;
 				this.endFiring ();
 			}
 				
 			// The combo reset above runs first, so a buffered shot fired late sees comboProgress
 			// already reset to 0.
-			if(shootSaved && _fireTimer > _weapon.FireRate){
+			if(shootSaved && _weapon != null && _fireTimer > _weapon.FireRate){
 				Shoot ();
 				shootSaved = false ;
 			}
@@ -86,7 +86,7 @@ namespace MoreMountains.CorgiEngine
 		/// </summary>
 		public virtual void ShootStart()
 		{
-			if ((!_characterBehavior.Permissions.ShootEnabled) || _characterBehavior.BehaviorState.IsDead)
+			if ((!_characterBehavior.Permissions.ShootEnabled) || _characterBehavior.BehaviorState.IsDead || _weapon == null)
 				return;
 
 			if (!_characterBehavior.BehaviorState.CanShoot) {
@@ -178,6 +178,7 @@ namespace MoreMountains.CorgiEngine
 			}
 
 			_characterBehavior.BehaviorState.FiringDirection = 3;
+			if (_weapon == null) { return; }
 			// Emission is a module wrapper, so setting enabled on the copy still changes the
 			// particle system. GunFlames and GunShells are not null-checked here, unlike in Flip.
 			var mainModule = _weapon.GunFlames.emission;
@@ -194,7 +195,8 @@ namespace MoreMountains.CorgiEngine
 		public virtual void ChangeWeapon(Weapon newWeapon)
 		{
 			// if we already had a weapon, we make it stop shooting
-			if (_weapon!=null) { ShootStop();}
+			if (_weapon!=null) { ShootStop(); Destroy(_weapon.gameObject); _weapon = null; }
+			if (newWeapon == null) { return; }
 
 			// we set the various weapon properties, we instantiate it and parent it
 			_weapon = (Instantiate(newWeapon, WeaponAttachment .transform.position, WeaponAttachment .transform.rotation) as Weapon);
@@ -210,7 +212,7 @@ namespace MoreMountains.CorgiEngine
 		/// </summary>
 		public void FireProjectile()
 		{
-			if (_weapon.ProjectileFireLocation==null) { return; }
+			if (_weapon == null || _weapon.ProjectileFireLocation==null) { return; }
 
 			float horizontalShoot=0;
 			_characterBehavior.BehaviorState.Firing=false ;
@@ -329,6 +331,7 @@ namespace MoreMountains.CorgiEngine
 		/// </summary>
 		public virtual void Flip()
 		{
+			if (_weapon == null) { return; }
 			// this will make our weapon flip horizontally
 			if (_weapon.GunShells != null)
 				_weapon.GunShells.transform.eulerAngles = new Vector3(_weapon.GunShells.transform.eulerAngles.x, _weapon.GunShells.transform.eulerAngles.y + 180, _weapon.GunShells.transform.eulerAngles.z);
