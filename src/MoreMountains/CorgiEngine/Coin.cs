@@ -40,7 +40,7 @@ namespace MoreMountains.CorgiEngine
 			}
 			Renvevo.Singleton<GUIManager>.Instance.UpdateLumpzRemaining();
 			Renvevo.Singleton<GameManager>.Instance.AddPoints (PointsToAdd);
-			Instantiate (Effect, transform.position, transform.rotation);
+			if (Effect != null) { Instantiate (Effect, transform.position, transform.rotation); }
 			// Requires an SFXObject on the coin's own object.
 			Renvevo.Singleton<SoundManager>.Instance.PlaySound(this.GetComponent<SFXObject>().sfxActivated, transform.localPosition,false);
 			// Deactivating hides the coin and stops further triggers; the lines below still run in
