@@ -386,7 +386,7 @@ namespace MoreMountains.CorgiEngine
                 return;
 
             if (!float.IsNaN(nextPositionDelta.x) && !float.IsNaN(nextPositionDelta.y))
-                _transform.Translate(nextPositionDelta * Time.timeScale, Space.World);
+                _transform.Translate(nextPositionDelta * Mathf.Min(Time.deltaTime / Time.fixedDeltaTime, 1f), Space.World);
         }
         /// <summary>
         /// At fixed intervals we compute collisions check, corrects velocity accordingly and moves the controller.
@@ -1443,16 +1443,15 @@ namespace MoreMountains.CorgiEngine
 
         public virtual void DisableCollisionsWithOneWayPlatforms()
         {
-            // Mask subtraction is integer subtraction, not bit clearing. It only removes the
-            // layers if they are currently set.
-            PlatformMask = PlatformMask - OneWayPlatformMask;
-            PlatformMask = PlatformMask - MovingOneWayPlatformMask;
+            // Layer bits are cleared, so layers that are already off stay off.
+            PlatformMask = PlatformMask & ~OneWayPlatformMask;
+            PlatformMask = PlatformMask & ~MovingOneWayPlatformMask;
         }
 
         public virtual void DisableCollisionsWithMovingPlatforms()
         {
-            PlatformMask = PlatformMask - MovingPlatformMask;
-            PlatformMask = PlatformMask - MovingOneWayPlatformMask;
+            PlatformMask = PlatformMask & ~MovingPlatformMask;
+            PlatformMask = PlatformMask & ~MovingOneWayPlatformMask;
         }
         #endregion
 
@@ -1540,7 +1539,7 @@ namespace MoreMountains.CorgiEngine
             // we check that the head of the character is not below any platform when going back to original size
             float headCheckDistance = _originalColliderSize.y * transform.localScale.y;
             RaycastHit2D hit = MoreMountains.Tools.MMDebug.RayCast((Vector2)boxCollider.bounds.min + (Vector2)Vector3.up * _smallValue, Vector2.up, headCheckDistance, PlatformMask, Color.cyan, true);
-            bool result = (bool)hit;
+            bool result = !hit;
             return result;
         }
 #endregion
