@@ -53,6 +53,7 @@ namespace MoreMountains.CorgiEngine
                 {
                     return;
                 }
+                Initialize();
             }
             if (lastHealth != _character.CurrentHealth)
             {
