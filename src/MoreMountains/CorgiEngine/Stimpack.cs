@@ -29,7 +29,10 @@ namespace MoreMountains.CorgiEngine
 			characterBehavior.GiveHealth(HealthToGive,this.gameObject);
 			// The effect is parented to the character so it follows them rather than staying at
 			// the pickup.
-			Instantiate (Effect, characterBehavior.transform.position, characterBehavior.transform.rotation, characterBehavior.transform);
+			if (Effect != null)
+			{
+				Instantiate (Effect, characterBehavior.transform.position, characterBehavior.transform.rotation, characterBehavior.transform);
+			}
 			Renvevo.Singleton<SoundManager>.Instance.PlaySound(this.GetComponent<SFXObject>().sfxActivated, transform.localPosition,false);
 			// Hidden until the next respawn, so one pack heals only once until then.
 			gameObject.SetActive (false);
