@@ -55,6 +55,7 @@ namespace MoreMountains.Tools
 			{
 				// If I am the first instance, make me the Singleton
 				_instance = this as T;
+				DontDestroyOnLoad(this.gameObject);
 			}		
 			else
 			{
@@ -62,6 +63,8 @@ namespace MoreMountains.Tools
 				// another reference in scene, destroy it!
 				if(this != _instance)
 					Destroy(this.gameObject);
+				else
+					DontDestroyOnLoad(this.gameObject);
 			}
 		}
 	}
