@@ -245,7 +245,14 @@ public class PhysicController : MonoBehaviour
     protected void OnDisable()
     {
         StopAllCoroutines();
+        if (damaged && damageRenderer != null) damageRenderer.color = damagePreset;
+        damaged = false;
+        canTakeContritionDamage = true;
+        isElevating = false;
     }
+
+    private SpriteRenderer damageRenderer;
+    private Color damagePreset;
 
     List<Collider2D> collidingEntities = new List<Collider2D>();
 
@@ -379,6 +386,8 @@ public class PhysicController : MonoBehaviour
         }
         // The colour is saved before tinting so it can be restored after the 0.2 second flash.
         Color preset = r.color;
+        damageRenderer = r;
+        damagePreset = preset;
         r.color = Color.red;
         yield return new WaitForSeconds(0.2f);
         r.color = preset;
@@ -588,7 +597,8 @@ public class PhysicController : MonoBehaviour
     {
         myRigidbody.velocity = Vector2.zero;
         myRigidbody.angularVelocity = 0f;
-        simulatedBody.StopAllForces();
+        if (simulatedBody != null) simulatedBody.StopAllForces();
+        if (physicBody != null) physicBody.StopAllForces();
     }
 
     public void DisableInteractivity(bool state)
@@ -639,10 +649,10 @@ public class PhysicController : MonoBehaviour
     /// </summary>
     private void SetAllPhysicValue()
     {
-        // Requires the rigidbody and both colliders to be set; a missing one throws here.
+        // Requires the rigidbody to be set; a missing collider is skipped.
         myRigidbody.sharedMaterial = _substance.materialPhysic;
-        unityPhysicsCollider.sharedMaterial = _substance.materialPhysic;
-        simulatedPhysicsCollider.sharedMaterial = _substance.materialPhysic;
+        if (unityPhysicsCollider != null) unityPhysicsCollider.sharedMaterial = _substance.materialPhysic;
+        if (simulatedPhysicsCollider != null) simulatedPhysicsCollider.sharedMaterial = _substance.materialPhysic;
     }
 
     /// <summary>
