@@ -195,6 +195,7 @@ public class PlayMenu : Singleton<PlayMenu>
   static bool firstLaunch;
   void OnEnable()
   {
+    alreadyAnimated = false;
     DefineFilterText();
     if (!firstLaunch)
     {
@@ -277,6 +278,11 @@ public class PlayMenu : Singleton<PlayMenu>
 
   public void ChangeFilter()
   {
+    if (alreadyAnimated)
+    {
+      dropDown.value = (currentFilter == eFilter.WEEK) ? 0 : (currentFilter == eFilter.MONTH) ? 1 : 2;
+      return;
+    }
     // A value outside 0 to 2 keeps the previous filter but still reloads page 1.
     switch (dropDown.value)
     {
@@ -551,7 +557,10 @@ public class PlayMenu : Singleton<PlayMenu>
   /// </summary>
   public void ClassByDifficulty()
   {
-    CurrentPage = 1;
+    if (currentSorting != Sorting.Difficulty)
+    {
+      CurrentPage = 1;
+    }
     AnalyticsCustom.sendEvent("playMode", "FilterClicked", string.Empty, -1, new Dictionary<string, object>() { { "filtername", GetFilterName(Sorting.Difficulty) } });
     Singleton<SoundManager>.Instance.PlaySound(Singleton<MusicManager>.Instance.sfxClick, transform.position);
 
@@ -569,7 +578,10 @@ public class PlayMenu : Singleton<PlayMenu>
   /// </summary>
   public void ClassByLoveRank()
   {
-    CurrentPage = 1;
+    if (currentSorting != Sorting.Popularity)
+    {
+      CurrentPage = 1;
+    }
     AnalyticsCustom.sendEvent("playMode", "FilterClicked", string.Empty, -1, new Dictionary<string, object>() { { "filtername", GetFilterName(Sorting.Popularity) } });
     Singleton<SoundManager>.Instance.PlaySound(Singleton<MusicManager>.Instance.sfxClick, transform.position);
 
@@ -586,7 +598,10 @@ public class PlayMenu : Singleton<PlayMenu>
   /// </summary>
   public void ClassByNewest()
   {
-    CurrentPage = 1;
+    if (currentSorting != Sorting.Date)
+    {
+      CurrentPage = 1;
+    }
     AnalyticsCustom.sendEvent("playMode", "FilterClicked", string.Empty, -1, new Dictionary<string, object>() { { "filtername", GetFilterName(Sorting.Date) } });
     Singleton<SoundManager>.Instance.PlaySound(Singleton<MusicManager>.Instance.sfxClick, transform.position);
 
@@ -595,7 +610,10 @@ public class PlayMenu : Singleton<PlayMenu>
 
   public void ClassByFeatured()
   {
-    CurrentPage = 1;
+    if (currentSorting != Sorting.Featured)
+    {
+      CurrentPage = 1;
+    }
     AnalyticsCustom.sendEvent("playMode", "FilterClicked", string.Empty, -1, new Dictionary<string, object>() { { "filtername", GetFilterName(Sorting.Featured) } });
     Singleton<SoundManager>.Instance.PlaySound(Singleton<MusicManager>.Instance.sfxClick, transform.position);
 
@@ -604,7 +622,10 @@ public class PlayMenu : Singleton<PlayMenu>
 
   public void ClassByBookmark()
   {
-    CurrentPage = 1;
+    if (currentSorting != Sorting.Bookmark)
+    {
+      CurrentPage = 1;
+    }
     AnalyticsCustom.sendEvent("playMode", "FilterClicked", string.Empty, -1, new Dictionary<string, object>() { { "filtername", GetFilterName(Sorting.Bookmark) } });
     Singleton<SoundManager>.Instance.PlaySound(Singleton<MusicManager>.Instance.sfxClick, transform.position);
 
@@ -755,7 +776,7 @@ public class PlayMenu : Singleton<PlayMenu>
 
   public void HideThumbnailRange(int val_first, int val_last)
   {
-    for (int i = val_first; i < val_last - val_first; i++)
+    for (int i = val_first; i < val_last; i++)
     {
       Thumbnails[i].gameObject.SetActive(false);
     }
