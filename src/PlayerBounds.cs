@@ -48,8 +48,8 @@ public class PlayerBounds : MonoBehaviour
             bounds = LevelManager.Bounds;
         }
 
-        colliderSize = new Vector2(boxCollider.size.x * Mathf.Abs(transform.localScale.x * boxCollider.transform.localScale.x * transform.localScale.x),
-            boxCollider.size.y * Mathf.Abs( transform.localScale.y * boxCollider.transform.localScale.y * transform.localScale.y));
+        colliderSize = new Vector2(boxCollider.size.x * Mathf.Abs(boxCollider.transform.lossyScale.x),
+            boxCollider.size.y * Mathf.Abs(boxCollider.transform.lossyScale.y));
         // Halved to half-extents. A size of 1 at unit scale gives 0.5.
         colliderSize /= 2;
 	}
