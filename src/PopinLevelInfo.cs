@@ -183,6 +183,8 @@ public class PopinLevelInfo : MonoBehaviour
             curStar.sprite = (n < Mathf.FloorToInt(data.numberOfStars) + 1) ? starFill : starEmpty;
             if (curStar.sprite == starFill)
                 curStar.fillAmount = Mathf.Abs(data.numberOfStars - n);
+            else
+                curStar.fillAmount = 1f;
         }
 
         nbVoteText.text = "(" + data.nbVote + " votes)";
@@ -293,6 +295,11 @@ public class PopinLevelInfo : MonoBehaviour
     {
         // Replaces the user's level list with the fresh server list so the free slot is found from
         // current data.
+        if (dataFromServer == null)
+        {
+            SendDownloadEvent(false);
+            return;
+        }
         Main.UserData.levelData = (List<LevelData>)dataFromServer;
 
         int posToDownloadOnMap = GetEmptyGridPosition();

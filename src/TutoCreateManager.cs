@@ -642,7 +642,7 @@ public class TutoCreateManager : MonoBehaviour {
     #region Launch & Abort Game
     void LaunchLevel(object dataFromServer, int errorCode = -1) {
 		Loader.Disable();
-        Main.UserData.levelData = (List<LevelData>)dataFromServer;
+        if (dataFromServer != null) Main.UserData.levelData = (List<LevelData>)dataFromServer;
 
         if (CreateMenuManager.instance != null) {
             CreateMenuManager.instance.AllocateGames();

@@ -462,8 +462,8 @@ public class TutoEditManager : MonoBehaviour {
 	
 	public void resetAllLevel(object data, int errorCode = -1)
 	{
-        // Assumes a List<LevelData> payload. The errorCode is not checked, so a failed call would
-        // fail on the cast or on Count.
+        // A failed call gives no list, and the reset is skipped.
+        if (data == null) return;
         Main.UserData.levelData = (List<LevelData>)data;
 
         Debug.Log("Start the reset");
@@ -513,7 +513,7 @@ public class TutoEditManager : MonoBehaviour {
 	
 	void LaunchLevel(object dataFromServer, int errorCode = -1)
 	{
-        Main.UserData.levelData = (List<LevelData>)dataFromServer;
+        if (dataFromServer != null) Main.UserData.levelData = (List<LevelData>)dataFromServer;
         Debug.Log(CreateMenuManager.instance);
         if (CreateMenuManager.instance != null)
         {

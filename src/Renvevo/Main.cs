@@ -1461,7 +1461,7 @@ namespace Renvevo
 
         private void CallbackLoadAllLevelPreview(object dataListFromServer, int errorCode = -1)
         {
-            UserData.levelData = (List<LevelData>)dataListFromServer;
+            if (dataListFromServer != null) UserData.levelData = (List<LevelData>)dataListFromServer;
 
             if (callback != null)
             {
