@@ -305,7 +305,9 @@ public class PopupDailyMissions : MonoBehaviour {
 	//Callbacks
 	public void CallbackDailyLevels(object dataListFromServer, int errorCode = -1)
 	{
-		// Casts the server payload without a check: it must be a List<LevelData>.
+		// A failed request gives no payload; otherwise it must be a List<LevelData>.
+		if (dataListFromServer == null)
+			return;
 		this.SortLevels((List<LevelData>)dataListFromServer);
 	}
 
