@@ -72,6 +72,8 @@ public class PopupGainComponent : MonoBehaviour {
     {
         rankObject.Initialization(Renvevo.Main.UserData.profile.rank, Renvevo.Main.UserData.profile.honor, Renvevo.Main.ranks);
         maxHonor = a;
+        currentHonor = 0;
+        cooldownHonor = 0;
     }
 
     private void UpdateHonorAddtext()
