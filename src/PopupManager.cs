@@ -190,6 +190,7 @@ public class PopupManager : MonoBehaviour
         }
         else
         {
+            PopupManager.listOfPopup.Remove(popup);
             SceneManager.LoadScene("MainScene");
             ToggleBackground(false);
             if (tryReconnect)
