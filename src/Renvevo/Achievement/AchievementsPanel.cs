@@ -49,7 +49,8 @@ namespace Renvevo.Achievement
 		{
 			this.BuildPopup();
 			this.manager.SetModeVisible();
-			// Each open adds another updateCount listener without removing the previous one.
+			// The previous updateCount listener is removed so each open keeps a single one.
+			Singleton<AchievementManager>.Instance.refreshAchievementDetails.RemoveListener(new UnityEngine.Events.UnityAction(this.updateCount));
 			Singleton<AchievementManager>.Instance.refreshAchievementDetails.AddListener(new UnityEngine.Events.UnityAction(this.updateCount));
 			AnalyticsCustom.sendEvent("Achievement", "AchievementOpenPopup", string.Empty, -1, null);
 		}
@@ -57,6 +58,11 @@ namespace Renvevo.Achievement
 		public void ClosePopup()
 		{
 			this.manager.SetModeHide();
+		}
+
+		private void OnDestroy()
+		{
+			Singleton<AchievementManager>.Instance.refreshAchievementDetails.RemoveListener(new UnityEngine.Events.UnityAction(this.updateCount));
 		}
 
 		public void updateCount()
