@@ -95,6 +95,10 @@ namespace Renvevo.Api
 
                         callback(Data.ConvertList(dataList, false), -1);
                     }
+                    else
+                    {
+                        callback(null, -1);
+                    }
                 }
                 else
                 {
@@ -234,10 +238,9 @@ namespace Renvevo.Api
                 JsonData jsonDataProfile;
                 JsonData jsonDataStats;
 
-                // An indexer null check is used here instead of Tools.jsonContainAndNotNull as in
-                // CallbackUserProfile, so the two callbacks handle a missing "Result" key
-                // differently.
-                if (json["Result"] != null)
+                // Tools.jsonContainAndNotNull is used here as in CallbackUserProfile, so the two
+                // callbacks handle a missing "Result" key the same way.
+                if (Tools.jsonContainAndNotNull(json, "Result"))
                 {
                     jsonDataProfile = json["Result"]["ApiUserData"];
                     jsonDataStats = json["Result"]["ApiUserStat"];
