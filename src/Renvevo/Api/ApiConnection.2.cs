@@ -105,12 +105,11 @@ namespace Renvevo.Api
                     // Loader
                     public static Element Load(JsonData json)
                     {
-                        // Only these four keys are read from JSON; the other fields keep their
-                        // defaults.
                         Element element = new Element()
                         {
                             idInfoChestElement = json.getJsonInt("idInfoChestElement"),
                             api_InfoChest_idInfoChest = json.getJsonInt("api_InfoChest_idInfoChest"),
+                            api_infoElement_idInfoElement = json.getJsonInt("api_infoElement_idInfoElement"),
                             quality = json.getJsonString("quality"),
                             quantity = json.getJsonInt("quantity")
                         };
