@@ -558,9 +558,8 @@ namespace Renvevo.Api
                     shopCurrencyDataList.Add(Data.Load(json[i]));
                 }
 
-                // The parsed list is not handed on: the callback always gets null, so callers can
-                // only learn that a response arrived.
-                callback(null, -1);
+                // The parsed list is handed on to the callback.
+                callback(shopCurrencyDataList, -1);
             }
 
             public static void LoadAllBundle(string token, Callback callback)
