@@ -80,7 +80,7 @@ namespace Renvevo.Api
 
                         // The details are read only when "Customization" is present and not null;
                         // otherwise the object keeps only its id, owner and equipped flag.
-                        if (json["Customization"] != null)
+                        if (json.Keys.Contains("Customization") && json["Customization"] != null)
                         {
                             JsonData Customization = json["Customization"];
                             DBcustomization.name = Tools.getJsonString(Customization, "name");
