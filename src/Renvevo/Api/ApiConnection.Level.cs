@@ -429,7 +429,7 @@ namespace Renvevo.Api
 									data.cameraSize = Tools.getJsonFloat(json["missionData"][0], "cameraSize");
 
 
-									JsonData previousMissions = json["missionData"][0]["previousMissionIds"];
+									JsonData previousMissions = json["missionData"][0].Keys.Contains("previousMissionIds") ? json["missionData"][0]["previousMissionIds"] : null;
 									if (previousMissions != null && previousMissions.Count > 0)
 									{
 										data.previousMissionIds = new int[previousMissions.Count];
@@ -456,7 +456,8 @@ namespace Renvevo.Api
 							
 								// previousMissionIds is left null when absent or sent as the text
 								// null. Adventure.Convert copies it only when it is not null.
-								if (newMissionData["previousMissionIds"] != null && newMissionData["previousMissionIds"].ToString() != string.Empty
+								if (newMissionData.Keys.Contains("previousMissionIds")
+									&& newMissionData["previousMissionIds"] != null && newMissionData["previousMissionIds"].ToString() != string.Empty
 									&& newMissionData["previousMissionIds"].ToString().CompareTo("\"null\"") != 0
 									&& newMissionData["previousMissionIds"].ToString().CompareTo("null") != 0)
 								{
