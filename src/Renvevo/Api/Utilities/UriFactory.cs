@@ -34,7 +34,7 @@ namespace Renvevo.Api.Utilities
             sUri += Debug.isDebugBuild ? DEVELOPPEMENT_URL : PRODUCTION_URL;
             if (category != null)
             {
-                sUri += "/" + API_PATH;
+                sUri += API_PATH;
                 sUri += "/" + category;
             }
             if (method != null)
