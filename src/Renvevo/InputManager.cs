@@ -149,7 +149,7 @@ namespace Renvevo
                         MouseLeft();
                     }
                 }
-                else if (Input.GetTouch(0).phase == TouchPhase.Ended && !alreadyEnded)
+                else if ((Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Canceled) && !alreadyEnded)
                 {
                     if (MouseLeftUp != null)
                     {
