@@ -1914,6 +1914,7 @@ namespace Renvevo.Level
 		
 		private void DisablePanAtMouseLeftUp ()
 		{
+			pointerOnScreen = false;
 			if (panEnabled)
 			{
 				cameraEdit.PanEnabled = false;
