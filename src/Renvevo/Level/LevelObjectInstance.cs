@@ -155,6 +155,10 @@ namespace Renvevo.Level
         public bool wasOutsideGrid;
         // Need this to stop this coroutine after.
         private Coroutine coroutine;
+        // Layer the instance had before it was made a ghost.
+        [NonSerialized]
+        [JsonIgnore]
+        private int layerBeforeGhost = -1;
 
         // Constructor for saving/loading instance from backend
         public LevelObjectInstance()
@@ -968,13 +972,21 @@ namespace Renvevo.Level
         {
             float val_alpha = 1;
             // Ghosts are moved to layer 1, which GetSortingLayer maps to "GhostObjects", and shown
-            // at 40% alpha. Turning the ghost off restores the current value of l, not the layer
-            // it had before.
+            // at 40% alpha. Turning the ghost off restores the layer it had before, or the default
+            // layer when that is not known.
             int index = l;
             if (enable)
             {
                 val_alpha = 0.4f;
+                if (l != 1)
+                {
+                    layerBeforeGhost = l;
+                }
                 index = 1;
+            }
+            else if (l == 1)
+            {
+                index = layerBeforeGhost >= 0 ? layerBeforeGhost : (levelObject.type == BrickType.DECO ? LevelEditor.DecoLayerDefault : levelObject.GetDefaultInstanceLayer());
             }
             {List<SpriteRenderer> val_list = new List<SpriteRenderer>(obj.GetComponentsInChildren<SpriteRenderer>());
             foreach (SpriteRenderer r in val_list)
@@ -1150,7 +1162,7 @@ namespace Renvevo.Level
             // rest of the reset, including its selection collider.
             if (obj.CompareTag("Helper"))
             {
-                if (!SceneManager.GetActiveScene().ToString().Contains("Lesson"))
+                if (!SceneManager.GetActiveScene().name.Contains("Lesson"))
                 {
                     var colliders = obj.GetComponentsInChildren<BoxCollider2D>();
                     foreach(BoxCollider2D collider in colliders)
@@ -1299,7 +1311,7 @@ namespace Renvevo.Level
         {
             IABehaviour ia = obj.GetComponent<IABehaviour>();
             BlockManager bm = obj.GetComponent<BlockManager>();
-            bm.BrickInst = brickInstance;
+            bm.BrickInst = this;
             bm.BrickInst.blockList = brickInstance.blockList;
 
             if (ia != null)
@@ -1397,11 +1409,15 @@ namespace Renvevo.Level
         {
             if (this.levelObject.type != BrickType.DECO)
                 return;
+            Settings.levelData.objectInstance[l].Remove(this);
             // DECO layers toggle only between 0 and 3; any other value is left as it is.
             if (l == 0)
                 l = 3;
             else if (l == 3)
                 l = 0;
+            ColliderLayer();
+            Settings.levelData.objectInstance[l].Add(this);
+            Settings.levelData.layerSorterManager.InsertSorted(this);
             List<SpriteRenderer> spriteRenderer = new List<SpriteRenderer>(obj.GetComponentsInChildren<SpriteRenderer>());
             SpriteRenderer itselfSpriteRenderer = obj.GetComponent<SpriteRenderer>();
             
