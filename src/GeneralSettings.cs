@@ -107,6 +107,7 @@ public class GeneralSettings : MonoBehaviour
         int islandIndex = -1;
 
         List<LevelData> allMissions = (List<LevelData>)obj;
+        if (allMissions == null) return;
 
         if (!string.IsNullOrEmpty(this.mapIndex.text))
         {

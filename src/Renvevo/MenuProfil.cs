@@ -30,7 +30,7 @@ namespace Renvevo{
 
         public void OpenScreen()
         {
-            // The loader stays on until the mission preview callback builds the screen.
+            // The loader stays on until the mission preview callback builds the screen or loading fails.
             Loader.Enable();
             // The canvas is bound to whatever camera is main at the moment the screen opens.
             canvas.worldCamera = Camera.main;
@@ -52,6 +52,7 @@ namespace Renvevo{
             if(dataFromServer == null)
             {
                 ServerDebug.Instance.Print("Wrong data for Statistics" , ServerDebug.LogType.ERROR);
+                Loader.Disable();
                 return ;
             }
 
@@ -77,6 +78,11 @@ namespace Renvevo{
         {
             Loader.Disable();
             List<LevelData>     missionList   = (List<LevelData>)dataListFromServer;
+            if(missionList == null)
+            {
+                ServerDebug.Instance.Print("Wrong data for Mission preview" , ServerDebug.LogType.ERROR);
+                return ;
+            }
 
             // The total mission count is the size of the preview list.
             BuildScreen(missionList.Count);

@@ -85,6 +85,10 @@ namespace Game.Tests
 			Assert.Equal(((object)null, 400), replies.Last());
 			Assert.Equal(token, PlayerPrefs.GetString("token"));
 			Assert.Equal(0, Popups());
+			// A refused profile load hides the loader again.
+			using (new Answer(400))
+				Do("click GUI/Hud/BtnProfil", "wait 2");
+			Assert.False(Shown("StaticAcrossScenes/Loader/Loader"));
 		}
 
 		[Fact]
