@@ -14,6 +14,10 @@ public class RepulsoMaxima : MonoBehaviour
     /// order.
     /// </summary>
     List<Vector2> forceEnter = new List<Vector2>();
+    /// <summary>
+    /// Bodies in the order their entry velocities were recorded in forceEnter.
+    /// </summary>
+    List<PhysicController> enteredEntities = new List<PhysicController>();
     [HideInInspector]
     public PhysicController owner;
     public float shieldTime = 1f;
@@ -33,13 +37,18 @@ public class RepulsoMaxima : MonoBehaviour
     void OnPhysicObjectEnter(PhysicController entity)
     {
         forceEnter.Add(entity.velocity);
+        enteredEntities.Add(entity);
     }
 
     void OnPhysicObjectExit(PhysicController entity)
     {
-        // Removes by value using the current velocity, which only matches if it equals the entry
-        // velocity.
-        forceEnter.Remove(entity.velocity);
+        // Removes the entry velocity recorded for this body, keeping the lists in the same order.
+        int index = enteredEntities.IndexOf(entity);
+        if (index >= 0)
+        {
+            enteredEntities.RemoveAt(index);
+            forceEnter.RemoveAt(index);
+        }
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
