@@ -73,7 +73,7 @@ public class SelectDivisionRank : MonoBehaviour
 	{
 		this.currentHonor -= (float)sub;
 		this.roughHonor -= sub;
-		// No floor check: dropping below division 0 level 0 would index ranks at -1.
+		// SubRank keeps division 0 level 0 as the floor.
 		if (this.currentHonor < 0f)
 		{
 			this.SubRank();
@@ -105,6 +105,10 @@ public class SelectDivisionRank : MonoBehaviour
 
 	public void SubRank()
 	{
+		if (this.currentDivision == 0 && this.currentLevel == 0)
+		{
+			return;
+		}
 		if (this.currentLevel < 1)
 		{
 			// Moving down a division starts at its top level, 4.
