@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine.Events;
 using System.Linq;
+using System.Globalization;
 
 public class ShopMenuManager : MonoBehaviour{
 
@@ -476,8 +477,8 @@ public class ShopMenuManager : MonoBehaviour{
     void IncrementPlayerCurrency(int nbSoftCurrency, int nbHardCurrency)
     {
         nbCurrentSoftCurrency += nbSoftCurrency;
-        // Clamping to the profile values stops the 60-frame animation from overshooting: integer
-        // division leaves a remainder, and the minimum step of 1 can pass the target, so the
+        // Clamping to the profile values stops the 60-frame animation from overshooting: the
+        // step is rounded up, and the minimum step of 1 can pass the target, so the
         // displayed counter settles on the stored profile amount.
         if (nbCurrentSoftCurrency >= Main.UserData.profile.softCurrency)
         {
@@ -509,11 +510,11 @@ public class ShopMenuManager : MonoBehaviour{
 
         int t = 0;
 
-        // Each step is the remaining gap divided by 60 frames, floored to at least 1 so the
-        // counter always moves; e.g. 1000 to 1600 gives 600 / 60 = 10 per frame. When the target
+        // Each step is the remaining gap divided by 60 frames, rounded up and at least 1 so the
+        // counter reaches the target; e.g. 1000 to 1600 gives 600 / 60 = 10 per frame. When the target
         // is below the current value the step is still 1, so the counter only ever climbs.
-        int stepSoftCurrency = Mathf.Max((targetSoftCurrency - nbCurrentSoftCurrency) / 60, 1);
-        int stepHardCurrency = Mathf.Max((targetHardCurrency - nbCurrentHardCurrency) / 60, 1);
+        int stepSoftCurrency = Mathf.Max(Mathf.CeilToInt((targetSoftCurrency - nbCurrentSoftCurrency) / 60f), 1);
+        int stepHardCurrency = Mathf.Max(Mathf.CeilToInt((targetHardCurrency - nbCurrentHardCurrency) / 60f), 1);
      
 
         // Exactly 60 iterations, one per rendered frame, so the animation length depends on frame
@@ -761,24 +762,23 @@ public class ShopMenuManager : MonoBehaviour{
         float result = sec / 3600;
         float remainMinute;
         float remainSecond;
-        // The hour count is split on its decimal text, so the result depends on the current
-        // culture using '.' as the separator and on float.ToString not switching to exponent
-        // notation.
-        string[] floats = result.ToString().Split('.');
+        // The hour count is split on its invariant-culture decimal text, so the result depends
+        // on float.ToString not switching to exponent notation.
+        string[] floats = result.ToString(CultureInfo.InvariantCulture).Split('.');
 
-        float integerPart = float.Parse(floats[0]);
+        float integerPart = float.Parse(floats[0], CultureInfo.InvariantCulture);
 
         if (floats.Length > 1)
         {
             floats[1] = "0." + floats[1];
             // The fractional hour times 60 gives minutes; e.g. 5430 s is 1.508333 h, so 0.508333 *
             // 60 = 30.5, floored to 30 min, and the 0.5 left over times 60 gives 30 sec.
-            remainMinute = Mathf.Floor(float.Parse(floats[1]) * 60);
-            string[] lastComma = (float.Parse(floats[1]) * 60).ToString().Split('.');
+            remainMinute = Mathf.Floor(float.Parse(floats[1], CultureInfo.InvariantCulture) * 60);
+            string[] lastComma = (float.Parse(floats[1], CultureInfo.InvariantCulture) * 60).ToString(CultureInfo.InvariantCulture).Split('.');
             if (lastComma.Length> 1)
             {
                 lastComma[1] = "0." + lastComma[1];
-                remainSecond = Mathf.Floor(float.Parse(lastComma[1]) * 60);
+                remainSecond = Mathf.Floor(float.Parse(lastComma[1], CultureInfo.InvariantCulture) * 60);
                 
             }
             else
