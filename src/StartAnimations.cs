@@ -16,7 +16,7 @@ public class StartAnimations : MonoBehaviour
     private void Update()
     {
         if (cooldown < realTime && !isPlaying) cooldown += Time.deltaTime;
-        else
+        else if (!isPlaying)
         {
             isPlaying = true;
             GetComponent<Animation>().Play();
