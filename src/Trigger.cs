@@ -8,24 +8,29 @@ public class Trigger : MonoBehaviour
     public GameObject gfxGameObject;
 
     /// <summary>
-    /// Subscriptions are never removed, so the handlers still fire after this trigger is destroyed.
+    /// Subscriptions are removed when this trigger is destroyed.
     /// </summary>
     private void Start()
     {
         gameObjectsInTrigger = new List<GameObject>();
         // The outline is hidden while playing or play-testing and shown only in the editor.
-        LevelManager.OnEnterPlayMode += () =>
-        {
-            gfxGameObject.SetActive(false);
-        };
-        LevelManager.OnEnterPlayTestMode += () =>
-        {
-            gfxGameObject.SetActive(false);
-        };
-        LevelManager.OnEnterEditMode += () =>
-        {
-            gfxGameObject.SetActive(true);
-        };
+        LevelManager.OnEnterPlayMode += HideOutline;
+        LevelManager.OnEnterPlayTestMode += HideOutline;
+        LevelManager.OnEnterEditMode += ShowOutline;
+    }
+    private void OnDestroy()
+    {
+        LevelManager.OnEnterPlayMode -= HideOutline;
+        LevelManager.OnEnterPlayTestMode -= HideOutline;
+        LevelManager.OnEnterEditMode -= ShowOutline;
+    }
+    private void HideOutline()
+    {
+        gfxGameObject.SetActive(false);
+    }
+    private void ShowOutline()
+    {
+        gfxGameObject.SetActive(true);
     }
     void OnTriggerEnter2D(Collider2D collision)
     {
