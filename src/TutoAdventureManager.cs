@@ -193,7 +193,9 @@ public class TutoAdventureManager : Singleton<TutoAdventureManager>
 			// Targets without a Button, such as the forest platform, get one so the click can end
 			// the step.
 			if (btn == null) btn = copy.AddComponent<Button>();
-			btn.onClick.AddListener(() => { EndStep(true); } );
+			UnityEngine.Events.UnityAction endAction = null;
+			endAction = () => { btn.onClick.RemoveListener(endAction); EndStep(true); };
+			btn.onClick.AddListener(endAction);
 		
 			// SPECIAL CASE : Mission 3 Step 1
 			if (currentMissionIndex == 3 && currentStep == 1)
