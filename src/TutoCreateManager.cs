@@ -69,7 +69,7 @@ public class TutoCreateManager : MonoBehaviour {
                 // empties the queue, hides the item and requests a step advance. GoNextStep then
                 // requests one more.
                 EndStep();
-                EndStep();
+                EndStep(true);
                 GoNextStep();
             }
         }
