@@ -53,16 +53,13 @@ public class TutoEditManager : MonoBehaviour {
 
 	void Awake()
 	{
-		// On a second instance this destroys the earlier static instance component and does not
-		// register the new one, so instance keeps pointing at the destroyed object.
+		// On a second instance this destroys the earlier static instance component and registers
+		// the new one in its place.
 		if (instance != null)
 		{
 			DestroyImmediate (instance);
 		} 
-		else 
-		{
-			instance = this;
-		}
+		instance = this;
 
 		tutoEditActivated = false;
 	}
