@@ -346,6 +346,10 @@ public class TutoShop : MonoBehaviour
         PopUpCameraManager.instance.closeWhenClickOut = false;
         isInAnimDisplay = true;
         yield return new WaitForSeconds(1f);
+        if (copy == null || steps.Count == 0)
+        {
+            yield break;
+        }
         copy.transform.localScale = Vector3.one;
         copy.transform.localPosition = Vector3.zero;
         copy.transform.SetParent(steps[0].highlightTarget.transform);
