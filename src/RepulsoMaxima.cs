@@ -14,6 +14,10 @@ public class RepulsoMaxima : MonoBehaviour
     /// order.
     /// </summary>
     List<Vector2> forceEnter = new List<Vector2>();
+    /// <summary>
+    /// Bodies in the order their entry velocities were recorded in forceEnter.
+    /// </summary>
+    List<PhysicController> enteredEntities = new List<PhysicController>();
     [HideInInspector]
     public PhysicController owner;
     public float shieldTime = 1f;
@@ -33,13 +37,18 @@ public class RepulsoMaxima : MonoBehaviour
     void OnPhysicObjectEnter(PhysicController entity)
     {
         forceEnter.Add(entity.velocity);
+        enteredEntities.Add(entity);
     }
 
     void OnPhysicObjectExit(PhysicController entity)
     {
-        // Removes by value using the current velocity, which only matches if it equals the entry
-        // velocity.
-        forceEnter.Remove(entity.velocity);
+        // Removes the entry velocity recorded for this body, keeping the lists in the same order.
+        int index = enteredEntities.IndexOf(entity);
+        if (index >= 0)
+        {
+            enteredEntities.RemoveAt(index);
+            forceEnter.RemoveAt(index);
+        }
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
@@ -57,7 +66,7 @@ public class RepulsoMaxima : MonoBehaviour
         for (int i = colliderInfo.entityAffectedList.Count - 1; i >= 0; i--)
         {
             PhysicController entity = colliderInfo.entityAffectedList[i];
-            if (entity == owner)
+            if (entity == owner || entity == null)
                 continue;
             Vector2 dirRepulse = (entity.transform.position - transform.position).normalized;
             if (entity.ActiveMode == PhysicController.PhysicMode.UNITY)
@@ -80,7 +89,7 @@ public class RepulsoMaxima : MonoBehaviour
         yield return new WaitForSeconds(shieldTime);
         for (int i = colliderInfo.entityAffectedList.Count - 1; i >= 0 ; i--)
         {
-            if (colliderInfo.entityAffectedList[i] == owner)
+            if (colliderInfo.entityAffectedList[i] == owner || colliderInfo.entityAffectedList[i] == null)
                 continue;
             // Each remaining body leaves with the opposite of its entry velocity.
             colliderInfo.entityAffectedList[i].myRigidbody.velocity = -forceEnter[i];

@@ -69,7 +69,7 @@ public class TutoCreateManager : MonoBehaviour {
                 // empties the queue, hides the item and requests a step advance. GoNextStep then
                 // requests one more.
                 EndStep();
-                EndStep();
+                EndStep(true);
                 GoNextStep();
             }
         }
@@ -642,7 +642,7 @@ public class TutoCreateManager : MonoBehaviour {
     #region Launch & Abort Game
     void LaunchLevel(object dataFromServer, int errorCode = -1) {
 		Loader.Disable();
-        Main.UserData.levelData = (List<LevelData>)dataFromServer;
+        if (dataFromServer != null) Main.UserData.levelData = (List<LevelData>)dataFromServer;
 
         if (CreateMenuManager.instance != null) {
             CreateMenuManager.instance.AllocateGames();

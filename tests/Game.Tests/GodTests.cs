@@ -111,6 +111,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABlankIslandFieldKeepsTheMissionsIsland()
+		{
+			EditMission(2);
+			Do("click GodMenu/BtnGeneral", "type GodMenu/General/MapIndex 6", "click GodMenu/General/BtnPlace", "wait 1");
+			Assert.Equal((6, 0), (Level(2).MapIndex, Level(2).Mission.Island));
+		}
+
+		[Fact]
 		public void TheObjectsThePlayerMayPlaceAreCountedInAPopup()
 		{
 			EditMission(2);
@@ -193,6 +201,22 @@ namespace Game.Tests
 			Assert.Contains(I + "Board/Content/InterventionItem(Clone)/type  \"TIME\"", Do("screen"));
 			Do("click " + I + "Board/Content/InterventionItem(Clone)/BtnDelete");
 			Assert.Empty(Settings.levelData.adventure.eventsIntervention);
+		}
+
+		[Fact]
+		public void AnInterventionWithTheDefaultValueIsAddedWhereTheDecimalSeparatorIsAComma()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			try
+			{
+				EditMission(2);
+				const string I = "GodMenu/Interventions/";
+				Do("click GodMenu/BtnInterventions", "type " + I + "Text Hello", "click " + I + "BtnAdd");
+				var evt = Settings.levelData.adventure.eventsIntervention.Single();
+				Assert.Equal((0f, "Hello"), (evt.value, evt.text));
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 
 		[Fact]
