@@ -109,11 +109,11 @@ namespace GameServer
 				int reward = 0;
 				if (u.Id != l.Owner && sc.LastReward < DateTime.UtcNow.Date)
 				{
-					reward = S.Set("levelReward");
+					reward = S.Setting("levelReward");
 					u.Soft += reward;
-					u.Honor += S.Set("levelHonor");
+					u.Honor += S.Setting("levelHonor");
 					sc.LastReward = DateTime.UtcNow;
-					l.SoftStock += S.Set("stockPerSuccess");
+					l.SoftStock += S.Setting("stockPerSuccess");
 				}
 				return J.O("Result", J.O("ApiUserData", S.P(u, reward), "ApiUserStat", S.S(u)));
 			});
@@ -146,7 +146,7 @@ namespace GameServer
 				var today = DateTime.UtcNow.Date;
 				if (!OfTheDay(c.U).Contains(l) || sc == null || sc.LastReward < today || sc.ModClaimed >= today) throw new Fail(422, "no reward for this level today");
 				sc.ModClaimed = DateTime.UtcNow;
-				c.U.Soft += S.Set("modReward");
+				c.U.Soft += S.Setting("modReward");
 				return J.O("ApiLevelData", S.L(l, c.U, false));
 			});
 
@@ -182,7 +182,7 @@ namespace GameServer
 				var u = c.U;
 				var l = MissionLevel(c);
 				var sc = S.Score(u, l, true);
-				int stars = Math.Clamp(c.I("Stars", 0), 0, 3), won = Math.Max(0, stars - sc.Stars), reward = won * S.Set("starReward");
+				int stars = Math.Clamp(c.I("Stars", 0), 0, 3), won = Math.Max(0, stars - sc.Stars), reward = won * S.Setting("starReward");
 				double time = c.D("Time", 0);
 				sc.Stars += won;
 				sc.BestScore = Math.Max(sc.BestScore, c.I("Score", 0));
@@ -324,7 +324,7 @@ namespace GameServer
 		List<Level> OfTheDay(User u)
 		{
 			var recent = S.Levels.Where(l => l.Published && l.Mission == null && l.Owner != u.Id).OrderByDescending(l => l.PublishedAt).Take(100).ToList();
-			int n = Math.Min(S.Set("missionsOfTheDay"), recent.Count), day = (int)(DateTime.UtcNow.Date - DateTime.UnixEpoch).TotalDays;
+			int n = Math.Min(S.Setting("missionsOfTheDay"), recent.Count), day = (int)(DateTime.UtcNow.Date - DateTime.UnixEpoch).TotalDays;
 			return Enumerable.Range(0, n).Select(i => recent[(day + i) % recent.Count]).ToList();
 		}
 

@@ -126,8 +126,8 @@ namespace GameServer
 			return s;
 		}
 
-		public int Set(string k) => (int)Settings[k];
-		public void Size(Level l) { if (l.Width == 0) l.Width = Set("levelWidth"); if (l.Height == 0) l.Height = Set("levelHeight"); }
+		public int Setting(string k) => (int)Settings[k];
+		public void Size(Level l) { if (l.Width == 0) l.Width = Setting("levelWidth"); if (l.Height == 0) l.Height = Setting("levelHeight"); }
 		public JObject Element(int id) => (JObject)Elements.FirstOrDefault(e => (int)e["idInfoElement"] == id);
 		public int ElemInt(int id, string k) => (int?)Element(id)?[k] ?? 0;
 		public JObject Chest(int id) => (JObject)Chests.FirstOrDefault(c => (int)c["idInfoChest"] == id);
@@ -139,7 +139,7 @@ namespace GameServer
 			var u = new User
 			{
 				Id = (Users.Select(x => int.TryParse(x.Id, out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1).ToString(), Username = name, Language = language ?? "en",
-				Soft = Set("startSoftCurrency"), Hard = Set("startHardCurrency"), Unlocked = Set("startSlots"),
+				Soft = Setting("startSoftCurrency"), Hard = Setting("startHardCurrency"), Unlocked = Setting("startSlots"),
 				Inventory = Settings["starterInventory"].ToObject<Dictionary<int, int>>(),
 			};
 			Users.Add(u);
@@ -202,7 +202,7 @@ namespace GameServer
 		// Shapes: P profile, S statistics, CU customization, L level, EL element, M mission, Sc score.
 		public JObject P(User u, int? reward = null)
 		{
-			var p = J.O("api_User_idUser", u.Id, "softCurrency", u.Soft, "hardCurrency", u.Hard, "xp", u.Xp, "level", 1 + u.Xp / Set("xpPerLevel"),
+			var p = J.O("api_User_idUser", u.Id, "softCurrency", u.Soft, "hardCurrency", u.Hard, "xp", u.Xp, "level", 1 + u.Xp / Setting("xpPerLevel"),
 				"nbLevelUnlocked", u.Unlocked, "nbLevelBought", u.Bought, "editTutorialStep", u.Tuto[1], "playTutorialStep", u.Tuto[2],
 				"adventureTutorialStep", u.Tuto[3], "shopTutorialStep", u.Tuto[4], "ABTestingNumber", u.AB, "rank", Rank(u.Honor), "honor", u.Honor);
 			if (reward != null) p["Reward"] = J.O("softCurrency", reward.Value);
@@ -224,7 +224,7 @@ namespace GameServer
 		}
 
 		public JObject Sc(Score s, Level l) => J.O("stars", s.Stars, "bestScore", s.BestScore, "bestTime", s.BestTime, "lastRewardDate", s.LastReward,
-			"possibleReward", s.LastReward.Date < DateTime.UtcNow.Date ? Set("levelReward") : 0, "numberNote", l.Grades.Count);
+			"possibleReward", s.LastReward.Date < DateTime.UtcNow.Date ? Setting("levelReward") : 0, "numberNote", l.Grades.Count);
 
 		public JObject L(Level l, User u, bool full)
 		{

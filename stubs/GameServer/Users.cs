@@ -45,7 +45,7 @@ namespace GameServer
 			On("PATCH ApiUsersData/buyLevelSlot", c =>
 			{
 				var u = c.U;
-				int rate = S.Set("hardCurrencyInSoft"), cost = (int)Math.Floor(S.Set("slotPriceInitial") * Math.Pow(S.Set("slotPriceCoef"), u.Bought));
+				int rate = S.Setting("hardCurrencyInSoft"), cost = (int)Math.Floor(S.Setting("slotPriceInitial") * Math.Pow(S.Setting("slotPriceCoef"), u.Bought));
 				int missing = Math.Max(0, cost - u.Soft), hard = missing == 0 ? 0 : c.B("canUseHardCurrency") ? missing / rate : int.MaxValue;
 				bool refused = hard > u.Hard;
 				if (!refused) { u.Soft -= cost - missing; u.Hard -= hard; u.Unlocked++; u.Bought++; S.Stat(u, "levelsUnlocked"); }
@@ -73,7 +73,7 @@ namespace GameServer
 			On("GET ApiUserStats/getRewardsForSharingLevels", c =>
 			{
 				var u = c.U;
-				u.Soft += u.Stats.GetValueOrDefault("sharingRewardToGet") * S.Set("shareReward");
+				u.Soft += u.Stats.GetValueOrDefault("sharingRewardToGet") * S.Setting("shareReward");
 				u.Stats["sharingRewardToGet"] = 0;
 				return J.O("ApiUserData", S.P(u), "ApiUserStat", S.S(u));
 			});
@@ -94,9 +94,9 @@ namespace GameServer
 				if (u.DailyClaimed >= today) throw new Fail(422, "daily reward already taken");
 				if (OfTheDay(u).Any(l => (S.Score(u, l)?.LastReward ?? default) < today)) throw new Fail(422, "daily missions not all completed");
 				u.DailyClaimed = DateTime.UtcNow;
-				u.Honor += S.Set("dailyHonor");
+				u.Honor += S.Setting("dailyHonor");
 				S.Stat(u, "dailyMissionSucceeded");
-				var chest = S.OpenChest(u, S.Chest(S.Set("dailyChest")));
+				var chest = S.OpenChest(u, S.Chest(S.Setting("dailyChest")));
 				return J.O("UserReward", J.O("Chests", new JArray(chest), "userData", S.P(u)));
 			});
 
@@ -130,7 +130,7 @@ namespace GameServer
 				var u = c.U;
 				var chest = S.Chest(c.I("IdInfoChest")) ?? throw new Fail(404, "no such chest");
 				int transfer = Math.Max(0, c.I("HardCurrency", 0)), costSoft = (int)chest["costSoftCurrency"], costHard = (int)chest["costHardCurrency"];
-				int soft = u.Soft + transfer * S.Set("hardCurrencyInSoft");
+				int soft = u.Soft + transfer * S.Setting("hardCurrencyInSoft");
 				if (u.Hard < transfer + costHard || soft < costSoft) throw new Fail(422, "not enough currency");
 				u.Hard -= transfer + costHard;
 				u.Soft = soft - costSoft;
@@ -196,7 +196,7 @@ namespace GameServer
 		{
 			var r = J.O("ApiElements", S.Elements, "ApiInfoSubstance", S.Substances, "Ranks", S.Ranks, "ApiCustomization", J.A(S.Customizations, x => S.CU(x, u)),
 				"ApiInfoChest", S.Chests, "ApiInfoAchievement", S.Achievements,
-				"HardCurrencyInSoft", S.Set("hardCurrencyInSoft"), "SlotPriceInitial", S.Set("slotPriceInitial"), "SlotPriceCoef", S.Set("slotPriceCoef"));
+				"HardCurrencyInSoft", S.Setting("hardCurrencyInSoft"), "SlotPriceInitial", S.Setting("slotPriceInitial"), "SlotPriceCoef", S.Setting("slotPriceCoef"));
 			if (u != null) r["ApiUser"] = ApiUser(u, token);
 			return J.O("ApiRenvevo", r);
 		}
