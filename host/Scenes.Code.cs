@@ -47,7 +47,7 @@ namespace Host
 			rt.sizeDelta = new Vector2(w, h);
 			b.type = type; b.rtype = rtype; b.fName = name;
 			P(Obj(path + "/BG", typeof(Image)), w / 2, h / 2, w, h);
-			if (label != null) b.Name = (Text)P(Tag(path + "/BG/Name", label).gameObject, w / 2, h / 2, w, h).GetComponent<Text>();
+			if (label != null) b.Name = P(Tag(path + "/BG/Name", label).gameObject, w / 2, h / 2, w, h).GetComponent<Text>();
 			b.anchor = P(Obj(path + "/BG/anchor", typeof(RectTransform)), w / 2, h / 2, 1, 1);
 			return b;
 		}
@@ -183,7 +183,7 @@ namespace Host
 			var attrib = Blk(V + "UnitAttrib", BT.tVariable, RT.rtInt, BlockName.UnitAttribInt, null, 300);
 			attrib.SlotDropDown = P(Obj(V + "UnitAttrib/BG/Attribute"), 60, 20, 110, 34);
 			P(Choice(V + "UnitAttrib/BG/Attribute/Dropdown", new string[0]).gameObject, 0, 0, 110, 40);
-			attrib.Text = (Text)P(Tag(V + "UnitAttrib/BG/Text", "of").gameObject, 150, 20, 40, 36).GetComponent<Text>();
+			attrib.Text = P(Tag(V + "UnitAttrib/BG/Text", "of").gameObject, 150, 20, 40, 36).GetComponent<Text>();
 			attrib.SlotObject = Arg(V + "UnitAttrib", "Unit", RT.rtIdObj, 230, true);
 			Reg(V + "UnitAttrib");
 			Blk(V + "VariableSound", BT.tVariable, RT.rtSound, BlockName.Sound, "", 160);
@@ -205,7 +205,7 @@ namespace Host
 			Reg(V + "Variable");
 			var set = Blk(V + "VariableFonction", BT.tFonction, RT.rtNothing, BlockName.SetVariable, "", 400);
 			P(set.Name.gameObject, 60, 20, 120, 36);
-			set.Text = (Text)P(Tag(V + "VariableFonction/BG/Text", "to").gameObject, 260, 20, 40, 36).GetComponent<Text>();
+			set.Text = P(Tag(V + "VariableFonction/BG/Text", "to").gameObject, 260, 20, 40, 36).GetComponent<Text>();
 			set.SlotIntEmpty = Arg(V + "VariableFonction", "Variable", RT.rtInt, 180, true);
 			set.SlotIntFull = Arg(V + "VariableFonction", "Int", RT.rtInt, 340);
 			set.Next = Next(V + "VariableFonction");

@@ -110,7 +110,7 @@ namespace Host
 			{
 				var limiter = Add<MoveLimiter>(G + "Powers/" + powers[i].name);
 				limiter.type = powers[i].type;
-				bool flag = (int)limiter.type <= (int)MoveLimiter.ToggleType.CenterCamera;
+				bool flag = limiter.type <= MoveLimiter.ToggleType.CenterCamera;
 				toggles[i] = T("Powers/" + powers[i].name, i, powers[i].name, v => { limiter.changeStatus(); if (flag) limiter.UpdateActionsList(); });
 			}
 			(lessons.pouv_jetpack, lessons.pouv_dash, lessons.pouv_melee, lessons.pouv_shoot, lessons.pouv_move, lessons.pouv_jump) = (toggles[0], toggles[1], toggles[2], toggles[3], toggles[4], toggles[5]);

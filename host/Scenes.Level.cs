@@ -28,7 +28,7 @@ namespace Host
 		}
 
 		// A game type the host cannot name (internal to the game's assembly).
-		static Type G(string name) => typeof(Main).Assembly.GetType(name, true);
+		static Type GameType(string name) => typeof(Main).Assembly.GetType(name, true);
 
 		// The create section's island (IlesCreate): nine level slots and the bubble a slot opens (new, edit, delete, buy).
 		static void CreateMenu()
@@ -418,14 +418,14 @@ namespace Host
 			c.accelerationCurve = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f));
 			foreach (var (field, type) in new[] { ("idle", "CharacterStateIdle"), ("move", "CharacterStateMove"), ("death", "CharacterStateDead"), ("frozen", "CharacterStateFrozen"),
 				("jump", "CharacterStateJump"), ("wallGrip", "CharacterStateGrip"), ("fall", "CharacterStateFall"), ("bumped", "CharacterStateBumped"), ("wallclimb", "CharacterStateWallClimb") })
-				Set(c, field, Obj("Player", G("CharacterControl.Renvevo." + type)).GetComponent(G("CharacterControl.Renvevo." + type)));
+				Set(c, field, Obj("Player", GameType("CharacterControl.Renvevo." + type)).GetComponent(GameType("CharacterControl.Renvevo." + type)));
 			Set(c, "pushing", Add<CharacterStatePush>("Player"));
 			Set(c, "ladder", Add<Assets.Scripts.CharacterControllerV1.character.state.CharacterStateLadder>("Player"));
-			var climb = c.GetComponent(G("CharacterControl.Renvevo.CharacterStateWallClimb"));
+			var climb = c.GetComponent(GameType("CharacterControl.Renvevo.CharacterStateWallClimb"));
 			Set(climb, "gripFx", Obj("Player/GripFx", typeof(ParticleSystem)));
 			Set(climb, "miniJumpForceAtTop", 9f);
 			Set(climb, "acceleration", 20f);
-			var jump = c.GetComponent(G("CharacterControl.Renvevo.CharacterStateJump"));
+			var jump = c.GetComponent(GameType("CharacterControl.Renvevo.CharacterStateJump"));
 			Set(jump, "jumpAccelerationCurve", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
 			Set(jump, "jumpDecelerationCurveUntilApex", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
 			// A held jump clears about three tiles.

@@ -56,9 +56,9 @@ namespace Host
 			Panel(S + "Shop", false);
 			const string P = S + "Shop/Panel/";
 			cs.objShop = shop.shop;
-			cs.btnShopA = Btn(P + "Tabs/Chests", "Chests", () => shop.ChangeCategory(1)).gameObject;
-			cs.btnShopB = Btn(P + "Tabs/Adventure", "Adventure", () => shop.ChangeCategory(2)).gameObject;
-			cs.btnShopC = Btn(P + "Tabs/Gems", "Gems", () => shop.ChangeCategory(3)).gameObject;
+			cs.btnShopA = Btn(P + "Tabs/Chests", "Chests", () => shop.ChangeCategory((int)ShopManager.eCategoryShop.ID_CHESTCATEGORY)).gameObject;
+			cs.btnShopB = Btn(P + "Tabs/Adventure", "Adventure", () => shop.ChangeCategory((int)ShopManager.eCategoryShop.ID_ADVENTURECATEGORY)).gameObject;
+			cs.btnShopC = Btn(P + "Tabs/Gems", "Gems", () => shop.ChangeCategory((int)ShopManager.eCategoryShop.ID_GEMCATEGORY)).gameObject;
 			cs.btnShopClose = Btn(P + "BtnClose", "Close", shop.CloseShop).gameObject;
 			shop.Categories = new ShopManager.ShopCategories { Chest = Obj(P + "Chests"), ChestIcone = cs.btnShopA, Adventure = Obj(P + "Adventure"),
 				AdventureIcone = cs.btnShopB, Gems = Obj(P + "Gems"), GemsIcone = cs.btnShopC };
