@@ -15,8 +15,7 @@ public class AnalyticsCustom
 
 	public static void initAnalytics()
 	{
-        Amplitude instance = Amplitude.Instance;
-        instance.init("YOUR_AMPLITUDE_API_KEY");
+        Amplitude.Instance.init("YOUR_AMPLITUDE_API_KEY");
     }
 
     public static void initAnalyticsWithId()
