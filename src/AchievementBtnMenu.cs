@@ -3,14 +3,14 @@ using UnityEngine.UI;
 
 public class AchievementBtnMenu : MonoBehaviour
 {
-    private GameObject achievementManager;
+    private GameObject achievementPanel;
 
     // Use this for initialization
     void Start ()
     {
         // The panel is looked up once by its full hierarchy path, so renaming or moving it breaks
         // this lookup.
-        achievementManager = GameObject.Find("StaticAcrossScenes/PopupManager/AchievementPanel");
+        achievementPanel = GameObject.Find("StaticAcrossScenes/PopupManager/AchievementPanel");
 
         GetComponent<Button>().onClick.AddListener(() =>
         {
@@ -27,6 +27,6 @@ public class AchievementBtnMenu : MonoBehaviour
         {
             PopupManager.instance.GetComponent<Canvas>().worldCamera = Camera.main;
         }
-        achievementManager.SetActive(true);
+        achievementPanel.SetActive(true);
     }
 }
