@@ -67,10 +67,10 @@ public class AnimationEventReceiver : MonoBehaviour
     void SpikesBuilt()
     {
         // Does nothing unless the assigned behavior is a DislocatingSpikesBehavior.
-        DislocatingSpikesBehavior currentAsDislocatingPlatform = myAnimatedObjectBehavior as DislocatingSpikesBehavior;
-        if (currentAsDislocatingPlatform != null)
+        DislocatingSpikesBehavior currentAsDislocatingSpikes = myAnimatedObjectBehavior as DislocatingSpikesBehavior;
+        if (currentAsDislocatingSpikes != null)
         {
-            currentAsDislocatingPlatform.BuildSpikes();
+            currentAsDislocatingSpikes.BuildSpikes();
         }
     }
 }
