@@ -159,8 +159,7 @@ public static class AppearenceBank
 		// Random.Range with int arguments excludes the upper bound, so every index is valid.
 		string currentSkinName = currentSkinNames[Random.Range(0,currentSkinNames.Count)];
        
-		SpriteMesh currentSkin = SkinBank [type] [currentSkinName]; 
-		return currentSkin;
+		return SkinBank [type] [currentSkinName];
 	}
 
 	public static AppearenceDesc GetRandomAppearence()

@@ -50,7 +50,6 @@ public class BlockPrefabsManager{
 	public BlocsPrefabs prefabOfId(int id)
 	{
 		// Returns null when no prefab has that id.
-		BlocsPrefabs pref = BlockPrefabsList.Find(x => x.idBlocsPrefabs == id);
-		return pref;
+		return BlockPrefabsList.Find(x => x.idBlocsPrefabs == id);
 	}
 }
