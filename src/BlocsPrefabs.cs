@@ -51,7 +51,7 @@ public class BlocsPrefabs  {
 		int count = 0;
 		foreach(BlockInstance bInstance in blockList)
 		{
-			if(bInstance.BlockType == 2  || bInstance.BlockType == 1)
+			if(bInstance.BlockType == (int)Block.BlockType.tFonction  || bInstance.BlockType == (int)Block.BlockType.tControle)
 			{
 				count ++;
 			}
