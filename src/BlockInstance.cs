@@ -498,11 +498,11 @@ public class BlockInstance
                 }
                 else if (Block.IsAVariableOperationBLock(bn))
 				{
-					go = ContentFonction.CreateVariableRelatedBloc((BlockName) blockName);
+					go = ContentFonction.CreateVariableRelatedBloc(bn);
 				}
                 else
                 {
-                    go = ContentFonction.CreateFonction((BlockName) blockName);
+                    go = ContentFonction.CreateFonction(bn);
                 }
     
                 if (go == null)
