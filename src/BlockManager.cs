@@ -120,10 +120,10 @@ public class BlockManager : MonoBehaviour, IReinitializable
 		List<LevelObjectInstance> objectsInLevel = LevelData.GetObjectsInLevel();
 		for (int i = 0; i < objectsInLevel.Count; i++)
 		{
-			BlockManager component = objectsInLevel[i].obj.GetComponent<BlockManager>();
-			if (component != null)
+			BlockManager blockManager = objectsInLevel[i].obj.GetComponent<BlockManager>();
+			if (blockManager != null)
 			{
-				ReplacePrefabsByContent(component.BrickInst.blockList);
+				ReplacePrefabsByContent(blockManager.BrickInst.blockList);
 				ApiConnection.ElementUpdateCode(objectsInLevel[i], null);
 			}
 		}
@@ -160,16 +160,16 @@ public class BlockManager : MonoBehaviour, IReinitializable
 			BrickID = id,
 			currentInstrument = BrickAudioSource.instrumentType.PIANO
 		};
-		GameObject gameObject = new GameObject();
-		gameObject.name = "Music_" + id;
+		GameObject musicObject = new GameObject();
+		musicObject.name = "Music_" + id;
 		// The music source loops and the sound source does not, so music must be stopped
 		// explicitly; StopAllSounds and StopSoundsByID do that.
-		gameObject.AddComponent<AudioSource>().loop = true;
-		item.myGameObject_Music = gameObject;
-		GameObject gameObject2 = new GameObject();
-		gameObject2.name = "Sound_" + id;
-		gameObject2.AddComponent<AudioSource>();
-		item.myGameObject_Sound = gameObject2;
+		musicObject.AddComponent<AudioSource>().loop = true;
+		item.myGameObject_Music = musicObject;
+		GameObject soundObject = new GameObject();
+		soundObject.name = "Sound_" + id;
+		soundObject.AddComponent<AudioSource>();
+		item.myGameObject_Sound = soundObject;
 		myAudioSources.Add(item);
 		return item;
 	}
@@ -236,7 +236,7 @@ public class BlockManager : MonoBehaviour, IReinitializable
 
 	public void StopExecute(bool stopSelfOnly = false)
 	{
-		IABehaviour component = GetComponent<IABehaviour>();
+		IABehaviour iaBehaviour = GetComponent<IABehaviour>();
 		// A self-only stop leaves other objects' sounds and the shared time speed alone; a full
 		// stop also resets time speed to 1.
 		if (stopSelfOnly)
@@ -246,21 +246,21 @@ public class BlockManager : MonoBehaviour, IReinitializable
 		else
 		{
 			StopAllSounds();
-			if (component != null)
+			if (iaBehaviour != null)
 			{
-				component.SetTimeSpeed(1f);
+				iaBehaviour.SetTimeSpeed(1f);
 			}
 		}
-		if (component != null)
+		if (iaBehaviour != null)
 		{
-			component.StopHang();
-			component.StopMove();
-			component.StopRotate();
+			iaBehaviour.StopHang();
+			iaBehaviour.StopMove();
+			iaBehaviour.StopRotate();
 		}
-		ShieldBehavior component2 = GetComponent<ShieldBehavior>();
-		if (component2 != null)
+		ShieldBehavior shield = GetComponent<ShieldBehavior>();
+		if (shield != null)
 		{
-			component2.StopEffect();
+			shield.StopEffect();
 		}
 		// Rebind resets each animator to its default pose before it is disabled, so a later run
 		// starts from a clean state.
@@ -307,45 +307,45 @@ public class BlockManager : MonoBehaviour, IReinitializable
 		List<BlockInstance> list = ((blocks == null) ? BrickInst.blockList : blocks);
 		foreach (Transform item in slot)
 		{
-			bool flag = true;
+			bool hasNext = true;
 			Transform trans = item;
-			Block component = trans.GetComponent<Block>();
+			Block block = trans.GetComponent<Block>();
 			// At the top level, only function and control blocks start a chain; loose blocks of
 			// other types are skipped together with their next-chain.
-			if (isFirst && component.type != Block.BlockType.tFonction && component.type != Block.BlockType.tControle)
+			if (isFirst && block.type != Block.BlockType.tFonction && block.type != Block.BlockType.tControle)
 			{
 				continue;
 			}
-			while (flag)
+			while (hasNext)
 			{
-				flag = false;
-				component = trans.GetComponent<Block>();
-				if (component == null)
+				hasNext = false;
+				block = trans.GetComponent<Block>();
+				if (block == null)
 				{
 					// Hitting a non-Block child ends the whole read, so the codeString update at
 					// the end is skipped as well.
 					return;
 				}
-				BlockInstance blockInstance = component.toBlockInstance(idparent, isFromLockedBlock);
+				BlockInstance blockInstance = block.toBlockInstance(idparent, isFromLockedBlock);
 				list.Add(blockInstance);
 				// Only function, control and custom blocks become the parent of what follows.
 				// Other blocks keep the current parent, so siblings in a chain share it.
-				if (component.type == Block.BlockType.tFonction || component.type == Block.BlockType.tControle || component.type == Block.BlockType.tCustom)
+				if (block.type == Block.BlockType.tFonction || block.type == Block.BlockType.tControle || block.type == Block.BlockType.tCustom)
 				{
 					idparent = blockInstance.idBlockInstance;
 				}
-				CheckArgsForAllSlots(blockInstance, component, list);
-				if (component.hasChildBlock())
+				CheckArgsForAllSlots(blockInstance, block, list);
+				if (block.hasChildBlock())
 				{
 					// Child blocks are appended right after their parent, depth-first, so each
 					// chain keeps its order in the flat list.
-					ReadBlockInstance(component.Child.transform, idparent, list);
+					ReadBlockInstance(block.Child.transform, idparent, list);
 				}
-				if (component.hasNextBlock())
+				if (block.hasNextBlock())
 				{
-					flag = true;
+					hasNext = true;
 					// The next block sits as the first child of the Next slot.
-					trans = component.Next.transform.GetChild(0);
+					trans = block.Next.transform.GetChild(0);
 				}
 			}
 		}
@@ -361,158 +361,158 @@ public class BlockManager : MonoBehaviour, IReinitializable
 			{
 				fbObj.gameObject.SetActive(true);
 			}
-			int num = 0;
+			int baseSortingOrder = 0;
 			// Feedback sorting is taken relative to the object's sprite, found on ColliderGFX
 			// itself or on its first child. If neither has one, it stays 0.
-			if ((bool)base.transform.Find("ColliderGFX").GetComponent<SpriteRenderer>())
+			if (base.transform.Find("ColliderGFX").GetComponent<SpriteRenderer>())
 			{
-				num = base.transform.Find("ColliderGFX").GetComponent<SpriteRenderer>().sortingOrder;
+				baseSortingOrder = base.transform.Find("ColliderGFX").GetComponent<SpriteRenderer>().sortingOrder;
 			}
-			else if ((bool)base.transform.Find("ColliderGFX").GetChild(0).GetComponent<SpriteRenderer>())
+			else if (base.transform.Find("ColliderGFX").GetChild(0).GetComponent<SpriteRenderer>())
 			{
-				num = base.transform.Find("ColliderGFX").GetChild(0).GetComponent<SpriteRenderer>().sortingOrder;
+				baseSortingOrder = base.transform.Find("ColliderGFX").GetChild(0).GetComponent<SpriteRenderer>().sortingOrder;
 			}
 			if (ExecuteActions.fb == ExecuteActions.feedBack.RunAway)
 			{
-				GameObject gameObject;
+				GameObject runAwayFx;
 				// Each feedback slot keeps at most one instance and reuses it;
 				// desactiveAllFeedBacks destroys these so they are rebuilt next time.
 				if (fbObj.Find("PlaceFBRunAway").childCount == 0)
 				{
-					gameObject = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[0], fbObj.Find("PlaceFBRunAway"));
-					gameObject.transform.localScale = Vector3.one;
+					runAwayFx = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[0], fbObj.Find("PlaceFBRunAway"));
+					runAwayFx.transform.localScale = Vector3.one;
 				}
 				else
 				{
-					gameObject = fbObj.Find("PlaceFBRunAway").GetChild(0).gameObject;
+					runAwayFx = fbObj.Find("PlaceFBRunAway").GetChild(0).gameObject;
 				}
-				for (int i = 0; i < gameObject.transform.childCount; i++)
+				for (int i = 0; i < runAwayFx.transform.childCount; i++)
 				{
-					gameObject.transform.GetChild(i).GetComponent<FeedBackPosition>().mainObject = base.gameObject;
-					gameObject.transform.GetChild(i).GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-					gameObject.transform.GetChild(i).GetComponent<ParticleSystem>().Play();
+					runAwayFx.transform.GetChild(i).GetComponent<FeedBackPosition>().mainObject = base.gameObject;
+					runAwayFx.transform.GetChild(i).GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+					runAwayFx.transform.GetChild(i).GetComponent<ParticleSystem>().Play();
 				}
 			}
 			else if (ExecuteActions.fb == ExecuteActions.feedBack.Reflect)
 			{
-				GameObject gameObject2;
+				GameObject mirrorFx;
 				if (fbObj.Find("PlaceFBMirror").childCount == 0)
 				{
-					gameObject2 = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[1], fbObj.Find("PlaceFBMirror"));
-					gameObject2.transform.localScale = Vector3.one;
+					mirrorFx = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[1], fbObj.Find("PlaceFBMirror"));
+					mirrorFx.transform.localScale = Vector3.one;
 				}
 				else
 				{
-					gameObject2 = fbObj.Find("PlaceFBMirror").GetChild(0).gameObject;
+					mirrorFx = fbObj.Find("PlaceFBMirror").GetChild(0).gameObject;
 				}
-				// The mirror layers are drawn around the sprite: the outer two sit at num-1,
-				// behind it, and the inner two at num+1, in front of it.
-				gameObject2.transform.GetComponent<ParticleSystemRenderer>().sortingOrder = num - 1;
-				gameObject2.transform.GetChild(0).GetComponent<ParticleSystemRenderer>().sortingOrder = num - 1;
-				gameObject2.transform.GetChild(0).GetChild(0).GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-				gameObject2.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-				gameObject2.transform.GetComponent<ParticleSystem>().Play();
-				gameObject2.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
-				gameObject2.transform.GetChild(0).GetChild(0).GetComponent<ParticleSystem>().Play();
-				gameObject2.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ParticleSystem>().Play();
+				// The mirror layers are drawn around the sprite: the outer two sit at baseSortingOrder-1,
+				// behind it, and the inner two at baseSortingOrder+1, in front of it.
+				mirrorFx.transform.GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder - 1;
+				mirrorFx.transform.GetChild(0).GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder - 1;
+				mirrorFx.transform.GetChild(0).GetChild(0).GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+				mirrorFx.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+				mirrorFx.transform.GetComponent<ParticleSystem>().Play();
+				mirrorFx.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
+				mirrorFx.transform.GetChild(0).GetChild(0).GetComponent<ParticleSystem>().Play();
+				mirrorFx.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ParticleSystem>().Play();
 			}
 			else if (ExecuteActions.fb == ExecuteActions.feedBack.Eject)
 			{
-				GameObject gameObject3;
+				GameObject ejectFx;
 				if (fbObj.Find("PlaceFBEject").childCount == 0)
 				{
 					// FeedBacks indices are not in enum order here: Eject uses 3 and Teleport uses
 					// 2.
-					gameObject3 = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[3], fbObj.Find("PlaceFBEject"));
+					ejectFx = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[3], fbObj.Find("PlaceFBEject"));
 					// The angle is applied only when the effect is first created; a reused
 					// instance keeps its old rotation, though the coroutine emits with the new
 					// angle.
-					gameObject3.transform.localEulerAngles = new Vector3(0f, 0f, angle);
-					gameObject3.transform.localScale = Vector3.one;
+					ejectFx.transform.localEulerAngles = new Vector3(0f, 0f, angle);
+					ejectFx.transform.localScale = Vector3.one;
 				}
 				else
 				{
-					gameObject3 = fbObj.Find("PlaceFBEject").GetChild(0).gameObject;
+					ejectFx = fbObj.Find("PlaceFBEject").GetChild(0).gameObject;
 				}
-				StartCoroutine(launchEjectParticle(gameObject3, angle));
-				gameObject3.transform.Find("Circle").GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-				gameObject3.transform.Find("Particle").GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-				gameObject3.transform.Find("Circle").GetComponent<ParticleSystem>().Play();
-				gameObject3.transform.Find("Particle").GetComponent<ParticleSystem>().Play();
+				StartCoroutine(launchEjectParticle(ejectFx, angle));
+				ejectFx.transform.Find("Circle").GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+				ejectFx.transform.Find("Particle").GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+				ejectFx.transform.Find("Circle").GetComponent<ParticleSystem>().Play();
+				ejectFx.transform.Find("Particle").GetComponent<ParticleSystem>().Play();
 			}
 			else if (ExecuteActions.fb == ExecuteActions.feedBack.Teleport)
 			{
-				GameObject gameObject4;
+				GameObject teleportFx;
 				if (fbObj.Find("PlaceFBTeleport").childCount == 0)
 				{
-					gameObject4 = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[2], fbObj.Find("PlaceFBTeleport"));
-					gameObject4.transform.localScale = Vector3.one;
+					teleportFx = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[2], fbObj.Find("PlaceFBTeleport"));
+					teleportFx.transform.localScale = Vector3.one;
 				}
 				else
 				{
-					gameObject4 = fbObj.Find("PlaceFBTeleport").GetChild(0).gameObject;
+					teleportFx = fbObj.Find("PlaceFBTeleport").GetChild(0).gameObject;
 				}
-				for (int j = 0; j < gameObject4.transform.childCount; j++)
+				for (int j = 0; j < teleportFx.transform.childCount; j++)
 				{
-					gameObject4.transform.GetChild(j).GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-					gameObject4.transform.GetChild(j).GetComponent<ParticleSystem>().Play();
+					teleportFx.transform.GetChild(j).GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+					teleportFx.transform.GetChild(j).GetComponent<ParticleSystem>().Play();
 				}
 			}
 			else if (ExecuteActions.fb == ExecuteActions.feedBack.PlaySound)
 			{
 				if (!(fbObj.Find("PlaceFBPlaySound") == null))
 				{
-					GameObject gameObject5;
+					GameObject playSoundFx;
 					if (fbObj.Find("PlaceFBPlaySound").childCount == 0)
 					{
-						gameObject5 = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[4], fbObj.Find("PlaceFBPlaySound"));
-						gameObject5.transform.localScale = Vector3.one;
+						playSoundFx = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[4], fbObj.Find("PlaceFBPlaySound"));
+						playSoundFx.transform.localScale = Vector3.one;
 					}
 					else
 					{
-						gameObject5 = fbObj.Find("PlaceFBPlaySound").GetChild(0).gameObject;
+						playSoundFx = fbObj.Find("PlaceFBPlaySound").GetChild(0).gameObject;
 					}
-					gameObject5.transform.Find("Notes").GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-					gameObject5.transform.Find("Notes").GetComponent<ParticleSystem>().Play();
+					playSoundFx.transform.Find("Notes").GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+					playSoundFx.transform.Find("Notes").GetComponent<ParticleSystem>().Play();
 				}
 			}
 			else if (ExecuteActions.fb == ExecuteActions.feedBack.See)
 			{
-				GameObject gameObject6;
+				GameObject seeFx;
 				if (fbObj.Find("PlaceFBSee").childCount == 0)
 				{
-					gameObject6 = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[5], fbObj.Find("PlaceFBSee"));
-					gameObject6.transform.localScale = Vector3.one;
+					seeFx = UnityEngine.Object.Instantiate(MainManager.instance.FeedBacks[5], fbObj.Find("PlaceFBSee"));
+					seeFx.transform.localScale = Vector3.one;
 				}
 				else
 				{
-					gameObject6 = fbObj.Find("PlaceFBSee").GetChild(0).gameObject;
+					seeFx = fbObj.Find("PlaceFBSee").GetChild(0).gameObject;
 				}
-				gameObject6.GetComponent<Animation>().Play();
-				gameObject6.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = num + 1;
+				seeFx.GetComponent<Animation>().Play();
+				seeFx.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = baseSortingOrder + 1;
 				// The inner sprite sits one step above its parent, so it draws over it.
-				gameObject6.transform.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = num + 2;
-				gameObject6.transform.Find("Aura").GetComponent<ParticleSystemRenderer>().sortingOrder = num + 1;
-				gameObject6.transform.Find("Aura").GetComponent<ParticleSystem>().Play();
+				seeFx.transform.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = baseSortingOrder + 2;
+				seeFx.transform.Find("Aura").GetComponent<ParticleSystemRenderer>().sortingOrder = baseSortingOrder + 1;
+				seeFx.transform.Find("Aura").GetComponent<ParticleSystem>().Play();
 			}
 			else if (ExecuteActions.fb == ExecuteActions.feedBack.Desactivated)
 			{
-				Transform transform = base.transform.Find("ColliderGFX");
-				if (transform.GetComponent<SpriteRenderer>() != null)
+				Transform colliderGfx = base.transform.Find("ColliderGFX");
+				if (colliderGfx.GetComponent<SpriteRenderer>() != null)
 				{
-					transform.GetComponent<SpriteRenderer>().material = Resources.Load<Material>("Material/Glow_01B");
+					colliderGfx.GetComponent<SpriteRenderer>().material = Resources.Load<Material>("Material/Glow_01B");
 				}
 				else
 				{
-					transform.transform.GetChild(0).GetComponentInChildren<SpriteRenderer>().material = Resources.Load<Material>("Material/Glow_01B");
+					colliderGfx.transform.GetChild(0).GetComponentInChildren<SpriteRenderer>().material = Resources.Load<Material>("Material/Glow_01B");
 				}
-				if (transform.GetComponent<Animator>() != null)
+				if (colliderGfx.GetComponent<Animator>() != null)
 				{
-					transform.GetComponent<Animator>().enabled = false;
+					colliderGfx.GetComponent<Animator>().enabled = false;
 				}
 				else
 				{
-					transform.transform.GetChild(0).GetComponent<Animator>().enabled = false;
+					colliderGfx.transform.GetChild(0).GetComponent<Animator>().enabled = false;
 				}
 			}
 		}
@@ -520,14 +520,14 @@ public class BlockManager : MonoBehaviour, IReinitializable
 
 	public void desactiveAllFeedBacks()
 	{
-		Transform transform = base.transform.Find("FB");
-		if (transform != null)
+		Transform feedbackRoot = base.transform.Find("FB");
+		if (feedbackRoot != null)
 		{
-			for (int i = 0; i < transform.childCount; i++)
+			for (int i = 0; i < feedbackRoot.childCount; i++)
 			{
-				if (transform.GetChild(i).childCount > 0)
+				if (feedbackRoot.GetChild(i).childCount > 0)
 				{
-					UnityEngine.Object.Destroy(transform.GetChild(i).GetChild(0).gameObject);
+					UnityEngine.Object.Destroy(feedbackRoot.GetChild(i).GetChild(0).gameObject);
 				}
 			}
 		}
@@ -589,16 +589,16 @@ public class BlockManager : MonoBehaviour, IReinitializable
 		{
 			return null;
 		}
-		Block component = slot.transform.GetChild(0).GetComponent<Block>();
-		if (component == null)
+		Block block = slot.transform.GetChild(0).GetComponent<Block>();
+		if (block == null)
 		{
 			return null;
 		}
 		// Argument blocks may hold their own argument slots, handled by the recursion below; all
 		// are appended after their owner.
-		BlockInstance blockInstance = component.toBlockInstance(idParent);
+		BlockInstance blockInstance = block.toBlockInstance(idParent);
 		list.Add(blockInstance);
-		CheckArgsForAllSlots(blockInstance, component, list);
+		CheckArgsForAllSlots(blockInstance, block, list);
 		return blockInstance;
 	}
 
@@ -616,7 +616,6 @@ public class BlockManager : MonoBehaviour, IReinitializable
 		{
 			particle.transform.Find("Circle").GetComponent<ParticleSystem>().Emit(emit, 1);
 		}
-		bool done = true;
-		yield return done;
+		yield return true;
 	}
 }
