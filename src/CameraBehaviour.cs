@@ -248,10 +248,10 @@ public class CameraBehaviour : MonoBehaviour
         State stDrag = LevelEditor.stateMachine.drag;
         State stBuildGround = LevelEditor.stateMachine.buildGround;
         State stBuildPipe = LevelEditor.stateMachine.buildPipe;
-        State scrnstBuildShot = LevelEditor.stateMachine.screenshot;
+        State stScreenshot = LevelEditor.stateMachine.screenshot;
         State stBuildObject = LevelEditor.stateMachine.buildObject;
         bool pointerOnScreen = LevelEditor.pointerOnScreen;
-        bool isInspectorPanelClosed = GuiEditManager.Instance.inspectorClose.activeInHierarchy;
+        bool isInspectorPanelOpen = GuiEditManager.Instance.inspectorClose.activeInHierarchy;
 
         if (curState == stErase)
             isPanEnabled = false;
@@ -273,10 +273,10 @@ public class CameraBehaviour : MonoBehaviour
         if (pointerOnScreen == false)
             isPanEnabled = false;
 
-        if (isInspectorPanelClosed == true)
+        if (isInspectorPanelOpen == true)
             isPanEnabled = false;
 
-        if (curState == scrnstBuildShot)
+        if (curState == stScreenshot)
             isPanEnabled = true;
 
         //MOBILE
