@@ -37,24 +37,24 @@ public class CameraPivotPoint : MonoBehaviour
 		float delta = (characterPos.y-transform.position.y);
 		// While grounded or wall climbing the pivot eases toward the character; in the air it
 		// holds its height.
-		bool jump =  cb.IsGrounded() || cb.BehaviorState.WallClimb;
-		bool add = false;
+		bool moveY =  cb.IsGrounded() || cb.BehaviorState.WallClimb;
+		bool snapY = false;
 
 		// Airborne beyond the top or bottom limit, the pivot jumps at once so the character sits
 		// exactly on the limit: gap 7 with top 5 moves it up by 2.
-		if (delta > limitOutYTop && !jump)
+		if (delta > limitOutYTop && !moveY)
 		{
-			add = jump = true;
+			snapY = moveY = true;
 			delta -= limitOutYTop;
 		}
-		else if (delta < limitOutYDown && !jump)
+		else if (delta < limitOutYDown && !moveY)
 		{
-			add = jump = true;
+			snapY = moveY = true;
 			delta -= limitOutYDown;
 		}
 				
-		Vector3 pos = new Vector3(characterPos.x, jump?
-			(add?
+		Vector3 pos = new Vector3(characterPos.x, moveY?
+			(snapY?
 				transform.position.y + delta :
 				transform.position.y + delta* Time.deltaTime * reposYSpeed)
 			:
