@@ -189,28 +189,28 @@ public class CharacterCustomizationManager : MonoBehaviour
     {
         // Runs on the prefabs before InstantiateAppearance copies them, so every copy carries
         // these bone references. Inactive children are included.
-        SpriteMeshInstance[] instances = newSprites.GetComponentsInChildren<SpriteMeshInstance>(true);
+        SpriteMeshInstance[] meshInstances = newSprites.GetComponentsInChildren<SpriteMeshInstance>(true);
         {
-            int instLength = instances.Length, i = 0;
-            List<Bone2D> smi;
+            int instLength = meshInstances.Length, i = 0;
+            List<Bone2D> bones;
             for (; i < instLength; i++)
             {
-                smi = instances[i].bones;
-                for (int k = instances[i].bones.Count, j = 0; j < k; j++)
+                bones = meshInstances[i].bones;
+                for (int k = meshInstances[i].bones.Count, j = 0; j < k; j++)
                 {
                     // Only slots with a matching name are rebound. A name missing from the rig, or
                     // mapped to a transform without Bone2D, keeps its old bone.
-                    if (j < instances[i].boneNames.Count)
+                    if (j < meshInstances[i].boneNames.Count)
                     {
                         Bone2D b2d;
-                        boneDictionnary.TryGetValue(instances[i].boneNames[j], out b2d);
+                        boneDictionnary.TryGetValue(meshInstances[i].boneNames[j], out b2d);
                         if (b2d != null)
                         {
-                            smi[j] = b2d;
+                            bones[j] = b2d;
                         }
                     }
                 }
-                instances[i].bones = smi;
+                meshInstances[i].bones = bones;
             }
         }
     }
@@ -222,10 +222,10 @@ public class CharacterCustomizationManager : MonoBehaviour
         // With reset false, earlier instances stay and a second set is added beside them.
         if (reset)
         {
-            ReplaceSprites(1, furSprites);
-            ReplaceSprites(2, hatSprites);
-            ReplaceSprites(3, clothesSprites);
-            ReplaceSprites(4, stickSprites);
+            ReplaceSprites(FUR_GROUP, furSprites);
+            ReplaceSprites(HAT_GROUP, hatSprites);
+            ReplaceSprites(CLOTHES_GROUP, clothesSprites);
+            ReplaceSprites(STICK_GROUP, stickSprites);
         }
         InstantiateAppearance(bones.transform.parent, isUI);
     }
@@ -243,19 +243,19 @@ public class CharacterCustomizationManager : MonoBehaviour
     private void InstantiateAppearance(Transform rootTransform, bool isUI = false)
     {
 
-        furInstance = Instantiate(furSprites, Vector3.zero, Quaternion.identity, rootTransform) as GameObject;
+        furInstance = Instantiate(furSprites, Vector3.zero, Quaternion.identity, rootTransform);
         furInstance.transform.localPosition = Vector3.zero;
         furInstance.name = "Fur_Default";
 
-        hatInstance = Instantiate(hatSprites, Vector3.zero, Quaternion.identity, rootTransform) as GameObject;
+        hatInstance = Instantiate(hatSprites, Vector3.zero, Quaternion.identity, rootTransform);
         hatInstance.transform.localPosition = Vector3.zero;
         hatInstance.name = "Hat_Default";
 
-        clothesInstance = Instantiate(clothesSprites, Vector3.zero, Quaternion.identity, rootTransform) as GameObject;
+        clothesInstance = Instantiate(clothesSprites, Vector3.zero, Quaternion.identity, rootTransform);
         clothesInstance.transform.localPosition = Vector3.zero;
         clothesInstance.name = "Clothes_Default";
 
-        stickInstance = Instantiate(stickSprites, Vector3.zero, Quaternion.identity, rootTransform) as GameObject;
+        stickInstance = Instantiate(stickSprites, Vector3.zero, Quaternion.identity, rootTransform);
         stickInstance.transform.localPosition = Vector3.zero;
         stickInstance.name = "Stick_Default";
 
