@@ -85,14 +85,14 @@ public class CodeManager : MonoBehaviour,IPointerEnterHandler,IPointerExitHandle
 		float width =rt.rect.width;
 		float height = rt.rect.height;
 		
-        float top= width*0.5f;
-        float bottom= width*-0.5f;
-        float left= height*0.5f;
-        float right= height*-0.5f;
-        if (Common.CursorPos.x <= transform.position.x + top)
-        if (Common.CursorPos.x >= transform.position.x + bottom)           
-        if (Common.CursorPos.y <= transform.position.y + left)
-        if (Common.CursorPos.y >= transform.position.y + right)
+        float right= width*0.5f;
+        float left= width*-0.5f;
+        float top= height*0.5f;
+        float bottom= height*-0.5f;
+        if (Common.CursorPos.x <= transform.position.x + right)
+        if (Common.CursorPos.x >= transform.position.x + left)           
+        if (Common.CursorPos.y <= transform.position.y + top)
+        if (Common.CursorPos.y >= transform.position.y + bottom)
             return true;
 		return false;
 	}
