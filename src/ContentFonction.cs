@@ -1348,11 +1348,11 @@ public class ContentFonction : MonoBehaviour
 
     public void RemoveExistingPrefab(int id)
     {
-        Transform variablesContent = Content.transform.Find("Prefabs").Find("Viewport").Find("Content").transform;
+        Transform prefabsContent = Content.transform.Find("Prefabs").Find("Viewport").Find("Content").transform;
 
-        for (int child = 0; child < variablesContent.childCount; child++)
+        for (int child = 0; child < prefabsContent.childCount; child++)
         {
-            Transform t = variablesContent.GetChild(child);
+            Transform t = prefabsContent.GetChild(child);
             Block b = t.GetComponent<Block>();
             if (b.CustomId == id)
             {
@@ -1498,10 +1498,10 @@ public class ContentFonction : MonoBehaviour
 
     #region Utils
     /// <summary>
-    /// The root drag handler is locked only when test is true. The recursion always passes true, so
+    /// The root drag handler is locked only when lockRoot is true. The recursion always passes true, so
     /// every descendant drag handler is locked while the top-level block stays draggable.
     /// </summary>
-    public static void DisableInteractions(Transform t, bool test = false, bool changeColor = false)
+    public static void DisableInteractions(Transform t, bool lockRoot = false, bool changeColor = false)
     {
         DragHandler dh = t.GetComponent<DragHandler>();
         Dropdown drop = t.GetComponent<Dropdown>();
@@ -1510,7 +1510,7 @@ public class ContentFonction : MonoBehaviour
 
         if (dh != null)
         {
-            if (test)
+            if (lockRoot)
             {
                 dh.IsLocked = true;
             }
@@ -1605,9 +1605,7 @@ public class ContentFonction : MonoBehaviour
                 if (!blocs[i].gameObject.name.Contains("f_"))
                     continue;
 
-                bool isEnabled = true;
-
-                blocs[i].gameObject.SetActive(isEnabled);
+                blocs[i].gameObject.SetActive(true);
             }
         }
 
