@@ -201,8 +201,8 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     int currentStage = -1;
     int stateShop = 0;
     int stateCustomizationCategories = -1;
-    LevelElement levelev;
-    MissionElement velevel;
+    LevelElement selectedLevelElement;
+    MissionElement selectedMission;
     LearnMenuManager.IslandState learnState;
 
     public List<GameObject> signs = new List<GameObject>();
@@ -281,13 +281,13 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     /// </summary>
     public void ReloadEvtSys()
     {
-        GameObject tempsCurrentSelectedGO = null;
+        GameObject previousSelected = null;
         if(EvtSys != null)
         {
-            tempsCurrentSelectedGO = EvtSys.currentSelectedGameObject;
+            previousSelected = EvtSys.currentSelectedGameObject;
         }
         EvtSys = EventSystem.current.GetComponent<EventSystem>();
-        EvtSys.SetSelectedGameObject(tempsCurrentSelectedGO);
+        EvtSys.SetSelectedGameObject(previousSelected);
     }
 
     public void SetEvtSys(GameObject g = null)
@@ -402,8 +402,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                         {
                             numSelectLearnState--;
                             enLoadLearn = true;
-                            Button tempBtn = learnLoadObject[numSelectLearnState].GetComponent<Button>();
-                            tempBtn.onClick.Invoke();
+                            learnLoadObject[numSelectLearnState].GetComponent<Button>().onClick.Invoke();
                         }
                     }
                     if (Input.GetKeyDown(KeyCode.JoystickButton5) && !enLoadLearn)
@@ -412,8 +411,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                         {
                             numSelectLearnState++;
                             enLoadLearn = true;
-                            Button tempBtn = learnLoadObject[numSelectLearnState].GetComponent<Button>();
-                            tempBtn.onClick.Invoke();
+                            learnLoadObject[numSelectLearnState].GetComponent<Button>().onClick.Invoke();
                         }
                     }
                 }
@@ -466,8 +464,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     private void TriggerPlayMenuOnglets(int index)
     {
         enLoadPlay = true;
-        Button tempBtn = playLoadOnglets[index].GetComponent<Button>();
-        tempBtn.onClick.Invoke();
+        playLoadOnglets[index].GetComponent<Button>().onClick.Invoke();
     }
 
     public void SetMain()
@@ -490,9 +487,9 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             EvtSys.SetSelectedGameObject(btnVoid);
         }
         ReloadEvtSys();
-        var tempBool = false;
-        if(state == State.MainMenu) tempBool = true;
-        ChangeState(State.MenuPlay, tempBool);
+        var fromMainMenu = false;
+        if(state == State.MainMenu) fromMainMenu = true;
+        ChangeState(State.MenuPlay, fromMainMenu);
     }
 
     public void SetEditMenu()
@@ -502,9 +499,9 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             EvtSys.SetSelectedGameObject(btnVoid);
         }
         ReloadEvtSys();
-        var tempBool = false;
-        if(state == State.MainMenu) tempBool = true;
-        ChangeState(State.MenuEdit, tempBool);
+        var fromMainMenu = false;
+        if(state == State.MainMenu) fromMainMenu = true;
+        ChangeState(State.MenuEdit, fromMainMenu);
     }
 
     public void SetAdventureMenu()
@@ -514,9 +511,9 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             EvtSys.SetSelectedGameObject(btnVoid);
         }
         ReloadEvtSys();
-        var tempBool = false;
-        if(state == State.MainMenu) tempBool = true;
-        ChangeState(State.MenuLearn, tempBool);
+        var fromMainMenu = false;
+        if(state == State.MainMenu) fromMainMenu = true;
+        ChangeState(State.MenuLearn, fromMainMenu);
     }
 
     /// <summary>
@@ -919,10 +916,10 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     /// Links steam, validate and the third button into a vertical loop, where the bottom wraps back
     /// to steam. The third button gets the focus.
     /// </summary>
-    public void SetConnection(bool a, Button steam, Button validate, Button suscribe, Button connection)
+    public void SetConnection(bool isLogin, Button steam, Button validate, Button suscribe, Button connection)
     {
         var navigation = steam.navigation;
-        if (a)
+        if (isLogin)
         {
             navigation.selectOnDown = validate;
             steam.navigation = navigation;
@@ -1133,9 +1130,9 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
         {
             canSelectEdit = true;
             selectedEdit = editObjects[0];
-            levelev = selectedEdit.GetComponent<LevelElement>();
+            selectedLevelElement = selectedEdit.GetComponent<LevelElement>();
             DoEditMenuLevel(editObjects);
-            levelev.OnMouseEnter();
+            selectedLevelElement.OnMouseEnter();
         }
     }
 
@@ -1156,41 +1153,41 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                     enSelectionEdit = true;
                     if (Input.GetAxis("VerticalY") > 0.7)
                     {
-                        levelev.OnMouseExit();
+                        selectedLevelElement.OnMouseExit();
                         selectedEdit = editObjects[editClasses[numSelectEdit].goUp];
                         numSelectEdit = editClasses[numSelectEdit].goUp;
-                        levelev = selectedEdit.GetComponent<LevelElement>();
-                        levelev.OnMouseEnter();
+                        selectedLevelElement = selectedEdit.GetComponent<LevelElement>();
+                        selectedLevelElement.OnMouseEnter();
                     }
 
 
                     else if (Input.GetAxis("VerticalY") < -0.7)
                     {
-                        levelev.OnMouseExit();
+                        selectedLevelElement.OnMouseExit();
                         selectedEdit = editObjects[editClasses[numSelectEdit].goDown];
                         numSelectEdit = editClasses[numSelectEdit].goDown;
-                        levelev = selectedEdit.GetComponent<LevelElement>();
-                        levelev.OnMouseEnter();
+                        selectedLevelElement = selectedEdit.GetComponent<LevelElement>();
+                        selectedLevelElement.OnMouseEnter();
                     }
 
 
                     else if (Input.GetAxis("HorizontalX") > 0.7)
                     {
-                        levelev.OnMouseExit();
+                        selectedLevelElement.OnMouseExit();
                         selectedEdit = editObjects[editClasses[numSelectEdit].goRight];
                         numSelectEdit = editClasses[numSelectEdit].goRight;
-                        levelev = selectedEdit.GetComponent<LevelElement>();
-                        levelev.OnMouseEnter();
+                        selectedLevelElement = selectedEdit.GetComponent<LevelElement>();
+                        selectedLevelElement.OnMouseEnter();
                     }
 
 
                     else if (Input.GetAxis("HorizontalX") < -0.7)
                     {
-                        levelev.OnMouseExit();
+                        selectedLevelElement.OnMouseExit();
                         selectedEdit = editObjects[editClasses[numSelectEdit].goLeft];
                         numSelectEdit = editClasses[numSelectEdit].goLeft;
-                        levelev = selectedEdit.GetComponent<LevelElement>();
-                        levelev.OnMouseEnter();
+                        selectedLevelElement = selectedEdit.GetComponent<LevelElement>();
+                        selectedLevelElement.OnMouseEnter();
                     }
                 }
             }
@@ -1213,7 +1210,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                 }
                 else if (EvtSys.currentSelectedGameObject == null)
                 {
-                    levelev.OnMouseDown();
+                    selectedLevelElement.OnMouseDown();
                 }
             }
         }
@@ -1332,25 +1329,25 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             numSelectAdventure = 0;
             if (state == LearnMenuManager.IslandState.tuto && adventureTuto[0] != null)
             {
-                velevel = adventureTuto[numSelectAdventure].GetComponent<MissionElement>();
+                selectedMission = adventureTuto[numSelectAdventure].GetComponent<MissionElement>();
             }
             else if (state == LearnMenuManager.IslandState.build && adventureBuild[0] != null)
             {
-                velevel = adventureBuild[numSelectAdventure].GetComponent<MissionElement>();
+                selectedMission = adventureBuild[numSelectAdventure].GetComponent<MissionElement>();
             }
             else if (state == LearnMenuManager.IslandState.code && adventureCode[0] != null)
             {
-                velevel = adventureCode[numSelectAdventure].GetComponent<MissionElement>();
+                selectedMission = adventureCode[numSelectAdventure].GetComponent<MissionElement>();
             }
             else if (state == LearnMenuManager.IslandState.zalvatix && adventureQwant[0] != null)
             {
-                velevel = adventureQwant[numSelectAdventure].GetComponent<MissionElement>();
+                selectedMission = adventureQwant[numSelectAdventure].GetComponent<MissionElement>();
             }
 
             if (hasController)
             {
                 EvtSys.SetSelectedGameObject(null);
-                velevel.OnMouseEnter();
+                selectedMission.OnMouseEnter();
                 LearnLevel(learnState);
             }
             enLoadLearn = false;
@@ -1373,7 +1370,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                     enSelectionAdventure = true;
                     if (Input.GetAxis("HorizontalX") < -0.7 && numSelectAdventure > 0)
                     {
-                        velevel.OnMouseExit();
+                        selectedMission.OnMouseExit();
                         numSelectAdventure--;
                         LearnLevel(learnState);
                     }
@@ -1384,7 +1381,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                             (learnState == LearnMenuManager.IslandState.code && numSelectAdventure < adventureCode.Count - 1) ||
                             (learnState == LearnMenuManager.IslandState.zalvatix && numSelectAdventure < adventureQwant.Count - 1))
                         {
-                            velevel.OnMouseExit();
+                            selectedMission.OnMouseExit();
                             numSelectAdventure++;
                             LearnLevel(learnState);
                         }
@@ -1404,7 +1401,7 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
             {
                 if (EvtSys.currentSelectedGameObject == null)
                 {
-                    velevel.OnMouseDown();
+                    selectedMission.OnMouseDown();
                 }
             }
         }
@@ -1417,23 +1414,22 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     {
         if (learnState == LearnMenuManager.IslandState.tuto)
         {
-            velevel = adventureTuto[numSelectAdventure].GetComponent<MissionElement>();
+            selectedMission = adventureTuto[numSelectAdventure].GetComponent<MissionElement>();
         }
         else if (learnState == LearnMenuManager.IslandState.build)
         {
-            velevel = adventureBuild[numSelectAdventure].GetComponent<MissionElement>();
+            selectedMission = adventureBuild[numSelectAdventure].GetComponent<MissionElement>();
         }
         else if (learnState == LearnMenuManager.IslandState.code)
         {
-            velevel = adventureCode[numSelectAdventure].GetComponent<MissionElement>();
+            selectedMission = adventureCode[numSelectAdventure].GetComponent<MissionElement>();
         }
         else if (learnState == LearnMenuManager.IslandState.zalvatix)
         {
-            velevel = adventureQwant[numSelectAdventure].GetComponent<MissionElement>();
+            selectedMission = adventureQwant[numSelectAdventure].GetComponent<MissionElement>();
         }
-        velevel.OnMouseEnter();
-        var p2DPZ = Camera.main.GetComponent<ProCamera2DPanAndZoom>();
-        p2DPZ.CenterCameraOnPosLateral(velevel.transform.position);
+        selectedMission.OnMouseEnter();
+        Camera.main.GetComponent<ProCamera2DPanAndZoom>().CenterCameraOnPosLateral(selectedMission.transform.position);
     }
 
 
@@ -1485,11 +1481,11 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                     {
                         if (i > 0)
                         {
-                            var tempBtm = i - 1;
-                            var tempPlayBtn = playObjects[tempBtm].GetComponent<Button>();
+                            var prevIndex = i - 1;
+                            var tempPlayBtn = playObjects[prevIndex].GetComponent<Button>();
                             tempNav.selectOnLeft = tempPlayBtn;
 
-                            if(playObjects[i].transform.localPosition.y < playObjects[tempBtm].transform.localPosition.y) 
+                            if(playObjects[i].transform.localPosition.y < playObjects[prevIndex].transform.localPosition.y) 
                             {
                                 columns     = savedColumns;
                                 savedColumns = 1;
@@ -1504,8 +1500,8 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                             {
                                 // Mathf.Max keeps the index at 0 or above if a row turns out
                                 // longer than the one before it.
-                                var tempnav2 = Mathf.Max(0, i-columns);
-                                var tempBtn2 = playObjects[tempnav2].GetComponent<Button>();
+                                var upIndex = Mathf.Max(0, i-columns);
+                                var tempBtn2 = playObjects[upIndex].GetComponent<Button>();
                                 tempNav.selectOnUp = tempBtn2;
                                 Navigation tempNavTempBtn2 = tempBtn2.navigation;
                                 tempNavTempBtn2.selectOnDown = tempBtn;
@@ -1521,8 +1517,8 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
                         }
                         if (i < playObjects.Count - 1)
                         {
-                            var tempnav2 = i + 1;
-                            var tempBtn2 = playObjects[tempnav2].GetComponent<Button>();
+                            var nextIndex = i + 1;
+                            var tempBtn2 = playObjects[nextIndex].GetComponent<Button>();
                             tempNav.selectOnRight = tempBtn2;
                         }
                     }
@@ -1609,12 +1605,12 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     /// </summary>
     void ScrollPlayMenu(float thumbnailHeight)
     {
-        Transform tempNoTag = rectContent.transform.GetChild(0);
-        var isPopupOpen = tempNoTag.transform.childCount > 0;
+        Transform popupHolder = rectContent.transform.GetChild(0);
+        var isPopupOpen = popupHolder.transform.childCount > 0;
         Vector2 targetBoutonPosition = EvtSys.currentSelectedGameObject.transform.localPosition;
         Vector2 contentPosition = rectContent.transform.localPosition;
         
-        if (EvtSys.currentSelectedGameObject.transform.parent != tempNoTag && isPopupOpen)
+        if (EvtSys.currentSelectedGameObject.transform.parent != popupHolder && isPopupOpen)
         {
             targetBoutonPosition = new Vector2(targetBoutonPosition.x, targetBoutonPosition.y - thumbnailHeight / 2);
         }
@@ -1803,14 +1799,10 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
         categoryBtns.Add(guiEditManager.btn_LD_BONUS);
         categoryBtns.Add(guiEditManager.btn_LD_DECO);
         EditMenuLoad();
-        var temp1 = guiEditManager.contentIA;
-        var temp2 = guiEditManager.contentTile;
-        var temp3 = guiEditManager.contentObject;
-        var temp4 = guiEditManager.contentBonus;
-        Content(contentIA, temp1);
-        Content(contentTile, temp2);
-        Content(contentObjects, temp3);
-        Content(contentBonus, temp4);
+        Content(contentIA, guiEditManager.contentIA);
+        Content(contentTile, guiEditManager.contentTile);
+        Content(contentObjects, guiEditManager.contentObject);
+        Content(contentBonus, guiEditManager.contentBonus);
     }
 
     /// <summary>
@@ -2427,32 +2419,32 @@ public class ControllerSystem : Renvevo.Singleton<ControllerSystem>
     void DoEditMenuLevel(List<GameObject> target)
     {
         editClasses.Clear();
-        AttributeFunction(target[0], 6, 3, 1, 2);
-        AttributeFunction(target[1], 7, 4, 2, 0);
-        AttributeFunction(target[2], 8, 5, 0, 1);
-        AttributeFunction(target[3], 0, 6, 4, 5);
-        AttributeFunction(target[4], 1, 7, 5, 3);
-        AttributeFunction(target[5], 2, 8, 3, 4);
-        AttributeFunction(target[6], 3, 0, 7, 8);
-        AttributeFunction(target[7], 4, 1, 8, 6);
-        AttributeFunction(target[8], 5, 2, 6, 7);
+        AddEditMenuLevel(target[0], 6, 3, 1, 2);
+        AddEditMenuLevel(target[1], 7, 4, 2, 0);
+        AddEditMenuLevel(target[2], 8, 5, 0, 1);
+        AddEditMenuLevel(target[3], 0, 6, 4, 5);
+        AddEditMenuLevel(target[4], 1, 7, 5, 3);
+        AddEditMenuLevel(target[5], 2, 8, 3, 4);
+        AddEditMenuLevel(target[6], 3, 0, 7, 8);
+        AddEditMenuLevel(target[7], 4, 1, 8, 6);
+        AddEditMenuLevel(target[8], 5, 2, 6, 7);
     }
 
     /// <summary>
     /// The parameter order is up, down, right, left. Note that right comes before left, unlike the
     /// field order in EditMenuLevel.
     /// </summary>
-    void AttributeFunction(GameObject z, int a, int b, int c, int d)
+    void AddEditMenuLevel(GameObject level, int up, int down, int right, int left)
     {
-        EditMenuLevel g = new EditMenuLevel
+        EditMenuLevel menuLevel = new EditMenuLevel
         {
-            level = z,
-            goUp = a,
-            goDown = b,
-            goRight = c,
-            goLeft = d
+            level = level,
+            goUp = up,
+            goDown = down,
+            goRight = right,
+            goLeft = left
         };
-        editClasses.Add(g);
+        editClasses.Add(menuLevel);
     }
 
     /// <summary>
