@@ -143,11 +143,11 @@ public class CreateMenuManager : MonoBehaviour
 			return;
 		}
 
-		int i = Main.UserData.levelData.Count;
+		int levelCount = Main.UserData.levelData.Count;
 		// Floating currencies from a previous allocation are destroyed first, otherwise repeated
 		// calls would stack duplicates on each slot.
 		ClearCurrencies();
-		for(int z = 0; z < i; ++z)
+		for(int z = 0; z < levelCount; ++z)
 		{
 			// mapIndex is 1-based while gridPoint is 0-based, so mapIndex 1 maps to gridPoint[0].
 			int index = Main.UserData.levelData[z].mapIndex-1;
@@ -258,7 +258,7 @@ public class CreateMenuManager : MonoBehaviour
 					levelElem.coinValue = game.softCurrencyLoot/nbMaxCoins;
 					break;
 				}
-				GameObject softCurrency = Instantiate(softCurrencyPrefab, point.transform.position, Quaternion.identity) as GameObject;
+				GameObject softCurrency = Instantiate(softCurrencyPrefab, point.transform.position, Quaternion.identity);
 				softCurrency.transform.parent = transform;
 				CurrencyFloatingComponent softCoin = softCurrency.GetComponent<CurrencyFloatingComponent>();
 				softCoin.Init(false);
@@ -277,7 +277,7 @@ public class CreateMenuManager : MonoBehaviour
 				}
 
 				// Diamonds reuse the coin prefab; Init(true) switches it to hard currency.
-				GameObject hardCurrency = Instantiate(softCurrencyPrefab, point.transform.position, Quaternion.identity) as GameObject;
+				GameObject hardCurrency = Instantiate(softCurrencyPrefab, point.transform.position, Quaternion.identity);
 				hardCurrency.transform.parent = transform;
 				CurrencyFloatingComponent hardCoin = hardCurrency.GetComponent<CurrencyFloatingComponent>();
 				hardCoin.Init(true);
@@ -548,7 +548,7 @@ public class CreateMenuManager : MonoBehaviour
 		{
 			// The sentinel is non-null so the callback goes on instead of treating the call as a
 			// failure.
-			CallbackCreateGame((object)true);
+			CallbackCreateGame(true);
 		}
 	}
 
