@@ -10,11 +10,11 @@ public class DynamicGrid : MonoBehaviour {
 	void Start ()
     {
         // The aspect ratio times 100, rounded up. 1920x1080 gives 177.78, which becomes 178 and
-        // equals _4_3.
+        // equals ratio16_9.
         int screenRation = Mathf.CeilToInt(((float)Screen.width / (float)Screen.height) * 100);
-        int _4_3 = Mathf.CeilToInt(177.777777777777f);
+        int ratio16_9 = Mathf.CeilToInt(177.777777777777f);
 
-        if(screenRation == _4_3)
+        if(screenRation == ratio16_9)
         {
             GetComponent<GridLayoutGroup>().cellSize = size16_9;
         }
