@@ -18,8 +18,8 @@ public class FeedbackManager : MonoBehaviour {
 	
 	private float smoothTime = 0.1f;
 	private float curVelocity;
-	private float posYWhenOpen = -65;
-	private float posYWhenClosed;
+	private float posXWhenOpen = -65;
+	private float posXWhenClosed;
 
     private bool isMainScene = true;
 
@@ -61,12 +61,11 @@ public class FeedbackManager : MonoBehaviour {
 	{
 		if (isOpen)
 		{
-            // Despite the field names, these values animate the local x position.
-            iTween.MoveTo(gameObject, iTween.Hash("x", posYWhenClosed, "time", 0.2, "islocal", true, "easetype", iTween.EaseType.easeInOutQuint));
+            iTween.MoveTo(gameObject, iTween.Hash("x", posXWhenClosed, "time", 0.2, "islocal", true, "easetype", iTween.EaseType.easeInOutQuint));
         }
 		else
 		{
-            iTween.MoveTo(gameObject, iTween.Hash("x", posYWhenOpen, "time", 0.2, "islocal", true, "easetype", iTween.EaseType.easeInOutQuint));
+            iTween.MoveTo(gameObject, iTween.Hash("x", posXWhenOpen, "time", 0.2, "islocal", true, "easetype", iTween.EaseType.easeInOutQuint));
         }
 		isOpen = !isOpen;
 	}
