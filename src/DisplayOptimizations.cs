@@ -100,10 +100,10 @@ public class DisplayOptimizations : MonoBehaviour
             return;
         }        
         
-        float distancePlayerTarget = (target.transform.position - transform.position).magnitude;        
+        float distanceToCamera = (target.transform.position - transform.position).magnitude;        
         // Example: a half diagonal of 10 and a margin of 2 pause objects more than 12 units from
         // the camera.
-        bool isOutOfCamera = distancePlayerTarget > (target.hypothenuseHalfScreen + activationDistanceOffset);
+        bool isOutOfCamera = distanceToCamera > (target.hypothenuseHalfScreen + activationDistanceOffset);
 
         if (isOutOfCamera != isOutOfCameraArea)
         {
