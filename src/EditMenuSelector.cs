@@ -34,16 +34,16 @@ public class EditMenuSelector : MonoBehaviour
     {
         bool isMouseClicked = Input.GetMouseButtonDown(0);
         // True on every frame while exactly one finger is down, not only when the touch begins.
-        bool isTouchBegin = Input.touchCount == 1;
+        bool isSingleTouch = Input.touchCount == 1;
 
         if (CreateMenuManager.instance.currentBubble != null)
         {
             // Clicks inside the open bubble belong to the bubble and are ignored here.
             if (!RectTransformUtility.RectangleContainsScreenPoint(CreateMenuManager.instance.currentBubble.GetComponent<RectTransform>(), Common.CursorWorldPos))
             {
-                if (isMouseClicked || isTouchBegin)
+                if (isMouseClicked || isSingleTouch)
                 {
-                    Vector3 mousePos = Camera.main.ScreenToWorldPoint(isTouchBegin == false ? Input.mousePosition : (Vector3)Input.GetTouch(0).position);
+                    Vector3 mousePos = Camera.main.ScreenToWorldPoint(isSingleTouch == false ? Input.mousePosition : (Vector3)Input.GetTouch(0).position);
                     mousePos.z = -1;
 
                     Level obj = FindObjectClickedOn(mousePos);
