@@ -135,7 +135,7 @@ public class FinishLessonManager : MonoBehaviour {
 
     public void UpdateNextButton()
     {
-        bool tutorial = false;
+        bool hideNextButton = false;
 
         // The next mission is the one with mapIndex + 1 on the same island.
         LevelData ld = LearnMenuManager.Instance.missions.Find(x => x.mapIndex == Settings.levelData.mapIndex + 1 && x.adventure.islandIndex == Settings.levelData.adventure.islandIndex);
@@ -150,10 +150,10 @@ public class FinishLessonManager : MonoBehaviour {
             || ld.adventure.nbStarsRequired > Main.UserData.statistics.nbTotalStars
             || !LearnMenuManager.Instance.CheckAllRequiredMissionForMission(ld))
         {
-            tutorial = true;
+            hideNextButton = true;
         }
 
-        nextLevelButton.gameObject.SetActive(!tutorial);
+        nextLevelButton.gameObject.SetActive(!hideNextButton);
 
         ControllerSystem.Instance.SetPopupFinishMission(backButton.gameObject, nextLevelButton.gameObject, retryButton.gameObject);
     }
