@@ -250,7 +250,7 @@ public class GradeManagement : MonoBehaviour
         maxHonor = Main.UserData.profile.honor - honor;
     }
 
-    IEnumerator AnimProgressGrade(bool a)
+    IEnumerator AnimProgressGrade(bool isNew)
     {
         yield return new WaitForSeconds(waitTimeAnimation);
         PopinAnimation(objTime);
@@ -291,41 +291,41 @@ public class GradeManagement : MonoBehaviour
     }
 
     /// <summary>
-    /// a is the new rating, b is the current one, and c holds the five stars in order. Stars above
+    /// newRank is the new rating, oldRank is the current one, and starImages holds the five stars in order. Stars above
     /// the new rating shrink from the top down, and stars between the old and new rating grow from
     /// the bottom up. Only one of the two loops runs for a given pair.
     /// </summary>
-    IEnumerator AnimateStars(int a, int b, List<Image> c)
+    IEnumerator AnimateStars(int newRank, int oldRank, List<Image> starImages)
     {
-        for (int i = b; i > a; i--)
+        for (int i = oldRank; i > newRank; i--)
         {
-            iTween.ScaleTo(c[i - 1].gameObject, iTween.Hash("x", 0, "y", 0, "z", 0, "time", 0.1,  "easetype", iTween.EaseType.easeInCubic));
+            iTween.ScaleTo(starImages[i - 1].gameObject, iTween.Hash("x", 0, "y", 0, "z", 0, "time", 0.1,  "easetype", iTween.EaseType.easeInCubic));
             // Starts after the 0.1 s shrink and runs at 0.11 s. It swaps in the empty sprite and
             // restores the scale so the star stays visible as an empty slot.
-            StartCoroutine(ScaleDownSuite(c[i - 1]));
+            StartCoroutine(ScaleDownSuite(starImages[i - 1]));
                 yield return new WaitForSeconds(0.04f);
         }
 
-        for (int i = b; i < a; i++)
+        for (int i = oldRank; i < newRank; i++)
         {
-            c[i].gameObject.transform.localScale = Vector3.zero;
-            c[i].sprite = starNormal;
+            starImages[i].gameObject.transform.localScale = Vector3.zero;
+            starImages[i].sprite = starNormal;
 
-            iTween.ScaleTo(c[i].gameObject, iTween.Hash("x", 1, "y", 1, "z", 1, "time", 0.3, "delay", 0.1, "easetype", iTween.EaseType.easeOutBack));
+            iTween.ScaleTo(starImages[i].gameObject, iTween.Hash("x", 1, "y", 1, "z", 1, "time", 0.3, "delay", 0.1, "easetype", iTween.EaseType.easeOutBack));
 
             yield return new WaitForSeconds(0.04f);
         }
 
         // Set only after the animation finishes, so a click during the animation uses the old rank
         // as its starting point.
-        currentRank = a;
+        currentRank = newRank;
     }
 
-    IEnumerator ScaleDownSuite(Image a)
+    IEnumerator ScaleDownSuite(Image star)
     {
         yield return new WaitForSeconds(0.11f);
-        a.sprite = starEmpty;
-        a.gameObject.transform.localScale = Vector3.one;
+        star.sprite = starEmpty;
+        star.gameObject.transform.localScale = Vector3.one;
     }
 
     public void Send()
