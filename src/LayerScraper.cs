@@ -538,12 +538,12 @@ public class LayerScraper : MonoBehaviour
         imgOfMask.Clear();
         for (int i = 0; i < allObjects.Count; i++)
         {
-            Mask img = allObjects[i].GetComponent<Mask>();
-            if (img != null && img.GetType() == typeof(Mask))
+            Mask mask = allObjects[i].GetComponent<Mask>();
+            if (mask != null && mask.GetType() == typeof(Mask))
             {
-                imgOfMask.Add(img.GetComponent<Image>());
+                imgOfMask.Add(mask.GetComponent<Image>());
 
-                Component[] im = img.transform.GetComponentsInChildren(typeof(Transform), true);
+                Component[] im = mask.transform.GetComponentsInChildren(typeof(Transform), true);
                 for (int j = 0; j < im.Length; j++)
                 {
                     Image image = im[j].GetComponent<Image>();
