@@ -872,8 +872,8 @@ public class GuiEditManager : MonoBehaviour
             if (Main.UserData.elementPrefab[i].referenceID == val_levelObjectInstance.BrickParent_idBrickParent)
             {
                 // Find returns null when no entry matches, and .type would then throw.
-                LevelObject TriggerEventObject = LevelManager.LevelObjectCur.Find(x => x.idBrickParent == val_levelObjectInstance.BrickParent_idBrickParent && x.custom == null);
-                if (TriggerEventObject.type == BrickType.IA)
+                LevelObject levelObject = LevelManager.LevelObjectCur.Find(x => x.idBrickParent == val_levelObjectInstance.BrickParent_idBrickParent && x.custom == null);
+                if (levelObject.type == BrickType.IA)
                 {
                     return true;
                 }
