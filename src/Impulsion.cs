@@ -102,9 +102,9 @@ public class Impulsion : MonoBehaviour
             PhysicController entity = colInfo.entityAffectedList[i];
             if (entity == null) continue;
             bool canDamage = true;
-            foreach (var i2 in ignoredCollider)
+            foreach (var ignored in ignoredCollider)
             {
-                if (entity == i2)
+                if (entity == ignored)
                 {
                     canDamage = false;
                 }
