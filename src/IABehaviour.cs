@@ -194,11 +194,11 @@ public class IABehaviour : MonoBehaviour, IReinitializable
         float stopDelay = blockManager.ExAct[0].timeBetweenTwoExcecutions / brickInstMoveSpeed + 0.01f;//Add 10 ms for lantency
         // Each stop coroutine gets a fresh increasing id, so it can find and remove its own entry
         // from stopMoveCoroutines once it finishes.
-        int _nbLaunchedCoroutines = ++nbLaunchedCoroutines;
-        Coroutine coroutine = StartCoroutine(StopMoveAfterDelay(stopDelay, orientation, _nbLaunchedCoroutines));
+        int newCoroutineId = ++nbLaunchedCoroutines;
+        Coroutine stopCoroutine = StartCoroutine(StopMoveAfterDelay(stopDelay, orientation, newCoroutineId));
         stopMoveCoroutines.Add(new StopMoveCoroutine {
-            coroutineId=_nbLaunchedCoroutines,
-            coroutine=coroutine,
+            coroutineId=newCoroutineId,
+            coroutine=stopCoroutine,
             idBlockParent=idBlockParent,
             orientation=orientation
         });
@@ -486,8 +486,7 @@ public class IABehaviour : MonoBehaviour, IReinitializable
     /// </summary>
     public float GetCurrentRotation()
     {
-        float z = Mathf.PingPong(transform.eulerAngles.z, 360);
-        return z;
+        return Mathf.PingPong(transform.eulerAngles.z, 360);
     }
 
     void InverseFacing()
@@ -614,12 +613,12 @@ public class IABehaviour : MonoBehaviour, IReinitializable
         Sprite sprite = null;
         if (!local)
         {
-            LevelObject t = LevelManager.LevelObjectCur.Find(x => x.idBrickParent == id);
-            if (t != null)
-                sprite = t.thumbnail;
+            LevelObject levelObject = LevelManager.LevelObjectCur.Find(x => x.idBrickParent == id);
+            if (levelObject != null)
+                sprite = levelObject.thumbnail;
         }
-        var t2 = LocalizationManager.GetTermTranslation(text);
-        text = string.IsNullOrEmpty(t2) ? text : t2;
+        var translation = LocalizationManager.GetTermTranslation(text);
+        text = string.IsNullOrEmpty(translation) ? text : translation;
         // Dialog shows for 3 with this IA's thumbnail, unless local. It falls back to the raw text
         // when no translation exists.
         Renvevo.Singleton<LevelManager>.Instance.DrawDialog(text, 3, Vector3.zero, minDuration, sprite, !GameManager.Instance.CanMove, local, transform);
@@ -726,24 +725,24 @@ public class IABehaviour : MonoBehaviour, IReinitializable
 
         // RaycastAll returns hits ordered by distance, so the first hit that does not match and is
         // not skipped blocks the view.
-        RaycastHit2D[] hit = Physics2D.RaycastAll(pos, dir, Mathf.Sqrt(distance));
+        RaycastHit2D[] hits = Physics2D.RaycastAll(pos, dir, Mathf.Sqrt(distance));
 
-        foreach (RaycastHit2D a in hit) // check vision
+        foreach (RaycastHit2D hit in hits) // check vision
         {
-            if (a.collider == null) continue;
+            if (hit.collider == null) continue;
 
-            if (a.collider.gameObject == gameObject) continue;
+            if (hit.collider.gameObject == gameObject) continue;
 
-            if (a.collider.gameObject.layer == LayerMask.NameToLayer("NoCollision")) continue;
+            if (hit.collider.gameObject.layer == LayerMask.NameToLayer("NoCollision")) continue;
 
             // An objectID of -1 means the match is by tag, on the collider or on its parent. Any
             // other value is compared with the brick instance id of the nearest BlockManager.
             if (objectID == -1)
             {
-                if (a.collider.transform.parent != null)
+                if (hit.collider.transform.parent != null)
                 {
-                    if (a.collider.gameObject.CompareTag(tag) ||
-                    a.collider.transform.parent.gameObject.CompareTag(tag))
+                    if (hit.collider.gameObject.CompareTag(tag) ||
+                    hit.collider.transform.parent.gameObject.CompareTag(tag))
                     {
                         Debug.DrawRay(pos, dir, Color.green, 1);
                         return true;
@@ -751,7 +750,7 @@ public class IABehaviour : MonoBehaviour, IReinitializable
 
                 }
 
-                if (a.collider.gameObject.CompareTag(tag))
+                if (hit.collider.gameObject.CompareTag(tag))
                 {
                     Debug.DrawRay(pos, dir, Color.green, 1);
                     return true;
@@ -759,12 +758,12 @@ public class IABehaviour : MonoBehaviour, IReinitializable
             }
             else
             {
-                Transform hitTransform = a.transform;
+                Transform hitTransform = hit.transform;
 
                 BlockManager hittedManager = hitTransform.GetComponent<BlockManager>();
                 if (hittedManager == null) hittedManager = hitTransform.GetComponentInParent<BlockManager>();
 
-                if (hittedManager != null && a.collider.transform.parent != null)
+                if (hittedManager != null && hit.collider.transform.parent != null)
                 {
                     if (hittedManager.BrickInst.idBrickInstance == objectID)
                     {
@@ -776,8 +775,8 @@ public class IABehaviour : MonoBehaviour, IReinitializable
 
             // Colliders tagged noShootable and the IA's own children do not block sight. Any other
             // hit ends the search as not seen.
-            if (a.collider.gameObject.tag == "noShootable") continue;
-            if (a.transform.IsChildOf(transform)) continue;
+            if (hit.collider.gameObject.tag == "noShootable") continue;
+            if (hit.transform.IsChildOf(transform)) continue;
 
             Debug.DrawRay(pos, dir, Color.red, 1);
             return false;
@@ -1123,9 +1122,9 @@ public class IABehaviour : MonoBehaviour, IReinitializable
         if (gameObjects.Count > 0)
         {
             StopHang();
-            foreach (HoldLevelObjectInfo gameObject in gameObjects)
+            foreach (HoldLevelObjectInfo held in gameObjects)
             {
-                DoThrow(gameObject.gameObject, force, angle);
+                DoThrow(held.gameObject, force, angle);
             }
         }
     }
@@ -1200,8 +1199,8 @@ public class IABehaviour : MonoBehaviour, IReinitializable
             // a LevelPipe.
             if (shouldContinue || (col.isTrigger && CheckComponentByCollider2D<LevelPipe>(col) == null)) continue;
            
-            float vertDis = col.Distance(myCol).distance;
-            if (vertDis > range) continue;
+            float separation = col.Distance(myCol).distance;
+            if (separation > range) continue;
             Vector2 PositionColCol = col.Distance(myCol).pointA;
             Vector2 diff = PositionColCol - (Vector2)transform.position;
             // Hits more than 0.5 below the centre and steeper than about 63 degrees from
@@ -1213,39 +1212,39 @@ public class IABehaviour : MonoBehaviour, IReinitializable
                 LevelGround levelGround = CheckComponentByCollider2D<LevelGround>(col);
                 if (levelPipe != null && !HoldLevelObjectInfo.Contains(results, levelPipe.gameObject))
                 {
-                    print("range: " + range + " " + levelPipe.gameObject.name + ".x= " + levelPipe.gameObject.transform.position.x + " distance= " + vertDis);
+                    print("range: " + range + " " + levelPipe.gameObject.name + ".x= " + levelPipe.gameObject.transform.position.x + " distance= " + separation);
                     // In closest-only mode the list holds at most one entry and is replaced
                     // whenever a nearer candidate appears.
                     if(OnlyMostClose)
                     {
-                        if(vertDis < distance)
+                        if(separation < distance)
                         {
                             if (results.Count > 0) { results.Clear(); }
-                            results.Add(new HoldLevelObjectInfo(levelPipe.gameObject, vertDis, PositionColCol));
-                            distance = vertDis;
+                            results.Add(new HoldLevelObjectInfo(levelPipe.gameObject, separation, PositionColCol));
+                            distance = separation;
                         }
                     }
                     else
                     {
-                        results.Add(new HoldLevelObjectInfo(levelPipe.gameObject, vertDis, PositionColCol));
+                        results.Add(new HoldLevelObjectInfo(levelPipe.gameObject, separation, PositionColCol));
                     }
                     continue;
                 }
                 if (levelGround != null && !HoldLevelObjectInfo.Contains(results, levelGround.gameObject))
                 {
-                    print("range: " + range + " " + levelGround.gameObject.name + ".x= " + levelGround.gameObject.transform.position.x + " distance= " + vertDis);
+                    print("range: " + range + " " + levelGround.gameObject.name + ".x= " + levelGround.gameObject.transform.position.x + " distance= " + separation);
                     if (OnlyMostClose)
                     {
-                        if (vertDis < distance)
+                        if (separation < distance)
                         {
                             if (results.Count > 0) { results.Clear(); }
-                            results.Add(new HoldLevelObjectInfo(levelGround.gameObject, vertDis, PositionColCol));
-                            distance = vertDis;
+                            results.Add(new HoldLevelObjectInfo(levelGround.gameObject, separation, PositionColCol));
+                            distance = separation;
                         }
                     }
                     else
                     {
-                        results.Add(new HoldLevelObjectInfo(levelGround.gameObject, vertDis, PositionColCol));
+                        results.Add(new HoldLevelObjectInfo(levelGround.gameObject, separation, PositionColCol));
                     }
                     continue;
                 }
@@ -1268,19 +1267,19 @@ public class IABehaviour : MonoBehaviour, IReinitializable
                 {
                     if (!HoldLevelObjectInfo.Contains(results, brickBody.gameObject))
                     {
-                        print("range: " + range + " " + brickBody.gameObject.name + ".x= " + brickBody.gameObject.transform.position.x + " distance= " + vertDis);
+                        print("range: " + range + " " + brickBody.gameObject.name + ".x= " + brickBody.gameObject.transform.position.x + " distance= " + separation);
                         if (OnlyMostClose)
                         {
-                            if (vertDis < distance)
+                            if (separation < distance)
                             {
                                 if (results.Count > 0) { results.Clear(); }
-                                results.Add(new HoldLevelObjectInfo(brickBody.gameObject, vertDis, PositionColCol));
-                                distance = vertDis;
+                                results.Add(new HoldLevelObjectInfo(brickBody.gameObject, separation, PositionColCol));
+                                distance = separation;
                             }
                         }
                         else
                         {
-                            results.Add(new HoldLevelObjectInfo(brickBody.gameObject, vertDis, PositionColCol));
+                            results.Add(new HoldLevelObjectInfo(brickBody.gameObject, separation, PositionColCol));
                         }
                     }
                     continue;
@@ -1290,19 +1289,19 @@ public class IABehaviour : MonoBehaviour, IReinitializable
             {
                 if (!HoldLevelObjectInfo.Contains(results, brickBody.gameObject))
                 {
-                    print("range: " + range + " " + brickBody.gameObject.name + ".x= " + brickBody.gameObject.transform.position.x + " distance= " + vertDis);
+                    print("range: " + range + " " + brickBody.gameObject.name + ".x= " + brickBody.gameObject.transform.position.x + " distance= " + separation);
                     if (OnlyMostClose)
                     {
-                        if (vertDis < distance)
+                        if (separation < distance)
                         {
                             if (results.Count > 0) { results.Clear(); }
-                            results.Add(new HoldLevelObjectInfo(brickBody.gameObject, vertDis, PositionColCol));
-                            distance = vertDis;
+                            results.Add(new HoldLevelObjectInfo(brickBody.gameObject, separation, PositionColCol));
+                            distance = separation;
                         }
                     }
                     else
                     {
-                        results.Add(new HoldLevelObjectInfo(brickBody.gameObject, vertDis, PositionColCol));
+                        results.Add(new HoldLevelObjectInfo(brickBody.gameObject, separation, PositionColCol));
                     }
                 }
                 continue;
@@ -1312,19 +1311,19 @@ public class IABehaviour : MonoBehaviour, IReinitializable
             {
                 if (!HoldLevelObjectInfo.Contains(results, brickBody.gameObject) && CheckComponentByCollider2D<PlayerBounds>(col) != null)
                 {
-                        print("range: " + range + " " + brickBody.gameObject.name + ".x= " + brickBody.gameObject.transform.position.x + " distance= " + vertDis);
+                        print("range: " + range + " " + brickBody.gameObject.name + ".x= " + brickBody.gameObject.transform.position.x + " distance= " + separation);
                     if (OnlyMostClose)
                     {
-                        if (vertDis < distance)
+                        if (separation < distance)
                         {
                             if (results.Count > 0) { results.Clear(); }
-                            results.Add(new HoldLevelObjectInfo(brickBody.gameObject, vertDis, PositionColCol));
-                            distance = vertDis;
+                            results.Add(new HoldLevelObjectInfo(brickBody.gameObject, separation, PositionColCol));
+                            distance = separation;
                         }
                     }
                     else
                     {
-                        results.Add(new HoldLevelObjectInfo(brickBody.gameObject, vertDis, PositionColCol));
+                        results.Add(new HoldLevelObjectInfo(brickBody.gameObject, separation, PositionColCol));
                     }
                 }
                 continue;
