@@ -538,8 +538,7 @@ public class ExecuteActions
                 int bMin = b.argValB ? FindArgVal() : b.argVal;
                 int bMax = b.argValTwoB ? FindArgVal() : b.argValTwo;
                 // Unity's int Random.Range excludes the maximum: bounds 1 and 6 yield 1 to 5.
-                int nbr = Random.Range(bMin, bMax);
-                return nbr;
+                return Random.Range(bMin, bMax);
 
             case BlockName.DistanceEntre:
 
@@ -598,11 +597,11 @@ public class ExecuteActions
     private bool FindArgBool()
     {
         index++;
-        bool b2 = false;
+        bool result = false;
 
         if (index < 0 || index >= blockList.Count)
         {
-            return b2;
+            return result;
         }
         BlockInstance b = blockList[index];
 
@@ -618,38 +617,38 @@ public class ExecuteActions
                 switch (b.argDropDown)
                 {
                     case 0:
-                        b2 = v1 == v2;
+                        result = v1 == v2;
                         break;
                     case 1:
-                        b2 = v1 < v2;
+                        result = v1 < v2;
                         break;
                     case 2:
-                        b2 = v1 > v2;
+                        result = v1 > v2;
                         break;
                     case 3:
-                        b2 = v1 <= v2;
+                        result = v1 <= v2;
                         break;
                     // Any dropdown value other than 0 to 3 is treated as greater-or-equal.
                     default:
-                        b2 = v1 >= v2;
+                        result = v1 >= v2;
                         break;
                 }
-                return b2;
+                return result;
 
             case BlockName.MathAnd:
-                bool b1 = b.argBoolB ? FindArgBool() : b.argBool;
-                bool b3 = b.argBoolTwoB ? FindArgBool() : b.argBoolTwo;
+                bool left = b.argBoolB ? FindArgBool() : b.argBool;
+                bool right = b.argBoolTwoB ? FindArgBool() : b.argBoolTwo;
 
                 switch (b.argDropDown)
                 {
                     case 0:
-                        b2 = b1 && b3;
+                        result = left && right;
                         break;
                     default:
-                        b2 = b1 || b3;
+                        result = left || right;
                         break;
                 }
-                return b2;
+                return result;
 
             case BlockName.MathCondition:
 
@@ -699,7 +698,7 @@ public class ExecuteActions
                     case 1:
                         return !canSee;
                 }
-                return b2;
+                return result;
 
             case BlockName.IsTouching:
 
@@ -799,7 +798,7 @@ public class ExecuteActions
                         }
                         break;
                 }
-                return b2;
+                return result;
 
             case BlockName.Trigger:
                 LevelObjectInstance trig = GetLevelObjectOfId(b.argGoId);
@@ -848,7 +847,7 @@ public class ExecuteActions
                 break;
         }
 
-        return b2;
+        return result;
     }
 
     /// <summary>
@@ -1136,7 +1135,7 @@ public class ExecuteActions
 
                 // Degrees are converted to radians; the x component is negated, so 120 degrees
                 // gives a direction of (0.5, 0.87).
-                IABehaviour.Jump(20, new Vector2(-Mathf.Cos(ang * ((2f * Mathf.PI) / 360f)), Mathf.Sin(ang * ((2f * Mathf.PI) / 360f))));
+                IABehaviour.Jump(20, new Vector2(-Mathf.Cos(ang * Mathf.Deg2Rad), Mathf.Sin(ang * Mathf.Deg2Rad)));
                 break;
 
             #endregion
@@ -1355,9 +1354,7 @@ public class ExecuteActions
                         break;
                 }
 
-                float angl = 90;
-
-                IABehaviour.Throw(force, angl);
+                IABehaviour.Throw(force, 90);
                 break;
 
             case BlockName.CallFonction:
