@@ -7,8 +7,6 @@ public class IntDisplay
         // Cloned because the invariant culture's format is read-only; 1234567 gives "1 234 567".
         NumberFormatInfo provider = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
         provider.NumberGroupSeparator = " ";
-        string output = toFormat.ToString("#,0", provider);
-
-        return output;
+        return toFormat.ToString("#,0", provider);
     }
 }
