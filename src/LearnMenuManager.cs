@@ -146,7 +146,7 @@ public class LearnMenuManager : MonoBehaviour {
         {
             // The islandIndex is compared against the IslandState enum value, so the enum order
             // (tuto, build, code, zalvatix) must match 0 to 3.
-            if ((int)Instance.missions[i].adventure.islandIndex == ((int)state) && Instance.missions[i].isMission)
+            if (Instance.missions[i].adventure.islandIndex == ((int)state) && Instance.missions[i].isMission)
             {
                 nbLevel++;
             }
