@@ -395,13 +395,13 @@ public class PlayMenu : Singleton<PlayMenu>
       return;
     }
 
-    int level = val_levelData.Count;
+    int levelCount = val_levelData.Count;
     // A full page is 24 levels; fewer means there is no next page.
-    btnNext.interactable = (level < 24) ? false : true;
+    btnNext.interactable = (levelCount < 24) ? false : true;
     btnPrevious.interactable = (CurrentPage == 1) ? false : true;
 
 
-    for (int j = 0; j < level; j++)
+    for (int j = 0; j < levelCount; j++)
     {
       // Levels from another universe are skipped, so i counts only shown thumbnails and may fall
       // behind j.
@@ -645,9 +645,9 @@ public class PlayMenu : Singleton<PlayMenu>
     }
   }
 
-  public void ChangeSearch(string a)
+  public void ChangeSearch(string searchText)
   {
-    searchedObject = a;
+    searchedObject = searchText;
   }
 
   /// <summary>
@@ -665,60 +665,60 @@ public class PlayMenu : Singleton<PlayMenu>
       } 
 
 
-    Button temo = null;
+    Button selectedTab = null;
 
     switch (type)
     {
       case Sorting.Featured:
-        temo = btnFeatured;
+        selectedTab = btnFeatured;
         dropDown.interactable = false;
         Reload.interactable = false;
         break;
       case Sorting.Difficulty:
-        temo = btnHard;
+        selectedTab = btnHard;
         dropDown.interactable = true;
         Reload.interactable = true;
         break;
       case Sorting.Popularity:
-        temo = btnFun;
+        selectedTab = btnFun;
         dropDown.interactable = true;
         Reload.interactable = true;
         break;
       case Sorting.Date:
-        temo = btnNew;
+        selectedTab = btnNew;
         dropDown.interactable = true;
         Reload.interactable = true;
         break;
       case Sorting.Bookmark:
-        temo = btnBookmark;
+        selectedTab = btnBookmark;
         dropDown.interactable = true;
         Reload.interactable = true;
         break;
-      // Search has no tab button, so temo stays null and every tab is shown idle.
+      // Search has no tab button, so selectedTab stays null and every tab is shown idle.
       case Sorting.Search:
         dropDown.interactable = true;
         Reload.interactable = true;
         break;
     }
     ControllerSystem.Instance.PlayClearOnglets();
-    Button[] temp = { btnFeatured, btnNew, btnFun, btnHard, btnBookmark };
-    for (int i = 0; i < temp.Length; i++)
+    Button[] tabButtons = { btnFeatured, btnNew, btnFun, btnHard, btnBookmark };
+    for (int i = 0; i < tabButtons.Length; i++)
     {
-      ColorBlock cb = temp[i].colors;
-      Image tempImage = temp[i].GetComponent<Image>();
-      bool isTemp = temp[i] == temo;
-      tempImage.sprite = (isTemp) ? thumbTaken : thumbIdle;
-      if (isTemp)
+      ColorBlock cb = tabButtons[i].colors;
+      Image tabImage = tabButtons[i].GetComponent<Image>();
+      bool isSelected = tabButtons[i] == selectedTab;
+      tabImage.sprite = (isSelected) ? thumbTaken : thumbIdle;
+      if (isSelected)
       {
-        signLB.transform.SetParent(temp[i].gameObject.transform);
-        signRB.transform.SetParent(temp[i].gameObject.transform);
+        signLB.transform.SetParent(tabButtons[i].gameObject.transform);
+        signRB.transform.SetParent(tabButtons[i].gameObject.transform);
         signLB.gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -10f);
         signRB.gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -10f);
       }
-        temp[i].colors = cb;
-      if (temp[i].interactable)
+        tabButtons[i].colors = cb;
+      if (tabButtons[i].interactable)
       {
-          ControllerSystem.Instance.PlayLoadOnglets(temp[i].gameObject, temp[i] == temo);
+          ControllerSystem.Instance.PlayLoadOnglets(tabButtons[i].gameObject, tabButtons[i] == selectedTab);
       }
 
     }
