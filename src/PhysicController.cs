@@ -220,10 +220,10 @@ public class PhysicController : MonoBehaviour
                 {
                     // True unless the velocity is exactly perpendicular to gravity; a zero
                     // velocity normalizes to zero and also gives false.
-                    bool next = (Vector2.Dot(myRigidbody.velocity.normalized, Physics2D.gravity.normalized) == 0) ? false : true;
+                    bool movesAlongGravity = (Vector2.Dot(myRigidbody.velocity.normalized, Physics2D.gravity.normalized) == 0) ? false : true;
                     // Air friction only applies when nothing is touching and the body moves along
                     // the gravity axis, so sliding sideways on the ground keeps its speed.
-                    if (collidingEntities.Count == 0  && next)
+                    if (collidingEntities.Count == 0  && movesAlongGravity)
                     {
                         // Applied every physics step, so 0.99 per step compounds; at 50 steps per
                         // second the speed falls to about 60% after one second.
@@ -668,24 +668,24 @@ public class PhysicController : MonoBehaviour
         // stay out of the solver.
         myRigidbody.isKinematic = simulated;
 
-        IABehaviour next = GetComponent<IABehaviour>();
+        IABehaviour iaBehaviour = GetComponent<IABehaviour>();
 
-        if (next == null)
+        if (iaBehaviour == null)
         {
-            next = gameObject.AddComponent<IABehaviour>();
+            iaBehaviour = gameObject.AddComponent<IABehaviour>();
         }
 
         if (simulated)
         {
             velocity = controller.Speed;
-            next._controller = simulatedBody;
+            iaBehaviour._controller = simulatedBody;
             ActiveCollider = simulatedPhysicsCollider;
             controller.GravityScale = controller.DefaultParameters.gravityScale;
         }
         else
         {
             velocity = myRigidbody.velocity;
-            next._controller = physicBody;
+            iaBehaviour._controller = physicBody;
             ActiveCollider = unityPhysicsCollider;
             SetGravityImpact(isGravityImpacted);
         }
