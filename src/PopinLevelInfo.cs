@@ -162,7 +162,7 @@ public class PopinLevelInfo : MonoBehaviour
         // becomes 5.
         if (Mathf.Abs(data.numberOfStars) > MAX_STARS)
         {
-            data.numberOfStars = 5;
+            data.numberOfStars = MAX_STARS;
         }
 
         popinData = data;
@@ -195,7 +195,7 @@ public class PopinLevelInfo : MonoBehaviour
         if (data.playsNumber > 0)
         {
             float rate = data.successNumber / data.playsNumber;
-            successNumber.text = LocalizationManager.GetTermTranslation("SuccessRate") + " " + Mathf.RoundToInt((float)rate * 100) + "% \n(" + LocalizationManager.GetTermTranslation("Out of") + " " + data.playsNumber + " " + LocalizationManager.GetTermTranslation("plays") + ")";
+            successNumber.text = LocalizationManager.GetTermTranslation("SuccessRate") + " " + Mathf.RoundToInt(rate * 100) + "% \n(" + LocalizationManager.GetTermTranslation("Out of") + " " + data.playsNumber + " " + LocalizationManager.GetTermTranslation("plays") + ")";
 
             if (rate >= 0.8f)
             {
