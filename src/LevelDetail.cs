@@ -23,16 +23,16 @@ public class LevelDetail : MonoBehaviour
 		this.levelName.text = data.name;
 		// The star container must have at least five children; GetChild throws before the null
 		// check would catch it.
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < NB_STARS; i++)
 		{
 			// Popularity is floored, so 3.9 fills three stars.
-			float nbPopularity = (float)Mathf.FloorToInt(data.popularity);
+			float nbPopularity = Mathf.FloorToInt(data.popularity);
 			Transform star = this.starsContent.transform.GetChild(i);
 			if (star == null)
 			{
 				Debug.LogError("Mauvais nombre d'étoiles dans le LevelDetail", this);
 			}
-			if (nbPopularity > (float)i)
+			if (nbPopularity > i)
 			{
 				star.GetComponent<Image>().sprite = this.fullstar;
 			}
