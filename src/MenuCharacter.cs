@@ -326,7 +326,7 @@ public class MenuCharacter : Singleton<MenuCharacter>
             {
                 categoryNavigation.selectOnDown = shownSkinPartButtons[i + constraintCount];
             }
-            else if ((int)(i / constraintCount) < ((int)(shownSkinPartButtonsCount / constraintCount)))
+            else if (i / constraintCount < shownSkinPartButtonsCount / constraintCount)
             {
                 categoryNavigation.selectOnDown = shownSkinPartButtons[shownSkinPartButtonsCount - 1];
             }
