@@ -186,11 +186,11 @@ public class MenuSettings : MonoBehaviour
 
 	public void highLightLang(Button selected)
 	{
-		int stepNumber = langMenu.transform.childCount;
+		int langButtonCount = langMenu.transform.childCount;
 		ColorBlock cb;
 		Color gray = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 
-		for (int i = 0; i < stepNumber; i++) 
+		for (int i = 0; i < langButtonCount; i++) 
 		{
 			Button btn = langMenu.transform.GetChild (i).GetComponent<Button>();
 			cb = btn.colors;
@@ -257,7 +257,7 @@ public class MenuSettings : MonoBehaviour
 	{
 		if (resetTimeScale)
 			Time.timeScale = 1;
-		float frameTime = 1.0f / (float)frameRate;
+		float frameTime = 1.0f / frameRate;
 		
 		Time.fixedDeltaTime = 0.015f * Time.timeScale;
 		Time.maximumDeltaTime = 0.015f * Time.timeScale;
