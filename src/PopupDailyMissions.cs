@@ -131,7 +131,7 @@ public class PopupDailyMissions : MonoBehaviour {
 		// that is reached after the reward is claimed.
 		if (saveStateDailyMission > statePlayer)
 		{
-			if(saveStateDailyMission == 4)
+			if(saveStateDailyMission == (int)eState.endOfMissions)
 			{
 				statePlayer = saveStateDailyMission;
 			}
