@@ -24,7 +24,7 @@ public class MissionEditorPanel : MonoBehaviour
             // panel empty.
             if (LevelManager.LevelObjectCur[i].type == type)
             {
-                GameObject go = Instantiate(elem) as GameObject;
+                GameObject go = Instantiate(elem);
                 MoveLimiter limiter = go.GetComponent<MoveLimiter>();
                 InputField field = go.GetComponentInChildren<InputField>();
 
