@@ -13,10 +13,9 @@ public class ManagerEnabler : MonoBehaviour
     {
         this.gameObjectToEnable = new List<GameObjectToEnable>();
 
-        foreach (Transform i in this.transform)
+        foreach (Transform child in this.transform)
         {
-            GameObjectToEnable j = new GameObjectToEnable(i.gameObject, i.GetComponent<Interfaces.IInitializable>());
-            this.gameObjectToEnable.Add(j);
+            this.gameObjectToEnable.Add(new GameObjectToEnable(child.gameObject, child.GetComponent<Interfaces.IInitializable>()));
         }
     }
 
