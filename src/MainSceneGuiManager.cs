@@ -671,8 +671,7 @@ public class MainSceneGuiManager : MonoBehaviour
     {
         // Passing true also finds the manager when its object is inactive, as it is while the
         // decor menu is hidden.
-        CharacterCustomizationManager itemsMenu = DecorsMenu.gameObject.GetComponentInChildren<CharacterCustomizationManager>(true);
-        itemsMenu.Initialize();
+        DecorsMenu.gameObject.GetComponentInChildren<CharacterCustomizationManager>(true).Initialize();
     }
 
 	/// <summary>
