@@ -33,7 +33,7 @@ public class OpenAndClosePopupManager : MonoBehaviour {
         this.gameObject.SetActive(false);
     }
     
-    IEnumerator FadeBG(bool isOpening, GameObject a)
+    IEnumerator FadeBG(bool isOpening, GameObject fadeTarget)
     {
         float alpha = 0f;
         float timing = 0f;
@@ -49,7 +49,7 @@ public class OpenAndClosePopupManager : MonoBehaviour {
             {
                 alpha = Mathf.SmoothStep(1f, 0f, timing);
             }
-            a.GetComponent<CanvasGroup>().alpha = alpha;
+            fadeTarget.GetComponent<CanvasGroup>().alpha = alpha;
             yield return new WaitForSeconds(Time.deltaTime);
         }
     }

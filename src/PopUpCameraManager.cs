@@ -55,7 +55,7 @@ public class PopUpCameraManager : MonoBehaviour {
 	/// The BG child must carry a CanvasGroup. The timer rises by 3 per second, so a fade lasts
 	/// about a third of a second.
 	/// </summary>
-	IEnumerator FadeBG(bool isOpening, GameObject a){
+	IEnumerator FadeBG(bool isOpening, GameObject fadeTarget){
 		float alpha = 0;
 				float timing = 0;
 				while (timing <= 1) {
@@ -65,7 +65,7 @@ public class PopUpCameraManager : MonoBehaviour {
 					} else {
 						alpha = Mathf.SmoothStep (1, 0, timing);
 					}
-			a.GetComponent<CanvasGroup> ().alpha = alpha;
+			fadeTarget.GetComponent<CanvasGroup> ().alpha = alpha;
 					yield return new WaitForSeconds (Time.deltaTime);
 				}
 	}
