@@ -68,10 +68,10 @@ public class PopupGainComponent : MonoBehaviour {
     /// The rank widget starts from the profile values, and the animation then adds or removes the
     /// amount one point at a time.
     /// </summary>
-    public void SetRankDivision(int a)
+    public void SetRankDivision(int honorGain)
     {
         rankObject.Initialization(Renvevo.Main.UserData.profile.rank, Renvevo.Main.UserData.profile.honor, Renvevo.Main.ranks);
-        maxHonor = a;
+        maxHonor = honorGain;
         currentHonor = 0;
         cooldownHonor = 0;
     }
