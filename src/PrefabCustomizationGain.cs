@@ -15,9 +15,9 @@ public class PrefabCustomizationGain : MonoBehaviour
 	/// <summary>
 	/// pObjectName is a localization term; the shown text is its translation, coloured by rarity.
 	/// </summary>
-	public void Initialize (Sprite pAssetName, string pObjectName, Color rarityColor)
+	public void Initialize (Sprite pAsset, string pObjectName, Color rarityColor)
 	{
-		asset.sprite = pAssetName;
+		asset.sprite = pAsset;
 		objectName.text = I2.Loc.LocalizationManager.GetTermTranslation(pObjectName);
 		objectName.color = rarityColor;
 	}

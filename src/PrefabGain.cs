@@ -16,10 +16,10 @@ public class PrefabGain : MonoBehaviour
 	/// <summary>
 	/// The count and the name both take the rarity colour; pObjectName is a localization term.
 	/// </summary>
-	public void setElement (Sprite pAssetName, int pGain, string pObjectName, Color rarityColor)
+	public void setElement (Sprite pAsset, int pGain, string pObjectName, Color rarityColor)
 	{
 		NbGainText.text = pGain.ToString();
-		asset.sprite = pAssetName;
+		asset.sprite = pAsset;
 		objectName.text = I2.Loc.LocalizationManager.GetTermTranslation(pObjectName);
 		NbGainText.color = rarityColor;
 		objectName.color = rarityColor;
