@@ -102,7 +102,7 @@ public class TutoEditManager : MonoBehaviour {
     public void openFirstChest()
     {
         Debug.Log("Open the first chest of the game");
-        ApiConnection.UserTutorialNextStep (3, null);
+        ApiConnection.UserTutorialNextStep (ApiConnection.TutorialOptions.TutorialAdventure, null);
 		ApiConnection.OpenChest (20, 0, GetAllLevelAfterChest); 
 	}
 
@@ -149,10 +149,10 @@ public class TutoEditManager : MonoBehaviour {
 		// Stops the pending delayed call from launchHelp so that calling this directly does not
 		// advance the step a second time three seconds later.
 		StopCoroutine("waitForHelp");
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "01_ActivateEditButton" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		// Leaves the step at 1, which keeps animEditBtn pulsing the edit button until
 		// startEditMode moves the step on.
 		editTutoStep ++;
@@ -218,10 +218,10 @@ public class TutoEditManager : MonoBehaviour {
 	//DEBUT EDIT
 	void startEditMode()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "02_StartEditMode" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Show edit button");
 		PopUpCameraManager.instance.closePopUp (Singleton<GUIManager>.Instance.TutoEditPopUp);
 		editTutoStep ++;
@@ -234,10 +234,10 @@ public class TutoEditManager : MonoBehaviour {
 	
 	void showLateralBar()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "03_AnimGroundButton" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Show lateral bar");
 		editTutoStep ++;
 		GuiEditManager.Instance.lateralBarAnim.SetBool ("Visible", true);
@@ -256,10 +256,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void AnimGroundThumbnail()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "04_AnimGroundThumbnail" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim ground thumbnail");
 		editTutoStep ++;
 		lateralBarNumButton = 0;
@@ -275,10 +275,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void AnimObjectButton()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "05_AnimObjectButton" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim object button");
 		editTutoStep ++;
 
@@ -293,10 +293,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void AnimPlateformeThumbnail()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "06_AnimPlateformeThumbnail" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim platforme thumbnail");
 		editTutoStep ++;
 
@@ -311,10 +311,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void AnimSpikesThumbnail()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "07_AnimSpikesThumbnail" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim spikes thumbnail");
 		editTutoStep ++;
 
@@ -329,10 +329,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void AnimEnemyButton()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "08_AnimEnemyButton" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim enemy button");
 		editTutoStep ++;
 		if(GuiEditManager.Instance.contentBonus.transform.Find("p_Spikes"))
@@ -343,10 +343,10 @@ public class TutoEditManager : MonoBehaviour {
 	
 	void AnimBlobThumbnail()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "09_AnimBlobThumbnail" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim blob thumbnail");
 		editTutoStep ++;
 		lateralBarNumButton = 0;
@@ -360,10 +360,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void AnimBatThumbnail()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "10_AnimBatThumbnail" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log("Anim bat thumnail");
 		editTutoStep ++;
 
@@ -378,10 +378,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	void TestYourLevel()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "11_TestYourLevel" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, editTutoStep, eventParams);
 		Debug.Log ("Launch pop up test level");
 		editTutoStep ++;
 		PopUpCameraManager.instance.openPopUp (popUpEditDesc);
@@ -397,12 +397,12 @@ public class TutoEditManager : MonoBehaviour {
 
 	public void publishGame()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "12_TestYourLevel" }
 		};
 		// Here, in endTutoEdit and in firstReward the analytics step index is a fixed value and
 		// the step counter is not incremented.
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, 11, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, 11, eventParams);
 		GuiEditManager.Instance.levelEndPanel.transform.Find("Panel").Find ("BtnModify").gameObject.SetActive (false);
 		// Keeps the publish button's y position and moves it to x = 0, centring it where the
 		// hidden Modify button used to sit beside it.
@@ -411,10 +411,10 @@ public class TutoEditManager : MonoBehaviour {
 
 	public void endTutoEdit()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "13_Congratulations" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, 12, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, 12, eventParams);
 		PopUpCameraManager.instance.openPopUp (popUpEditDesc);
 		popupDesc1.text = I2.Loc.LocalizationManager.GetTermTranslation ("TutoEdit_Congrats");
 		popupDesc2.text = string.Empty;
@@ -427,15 +427,15 @@ public class TutoEditManager : MonoBehaviour {
 
 	public void firstReward()
 	{
-		var count = new Dictionary<string,object>{
+		var eventParams = new Dictionary<string,object>{
 			{ "currentStep " , "14_FirstReward" }
 		};
-		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, 13, count);
+		AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, 13, eventParams);
 		ApiConnection.OpenChest (17, 0, null);
 		tutoEditActivated = false;
 		// Ends tutorial 3 on the server after the reward chest request; the chest result is not
 		// awaited.
-		ApiConnection.UserTutorialAbort (3, UpdateTuto);
+		ApiConnection.UserTutorialAbort (ApiConnection.TutorialOptions.TutorialAdventure, UpdateTuto);
         Debug.Log("Step tuto is : " + Renvevo.Main.UserData.profile.adventureTutorialStep);
 	}
 
@@ -453,7 +453,7 @@ public class TutoEditManager : MonoBehaviour {
 	{
         // This is the second UserTutorialNextStep(3) in the sequence, since openFirstChest already
         // sent one before opening the chest.
-        ApiConnection.UserTutorialNextStep(3, null);
+        ApiConnection.UserTutorialNextStep(ApiConnection.TutorialOptions.TutorialAdventure, null);
 		GetAllLevel();
 	}
 	
@@ -556,14 +556,14 @@ public class TutoEditManager : MonoBehaviour {
         Singleton<ControllerSystem>.Instance.QuitTuto();
         // Aborting is chained: tutorial 3 first, then tutorial 4 in the callback, and only after
         // that the main scene loads.
-        ApiConnection.UserTutorialAbort(3, CallBackAbortTutoEdit);
+        ApiConnection.UserTutorialAbort(ApiConnection.TutorialOptions.TutorialAdventure, CallBackAbortTutoEdit);
 
-        Dictionary<string, object> count = new Dictionary<string, object>()
+        Dictionary<string, object> eventParams = new Dictionary<string, object>()
         {
             { "currentMissionIndex", editTutoStep },
             { "currentStep", editTutoStep }
         };
-        AnalyticsCustom.sendEvent("Tuto", "QuitEditMission", string.Empty, -1, count);
+        AnalyticsCustom.sendEvent("Tuto", "QuitEditMission", string.Empty, -1, eventParams);
     }
 
     void CallBackAbortTutoEdit(object obj, int errorCode = -1)
