@@ -56,23 +56,23 @@ public class TutoShop : MonoBehaviour
         // Moves from NONE to SHOP, so this expects currentStep to still be NONE when called.
         currentStep++;
 
-        List<BubbleTuto> b11 = new List<BubbleTuto>();
-        b11.Add(InitBubble(new Vector3(0, 0, 0), string.Empty, 0, 0, false, false, new Vector3(0, 0, 0), 0, new Vector2(0, 0), MainSceneGuiManager.instance.btnShop.transform));
+        List<BubbleTuto> bubbles = new List<BubbleTuto>();
+        bubbles.Add(InitBubble(new Vector3(0, 0, 0), string.Empty, 0, 0, false, false, new Vector3(0, 0, 0), 0, new Vector2(0, 0), MainSceneGuiManager.instance.btnShop.transform));
 
-        AddNewStep(true, MainSceneGuiManager.instance.btnShop, b11);
+        AddNewStep(true, MainSceneGuiManager.instance.btnShop, bubbles);
 
         // Safe to clear because AddNewStep copied the bubbles into the step's own list.
-        b11.Clear();
+        bubbles.Clear();
 
         StartStep();
     }
 
     public void LaunchTutoChest()
     {
-        List<BubbleTuto> b2 = new List<BubbleTuto>();
-        b2.Add(InitBubble(new Vector3(0, 0, 0), string.Empty, 0, 0, false, false, new Vector3(0, 0, 0), 0, new Vector2(0, 0), Singleton<ShopManager>.Instance.Content.TextChestSoft.transform.parent));
-        AddNewStep(true, Singleton<ShopManager>.Instance.Content.TextChestSoft.transform.parent.gameObject, b2);
-        b2.Clear();
+        List<BubbleTuto> bubbles = new List<BubbleTuto>();
+        bubbles.Add(InitBubble(new Vector3(0, 0, 0), string.Empty, 0, 0, false, false, new Vector3(0, 0, 0), 0, new Vector2(0, 0), Singleton<ShopManager>.Instance.Content.TextChestSoft.transform.parent));
+        AddNewStep(true, Singleton<ShopManager>.Instance.Content.TextChestSoft.transform.parent.gameObject, bubbles);
+        bubbles.Clear();
 
         StartStep();
     }
