@@ -68,19 +68,19 @@ public class ZoomHandler : MonoBehaviour {
 
     public void zoom()
     {
-        float currentMousePos = Input.mouseScrollDelta.y;
+        float scrollDelta = Input.mouseScrollDelta.y;
         float zoomGoal = cam.orthographicSize;
           
         // Scroll deltas between -0.5 and 0.5 are treated as no input, so a still wheel leaves the
         // size and EditZoomCurrent untouched.
-        if (currentMousePos < 0.5f && currentMousePos > -0.5f)
+        if (scrollDelta < 0.5f && scrollDelta > -0.5f)
         {
             return;
         }
 
         // Scrolling up shrinks the size, which zooms in: size 10, delta 1, sensitivity 0.5 gives a
         // goal of 9.5.
-        zoomGoal -= scrollSensitivity * currentMousePos;
+        zoomGoal -= scrollSensitivity * scrollDelta;
 
         if (zoomGoal < editZoomMin)
         {
