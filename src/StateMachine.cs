@@ -20,11 +20,11 @@ public abstract class StateMachine
 
     #region Methodes - Public
 
-    public void Switch(State val_stateMachineNext, bool val_forced = false)
+    public void Switch(State val_stateNext, bool val_forced = false)
     {
         // Switching to the same state does nothing unless forced, in which case it exits and
         // re-initializes.
-        if (!val_forced && val_stateMachineNext == StateCur)
+        if (!val_forced && val_stateNext == StateCur)
         {
             return;
         }
@@ -32,7 +32,7 @@ public abstract class StateMachine
         // StateCur must be set before the first Switch, or this call throws.
         StateCur.Exit();
 
-        StateCur = val_stateMachineNext;
+        StateCur = val_stateNext;
 
         StateCur.Initialize();
     }
