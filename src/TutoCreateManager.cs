@@ -353,7 +353,7 @@ public class TutoCreateManager : MonoBehaviour {
     void IncStep(object obj, int errorCode = -1) {
         AnalyticsCustom.sendEvent("Onboarding", "TutorialStepPassed", string.Empty, (int)currentStep, null);
 
-        currentStep = (Step)(currentStep + 1);
+        currentStep = currentStep + 1;
     }
     #endregion
 
