@@ -27,7 +27,6 @@ public class TutoAdventureManager : Singleton<TutoAdventureManager>
 	public void Init()
 	{
 		RectTransform rt = gameObject.GetComponent<RectTransform>();
-		Rect r = rt.rect;
 		gameObject.transform.SetParent(PopupManager.instance.gameObject.transform);
 		gameObject.transform.localScale = Vector3.one;
 		gameObject.transform.localPosition = Vector3.zero;
@@ -159,7 +158,7 @@ public class TutoAdventureManager : Singleton<TutoAdventureManager>
 
 				// The copy is the clickable highlight above bg. ToolsHover is removed from it, and
 				// the original stays untouched.
-				copy = GameObject.Instantiate(steps[currentStep].target) as GameObject;
+				copy = GameObject.Instantiate(steps[currentStep].target);
 				copy.SetActive(true);
 				GameObject.Destroy(copy.GetComponent<ToolsHover>());
 				
@@ -252,7 +251,6 @@ public class TutoAdventureManager : Singleton<TutoAdventureManager>
 		{ // LAST STEP
 			if (currentStep == steps.Count - 1)
 			{
-				Vector3 charSc = tutoCharacter.transform.localScale;
 				Vector3 parentTarg = tutoCharacter.transform.parent.localScale;
 
 				// Bump Anim bis
