@@ -133,7 +133,7 @@ public class UnitCodeManager
     public LevelObjectInstance getReferenceOfId(int lvlObjInstID)
     {
         LevelObjectInstance lvlObj;
-        var valueFound = this.cacheSUnitInstances.TryGetValue(lvlObjInstID, out lvlObj);
+        this.cacheSUnitInstances.TryGetValue(lvlObjInstID, out lvlObj);
         return lvlObj;
     }
 
