@@ -30,7 +30,6 @@ public class ScriptCategoryAnim : MonoBehaviour
         selectedElement = this.gameObject;
         iTween.ScaleTo(selectedElement, iTween.Hash("x", 1.3f, "y", 1.3f, "z", 1.3f, "time", 0.2, "easetype", iTween.EaseType.easeOutBack));
         
-        Transform category = transform.parent;
         GuiEditManager.Instance.categoryTextSelected.text = I2.Loc.LocalizationManager.GetTermTranslation(this.categoryTextKey);
         GuiEditManager.Instance.updateCodeLayout();
         // The coroutine runs on GuiEditManager, so it keeps running if this object is deactivated.
