@@ -71,7 +71,7 @@ public class Slot : MonoBehaviour
     }
 
     /// <summary>
-    /// Пункт назначения (pivot) автоматически перемещается в "рект трансформат", чтобы сохранить форму нашего отражения для пользователя.
+    /// Пункт назначения (pivot) автоматически перемещается в "RectTransform", чтобы сохранить форму нашего отражения для пользователя.
     /// </summary>
     public void SetPivot(RectTransform rectTransform, Vector2 pivot)
     {

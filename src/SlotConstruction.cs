@@ -18,7 +18,7 @@ public class SlotConstruction : MonoBehaviour
 
 	#region S'occuper du drop des blocs de code
 	/// <summary>
-	/// Пункт назначения (pivot) автоматически перемещается в "рект трансформат", чтобы сохранить форму нашего отражения для пользователя.
+	/// Пункт назначения (pivot) автоматически перемещается в "RectTransform", чтобы сохранить форму нашего отражения для пользователя.
 	/// </summary>
 	public void SetPivot(RectTransform rectTransform, Vector2 pivot)
 	{
