@@ -222,7 +222,7 @@ namespace MoreMountains.CorgiEngine
 
         private CharacterControl.Renvevo.ICharacterControllerState _currentState;
 
-        float increase;
+        float originalWalkSpeed;
         private Dictionary<int, CharacterControl.Renvevo.ICharacterControllerState> _states =
             new Dictionary<int, CharacterControl.Renvevo.ICharacterControllerState>();
 
@@ -477,10 +477,10 @@ namespace MoreMountains.CorgiEngine
             Universe universe = Settings.state == Settings.State.Adventure ? Settings.universe :
                 (Universe)Settings.levelData.universe;
 
-            // increase is non-zero only after DeathWish has stored the original walk speed, so
+            // originalWalkSpeed is non-zero only after DeathWish has stored the original walk speed, so
             // this restores it.
-            if (increase != 0)
-                DefaultBehaviorParameters.WalkSpeed = increase;
+            if (originalWalkSpeed != 0)
+                DefaultBehaviorParameters.WalkSpeed = originalWalkSpeed;
 
             // Also undoes the shrinking applied by DeathWish.
             gameObject.transform.localScale = Vector3.one;
@@ -488,16 +488,14 @@ namespace MoreMountains.CorgiEngine
             // single renderer material.
             if (universe == Universe.forest)
             {
-                SpriteMeshInstance[] srs = _gfx.GetComponentsInChildren<SpriteMeshInstance>();
-                foreach (SpriteMeshInstance s in srs)
+                foreach (SpriteMeshInstance s in _gfx.GetComponentsInChildren<SpriteMeshInstance>())
                 {
                     s.color = Color.white;
                 }
             }
             else if (universe == Universe.castle)
             {
-                SpriteMeshInstance[] srs = _gfx.GetComponentsInChildren<SpriteMeshInstance>();
-                foreach (SpriteMeshInstance s in srs)
+                foreach (SpriteMeshInstance s in _gfx.GetComponentsInChildren<SpriteMeshInstance>())
                 {
                     s.color = Color.white;
                 }
@@ -981,8 +979,8 @@ namespace MoreMountains.CorgiEngine
 
         IEnumerator DeathWish()
         {
-            // The original walk speed is kept in increase so ResetAppearence can restore it.
-            increase = DefaultBehaviorParameters.WalkSpeed;
+            // The original walk speed is kept in originalWalkSpeed so ResetAppearence can restore it.
+            originalWalkSpeed = DefaultBehaviorParameters.WalkSpeed;
             while (true)
             {
                 // Each cycle multiplies walk speed by 1.2 and scale by 0.9. Two cycles give 1.44×
