@@ -150,8 +150,7 @@ namespace MoreMountains.CorgiEngine
 			}
 			else
 			{
-				SpriteRenderer[] srs = GetComponentsInChildren<SpriteRenderer>();
-				mySprites = srs.ToList();
+				mySprites = GetComponentsInChildren<SpriteRenderer>().ToList();
 				int mSCount = mySprites.Count;
 				for (int i = 0; i < mSCount; i++)
 				{
@@ -174,10 +173,10 @@ namespace MoreMountains.CorgiEngine
             zRotationProjectile = angle;
 
             // Calculate the angle to be applied to the head
-            float angleInPositiveDegrees = angle / 180;
+            float angleFraction = angle / 180;
             // Maps 0..180 linearly onto lookAtAngleMin..Max; with min -30 and max 60, 90° gives
             // 15.
-            zRotationHead = ((lookAtAngleMax - lookAtAngleMin) * angleInPositiveDegrees) + lookAtAngleMin;
+            zRotationHead = ((lookAtAngleMax - lookAtAngleMin) * angleFraction) + lookAtAngleMin;
 
             // Set the head's rotation to look at the player
             vectorBoneHead = new Vector3(boneHead.transform.localEulerAngles.x, boneHead.transform.localEulerAngles.y, zRotationHead);
@@ -346,8 +345,7 @@ namespace MoreMountains.CorgiEngine
 
 		protected virtual bool CanEnterState(State state)
 		{
-			bool shouldBeAdd = false;
-			return shouldBeAdd;
+			return false;
 		}
 		
 		/// <summary>
