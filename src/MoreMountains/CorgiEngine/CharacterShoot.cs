@@ -181,11 +181,11 @@ namespace MoreMountains.CorgiEngine
 			if (_weapon == null) { return; }
 			// Emission is a module wrapper, so setting enabled on the copy still changes the
 			// particle system. GunFlames and GunShells are not null-checked here, unlike in Flip.
-			var mainModule = _weapon.GunFlames.emission;
-			mainModule.enabled = false;
+			var flamesEmission = _weapon.GunFlames.emission;
+			flamesEmission.enabled = false;
 
-			var mainModule2 = _weapon.GunShells.emission;
-			mainModule2.enabled = false;
+			var shellsEmission = _weapon.GunShells.emission;
+			shellsEmission.enabled = false;
 		}
 
 		/// <summary>
@@ -199,7 +199,7 @@ namespace MoreMountains.CorgiEngine
 			if (newWeapon == null) { return; }
 
 			// we set the various weapon properties, we instantiate it and parent it
-			_weapon = (Instantiate(newWeapon, WeaponAttachment .transform.position, WeaponAttachment .transform.rotation) as Weapon);
+			_weapon = Instantiate(newWeapon, WeaponAttachment .transform.position, WeaponAttachment .transform.rotation);
 			// The weapon is placed at the attachment but parented to the character itself, so it
 			// follows the character rather than the attachment.
 			_weapon.transform.parent=transform;
