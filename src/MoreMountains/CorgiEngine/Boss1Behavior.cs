@@ -21,30 +21,30 @@ namespace MoreMountains.CorgiEngine
 
         protected override bool CanEnterState(State state)
 		{
-			bool compute = false;
+			bool canEnter = false;
 			switch(state)
 			{
 				case State.Attack:
-					compute = true;
+					canEnter = true;
 					break;
 				
 				case State.Hit:
 					break;
 				case State.Jump:
-					compute = true;
+					canEnter = true;
 					break;
 
 				case State.Die:
-					compute = true;
+					canEnter = true;
 					break;
 				case State.Idle:
-					compute = true;
+					canEnter = true;
 					break;
 				case State.MoveBackWard:
-					compute = true;
+					canEnter = true;
 					break;
 				case State.MoveForward:
-					compute = true;
+					canEnter = true;
 					break;
 				case State.Special1:
 					break;
@@ -59,7 +59,7 @@ namespace MoreMountains.CorgiEngine
                     FxCreator.AddFX(this.gameObject, transform.position, null, "ExplosionDeathBoss", true, 4.0f);
 				break;
 			}
-			return compute;
+			return canEnter;
 		}
 	}
 }

@@ -19,20 +19,20 @@ namespace MoreMountains.CorgiEngine
 
 		protected override bool CanEnterState(State state)
 		{
-			bool shouldBeAdd = false;
+			bool canEnter = false;
 			switch (state)
 			{
 				case State.Attack:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Hit:
 					break;
 				case State.Jump:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Die:
 					
-					shouldBeAdd = true;
+					canEnter = true;
 					Debug.Log("Have to die");
 					// This matches the instance name Unity gives a clone of a prefab named
 					// GreedyBear.
@@ -45,13 +45,13 @@ namespace MoreMountains.CorgiEngine
 					}
 					break;
 				case State.Idle:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.MoveBackWard:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.MoveForward:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Special1:
 					break;
@@ -61,7 +61,7 @@ namespace MoreMountains.CorgiEngine
 					break;
 				
 			}
-			return shouldBeAdd;
+			return canEnter;
 		}
 
 		/// <summary>

@@ -173,37 +173,37 @@ namespace MoreMountains.CorgiEngine
 		}
 		protected override bool CanEnterState(State state)
 		{
-			bool shouldBeAdd = false;
+			bool canEnter = false;
 			switch (state)
 			{
 				case State.Attack:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Hit:
 					break;
 				case State.Jump:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Die:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Idle:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.MoveBackWard:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.MoveForward:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Special1:
-					shouldBeAdd = true;
+					canEnter = true;
 					break;
 				case State.Special2:
 					break;
 			}
 
-			return shouldBeAdd;
+			return canEnter;
 		}
 		
 		
