@@ -86,8 +86,8 @@ namespace MoreMountains.CorgiEngine
 
 
             // Hidden hearts stay enabled and are only scaled to 0.
-            float newLife = isShow ? 1 : 0;
-            iTween.ScaleTo(hearthList[index].gameObject, iTween.Hash("x", newLife, "y", newLife, "z", newLife, "time", .3, "easetype", iTween.EaseType.easeOutBack));
+            float scale = isShow ? 1 : 0;
+            iTween.ScaleTo(hearthList[index].gameObject, iTween.Hash("x", scale, "y", scale, "z", scale, "time", .3, "easetype", iTween.EaseType.easeOutBack));
             // The target state is stored at once, not when the tween ends, so a quick second
             // change compares against where the heart is heading.
             hearthListState[index] = isShow;
