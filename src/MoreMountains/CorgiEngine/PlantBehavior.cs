@@ -70,7 +70,7 @@ namespace MoreMountains.CorgiEngine
 			// forceY 2.2 gives (±2, 2.2).
 			vector += vector * forceX + (new Vector2(0, 1)) * forceY;
 			// Spawns 0.3 units along the launch vector from the start point.
-			GameObject go = (GameObject) Instantiate(prefab_Projectile, (Vector3) vector * 0.3f + projectileStartingTransform.position, Quaternion.identity);
+			GameObject go = Instantiate(prefab_Projectile, (Vector3) vector * 0.3f + projectileStartingTransform.position, Quaternion.identity);
 			Projectile projectile = go.GetComponent<Projectile>();
 			// The second vector is the normalised direction scaled to length 2.
 			projectile.Initialize(this.gameObject, vector, vector.normalized * 2f);

@@ -63,7 +63,7 @@ namespace MoreMountains.CorgiEngine
 			// clip's length. Looping hosts stay until the caller destroys source.gameObject.
 			GameObject temporaryAudioHost = new GameObject("TempAudio");
 			temporaryAudioHost.transform.position = Location;
-			var source = temporaryAudioHost.AddComponent<AudioSource>() as AudioSource;
+			var source = temporaryAudioHost.AddComponent<AudioSource>();
 			source.loop = loop;
 			source.clip = Sfx;
 			// Volume comes from MusicManager.sfxVolume, not from SfxVolume.
@@ -96,7 +96,7 @@ namespace MoreMountains.CorgiEngine
 
 			GameObject temporaryAudioHost = new GameObject("TempAudio");
 			temporaryAudioHost.transform.position = Location;
-			var source = temporaryAudioHost.AddComponent<AudioSource>() as AudioSource;
+			var source = temporaryAudioHost.AddComponent<AudioSource>();
 			source.loop = loop;
 			// Fully 3D, so loudness falls between minDist and maxDist. Doppler is off, so movement
 			// never shifts the pitch.

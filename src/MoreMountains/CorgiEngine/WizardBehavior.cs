@@ -86,7 +86,7 @@ namespace MoreMountains.CorgiEngine
             // (0, -1).
             Vector2 shootDirection = new Vector2(projectileStartingTransform.up.x, projectileStartingTransform.up.y * -1).normalized;
 
-            GameObject projectile = Instantiate(prefab, projectileStartingTransform.position, projectileStartingTransform.rotation) as GameObject;
+            GameObject projectile = Instantiate(prefab, projectileStartingTransform.position, projectileStartingTransform.rotation);
             Projectile projectileScript = projectile.GetComponent<Projectile>();
             // Speed is the unit direction doubled, so its magnitude is always 2.
             projectileScript.Initialize(gameObject, shootDirection, shootDirection.normalized * 2);
@@ -97,7 +97,7 @@ namespace MoreMountains.CorgiEngine
 
             if (projectileScript.ShootEffect != null)
             {
-                GameObject o = Instantiate(projectileScript.ShootEffect, projectileStartingTransform.position, projectileStartingTransform.rotation) as GameObject;
+                GameObject o = Instantiate(projectileScript.ShootEffect, projectileStartingTransform.position, projectileStartingTransform.rotation);
                 // The muzzle effect faces opposite to the shot.
                 o.transform.right = -shootDirection;
             }
@@ -109,7 +109,7 @@ namespace MoreMountains.CorgiEngine
         /// </summary>
         public virtual void GravityShoot(GameObject prefab, Vector2 direction)
         {
-            GameObject projectile = Instantiate(prefab, projectileStartingTransform.position, projectileStartingTransform.rotation) as GameObject;
+            GameObject projectile = Instantiate(prefab, projectileStartingTransform.position, projectileStartingTransform.rotation);
             Projectile projectileScript = projectile.GetComponent<Projectile>();
             projectileScript.Initialize(gameObject, direction, direction.normalized * 2);
             projectileScript.AddIgnore(GetComponent<CanTakeDamage>());
