@@ -36,8 +36,7 @@ namespace MoreMountains.CorgiEngine
         {
             get
             {
-                Vector3 colliderCenter = Vector3.Scale(transform.localScale, boxCollider.offset);
-                return colliderCenter;
+                return Vector3.Scale(transform.localScale, boxCollider.offset);
             }
         }
         /// the world position of the collider's center
@@ -45,8 +44,7 @@ namespace MoreMountains.CorgiEngine
         {
             get
             {
-                Vector3 colliderPosition = transform.position + ColliderCenter;
-                return colliderPosition;
+                return transform.position + ColliderCenter;
             }
         }
         /// the size of the collider, scaled by the character's and the collider's scales
@@ -54,8 +52,7 @@ namespace MoreMountains.CorgiEngine
         {
             get
             {
-                Vector3 colliderSize = Vector3.Scale(transform.localScale, Vector3.Scale(boxCollider.transform.localScale, boxCollider.size));
-                return colliderSize;
+                return Vector3.Scale(transform.localScale, Vector3.Scale(boxCollider.transform.localScale, boxCollider.size));
             }
         }
         /// the world position of the bottom of the collider
@@ -63,8 +60,7 @@ namespace MoreMountains.CorgiEngine
         {
             get
             {
-                Vector3 colliderBottom = new Vector3(ColliderPosition.x, ColliderPosition.y - ColliderSize.y / 2f, ColliderPosition.z);
-                return colliderBottom;
+                return new Vector3(ColliderPosition.x, ColliderPosition.y - ColliderSize.y / 2f, ColliderPosition.z);
             }
         }
         public float TouchingWallAngle;
@@ -273,8 +269,7 @@ namespace MoreMountains.CorgiEngine
         {
             if (isContinuousForce)
             {
-                bool activate = x != 0;
-                SetContinuousMovementForce(activate);
+                SetContinuousMovementForce(x != 0);
             }
             if (_stopHorizontalMovement) { return; }
             float zAngle = GetCharacterRotationInDegrees();
@@ -1539,8 +1534,7 @@ namespace MoreMountains.CorgiEngine
             // we check that the head of the character is not below any platform when going back to original size
             float headCheckDistance = _originalColliderSize.y * transform.localScale.y;
             RaycastHit2D hit = MoreMountains.Tools.MMDebug.RayCast((Vector2)boxCollider.bounds.min + (Vector2)Vector3.up * _smallValue, Vector2.up, headCheckDistance, PlatformMask, Color.cyan, true);
-            bool result = !hit;
-            return result;
+            return !hit;
         }
 #endregion
 
