@@ -30,8 +30,7 @@ namespace MoreMountains.Tools
 					_instance = FindObjectOfType<T>();
 					if (_instance == null)
 					{
-						GameObject obj = new GameObject();
-						_instance = obj.AddComponent<T>();
+						_instance = new GameObject().AddComponent<T>();
 						Debug.Log("Create PersistentSingleton " + _instance.GetType().Name);
 					}
 				}
