@@ -43,8 +43,8 @@ namespace Renvevo.Level
             // Ranking by the current sortingOrder keeps the object's internal stacking while
             // shifting it past earlier objects.
             List<object> sortedRenderers = this.GetSortedRenderers(levelObjectInstance);
-            int num = sortedRenderers.Count;
-            for (int i = 0; i < num; i++)
+            int count = sortedRenderers.Count;
+            for (int i = 0; i < count; i++)
             {
                 Renderer renderer = sortedRenderers[i] as Renderer;
                 SpriteMeshInstance spriteMeshInstance = sortedRenderers[i] as SpriteMeshInstance;
@@ -81,23 +81,23 @@ namespace Renvevo.Level
             // An instance without obj yields an empty list and leaves the counter unchanged.
             if (levelObjectInstance.obj != null)
             {
-                SpriteRenderer[] componentsInChildren = levelObjectInstance.obj.GetComponentsInChildren<SpriteRenderer>();
-                SpriteMeshInstance[] componentsInChildren2 = levelObjectInstance.obj.GetComponentsInChildren<SpriteMeshInstance>();
-                SkinnedMeshRenderer[] componentsInChildren3 = levelObjectInstance.obj.GetComponentsInChildren<SkinnedMeshRenderer>();
-                int num = componentsInChildren.Length;
-                for (int i = 0; i < num; i++)
+                SpriteRenderer[] spriteRenderers = levelObjectInstance.obj.GetComponentsInChildren<SpriteRenderer>();
+                SpriteMeshInstance[] spriteMeshInstances = levelObjectInstance.obj.GetComponentsInChildren<SpriteMeshInstance>();
+                SkinnedMeshRenderer[] skinnedMeshRenderers = levelObjectInstance.obj.GetComponentsInChildren<SkinnedMeshRenderer>();
+                int count = spriteRenderers.Length;
+                for (int i = 0; i < count; i++)
                 {
-                    list.Add(componentsInChildren[i]);
+                    list.Add(spriteRenderers[i]);
                 }
-                num = componentsInChildren2.Length;
-                for (int j = 0; j < num; j++)
+                count = spriteMeshInstances.Length;
+                for (int j = 0; j < count; j++)
                 {
-                    list.Add(componentsInChildren2[j]);
+                    list.Add(spriteMeshInstances[j]);
                 }
-                num = componentsInChildren3.Length;
-                for (int k = 0; k < num; k++)
+                count = skinnedMeshRenderers.Length;
+                for (int k = 0; k < count; k++)
                 {
-                    list.Add(componentsInChildren3[k]);
+                    list.Add(skinnedMeshRenderers[k]);
                 }
                 // List.Sort is unstable, so equal orders may swap relative position between calls.
                 list.Sort(new Comparison<object>(LayerSorter.CompareRenderer));
@@ -110,29 +110,29 @@ namespace Renvevo.Level
         /// </summary>
         private static int CompareRenderer(object x, object y)
         {
-            int num = 0;
-            int num2 = 0;
-            Renderer renderer = x as Renderer;
-            Renderer renderer2 = y as Renderer;
-            SpriteMeshInstance spriteMeshInstance = x as SpriteMeshInstance;
-            SpriteMeshInstance spriteMeshInstance2 = y as SpriteMeshInstance;
-            if (renderer != null)
+            int orderX = 0;
+            int orderY = 0;
+            Renderer rendererX = x as Renderer;
+            Renderer rendererY = y as Renderer;
+            SpriteMeshInstance spriteMeshX = x as SpriteMeshInstance;
+            SpriteMeshInstance spriteMeshY = y as SpriteMeshInstance;
+            if (rendererX != null)
             {
-                num = renderer.sortingOrder;
+                orderX = rendererX.sortingOrder;
             }
-            if (renderer2 != null)
+            if (rendererY != null)
             {
-                num2 = renderer2.sortingOrder;
+                orderY = rendererY.sortingOrder;
             }
-            if (spriteMeshInstance != null)
+            if (spriteMeshX != null)
             {
-                num = spriteMeshInstance.sortingOrder;
+                orderX = spriteMeshX.sortingOrder;
             }
-            if (spriteMeshInstance2 != null)
+            if (spriteMeshY != null)
             {
-                num2 = spriteMeshInstance2.sortingOrder;
+                orderY = spriteMeshY.sortingOrder;
             }
-            return num.CompareTo(num2);
+            return orderX.CompareTo(orderY);
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Renvevo.Level
         {
             this.layerSorters = new List<LayerSorter>();
             // One sorter per project sorting layer, matched later by layer id or name.
-            int num = SortingLayer.layers.Length;
-            for (int i = 0; i < num; i++)
+            int layerCount = SortingLayer.layers.Length;
+            for (int i = 0; i < layerCount; i++)
             {
                 this.layerSorters.Add(new LayerSorter(SortingLayer.layers[i]));
             }
