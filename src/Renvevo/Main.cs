@@ -1143,8 +1143,8 @@ namespace Renvevo
 
                 // Found also while the menu's decor is hidden (a section reopened on return from a level).
                 GameObject mainCat = MainSceneGuiManager.instance.DecorsMenu.transform.Find("MagicatsMainMenu").gameObject;
-                CharacterCustomizationManager test = mainCat.GetComponentInChildren<CharacterCustomizationManager>(true);
-                test.Initialize();
+                CharacterCustomizationManager customizationManager = mainCat.GetComponentInChildren<CharacterCustomizationManager>(true);
+                customizationManager.Initialize();
             }
 
             // The order is fixed: hardCurrencyInSoft, slotPriceInitial, then slotPriceCoef. The
