@@ -575,8 +575,8 @@ namespace Renvevo.Api
 
 			// An empty array gives an empty list, which is still passed on to be converted and
 			// sorted.
-			int length3 = jsonAllCustomization.Count;
-			for (int k = 0; k < length3; k++)
+			int customizationCount = jsonAllCustomization.Count;
+			for (int k = 0; k < customizationCount; k++)
 			{
 				dataList.Add(Customization.Data.Load(jsonAllCustomization[k]));
 			}
