@@ -1105,12 +1105,12 @@ namespace Renvevo.Level
 			}
 			GridTile lastPosPass = null;
 			_SIDE side = _SIDE.None;
-			bool runFirstTime = true;
+			bool tracing = true;
 			int waitingRunner = 0;
 
 			// Every visited tile is flagged UsedForFerr2D so CreateAll does not start a second
 			// outline from a tile already traced.
-			while (runFirstTime)
+			while (tracing)
 			{
 				// Caps the walk at 1000 steps; past that the partial outline is returned as it
 				// stands.
@@ -1187,7 +1187,7 @@ namespace Renvevo.Level
 								// start tile.
 								points.Add(tmpPoints[0]);
 								points.Add(tmpPoints[1]);
-								runFirstTime = false;
+								tracing = false;
 							}
 							break;
 						case _SIDE.Down:
@@ -1409,14 +1409,14 @@ namespace Renvevo.Level
 
 				if (runner < 0 || runner >= GridManager.Grid.Length)
 				{
-					runFirstTime = false;
+					tracing = false;
 					continue;
 				}
 				if (GridManager.Grid[runner] == GridManager.Grid[i] && topGridIndex < GridManager.Grid.Length)
 				{
 					if (GridManager.Grid[topGridIndex] == null || GridManager.Grid[topGridIndex].GroundObject[ghost] == null || side == _SIDE.Up)
 					{
-						runFirstTime = false;
+						tracing = false;
 						continue;
 					}
 				}
@@ -1427,7 +1427,7 @@ namespace Renvevo.Level
 					&& (GridManager.Grid[downGridIndex] == null || GridManager.Grid[downGridIndex].GroundObject[ghost] == null || GridManager.Grid[downGridIndex].GroundObject[ghost].UsedForFerr2D)
 					&& (GridManager.Grid[runner - 1] == null || GridManager.Grid[runner - 1].GroundObject[ghost] == null || GridManager.Grid[runner - 1].GroundObject[ghost].UsedForFerr2D))
 					{
-						runFirstTime = false;
+						tracing = false;
 						continue;
 					}
 				}
