@@ -616,22 +616,22 @@ namespace Renvevo.Level
         private void ActivateButtonOnMobile(string inputText)
         {
             // Mobile control images enable the on-screen buttons they show.
-            string keyIAP = inputText.Substring(1, inputText.Length - 2);
+            string controlImageKey = inputText.Substring(1, inputText.Length - 2);
 
-            if (keyIAP == "ControlRight")
+            if (controlImageKey == "ControlRight")
             {
                 Singleton<MobileInputDisplayer>.Instance.EnableLeftArrow(true);
                 Singleton<MobileInputDisplayer>.Instance.EnableRightArrow(true);
             }
-            else if (keyIAP == "ControlSpace")
+            else if (controlImageKey == "ControlSpace")
             {
                 Singleton<MobileInputDisplayer>.Instance.EnableJump(true);
             }
-            else if (keyIAP == "ControlS")
+            else if (controlImageKey == "ControlS")
             {
                 Singleton<MobileInputDisplayer>.Instance.EnableFire(true);
             }
-            else if (keyIAP == "ControlClimb")
+            else if (controlImageKey == "ControlClimb")
             {
                 Singleton<MobileInputDisplayer>.Instance.EnableDownArrow(true);
             }
@@ -1576,9 +1576,9 @@ namespace Renvevo.Level
                 // on the tile corner. With TileSize 1, a 3x2 object at tile (4,2) lands at
                 // (4.5,2).
                 if (val_snap) {
-                    float sn = (val_object.tileSizeX % 2 == 0) ? 0 : ((float)GridManager.Instance.TileSize) * 0.5f;
-                    float sn2 = (val_object.tileSizeY % 2 == 0) ? 0 : ((float)GridManager.Instance.TileSize) * 0.5f;
-                    Vector2 pos = new Vector2(gTCur.x + sn, gTCur.y + sn2);
+                    float snapOffsetX = (val_object.tileSizeX % 2 == 0) ? 0 : GridManager.Instance.TileSize * 0.5f;
+                    float snapOffsetY = (val_object.tileSizeY % 2 == 0) ? 0 : GridManager.Instance.TileSize * 0.5f;
+                    Vector2 pos = new Vector2(gTCur.x + snapOffsetX, gTCur.y + snapOffsetY);
 
                     gTCur.levelEntities[layer] = new LevelObjectInstance(val_object, pos, val_flip, val_rotation, RootElement.gameObject);
                     animPosObject(gTCur.levelEntities[layer]);
@@ -1901,14 +1901,14 @@ namespace Renvevo.Level
 			// One flag per grid cell, all false at start; true means reachable from the top row
 			// through empty space.
 			List<bool> isCellExcluded = new List<bool>(new bool[GridManager.Grid.Length]);
-			long totalRows = GridManager.GridWidth;
+			long rowLength = GridManager.GridWidth;
 			// Index of the first cell in the top row (rows run bottom-up, width cells each). With
 			// width 50 and height 20 that is 50 * 19 = 950, so cells 950..999 seed the exclusion.
-			int totalBlocksInLastRow = (int)totalRows * ((int)GridManager.GridHeight - 1);
+			int topRowStart = (int)rowLength * ((int)GridManager.GridHeight - 1);
 
-			for (int i = 0; i < (int)totalRows; ++i)
+			for (int i = 0; i < (int)rowLength; ++i)
             {
-				ExcludeCellAndItsNeighbors(totalBlocksInLastRow + i, isCellExcluded);
+				ExcludeCellAndItsNeighbors(topRowStart + i, isCellExcluded);
             }
 
 			for (int i = 0; i < GridManager.Grid.Length; i++)
