@@ -176,8 +176,8 @@ namespace Renvevo.Level
 			Vector2 min, max;
 			LevelObjectInstance.GetLimits (out min, out max);
 			
-			int x = (int) Mathf.CeilToInt (max.x - min.x);
-			int y = (int) Mathf.CeilToInt (max.y - min.y);
+			int x = Mathf.CeilToInt (max.x - min.x);
+			int y = Mathf.CeilToInt (max.y - min.y);
 			GridManager.Instance.GridDisplay.StartColorCubeDisplayMode ((uint)x, (uint)y, new Vector3 (-(x * 0.5f), -(y * 0.5f)));
 			GridManager.Instance.GridDisplay.ClearUselessSquare (LevelObjectInstance.selectionCollider.GetComponent<BoxCollider2D> ());
 		}
@@ -390,7 +390,7 @@ namespace Renvevo.Level
 		
 		private void EraseUpdate ()
 		{
-			GridManager.Instance.GridDisplay.SetColoredSquarePos ((Vector3) GridManager.Instance.GridTools.SnapPointFromScreenPos (Common.CursorPos, GridTools.SnapRule.FLOOR));
+			GridManager.Instance.GridDisplay.SetColoredSquarePos (GridManager.Instance.GridTools.SnapPointFromScreenPos (Common.CursorPos, GridTools.SnapRule.FLOOR));
 
 		}
 		
@@ -449,7 +449,7 @@ namespace Renvevo.Level
 				return;
 			}
 			
-			GridManager.Instance.GridDisplay.SetColoredSquarePos ((Vector3) GridManager.Instance.GridTools.SnapPointFromScreenPos (Common.CursorPos, GridTools.SnapRule.FLOOR));
+			GridManager.Instance.GridDisplay.SetColoredSquarePos (GridManager.Instance.GridTools.SnapPointFromScreenPos (Common.CursorPos, GridTools.SnapRule.FLOOR));
 			EraseMouseLeft ();
 		}
 		
@@ -2134,8 +2134,8 @@ namespace Renvevo.Level
                     return;
 				Vector2 vTilePos = new Vector2();
 				// Points snap to the middle of a tile: tile x plus half the tile size.
-				vTilePos.x = (float) gTile.x + (float) GridManager.Instance.TileSize * .5f;
-				vTilePos.y = (float) gTile.y + (float) GridManager.Instance.TileSize * .5f;
+				vTilePos.x = gTile.x + GridManager.Instance.TileSize * .5f;
+				vTilePos.y = gTile.y + GridManager.Instance.TileSize * .5f;
 				pipeCur.PreviewPointMove (pipeCur.Ferr2D_Path.pathVerts.Count - 1 , vTilePos);
 			}
 		}
@@ -2194,8 +2194,8 @@ namespace Renvevo.Level
 			Vector2 vTilePos = new Vector2();
             if (gTile == null)
                 yield break;
-			vTilePos.x = (float) gTile.x + (float) GridManager.Instance.TileSize * .5f;
-			vTilePos.y = (float) gTile.y + (float) GridManager.Instance.TileSize * .5f;
+			vTilePos.x = gTile.x + GridManager.Instance.TileSize * .5f;
+			vTilePos.y = gTile.y + GridManager.Instance.TileSize * .5f;
             
 			if (pipeCur == null)
 			{
@@ -2482,19 +2482,19 @@ namespace Renvevo.Level
 			switch (eraserTileMode)
 			{
 				case TileMode.One :
-					List <ILevelEntity> tempo = Tools.GetComponentsAt <ILevelEntity> (cursorPosTemp);
+					List <ILevelEntity> entitiesAtCursor = Tools.GetComponentsAt <ILevelEntity> (cursorPosTemp);
 					
-					for (int i = tempo.Count - 1; i >= 0 ; i--)
+					for (int i = entitiesAtCursor.Count - 1; i >= 0 ; i--)
 					{
-						if (tempo[i] is LevelGround)
+						if (entitiesAtCursor[i] is LevelGround)
 						{
 							hasReinit = true;
 						}
-						else if (tempo[i] is LevelPipe)
+						else if (entitiesAtCursor[i] is LevelPipe)
 						{
-							LevelEditor.Memory.Memorize ((LevelPipe) tempo[i], Memory.MemoryType.remove);
+							LevelEditor.Memory.Memorize ((LevelPipe) entitiesAtCursor[i], Memory.MemoryType.remove);
 						}
-						tempo[i].Delete (false);
+						entitiesAtCursor[i].Delete (false);
 					}
 					
 					break;
@@ -2610,7 +2610,7 @@ namespace Renvevo.Level
 
         bool CheckIfLocationIsOccupied()
         {
-            GridManager.Instance.GridDisplay.SetColoredSquarePos((Vector3)GridManager.Instance.GridTools.SnapPointFromScreenPos(Common.CursorPos, GridTools.SnapRule.FLOOR));
+            GridManager.Instance.GridDisplay.SetColoredSquarePos(GridManager.Instance.GridTools.SnapPointFromScreenPos(Common.CursorPos, GridTools.SnapRule.FLOOR));
             return LevelObjectInstance.levelObject.type != BrickType.DECO && (GridManager.Instance.GridDisplay.ColorCubeColliding(_ColliderType.tile, LevelObjectInstance.l) || GridManager.Instance.GridDisplay.ColorCubeColliding(_ColliderType.other, LevelObjectInstance.l));
         }
 		#endregion EVENT TOOLS BARRE
@@ -2633,22 +2633,22 @@ namespace Renvevo.Level
 		
 		bool DeleteTile (Vector2 pos)
 		{
-			List <ILevelEntity> tempo;
+			List <ILevelEntity> entitiesAtPos;
 			bool hasReinit = false;
-			tempo = Tools.GetComponentsAt <ILevelEntity> (pos);
-			for (int j = 0; j < tempo.Count; j++)
+			entitiesAtPos = Tools.GetComponentsAt <ILevelEntity> (pos);
+			for (int j = 0; j < entitiesAtPos.Count; j++)
 			{
 				// A pipe over several of the nine cells is erased (and recorded for undo) once.
-				if (tempo[j] is LevelPipe && !LevelPipe.Instances.Contains ((LevelPipe) tempo[j])) continue;
-				if (tempo[j] is LevelGround)
+				if (entitiesAtPos[j] is LevelPipe && !LevelPipe.Instances.Contains ((LevelPipe) entitiesAtPos[j])) continue;
+				if (entitiesAtPos[j] is LevelGround)
 				{
 					hasReinit = true;
 				}
-				else if (tempo[j] is LevelPipe)
+				else if (entitiesAtPos[j] is LevelPipe)
 				{
-					LevelEditor.Memory.Memorize ((LevelPipe) tempo[j], Memory.MemoryType.remove);
+					LevelEditor.Memory.Memorize ((LevelPipe) entitiesAtPos[j], Memory.MemoryType.remove);
 				}
-				tempo[j].Delete (false);
+				entitiesAtPos[j].Delete (false);
 			}
 			LevelManager.Delete (GridManager.Instance.GridTileFromWorldPos (pos), true);
 			
