@@ -59,14 +59,14 @@ namespace Renvevo.Achievement
 			if (achievement.counter >= this.achievementLevel.conditionValue)
 			{
 				this.rewardCollectButton.gameObject.SetActive(true);
-				this.levelCompletion.maxValue = (float)achievement.counter;
-				this.levelCompletion.value = (float)achievement.counter;
+				this.levelCompletion.maxValue = achievement.counter;
+				this.levelCompletion.value = achievement.counter;
 			}
 			else
 			{
 				this.rewardCollectButton.gameObject.SetActive(false);
-				this.levelCompletion.maxValue = (float)achievement.level[Mathf.Min(achievement.levelUnlocked, achievement.level.Length - 1)].conditionValue;
-				this.levelCompletion.value = (float)achievement.counter;
+				this.levelCompletion.maxValue = achievement.level[Mathf.Min(achievement.levelUnlocked, achievement.level.Length - 1)].conditionValue;
+				this.levelCompletion.value = achievement.counter;
 			}
 			// Fully completed: progress and reward are hidden and only the check stays.
 			if (achievement.levelUnlocked > achievement.level.Length - 1)
