@@ -712,10 +712,10 @@ namespace Renvevo.Level
 				}
 				float[] limits = GetPolygonLimits(points);
 
-				int minX = Mathf.FloorToInt(limits[(int)MIN_X]);
-				int minY = Mathf.FloorToInt(limits[(int)MIN_Y]);
-				int maxX = Mathf.CeilToInt(limits[(int)MAX_X]);
-				int maxY = Mathf.CeilToInt(limits[(int)MAX_Y]);
+				int minX = Mathf.FloorToInt(limits[MIN_X]);
+				int minY = Mathf.FloorToInt(limits[MIN_Y]);
+				int maxX = Mathf.CeilToInt(limits[MAX_X]);
+				int maxY = Mathf.CeilToInt(limits[MAX_Y]);
 				int ids = 0;
 
 				List<Vector2> pointsWithOffset = LevelEditor.GetPolygonWithOffset(points);
