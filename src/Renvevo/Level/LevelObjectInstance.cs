@@ -833,8 +833,7 @@ namespace Renvevo.Level
                 {
                     for (int i = 0; i < dataArr.Count; i++)
                     {
-                        BlockInstance tempInst = new BlockInstance().loadFromJson(dataArr[i]);
-                        blockList.Add(tempInst);
+                        blockList.Add(new BlockInstance().loadFromJson(dataArr[i]));
                     }
                 }
             }
@@ -1591,7 +1590,7 @@ namespace Renvevo.Level
             bool finalMaxXCoor = maxX.x >= ((Component)GridManager.Instance).transform.position.x + (GridManager.GridWidth);
             bool finalMaxYCoor = maxX.y >= ((Component)GridManager.Instance).transform.position.y + (GridManager.GridHeight);
 
-            GridTile minTile = GridManager.Instance.GridTileFromWorldPos((Vector2)boxCollider.bounds.min);
+            GridTile minTile = GridManager.Instance.GridTileFromWorldPos(boxCollider.bounds.min);
             bool isTileExtendX;
             bool isTileExtendY;
             GridTile maxTile = GridManager.Instance.GridTileFromWorldPos(maxX, out isTileExtendX, out isTileExtendY);
