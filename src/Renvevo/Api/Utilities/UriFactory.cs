@@ -63,9 +63,7 @@ namespace Renvevo.Api.Utilities
                 sUri += token;
             }
 
-            Uri uri = new Uri(sUri);
-
-            return uri;
+            return new Uri(sUri);
         }
     }
 }
