@@ -242,9 +242,8 @@ namespace Renvevo.Api.Utilities
 
         void sendErrorAnalytics(HTTPRequest request, HTTPResponse response)
         {
-            int code = response.StatusCode;
             Dictionary<string, object> param = new Dictionary<string, object>();
-            param.Add("serverCode", code);
+            param.Add("serverCode", response.StatusCode);
             param.Add("uri", request.Uri.GetLeftPart(UriPartial.Path));
             param.Add("Message", response.Message);
             AnalyticsCustom.sendEvent("Server", "ServerError", "", -1, param);
