@@ -231,7 +231,7 @@ namespace Renvevo.Api
 					Data data = new Data {
 						idElement = levelGroundObject.ID,
 						apiLevelDataIdLevelData = Settings.levelData.iD,
-						type = 2001,
+						type = Level.Data.GROUND_ID,
 						layer = 2,
 						positionX = levelGroundObject.Pos.x,
 						positionY = levelGroundObject.Pos.y,
@@ -442,7 +442,7 @@ namespace Renvevo.Api
 						DataServer data = new DataServer {
 							IdElement = levelGroundObject [i].ID,
 							IdLevelData = Settings.levelData.iD,
-							Type = 2001,
+							Type = Level.Data.GROUND_ID,
 							Layer = 2,
 							Health = levelGroundObject [i].Health,
 							PositionX = levelGroundObject [i].Pos.x,
