@@ -254,7 +254,8 @@ namespace Host
 			// The speech bubble over an object that speaks (its text, image, thumbnail and skip icon).
 			foreach (var part in new[] { "Text", "Image", "Thumbnail/Image", "SkipImage" }) Obj("Host/SpeechBubble/" + part, typeof(RectTransform), part == "Text" ? typeof(Text) : typeof(Image));
 			Obj("Host/SpeechBubble", typeof(CanvasGroup));
-			Obj("Host/SpeechBubble/Text", typeof(MeshRenderer));
+			// Its text is drawn with the font's material (blank here), which inline images copy.
+			Add<MeshRenderer>("Host/SpeechBubble/Text").material = Resources.Load<Material>("Font Material");
 			Reg("Host/SpeechBubble");
 
 			// The root of an object's code in the code zone (its chains one under another): blocks dropped in the zone end there.

@@ -271,7 +271,7 @@ namespace Host
 				Popup = Off(bubble), Text = Label("GeneralCanvasIngame/Dialog/Text", ""), Image = Add<Image>("GeneralCanvasIngame/Dialog/Image"),
 				Thumbnail = Add<Image>("GeneralCanvasIngame/Dialog/Thumbnail"), SkipImage = Add<Image>("GeneralCanvasIngame/Dialog/SkipImage"), CanvasGroup = bubble.GetComponent<CanvasGroup>(),
 			};
-			Obj("GeneralCanvasIngame/Dialog/Text", typeof(MeshRenderer));
+			Add<MeshRenderer>("GeneralCanvasIngame/Dialog/Text").material = Resources.Load<Material>("Font Material");
 			edit.btnGoToPlay = Btn("Edit/Canvas/UI/BtnPlayTest", "Play", level.Btn_PlayTest).gameObject;
 		}
 

@@ -146,6 +146,8 @@ public class BlockInstance
                 for (int y = (i - 1); y >= 0; y--)
                 {
 						BlockInstance biTmp = blockL[y];
+                    // A block that failed to build has no object to take a value.
+                    if (biTmp.block == null) continue;
                     Block otherBlock = biTmp.block.GetComponent<Block>();
 					if (Block.IsAOperationBLock(blockName) || blockName == BlockName.VariableInt)
                     {
@@ -184,6 +186,7 @@ public class BlockInstance
                     for (int y = (i - 1); y >= 0; y--)
                     {
 							BlockInstance biTmp = blockL[y];
+                        if (biTmp.block == null) continue;
 
 						if (Block.IsAOperationBLock(blockName))
                         {
@@ -239,7 +242,7 @@ public class BlockInstance
                 // BlockNextID names the block whose Next slot holds this one. Event blocks are
                 // never matched as that target.
                 BlockInstance next = blockL.Find(x => x.BlockType != (int)Block.BlockType.tEvent && x.idBlockInstance == bi.BlockNextID);
-                if(next != null)
+                if(next != null && next.block != null)
                 {
                     newGo.transform.SetParent(next.block.GetComponent<Block>().Next.transform);
                     // The slot's placeholder image is hidden once a block occupies it.
@@ -252,7 +255,7 @@ public class BlockInstance
             else if (bi.BlockChildID != -1)
             {
 				BlockInstance child = blockL.Find(x => x.BlockType != (int)Block.BlockType.tEvent && x.idBlockInstance == bi.BlockChildID);
-                if(child != null)
+                if(child != null && child.block != null)
                 {
                     newGo.transform.SetParent(child.block.GetComponent<Block>().Child.transform);
                     child.block.GetComponent<Block>().Child.transform.GetComponent<UnityEngine.UI.Image>().enabled = false;

@@ -169,9 +169,7 @@ public class GeneralLayerManager : MonoBehaviour
 		{
 			AddLimit(new Vector2(width + levelLimitSize / 2, height / 2), levelLimitSize, height);
 		}
-		// This test reads limitRight, the same flag as the wall above, so the left wall follows
-		// the right flag.
-		if (globalParams.limitRight)
+		if (globalParams.limitLeft)
 		{
 			AddLimit(new Vector2(-levelLimitSize / 2, height / 2), levelLimitSize, height);
 		}

@@ -7,4 +7,5 @@ public class GeneralParams
 	public bool limitBottom;
 	public bool limitTop;
 	public bool limitRight;
+	public bool limitLeft;
 }

@@ -128,11 +128,10 @@ public class GridManager : MonoBehaviour
 
     public GridTile GridTileFromWorldPos(Vector3 p_worldPos, out bool outsideGridX, out bool outsideGridY)
     {
-        // These flags compare against GridWidth and GridHeight alone, without the grid's transform
-        // offset, so they only line up with the bounds test below when the grid sits at the
-        // origin.
-        outsideGridX = p_worldPos.x >= GridWidth;
-        outsideGridY = p_worldPos.y >= GridHeight;
+        // The flags mark a point on the grid's far edge, measured from the grid's position as the
+        // bounds test below is.
+        outsideGridX = p_worldPos.x >= transform.position.x + GridWidth;
+        outsideGridY = p_worldPos.y >= transform.position.y + GridHeight;
 
         if (p_worldPos.x < transform.position.x || p_worldPos.x > transform.position.x + GridWidth || p_worldPos.y < transform.position.y || p_worldPos.y > transform.position.y + GridHeight)
             return null;
@@ -393,6 +392,8 @@ public class GridTools
         {
             // Obtain indices
             uint[] indices  = IndicesFromWorldPos(p_x, p_y, p_clampPos);
+            // With clamping off, a point outside the grid has no indices and gives 0.
+            if (indices == null) return 0;
             
             // Apply formula for obtaining index
             return (indices[1] * (width / tileSize)) + indices[0];
@@ -419,6 +420,7 @@ public class GridTools
         {
             // Obtain indices
             uint[] indices  = IndicesFromScreenPos(p_x, p_y, p_clampPos);
+            if (indices == null) return 0;
 
             uint index      = indices[1] * (width / tileSize) + indices[0];
             

@@ -80,6 +80,8 @@ public class HelpArrowSettings : MonoBehaviour {
         }
         else
         {
+            // With zero steps there is no step to switch to or edit.
+            if (numSteps == 0) return;
             // Changing the step only switches which step is shown; edits made in the same call are
             // not saved.
             int newCurrentStep = int.Parse(currentStepInput.text) - 1;

@@ -355,7 +355,7 @@ namespace GameServer
 			return a.ToString(Newtonsoft.Json.Formatting.None);
 		}
 
-		static readonly string[][] FormFlags = { new[] { "Ghost", "ghost" }, new[] { "WasPlaceByLD", "wasPlacedByLD" }, new[] { "WasPlacedByLD", "wasPlacedByLD" },
+		static readonly string[][] FormFlags = { new[] { "Ghost", "ghost" }, new[] { "WasPlacedByLD", "wasPlacedByLD" },
 			new[] { "CanMove", "canMove" }, new[] { "CanRotate", "canRotate" }, new[] { "CanFlip", "canFlip" }, new[] { "CanProgram", "canProgram" },
 			new[] { "CanClone", "canClone" }, new[] { "CanDelete", "canDelete" }, new[] { "CanSetLayer", "canSetLayer" } };
 

@@ -121,6 +121,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CodeWhoseVariableWasDeletedStillLoadsItsOtherBlocks()
+		{
+			// "If variable 99 = a value, move forward 2": variable 99 no longer exists, so its block is not built.
+			var equal = new B(BlockName.MathEgal, 0, b => { b.argValB = true; b.argVal = 3; b.argValTwoB = true; b.argValTwo = 4; })
+				{ type = BT.tVariable, args = new[] { Var(99), new B(BlockName.IntValue) { type = BT.tVariable } } };
+			BlobElement.Code = Code(Frame(BlockName.If, equal, new B(BlockName.MoveForward, 2)));
+			OpenBlobCode();
+			var screen = Do("screen");
+			Assert.Contains(Zone + "If/BG/Bool/Slot/MathEgal/Right/Slot/IntValue/BG/Input", screen);
+			Assert.Contains(Zone + "If/child/MoveForward/BG/Name  \"Move forward\"", screen);
+		}
+
+		[Fact]
 		public void BlocksDraggedFromThePaletteNestAndRunInThePlayTest()
 		{
 			OpenBlobCode();
@@ -227,6 +240,16 @@ namespace Game.Tests
 			Do("wait 2");
 			Assert.DoesNotContain("Halt!", Do("screen"));
 			Assert.InRange(Watch(2f).min, 13.8f, 14.5f);
+		}
+
+		[Fact]
+		public void SpokenTextShowsTheImageNamedBetweenStars()
+		{
+			BlobElement.Code = Code(new B(BlockName.Speak, 1, b => { b.argTextB = true; b.argText = "Take the *coin* now"; }));
+			PlayForestRun();
+			Do("wait 0.5");
+			// The image takes the place of its name in the bubble's text.
+			Assert.Contains("SpeechBubble(Clone)/Text  \"Take the <quad material=0 size=14 x=0.1 y=0.1 width=0.5 height=0.5 /> now\"", Do("screen"));
 		}
 
 		[Fact]

@@ -166,6 +166,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnObjectsSetLayerFlagIsReadBackWhenTheMissionIsOpened()
+		{
+			// The mission's coin may be put on another layer by the player.
+			Level(2).Elements.Single(e => e.Type == 4002).Flags["canSetLayer"] = 1;
+			EditMission(2);
+			Do("touch " + Cell(12f, 4f), "wait 1");
+			Assert.Contains("Edit/Canvas/UI/GodTools/CanSetLayer  [toggle on]", Do("screen"));
+		}
+
+		[Fact]
 		public void GroundDrawnAfterKeyPIsAGhost()
 		{
 			EditMission(2);
@@ -188,6 +198,8 @@ namespace Game.Tests
 			// No step yet: the panel shows 0; one step pointing down at the play button, previewed.
 			Do("click GodMenu/BtnArrows");
 			Assert.Contains("GodMenu/Arrows/NumberSteps  [input] \"0\"", Do("screen"));
+			// A direction typed while there is no step has no step to go to: nothing happens.
+			Assert.Equal("", Do("type GodMenu/Arrows/Direction 1"));
 			Do("type GodMenu/Arrows/NumberSteps 1", "type GodMenu/Arrows/Target BtnPlayTest", "type GodMenu/Arrows/Direction 1", "type GodMenu/Arrows/Scale 2", "click GodMenu/Arrows/Preview", "wait 0.5");
 			var step = Settings.levelData.tutoSteps.Single();
 			Assert.Equal(("BtnPlayTest", e_directions.DOWN, 2f), (step.targetObject, step.direction, step.scale));

@@ -22,7 +22,7 @@ namespace MoreMountains.CorgiEngine
 		
 		//the duration the player needs to keep the attack button pressed to perform a big attack
         public float BigMeleeTimeNeeded = 0.75f;
-		public float BigMeleeDamageModifier = 1.0f;
+		public float BigMeleeDamageModifier = 2.0f;
 		
 		//the duration the player needs to keep the attack button pressed to perform a medium attack
 		public float MediumMeleeTimeNeeded = 0.25f;

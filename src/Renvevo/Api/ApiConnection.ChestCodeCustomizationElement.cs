@@ -602,7 +602,7 @@ namespace Renvevo.Api
                         {"FireSpeed", data.apiElementObject.fireSpeed.ToString() },
                         {"CodeBlock", data.apiElementCode.codeBlock },
                         {"Ghost", Convert.ToInt32(data.apiElementMission.ghost).ToString() },
-                        {"WasPlaceByLD", Convert.ToInt32(data.apiElementMission.wasPlaceByLd).ToString() },
+                        {"WasPlacedByLD", Convert.ToInt32(data.apiElementMission.wasPlaceByLd).ToString() },
                         {"CanMove", Convert.ToInt32(data.apiElementMission.canMove).ToString() },
                         {"CanRotate", Convert.ToInt32(data.apiElementMission.canRotate).ToString() },
                         {"CanFlip", Convert.ToInt32(data.apiElementMission.canFlip).ToString() },

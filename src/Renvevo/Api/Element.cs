@@ -56,7 +56,7 @@ namespace Renvevo.Api
 						{"MoveSpeed", data.apiElementObject.moveSpeed.ToString()},
 						{"FireSpeed", data.apiElementObject.fireSpeed.ToString()},
 						{"Ghost", Convert.ToInt32(data.apiElementMission.ghost).ToString()},
-						{"WasPlaceByLD", Convert.ToInt32(data.apiElementMission.wasPlaceByLd).ToString()},
+						{"WasPlacedByLD", Convert.ToInt32(data.apiElementMission.wasPlaceByLd).ToString()},
 						{"CanMove", Convert.ToInt32(data.apiElementMission.canMove).ToString()},
 						{"CanRotate", Convert.ToInt32(data.apiElementMission.canRotate).ToString()},
 						{"CanFlip", Convert.ToInt32(data.apiElementMission.canFlip).ToString()},
@@ -350,7 +350,6 @@ namespace Renvevo.Api
 					public static Adventure Load ([NotNull] JsonData json)
 					{
 						// The server key is "wasPlacedByLD" while the field is wasPlaceByLd.
-						// canSetLayer is not read here and stays false after loading.
 						return new Adventure {
 							ghost = ServerUtilities.IntToBool (Tools.getJsonInt (json, "ghost")),
 							wasPlaceByLd = ServerUtilities.IntToBool (Tools.getJsonInt (json, "wasPlacedByLD")),
@@ -360,6 +359,7 @@ namespace Renvevo.Api
 							canProgram = ServerUtilities.IntToBool (Tools.getJsonInt (json, "canProgram")),
 							canClone = ServerUtilities.IntToBool (Tools.getJsonInt (json, "canClone")),
 							canDelete = ServerUtilities.IntToBool (Tools.getJsonInt (json, "canDelete")),
+							canSetLayer = ServerUtilities.IntToBool (Tools.getJsonInt (json, "canSetLayer")),
 							apiElementIdElement = Tools.getJsonInt (json, "apiElementIdElement"),
 							apiElementApiLevelDataIdLevelData = Tools.getJsonInt (json, "apiElementApiLevelDataIdLevelData"),
 						};

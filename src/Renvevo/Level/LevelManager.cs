@@ -688,13 +688,11 @@ namespace Renvevo.Level
 
             for (int i = 0; i < splitText.Length; ++i)
             {
-                // Split already removed every '*', so IndexOf finds none and each piece is
-                // appended unchanged.
-                int nextImage = splitText[i].IndexOf('*');
-
-                if (nextImage > 0)
+                // Split removed the '*' marks, so every odd piece lay between two of them and is an
+                // image name.
+                if (i % 2 == 1)
                 {
-                    string texturePath = splitText[i].Substring(0, nextImage);
+                    string texturePath = splitText[i];
 
                     newText += "<quad material=" + index + " size=" + dialogBubble.Text.fontSize + " x=0.1 y=0.1 width=0.5 height=0.5 />";
 
@@ -706,8 +704,6 @@ namespace Renvevo.Level
                     ++index;
 
                     Debug.Log("Image " + index + ": " + texturePath);
-
-                    newText += splitText[i].Substring(nextImage + 1, splitText[i].Length - nextImage - 1);
                 }
                 else
                 {

@@ -120,6 +120,8 @@ namespace Renvevo.Level
             // Sprite arrays, prefab and thumbnail are shared by reference with the source, not
             // duplicated.
             idBrickParent = source.idBrickParent;
+            type = source.type;
+            readableName = source.readableName;
             prefab = source.prefab;
             sortingLayer = source.sortingLayer;
             maxFireSpeed = source.maxFireSpeed;

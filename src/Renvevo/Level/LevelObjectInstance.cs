@@ -1600,8 +1600,8 @@ namespace Renvevo.Level
                 // When the max corner is off the grid, it is clamped to one unit inside the grid
                 // size so a tile lookup still succeeds.
                 maxTile = GridManager.Instance.GridTileFromWorldPos(new Vector3(
-                            finalMaxXCoor ? maxX.x - ((maxX.x - GridManager.GridWidth) + 1) : maxX.x, // Stay tile count sur the grid width.
-                            finalMaxYCoor ? maxX.y - ((maxX.y - GridManager.GridHeight) + 1) : maxX.y, // Stay tile count sur the grid height.
+                            finalMaxXCoor ? maxX.x - ((maxX.x - ((Component)GridManager.Instance).transform.position.x - GridManager.GridWidth) + 1) : maxX.x, // Stay tile count sur the grid width.
+                            finalMaxYCoor ? maxX.y - ((maxX.y - ((Component)GridManager.Instance).transform.position.y - GridManager.GridHeight) + 1) : maxX.y, // Stay tile count sur the grid height.
                             0.0f), out isTileExtendX, out isTileExtendY);
             }
 

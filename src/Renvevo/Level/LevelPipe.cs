@@ -187,8 +187,8 @@ namespace Renvevo.Level
             Enable();
         }
         /// <summary>
-        /// Preview edits touch only the Ferr2D path, not Points or the colliders; Enable rebuilds
-        /// from Points and drops them.
+        /// Preview edits go through the Ferr2D path, which Enable shares with Points, so they change
+        /// Points too; only the colliders wait for the next Enable.
         /// </summary>
         public void PreviewPointAdd(Vector2 val_point)
         {

@@ -22,10 +22,10 @@ namespace Assets.Scripts.GUI.Popup
 
         protected override void onClose()
         {
-            // The text is read after base.onClose. Only the Animator path, which reports later,
-            // receives it in result.str.
-            base.onClose();
+            // The text is stored before base.onClose, which reports the result at once when there
+            // is no close animation.
             result.str = inputField.text;
+            base.onClose();
             inputField.text = string.Empty;
         }
     }
