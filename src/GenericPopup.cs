@@ -57,9 +57,6 @@ public class GenericPopup : MonoBehaviour
             field.text = data.mainText;
         }
 
-        if (anim == null)
-            return;
-
 		if (!data.hasSpecialAnim)
 		{
 			if (pData.anim == PopinAnimType.SCALE)
@@ -68,7 +65,7 @@ public class GenericPopup : MonoBehaviour
                 iTween.ScaleTo(gameObject, iTween.Hash(new object[] { "x", 1, "y", 1, "z", 1, "time", 0.5, "delay", 0.5, "easetype", iTween.EaseType.easeOutBack }));
                 StartCoroutine(WaitDisplaySfx());
             }
-			else
+			else if (anim != null)
 			{
 				// When the game is paused, Animator-driven popups have their Animator disabled and
 				// stay as they are.
@@ -106,8 +103,13 @@ public class GenericPopup : MonoBehaviour
     private void BindTriggerEvent()
     {
         // Assumes the controller's second clip is the close animation. An event at its end calls
-        // OnEndCloseAnim, which removes the popup.
+        // OnEndCloseAnim, which removes the popup. The clip is shared by every popup using this
+        // controller, so the event is added only once.
         AnimationClip clip = gameObject.GetComponent<Animator>().runtimeAnimatorController.animationClips[1];
+        if (System.Array.Exists(clip.events, e => e.functionName == "OnEndCloseAnim"))
+        {
+            return;
+        }
         AnimationEvent evt = new AnimationEvent();
         evt.time = clip.length;
         evt.functionName = "OnEndCloseAnim";
@@ -161,6 +163,15 @@ public class GenericPopup : MonoBehaviour
                 }
                 result.isData = false;
                 result.timeWatch = Time.time - startWatch;
+                // Without an enabled Animator no close animation runs, so the popup is removed here.
+                if (gameObject.GetComponent<Animator>() == null || !gameObject.GetComponent<Animator>().enabled)
+                {
+                    PopupManager.instance.ClosePopup(this);
+                    if (data.onResult != null)
+                    {
+                        data.onResult(result);
+                    }
+                }
             }
         }
         else

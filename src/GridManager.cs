@@ -172,11 +172,13 @@ public class GridManager : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// The order matters: Initialize allocates the array and InitializeLast fills it. It also
-    /// creates new GridTools and GridDisplay child objects on each call.
+    /// The order matters: Initialize allocates the array and InitializeLast fills it. The previous
+    /// GridTools and GridDisplay child objects are destroyed before new ones are created.
     /// </summary>
     public void ReInitialize()
     {
+        Destroy(gridTools.SceneEntryPoint);
+        Destroy(gridDisplay.SceneEntryPoint);
         Initialize();
         InitializeLast();
     }
@@ -330,16 +332,15 @@ public class GridTools
             if (!p_clampPos)
             {
                 // Check if outside of grid
-                if (p_x < gridStart.x || p_x > width + gridStart.x || p_y < gridStart.y || p_y > height + gridStart.y)
+                if (p_x < gridStart.x || p_x >= width + gridStart.x || p_y < gridStart.y || p_y >= height + gridStart.y)
                     return null;
             }
             else
             {
-                // Clamp Position
-                p_x = Mathf.Clamp(p_x, gridStart.x, width + gridStart.x);
-                // Clamping to the far edge itself gives an index one past the last tile: width 10
-                // and tileSize 1 give column 10.
-                p_y = Mathf.Clamp(p_y, gridStart.y, height + gridStart.y);
+                // Clamp Position into the last tile, as the far edge itself would give an index one
+                // past it: width 10 and tileSize 1 would give column 10.
+                p_x = Mathf.Clamp(p_x, gridStart.x, width + gridStart.x - tileSize);
+                p_y = Mathf.Clamp(p_y, gridStart.y, height + gridStart.y - tileSize);
             }
 
             // The uint cast truncates toward zero; positions are already at or beyond gridStart

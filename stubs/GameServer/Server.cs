@@ -30,7 +30,7 @@ namespace GameServer
 		{
 			var s = S(k);
 			if (s == null) return def;
-			return double.TryParse(s.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : throw new Fail(422, "bad field " + k);
+			return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : throw new Fail(422, "bad field " + k);
 		}
 		public User U => User ?? throw new Fail(401, "authorization required");
 	}

@@ -1,6 +1,6 @@
 // The code blocks: an enemy's code opened in the editor's inspector and saved, built by dragging blocks from the palette and run in
 // the play test, a function block saved, named, reused and deleted, a level variable made and set by code, a published level's coded
-// enemy; then the blocks' control flow, their saved form read back, and the values their argument slots give.
+// enemy, one object's text replacing another's still being typed; then the blocks' control flow, their saved form read back, and the values their argument slots give.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -250,6 +250,18 @@ namespace Game.Tests
 			Do("wait 0.5");
 			// The image takes the place of its name in the bubble's text.
 			Assert.Contains("SpeechBubble(Clone)/Text  \"Take the <quad material=0 size=14 x=0.1 y=0.1 width=0.5 height=0.5 /> now\"", Do("screen"));
+		}
+
+		[Fact]
+		public void AnotherObjectsTextReplacesOneStillBeingTyped()
+		{
+			BlobElement.Code = Code(new B(BlockName.DrawText, 0, b => { b.argTextB = true; b.argText = string.Concat(Enumerable.Repeat("This text takes a while to be typed out. ", 8)); }));
+			ForestRun.Elements.Add(new GameServer.Elem { Id = ++ForestRun.LastElementId, Type = 5901, X = 8, Y = 3, Gravity = server.Store.ElemInt(5901, "gravity"), Health = server.Store.ElemInt(5901, "health"),
+				Code = Code(new B(BlockName.Wait, 2), new B(BlockName.DrawText, 0, b => { b.argTextB = true; b.argText = "Hi"; })) });
+			PlayForestRun();
+			bool shown = false;
+			for (int i = 0; i < 60 && !shown; i++) shown = Do("wait 0.1", "screen").Contains("GeneralCanvasIngame/Dialog/Text  \"Hi\"");
+			Assert.True(shown);
 		}
 
 		[Fact]

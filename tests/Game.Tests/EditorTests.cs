@@ -1,7 +1,7 @@
 // Editing a level as a player does with the mouse and the palette: objects placed, turned, moved, cloned, deleted and the delete undone;
 // an object dragged by a phone's finger; ground painted and erased, the theme; pipes drawn, erased and brought back; a creation saved,
 // used and deleted; a play test to the flag and back to editing, the level published with its picture, and back to the menus;
-// an element that runs out, a placement the server refuses.
+// an element that runs out, a placement and a pipe the server refuses; a placement where the decimal separator is a comma; a level with no universe.
 using System.Globalization;
 using System.Linq;
 using Host;
@@ -144,6 +144,37 @@ namespace Game.Tests
 			Do("click " + UI + "LateralBar/BtnUndo", "wait 1");
 			Assert.Single(LevelPipe.Instances);
 			Assert.Equal(pipe.Complex, ForestRun.Elements.Single(e => e.Type == 3001).Complex);
+
+			// A pipe the server cannot create (the level is gone) does not stay.
+			server.Store.Levels.Remove(ForestRun);
+			Do("click " + UI + "CategoryButtons/BtnGround", "click " + Palette + "Tile/p_Pipe");
+			foreach (var (x, y) in new[] { (20.5f, 10.5f), (23.5f, 10.5f) }) Do(Tap(x, y), "wait 0.3");
+			Do("click " + UI + "PanelThumbnail/BtnClose", "wait 1");
+			Assert.Single(LevelPipe.Instances);
+		}
+
+		[Fact]
+		public void OnADeviceWhoseDecimalSeparatorIsACommaAPlacedObjectKeepsItsPlace()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			try
+			{
+				Alice.Inventory[7001] = 1;
+				EditForestRun();
+				Do("click " + UI + "CategoryButtons/BtnDecorations", "click " + Palette + "Object/p_Tree", Tap(20.5f, 6.5f), "wait 1");
+				var tree = ForestRun.Elements.Single(e => e.Type == 7001);
+				Assert.Equal((20.0, 6.5), (tree.X, tree.Y));
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		[Fact]
+		public void ALevelWithNoUniverseOpensWithTheGroundOfTheChosenUniverse()
+		{
+			ForestRun.Universe = 0;
+			EditForestRun();
+			Assert.Equal("Terrainforest0", LevelManager.GroundPrefab.name);
 		}
 
 		[Fact]

@@ -1,4 +1,4 @@
-// The level scene: a published level played from the menu to the flag and graded; an enemy shot, coins, a death in a pit
+// The level scene: a published level played from the menu to the flag (where the decimal separator is a comma) and graded; an enemy shot, coins, a death in a pit
 // and the respawn at the checkpoint, pause; a game's end counted for the ads; levels deleted, the editor opened on a new one (kept with its ground when reopened),
 // its play test and back; the level objects at play (a sign's dialog, a checkpoint, a teleporter pair, a box pushed, a spring), an enemy's code that
 // jumps when touched, a box flipped in the editor; on a phone, the touch controls' arrow and jump.
@@ -72,9 +72,11 @@ namespace Game.Tests
 			Assert.Equal(2.7f, Player.transform.position.y, 1);
 			Assert.Equal(3, Player.CurrentHealth);
 
-			// Over the hedge blob (x 15) and the pit (x 33-36), to the flag (x 46).
-			RunTo(45.5f, 12.5f, 32.7f);
-			Do("wait 4");
+			// Over the hedge blob (x 15) and the pit (x 33-36), to the flag (x 46), on a device whose decimal separator is a comma.
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+			try { RunTo(45.5f, 12.5f, 32.7f); Do("wait 4"); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 			Assert.Equal(1, ForestRun.Successes);
 			Assert.Equal(soft + 20, designer.Soft);
 			// A touch where nothing shows leaves the panel as it is (its hidden row of buttons holds no point).
@@ -163,7 +165,11 @@ namespace Game.Tests
 			foreach (var slot in new[] { "Slot1", "Slot2" })
 				Do("click IlesCreate/" + slot, "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Created/BtnDelete", "wait 1", "click StaticAcrossScenes/PopupManager/popupDeleteLevel/BtnYes", "wait 2");
 			Assert.DoesNotContain(server.Store.Levels, l => l.Owner == zoe.Id);
+			// The confirmation's close animation ends it once, however often it was opened.
+			Assert.Single(PopupManager.instance.enumToAnimator[Assets.Scripts.GUI.Popup.PopinAnimType.CLASSIC].animationClips[1].events);
 			Do("click IlesCreate/Slot1", "wait 1", "click IlesCreate/Bubble/Bulle/Panel/Empty/BtnNew", "wait 4");
+			// The new level's grid replaced the one the editor opened with.
+			Assert.Equal(2, GridManager.Instance.transform.childCount);
 			var level = server.Store.Levels.Single(l => l.Owner == zoe.Id && l.MapIndex == 1);
 			// The start, the flag and the starter ground (as tiles, or as outlines once the terrain is traced).
 			var types = level.Elements.Select(e => e.Type).ToList();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using LitJson;
 using BestHTTP;
@@ -593,13 +594,13 @@ namespace Renvevo.Api
                         {"Type", data.type.ToString() },
                         {"Layer", data.layer.ToString() },
                         {"Health", data.health.ToString() },
-                        {"PositionX", data.positionX.ToString() },
-                        {"PositionY", data.positionY.ToString() },
+                        {"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture) },
+                        {"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture) },
                         {"Gravity", data.apiElementObject.gravity.ToString() },
-                        {"RotationY", data.apiElementObject.rotationY.ToString() },
-                        {"RotationZ", data.apiElementObject.rotationZ.ToString() },
-                        {"MoveSpeed", data.apiElementObject.moveSpeed.ToString() },
-                        {"FireSpeed", data.apiElementObject.fireSpeed.ToString() },
+                        {"RotationY", data.apiElementObject.rotationY.ToString(CultureInfo.InvariantCulture) },
+                        {"RotationZ", data.apiElementObject.rotationZ.ToString(CultureInfo.InvariantCulture) },
+                        {"MoveSpeed", data.apiElementObject.moveSpeed.ToString(CultureInfo.InvariantCulture) },
+                        {"FireSpeed", data.apiElementObject.fireSpeed.ToString(CultureInfo.InvariantCulture) },
                         {"CodeBlock", data.apiElementCode.codeBlock },
                         {"Ghost", Convert.ToInt32(data.apiElementMission.ghost).ToString() },
                         {"WasPlacedByLD", Convert.ToInt32(data.apiElementMission.wasPlaceByLd).ToString() },
@@ -621,13 +622,13 @@ namespace Renvevo.Api
                         {"Type", data.type.ToString() },
                         {"Layer", data.layer.ToString() },
                         {"Health", data.health.ToString() },
-                        {"PositionX", data.positionX.ToString() },
-                        {"PositionY", data.positionY.ToString() },
+                        {"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture) },
+                        {"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture) },
                         {"Gravity", data.apiElementObject.gravity.ToString() },
-                        {"RotationY", data.apiElementObject.rotationY.ToString() },
-                        {"RotationZ", data.apiElementObject.rotationZ.ToString() },
-                        {"MoveSpeed", data.apiElementObject.moveSpeed.ToString() },
-                        {"FireSpeed", data.apiElementObject.fireSpeed.ToString() },
+                        {"RotationY", data.apiElementObject.rotationY.ToString(CultureInfo.InvariantCulture) },
+                        {"RotationZ", data.apiElementObject.rotationZ.ToString(CultureInfo.InvariantCulture) },
+                        {"MoveSpeed", data.apiElementObject.moveSpeed.ToString(CultureInfo.InvariantCulture) },
+                        {"FireSpeed", data.apiElementObject.fireSpeed.ToString(CultureInfo.InvariantCulture) },
                         {"CodeBlock", data.apiElementCode.codeBlock }
                     };
                     // The prefab link is sent only for a positive id, so zero or negative means
@@ -650,8 +651,8 @@ namespace Renvevo.Api
                     {"Type", data.type.ToString() },
                     {"Layer", data.layer.ToString() },
                     {"Health", data.health.ToString() },
-                    {"PositionX", data.positionX.ToString() },
-                    {"PositionY", data.positionY.ToString() }
+                    {"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture) },
+                    {"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture) }
                 };
                 CreateHTTPRequest(fields, token, "ApiElements", "createElementUsingInventory", HTTPMethods.Post, CallbackGround, callback);
             }
@@ -682,8 +683,8 @@ namespace Renvevo.Api
                     {"Type", data.type.ToString() },
                     {"Layer", data.layer.ToString() },
                     {"Health", data.health.ToString() },
-                    {"PositionX", data.positionX.ToString() },
-                    {"PositionY", data.positionY.ToString() },
+                    {"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture) },
+                    {"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture) },
                     {"ComplexData", data.apiElementComplex.complexData }
                 };
                 CreateHTTPRequest(fields, token, "ApiElements", "createElementUsingInventory", HTTPMethods.Post, CallbackPipe, callback);

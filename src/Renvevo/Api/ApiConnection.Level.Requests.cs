@@ -1,6 +1,7 @@
 using LitJson;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BestHTTP;
 using Renvevo.Api.Utilities;
 using Renvevo.Utilities;
@@ -526,15 +527,14 @@ namespace Renvevo.Api
             }
 
             /// <summary>
-            /// timeSec is turned into text with the current culture, so the decimal separator
-            /// depends on the device's locale. The reply carries both profile and stats, which is
-            /// why CallbackUserProfileAndStatistics is used.
+            /// timeSec is sent with a '.' decimal separator whatever the device's locale. The reply
+            /// carries both profile and stats, which is why CallbackUserProfileAndStatistics is used.
             /// </summary>
             public static void Succeed(string token, int iD, int score, float timeSec, ApiConnection.Callback callback)
             {
                 Dictionary<string, string> _params = new Dictionary<string, string> {{"IdLevelData", iD.ToString()},
                                                                                      {"Score", score.ToString()},
-                                                                                     {"Time", timeSec.ToString()}};
+                                                                                     {"Time", timeSec.ToString(CultureInfo.InvariantCulture)}};
                 Uri uri = new UriFactory
                 {
                     token = token,
@@ -694,13 +694,13 @@ namespace Renvevo.Api
             }
 
             /// <summary>
-            /// timer is formatted with the current culture, like timeSec in Succeed. On success,
+            /// timer is sent with a '.' decimal separator, like timeSec in Succeed. On success,
             /// CallbackFinishMission overwrites the global stats, score and reward.
             /// </summary>
             public static void MissionFinish(string token, int iD, int nbStars, float timer, int score, ApiConnection.Callback callback)
             {
                 Dictionary<string, string> _params = new Dictionary<string, string>
-                {{"IdMission", iD.ToString()}, {"Score", score.ToString()}, {"Time", timer.ToString()}, {"Stars", nbStars.ToString()}};
+                {{"IdMission", iD.ToString()}, {"Score", score.ToString()}, {"Time", timer.ToString(CultureInfo.InvariantCulture)}, {"Stars", nbStars.ToString()}};
 
                 CreateHTTPRequest(_params, token, "ApiMissions", "missionSucceed", HTTPMethods.Patch, CallbackFinishMission, callback);
             }

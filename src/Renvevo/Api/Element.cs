@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BestHTTP;
 using Renvevo.Api.Utilities;
 using Renvevo.Level;
@@ -25,13 +26,13 @@ namespace Renvevo.Api
 						{"ApiLevelDataIdLevelData", data.apiLevelDataIdLevelData.ToString()},
 						{"Layer", data.layer.ToString()},
 						{"Health", data.health.ToString()},
-						{"PositionX", data.positionX.ToString()},
-						{"PositionY", data.positionY.ToString()},
-						{"RotationY", data.apiElementObject.rotationY.ToString()},
-						{"RotationZ", data.apiElementObject.rotationZ.ToString()},
+						{"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture)},
+						{"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture)},
+						{"RotationY", data.apiElementObject.rotationY.ToString(CultureInfo.InvariantCulture)},
+						{"RotationZ", data.apiElementObject.rotationZ.ToString(CultureInfo.InvariantCulture)},
 						{"Gravity", data.apiElementObject.gravity.ToString()},
-						{"MoveSpeed", data.apiElementObject.moveSpeed.ToString()},
-						{"FireSpeed", data.apiElementObject.fireSpeed.ToString()},
+						{"MoveSpeed", data.apiElementObject.moveSpeed.ToString(CultureInfo.InvariantCulture)},
+						{"FireSpeed", data.apiElementObject.fireSpeed.ToString(CultureInfo.InvariantCulture)},
 					};
 
 					// Rotation, gravity and speeds are read from apiElementObject. The Data
@@ -48,13 +49,13 @@ namespace Renvevo.Api
 						{"ApiLevelDataIdLevelData", data.apiLevelDataIdLevelData.ToString()},
 						{"Layer", data.layer.ToString()},
 						{"Health", data.health.ToString()},
-						{"PositionX", data.positionX.ToString()},
-						{"PositionY", data.positionY.ToString()},
-						{"RotationY", data.apiElementObject.rotationY.ToString()},
-						{"RotationZ", data.apiElementObject.rotationZ.ToString()},
+						{"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture)},
+						{"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture)},
+						{"RotationY", data.apiElementObject.rotationY.ToString(CultureInfo.InvariantCulture)},
+						{"RotationZ", data.apiElementObject.rotationZ.ToString(CultureInfo.InvariantCulture)},
 						{"Gravity", data.apiElementObject.gravity.ToString()},
-						{"MoveSpeed", data.apiElementObject.moveSpeed.ToString()},
-						{"FireSpeed", data.apiElementObject.fireSpeed.ToString()},
+						{"MoveSpeed", data.apiElementObject.moveSpeed.ToString(CultureInfo.InvariantCulture)},
+						{"FireSpeed", data.apiElementObject.fireSpeed.ToString(CultureInfo.InvariantCulture)},
 						{"Ghost", Convert.ToInt32(data.apiElementMission.ghost).ToString()},
 						{"WasPlacedByLD", Convert.ToInt32(data.apiElementMission.wasPlaceByLd).ToString()},
 						{"CanMove", Convert.ToInt32(data.apiElementMission.canMove).ToString()},
@@ -92,8 +93,8 @@ namespace Renvevo.Api
 					{"ApiLevelDataIdLevelData", data.apiLevelDataIdLevelData.ToString()},
 					{"Layer", data.layer.ToString()},
 					{"Health", data.health.ToString()},
-					{"PositionX", data.positionX.ToString()},
-					{"PositionY", data.positionY.ToString()},
+					{"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture)},
+					{"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture)},
 				};
 
 				CreateHTTPRequest(body, token, "ApiElements", "patchElement", HTTPMethods.Patch, CallbackGround, callback);
@@ -108,8 +109,8 @@ namespace Renvevo.Api
 					{"ApiLevelDataIdLevelData", data.apiLevelDataIdLevelData.ToString()},
 					{"Layer", data.layer.ToString()},
 					{"Health", data.health.ToString()},
-					{"PositionX", data.positionX.ToString()},
-					{"PositionY", data.positionY.ToString()},
+					{"PositionX", data.positionX.ToString(CultureInfo.InvariantCulture)},
+					{"PositionY", data.positionY.ToString(CultureInfo.InvariantCulture)},
 					{"ComplexData", data.apiElementComplex.complexData}
 				};
 

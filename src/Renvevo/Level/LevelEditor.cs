@@ -1843,11 +1843,11 @@ namespace Renvevo.Level
 			// 0.
 			Settings.levelData.theme ++;
             
-			LevelManager.GroundPrefab = Resources.Load <GameObject>("Ferr2D/" + (Universe) Settings.levelData.universe + "/Terrain" + Settings.levelData.theme);
+			LevelManager.GroundPrefab = Resources.Load <GameObject>("Ferr2D/" + (Settings.levelData.universe != -1 ? (Universe) Settings.levelData.universe : Settings.universe) + "/Terrain" + Settings.levelData.theme);
 			if (LevelManager.GroundPrefab == null)
 			{
 				Settings.levelData.theme = 0;
-				LevelManager.GroundPrefab = Resources.Load <GameObject>("Ferr2D/" + (Universe) Settings.levelData.universe + "/Terrain" + Settings.levelData.theme);
+				LevelManager.GroundPrefab = Resources.Load <GameObject>("Ferr2D/" + (Settings.levelData.universe != -1 ? (Universe) Settings.levelData.universe : Settings.universe) + "/Terrain" + Settings.levelData.theme);
 			}
 			ApiConnection.LevelSwitchTheme (Settings.levelData.iD, Settings.levelData.theme, null);
 			GuiEditManager.Instance.UpdateThemeIcon ();

@@ -285,9 +285,12 @@ namespace Renvevo.Level
                 progressiveDisplay = false;
             }
 
-            // coroutine holds only the latest dialog; an earlier independent one can no longer be
-            // stopped through it.
-            coroutine = StartCoroutine(DrawDialogAsync(currentBubble, inputText, duration, offset, minDuration, thumbnail, isFrozen, independantPopup, entityStartingDialog, progressiveDisplay));
+            // coroutine holds only the latest shared dialog; independent ones are never stopped.
+            Coroutine started = StartCoroutine(DrawDialogAsync(currentBubble, inputText, duration, offset, minDuration, thumbnail, isFrozen, independantPopup, entityStartingDialog, progressiveDisplay));
+            if (!independantPopup)
+            {
+                coroutine = started;
+            }
         }
 
         public void Btn_PlayTest()
@@ -366,10 +369,11 @@ namespace Renvevo.Level
 
             SetupDialogPopup(dialogBubble, thumbnail, offset, isIndependantPopup, entityStartingDialog);
 
-            yield return StartCoroutine(FadeDialogPopup(dialogBubble, fadeContent, isImage, inputText, formattedText, progressiveDisplay));
-            yield return StartCoroutine(DisplayTextInDialog(dialogBubble, inputText, formattedText, duration, offset, minDuration, isFrozen, isImage, startTime, progressiveDisplay));
+            // The steps run nested in this coroutine, so stopping it for a new dialog stops them too.
+            yield return FadeDialogPopup(dialogBubble, fadeContent, isImage, inputText, formattedText, progressiveDisplay);
+            yield return DisplayTextInDialog(dialogBubble, inputText, formattedText, duration, offset, minDuration, isFrozen, isImage, startTime, progressiveDisplay);
             
-            StartCoroutine(WaitAfterWriting(dialogBubble, isFrozen, isIndependantPopup));
+            yield return WaitAfterWriting(dialogBubble, isFrozen, isIndependantPopup);
         }
 
         private void SetupDialogPopup(DialogBubble dialogBubble, Sprite thumbnail, Vector3 positionOffset, bool isIndependantPopup, Transform transform)
@@ -454,7 +458,7 @@ namespace Renvevo.Level
             }
             else
             {
-                yield return StartCoroutine(FadeCanvasGroup(dialogBubble.CanvasGroup, 0.0f, 1.0f, fadeTime));
+                yield return FadeCanvasGroup(dialogBubble.CanvasGroup, 0.0f, 1.0f, fadeTime);
             }
         }
 
@@ -465,7 +469,7 @@ namespace Renvevo.Level
 
             if (progressiveDisplay && !isImage)
             {
-                yield return StartCoroutine(DisplayLettersProgressively(dialogBubble, inputText, formattedText, isFrozen));
+                yield return DisplayLettersProgressively(dialogBubble, inputText, formattedText, isFrozen);
             }
             else
             {
@@ -578,7 +582,7 @@ namespace Renvevo.Level
                 }
             } while (lastTime < timeToWait);
 
-            yield return StartCoroutine(FadeCanvasGroup(dialogBubble.CanvasGroup, 1.0f, 0.0f, fadeTime));
+            yield return FadeCanvasGroup(dialogBubble.CanvasGroup, 1.0f, 0.0f, fadeTime);
 
             if (isIndependantPopup)
             {
@@ -791,9 +795,9 @@ namespace Renvevo.Level
 			// in the toolbar.
 			LevelObjectCur.Sort((LevelObject x, LevelObject y) => x.positionInInventory.CompareTo(y.positionInInventory));
 
-			// Terrain prefab path is built from the level's universe enum name and theme number; a
-			// missing resource leaves GroundPrefab null.
-			GroundPrefab = Resources.Load<GameObject>("Ferr2D/" + ((Universe)Settings.levelData.universe).ToString() + "/Terrain" + Settings.levelData.theme);
+			// Terrain prefab path is built from the level's universe enum name (the settings universe
+			// when the level has none) and theme number; a missing resource leaves GroundPrefab null.
+			GroundPrefab = Resources.Load<GameObject>("Ferr2D/" + (Settings.levelData.universe != -1 ? (Universe)Settings.levelData.universe : Settings.universe).ToString() + "/Terrain" + Settings.levelData.theme);
 			RootTemp = new GameObject("RootTemp(Instanciated by LevelManager)").transform;
 			RootElement = new GameObject("RootElement(Instanciated by LevelManager)").transform;
 		}

@@ -314,8 +314,8 @@ namespace Renvevo.Level
                 return;
             }
 
-            // A null reply for a pipe in the Created state drops the local copy.
-            if (val_object == null && state == LevelEditor.LevelObjectState.Created)
+            // A null reply (the create failed) drops the local copy.
+            if (val_object == null)
             {
                 DeleteLocal();
                 return;
